@@ -85,9 +85,13 @@ namespace MOSSConverter.ConverterSchemas {
     
     public enum LinkSettingType : int {
         
+        Disabled = 0,
+        
         Direct = 1,
         
         Search = 2,
+        
+        SPS = 3,
     }
     
     /// <summary>

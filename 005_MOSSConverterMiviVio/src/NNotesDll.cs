@@ -1,6 +1,6 @@
 using System;
 using Microsoft.Win32;
-using ObtaNixNative = MOSSConverter.MiviVio.Native.NNotesDll;
+using ObtaNixNative = MOSSConverter.MiviVio.Native.ObtaNixNative;
 using System.Threading;
 
 namespace MOSSConverter.MiviVio

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ObtaNixNative = MOSSConverter.MiviVio.Native.NNotesDll;
+using ObtaNixNative = MOSSConverter.MiviVio.Native.ObtaNixNative;
 
 namespace MOSSConverter.MiviVio.Acl
 {

@@ -125,7 +125,7 @@ namespace MOSSConverter.MiviVio.CDRecords
             int iDataSize = GetDataSize();
             for (int iData = 0; iData < lenData && iLine < bd.Height; )
             {
-                IntPtr lpvLine = new IntPtr(bd.Scan0.ToInt32() + bd.Stride * iLine);
+                IntPtr lpvLine = new IntPtr(bd.Scan0.ToInt64() + bd.Stride * iLine);
 
                 int iWriteBytes = 0;
                 while (iWriteBytes < lenLine)
@@ -177,7 +177,7 @@ namespace MOSSConverter.MiviVio.CDRecords
                 iWrite = iWriteMax - iWriteBytes;
             }
 
-            lpv = new IntPtr(lpv.ToInt32() + iWriteBytes);
+            lpv = new IntPtr(lpv.ToInt64() + iWriteBytes);
             Marshal.Copy(bData, iIndex, lpv, iWrite);
             iWriteBytes += iWrite;
         }

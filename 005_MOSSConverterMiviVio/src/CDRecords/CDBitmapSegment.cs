@@ -22,7 +22,7 @@ namespace MOSSConverter.MiviVio.CDRecords
         {
             tag = (Tag)Marshal.PtrToStructure(lpvRecord, typeof(Tag));
             bData = new byte[(int)tag.DataSize];
-            lpvRecord = new IntPtr(lpvRecord.ToInt32() + Marshal.SizeOf(typeof(Tag)));
+            lpvRecord = new IntPtr(lpvRecord.ToInt64() + Marshal.SizeOf(typeof(Tag)));
             Marshal.Copy(lpvRecord, bData, 0, bData.Length);
         }
 

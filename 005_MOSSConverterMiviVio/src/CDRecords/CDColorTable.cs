@@ -20,7 +20,7 @@ namespace MOSSConverter.MiviVio.CDRecords
             this.tag = (Tag)Marshal.PtrToStructure(lpvRecord, typeof(Tag));
             dwRecordLen -= (UInt32)Marshal.SizeOf(typeof(Tag));
             bTable = new byte[dwRecordLen];
-            lpvRecord = new IntPtr(lpvRecord.ToInt32() + Marshal.SizeOf(typeof(Tag)));
+            lpvRecord = new IntPtr(lpvRecord.ToInt64() + Marshal.SizeOf(typeof(Tag)));
             Marshal.Copy(lpvRecord, bTable, 0, bTable.Length);
         }
 

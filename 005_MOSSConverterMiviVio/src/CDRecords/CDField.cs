@@ -123,7 +123,7 @@ namespace MOSSConverter.MiviVio.CDRecords
 
             // Keywords are parsed only when the list-keywords flag is set; otherwise any text
             // value bytes are ignored and both keyword members get empty values, never null.
-            if ((tag.TextValueLength > 0) && ((tag.Flags & ItemFieldFlags.ListKeywords) != 0))
+            if ((tag.TextValueLength > 0) && ((tag.Flags & ItemFieldFlags.Keywords) != 0))
             {
                 // extract keywords
                 ushort wKeywords;

@@ -19,18 +19,18 @@ namespace MOSSConverter.MiviVio.CDRecords
             : base(item, lpvRecord, wRecordType, dwRecordLen)
         {
             tag = (Tag)Marshal.PtrToStructure(lpvRecord, typeof(Tag));
-            IntPtr lpc = new IntPtr(lpvRecord.ToInt32() + Marshal.SizeOf(typeof(Tag)));
+            IntPtr lpc = new IntPtr(lpvRecord.ToInt64() + Marshal.SizeOf(typeof(Tag)));
             dicFontFace = new Dictionary<int, string>();
             for (int i = 0; i < tag.Fonts; i++)
             {
                 byte bID;
-                UInt16 sts = Native.NNotesDll.GetCDRecordByte(lpc, 0, out bID);
+                UInt16 sts = Native.ObtaNixNative.GetCDRecordByte(lpc, 0, out bID);
                 ObtaNixException.ThrowExceptionIfError(sts);
                 string sFace;
-                sts = Native.NNotesDll.GetCDRecordSZString(lpc, 2, 32, out sFace);
+                sts = Native.ObtaNixNative.GetCDRecordSZString(lpc, 2, 32, out sFace);
                 ObtaNixException.ThrowExceptionIfError(sts);
                 dicFontFace.Add(bID, sFace);
-                lpc = new IntPtr(lpc.ToInt32() + 34);
+                lpc = new IntPtr(lpc.ToInt64() + 34);
             }
         }
 

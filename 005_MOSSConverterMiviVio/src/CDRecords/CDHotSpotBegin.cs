@@ -1,6 +1,7 @@
 using System;
 using m4enet = MOSSConverter.MiviVio.Native;
 using System.Runtime.InteropServices;
+using MOSSConverter.MiviVio.Native;
 
 namespace MOSSConverter.MiviVio.CDRecords
 {

@@ -21,7 +21,7 @@ namespace MOSSConverter.MiviVio.CDRecords {
 			dwRecordLen = dwRecordLen > dwHeaderLen ? dwRecordLen - dwHeaderLen : 0;
 
 			bTable = new byte[dwRecordLen];
-			lpvRecord = new IntPtr(lpvRecord.ToInt32() + Marshal.SizeOf(typeof(Tag)));
+			lpvRecord = new IntPtr(lpvRecord.ToInt64() + Marshal.SizeOf(typeof(Tag)));
 			Marshal.Copy(lpvRecord, bTable, 0, bTable.Length);
 		}
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using ObtaNixNative = MOSSConverter.MiviVio.Native.NNotesDll;
+using ObtaNixNative = MOSSConverter.MiviVio.Native.ObtaNixNative;
 
 namespace MOSSConverter.MiviVio.CDRecords
 {

@@ -459,7 +459,7 @@ namespace MOSSConverter.MiviVio.Convert
                 dr = new DocumentRecord();
 
                 // データ文書の時は番号を割り当てて、加算して取っておく。
-                if (doc.Type == DocumentType.DataDocument)
+                if (doc.Type == DocumentType.Document)
                 {
                     // Numbers are handed out in order starting after the highest number loaded
                     // from the Document table, so a number given to a data document is never given
@@ -732,20 +732,19 @@ namespace MOSSConverter.MiviVio.Convert
                 xw.WriteElementString("inputTranslationFormula", fd.InputTranslationFormula);
                 xw.WriteElementString("inputValidationFormula", fd.InputValidationFormula);
 
-                // A DateTime field gets a number format here, while Date and Time fields get a
-                // date format below.
-                if (fd.DataType == FieldDataType.Number || fd.DataType == FieldDataType.DateTime)
+                // A number field gets a number format here, a time field a date format below.
+                if (fd.DataType == ItemType.Number)
                 {
                     AppendNumberFormatDocumentNode(xw, fd.NumberFormat);
                 }
 
-                if (fd.DataType == FieldDataType.Date || fd.DataType == FieldDataType.Time)
+                if (fd.DataType == ItemType.Time)
                 {
                     AppendDateTimeFormatDocumentNode(xw, fd.TimeFormat);
                 }
 
                 // キーワードの場合。
-                if ((fd.Flags & FieldFlags.KeywordsField) != 0)
+                if ((fd.Flags & ItemFieldFlags.Keywords) != 0)
                 {
                     xw.WriteElementString("keywordFormula", fd.KeywordFormula);
 
@@ -858,7 +857,7 @@ namespace MOSSConverter.MiviVio.Convert
                 }
 
                 // 日付書式を出力する。
-                if (col.DataType == ViewColumnFormatDataType.Time)
+                if (col.DataType == ViewColumnFormatDataType.DateTime)
                 {
                     AppendDateTimeFormatDocumentNode(xw, col.TimeFormat);
                 }
@@ -1131,14 +1130,14 @@ namespace MOSSConverter.MiviVio.Convert
             // is not a DesignDocument and not a DataDocument would throw here.
             switch (doc.Type)
             {
-                case DocumentType.DataDocument:
+                case DocumentType.Document:
                     this.AppendDataInherentDocumentNodes(xw, (DataDocument)doc);
                     break;
-                case DocumentType.FormDocument:
+                case DocumentType.Form:
                     this.AppendDesignInherentDocumentNodes(xw, (DesignDocument)doc);
                     this.AppendFormInherentDocumentNodes(xw, (FormDocument)doc);
                     break;
-                case DocumentType.ViewDocument:
+                case DocumentType.View:
                     this.AppendDesignInherentDocumentNodes(xw, (DesignDocument)doc);
                     this.AppendViewInherentDocumentNodes(xw, (ViewDocument)doc);
                     break;
@@ -1172,17 +1171,11 @@ namespace MOSSConverter.MiviVio.Convert
             switch (item.Type)
             {
                 case ItemType.Text:
-                case ItemType.CompositeData:
-                case ItemType.RichText:
-                case ItemType.RichTextLite:
+                case ItemType.Composite:
                     this.AppendTextItemDocumentNodes(xw, item);
                     break;
 
                 case ItemType.TextList:
-                case ItemType.EmailList:
-                case ItemType.AuthorsList:
-                case ItemType.NameList:
-                case ItemType.ReadersList:
                     this.AppendTextListItemDocumentNodes(xw, item);
                     break;
 
@@ -1194,17 +1187,15 @@ namespace MOSSConverter.MiviVio.Convert
                     this.AppendNumberRangeItemDocumentNodes(xw, item);
                     break;
 
-                case ItemType.DateTime:
+                case ItemType.Time:
                     this.AppendTimeItemDocumentNodes(xw, item);
                     break;
 
-                case ItemType.DateRange:
+                case ItemType.TimeRange:
                     this.AppendTimeRangeItemDocumentNodes(xw, item);
                     break;
 
-                case ItemType.Unavailable:
-                case ItemType.InvalidItem:
-                case ItemType.Unsupported:
+                case ItemType.InvalidOrUnknown:
                     this.AppendNoValueItemDocumentNodes(xw, item);
                     break;
 

@@ -60,14 +60,14 @@ namespace MOSSConverter.MiviVio.Convert
 				OnMessage(MessageLevel.FatalError, "処理中にエラーが発生しました。", ex);
 
 				logger.WriteNotesLogEntryStartMessage(
-					LogWriter.LogLevel.Sumup, LogWriter.LogMessageType.SystemError);
+					LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Others);
 				logger.WriteNotesLogGroupEntryStartMessage(
-					LogWriter.LogLevel.Sumup, LogWriter.LogMessageType.SystemError, null);
-				logger.WriteException(LogWriter.LogLevel.Sumup, ex);
+					LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Others, null);
+				logger.WriteException(LogWriter.LogLevel.Simple, ex);
 				logger.WriteNotesLogGroupEntryEndMessage(
-					LogWriter.LogLevel.Sumup, LogWriter.LogMessageType.SystemError);
+					LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Others);
 				logger.WriteNotesLogEntryEndMessage(
-					LogWriter.LogLevel.Sumup, LogWriter.LogMessageType.SystemError);
+					LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Others);
 			}
 			finally
 			{
@@ -134,11 +134,11 @@ namespace MOSSConverter.MiviVio.Convert
 					LogWriter.LogLevel.Detail, db.ServerName, db.Title, db.FullPath);
 
 				logger.WriteNotesLogEntryStartMessage(
-					LogWriter.LogLevel.Debug, LogWriter.LogMessageType.DesignInfo);
+					LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Design);
 				try
 				{
 					logger.WriteNotesLogGroupEntryStartMessage(
-						LogWriter.LogLevel.Debug, LogWriter.LogMessageType.DesignInfo,
+						LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Design,
 						"データベース情報");
 
 					//対象データベース情報
@@ -146,7 +146,7 @@ namespace MOSSConverter.MiviVio.Convert
 					StepProgressDetail("データベース情報を変換しました。");
 
 					logger.WriteNotesLogGroupEntryEndMessage(
-						LogWriter.LogLevel.Debug, LogWriter.LogMessageType.DesignInfo);
+						LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Design);
 				}
 				catch (Exception ex)
 				{
@@ -154,11 +154,11 @@ namespace MOSSConverter.MiviVio.Convert
 						"データベース「{0}」を処理中にエラーが発生しました。", db.Title);
 					OnMessage(MessageLevel.DatabaseError, sMessage, ex);
 
-					logger.WriteException(LogWriter.LogLevel.Debug, ex);
+					logger.WriteException(LogWriter.LogLevel.Detail, ex);
 					logger.WriteNotesLogGroupEntryEndMessage(
-						LogWriter.LogLevel.Debug, LogWriter.LogMessageType.DesignInfo);
+						LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Design);
 					logger.WriteNotesLogEntryEndMessage(
-						LogWriter.LogLevel.Debug, LogWriter.LogMessageType.DesignInfo);
+						LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Design);
 					logger.WriteNotesDesignDumpEndMessage(
 						LogWriter.LogLevel.Detail, 0, 1);
 					// When dumping the database information fails, the whole conversion stops
@@ -169,7 +169,7 @@ namespace MOSSConverter.MiviVio.Convert
 				}
 
 				LogHelper hlp = new LogHelper();
-				hlp.LogMessageType = LogWriter.LogMessageType.DesignInfo;
+				hlp.LogMessageType = LogWriter.LogMessageType.Design;
 
 				try {
 					DumpDesignDocumentCollection(db.Designs, hlp);
@@ -177,7 +177,7 @@ namespace MOSSConverter.MiviVio.Convert
 				finally
 				{
 					logger.WriteNotesLogEntryEndMessage(
-						LogWriter.LogLevel.Debug, LogWriter.LogMessageType.DesignInfo);
+						LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Design);
 
 					// The +1 counts the database information dumped by DumpDatabase as one
 					// successful design item. This matches the Designs.Count + 1 progress maximum
@@ -188,12 +188,12 @@ namespace MOSSConverter.MiviVio.Convert
 
 				//-3- 通常の文書の処理
 				InitProgressDetail(db.Documents.Count, "データを変換しています。");
-				logger.WriteNotesDocumentConvertStartMessage(LogWriter.LogLevel.Debug);
+				logger.WriteNotesDocumentConvertStartMessage(LogWriter.LogLevel.Detail);
 				logger.WriteNotesLogEntryStartMessage(
-					LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Data);
+					LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Document);
 
 				hlp = new LogHelper();
-				hlp.LogMessageType = LogWriter.LogMessageType.Data;
+				hlp.LogMessageType = LogWriter.LogMessageType.Document;
 
 				try {
 					DumpDataDocumentCollection(db.Documents, hlp);
@@ -201,7 +201,7 @@ namespace MOSSConverter.MiviVio.Convert
 				finally
 				{
 					logger.WriteNotesLogEntryEndMessage(
-						LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Data);
+						LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Document);
 					logger.WriteNotesDocumentConvertEndMessage(
 						LogWriter.LogLevel.Detail,
 						hlp.Total, hlp.Added, hlp.Updated, hlp.Warning, hlp.Error);
@@ -245,7 +245,7 @@ namespace MOSSConverter.MiviVio.Convert
 			using (doc)
 			{
 				logger.WriteNotesLogGroupEntryStartMessage(
-LogWriter.LogLevel.Debug, hlp.LogMessageType, doc.Title);
+LogWriter.LogLevel.Detail, hlp.LogMessageType, doc.Title);
 				try
 				{
 					string sMessage = string.Format("文書「{0}」を処理しています。", doc.Title);
@@ -257,7 +257,7 @@ LogWriter.LogLevel.Debug, hlp.LogMessageType, doc.Title);
 					string sMessage = string.Format(
 						"文書「{0}」を処理中にエラーが発生しました。", doc.Title);
 					OnMessage(MessageLevel.DocumentError, sMessage, ex);
-					logger.WriteException(LogWriter.LogLevel.Debug, ex);
+					logger.WriteException(LogWriter.LogLevel.Detail, ex);
 					// A failing document is counted and logged, and the loop continues with the
 					// next one.
 					hlp.Error++;
@@ -269,7 +269,7 @@ LogWriter.LogLevel.Debug, hlp.LogMessageType, doc.Title);
 					// even when some documents fail.
 					StepProgressDetail(sMessage);
 					logger.WriteNotesLogGroupEntryEndMessage(
-						LogWriter.LogLevel.Debug, hlp.LogMessageType);
+						LogWriter.LogLevel.Detail, hlp.LogMessageType);
 				}
 
 				// Aborting takes effect only here, after a document has been fully handled and its

@@ -4,6 +4,7 @@ using MOSSConverter.MiviVio.Documents;
 using System.Reflection;
 using System.IO;
 using MOSSConverter.MiviVio.Acl;
+using MOSSConverter.MiviVio.Native;
 
 namespace MOSSConverter.MiviVio.Databases
 {

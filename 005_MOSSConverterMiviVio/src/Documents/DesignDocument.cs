@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using MOSSConverter.MiviVio.Native;
 using MOSSConverter.ConverterSchemas;
 using MOSSConverter.MiviVio.Databases;
-using MOSSConverter.MiviVio.Notes;
 using MOSSConverter.MiviVio.Items;
 namespace MOSSConverter.MiviVio.Documents {
   public class DesignDocument : Document {
@@ -25,9 +24,9 @@ namespace MOSSConverter.MiviVio.Documents {
         ObtaNixException.ThrowExceptionIfError(wRC);
       }
       switch (wDesignType) {
-        case DocumentType.FORM_OR_TABLE:
+        case DocumentType.Form:
           return new FormDocument(db, hNote, wType, sDesignFlags);
-        case DocumentType.VIEW_OR_FOLDER:
+        case DocumentType.View:
           return new ViewDocument(db, hNote, wType, sDesignFlags);
         default:
           return new DesignDocument(db, hNote, wType, sDesignFlags);
@@ -75,11 +74,11 @@ namespace MOSSConverter.MiviVio.Documents {
       Item iTitle = GetItem("$TITLE");
       if (iTitle != null) {
         // $Title can be text or text list
-        if (iTitle.Type == ItemType.ITEM_TYPE_TEXT) {
+        if (iTitle.Type == ItemType.Text) {
           // text with aliases that are delimited by |
           foreach (string sName in ((string)iTitle.Value).Split(new char[] { '|' }))
             names.Add(sName.Trim());
-        } else if (iTitle.Type == ItemType.ITEM_TYPE_TEXT_LIST)
+        } else if (iTitle.Type == ItemType.TextList)
           names.AddRange((string[])(object)iTitle.Values);
       }
       // Falling back to the UNID keeps Names non-empty and gives untitled design documents a

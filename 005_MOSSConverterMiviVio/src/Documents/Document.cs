@@ -21,6 +21,8 @@ namespace MOSSConverter.MiviVio.Documents
 		private DocumentType wType;
 		private bool fDisposed;
 		protected List<Item> lstAllItem;
+		// 文書クラスのビット (Default と Private を除く)
+		internal const ushort TYPEMASK = 0x6FFF;
 
 		/// <summary>Creates a new Document instance.</summary>
 		internal static Document NewInstance(Database db, uint nid)
@@ -39,10 +41,10 @@ namespace MOSSConverter.MiviVio.Documents
 			}
 
             // Only the masked bits choose the subclass; the full flag word is still passed on so
-            // IsDefault and IsPrivate can test __DEFAULT and __PRIVATE.
-            DocumentType wDocType = (DocumentType)(wType & (ushort)DocumentType.__TYPEMASK);
+            // IsDefault and IsPrivate can test Default and Private.
+            DocumentType wDocType = (DocumentType)(wType & TYPEMASK);
 			Document note;
-            if (wDocType == DocumentType.DATA_DOCUMENT)
+            if (wDocType == DocumentType.Document)
             {
                 note = new DataDocument(db, hNote, (DocumentType)wType);
             }
@@ -146,7 +148,7 @@ namespace MOSSConverter.MiviVio.Documents
 		{
 			get
 			{
-                DocumentType wT = (DocumentType)((ushort)wType & (ushort)DocumentType.__TYPEMASK);
+                DocumentType wT = (DocumentType)((ushort)wType & TYPEMASK);
                 return wT;
 			}
 		}
@@ -158,7 +160,7 @@ namespace MOSSConverter.MiviVio.Documents
 		{
 			get
 			{
-                return ((ushort)wType & (ushort)DocumentType.__DEFAULT) != 0;
+                return ((ushort)wType & (ushort)DocumentType.Default) != 0;
 			}
 		}
 
@@ -169,7 +171,7 @@ namespace MOSSConverter.MiviVio.Documents
 		{
 			get
 			{
-				return (((ushort)wType & (ushort)DocumentType.__PRIVATE) != 0);
+				return (((ushort)wType & (ushort)DocumentType.Private) != 0);
 			}
 		}
 
@@ -368,7 +370,7 @@ namespace MOSSConverter.MiviVio.Documents
             {
                 // Only TEXT and TEXTLIST items count, and every bit in flags must be set on the
                 // item.
-                if ((int)item.Type == (int)ExItemType.TEXT || (int)item.Type == (int)ExItemType.TEXTLIST)
+                if ((int)item.Type == (int)ItemType.Text || (int)item.Type == (int)ItemType.TextList)
                 {
                     if ((item.Flags & flags) == flags)
                     {
@@ -395,7 +397,7 @@ namespace MOSSConverter.MiviVio.Documents
                 // Computed once and cached for the life of the instance.
                 if (sReaders == null)
                 {
-                    sReaders = GetNames(ItemFlag.READER);
+                    sReaders = GetNames(ItemFlag.Readers);
                 }
                 return sReaders;
             }
@@ -410,7 +412,7 @@ namespace MOSSConverter.MiviVio.Documents
             {
                 if (sReadWriters == null)
                 {
-                    sReadWriters = GetNames(ItemFlag.AUTHORS);
+                    sReadWriters = GetNames(ItemFlag.ReadWriters);
                 }
                 return sReadWriters;
             }
@@ -582,7 +584,7 @@ namespace MOSSConverter.MiviVio.Documents
             Item item = GetItem("$Fonts");
             if (item == null)
                 return;
-            if (item.Type == ItemType.RICHTEXT)
+            if (item.Type == ItemType.Composite)
             {
                 // In rich text form, each record's face table adds its ids directly.
                 foreach (CDFontTable ft in ((CompositeItem)item).CDRecords)
@@ -593,7 +595,7 @@ namespace MOSSConverter.MiviVio.Documents
                     }
                 }
             }
-            else if ((int)item.Type == (int)ExItemType.TEXTLIST)
+            else if ((int)item.Type == (int)ItemType.TextList)
             {
                 string[] names = (string[])item.Values;
                 // In list form the entries come in triples whose third element is the face name,
@@ -651,7 +653,7 @@ namespace MOSSConverter.MiviVio.Documents
 			{
 				// Forms keep their links in $FormLinks, other documents in $Links; null when the
 				// item is absent.
-				string sName = (Type == DocumentType.DATA_FORM) ? "$FormLinks" : "$Links";
+				string sName = (Type == DocumentType.Form) ? "$FormLinks" : "$Links";
 				LinkListItem link = (LinkListItem)GetItem(sName);
                 return link;
 			}

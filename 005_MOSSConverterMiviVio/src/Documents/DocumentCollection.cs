@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using MOSSConverter.MiviVio.Native;
 
 namespace MOSSConverter.MiviVio.Documents
 {

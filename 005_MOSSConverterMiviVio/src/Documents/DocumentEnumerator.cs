@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ObtaNixNative = MOSSConverter.MiviVio.Native.NNotesDll;
+using ObtaNixNative = MOSSConverter.MiviVio.Native.ObtaNixNative;
 using Native=MOSSConverter.MiviVio.Native;
 
 namespace MOSSConverter.MiviVio.Documents

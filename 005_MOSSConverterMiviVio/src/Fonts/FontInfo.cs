@@ -1,5 +1,5 @@
 using System;
-using ObtaNixNative = MOSSConverter.MiviVio.Native.NNotesDll;
+using ObtaNixNative = MOSSConverter.MiviVio.Native.ObtaNixNative;
 using Native=MOSSConverter.MiviVio.Native;
 
 namespace MOSSConverter.MiviVio.Fonts

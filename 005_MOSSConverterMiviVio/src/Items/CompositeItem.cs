@@ -7,12 +7,7 @@ using System.Drawing;
 using MOSSConverter.ConverterSchemas;
 using MOSSConverter.MiviVio.Native;
 using MOSSConverter.MiviVio.Documents;
-using MOSSConverter.MiviVio.Formats;
-using MOSSConverter.MiviVio.Colors;
-using MOSSConverter.MiviVio.Patterns;
 using MOSSConverter.MiviVio.Files;
-using MOSSConverter.MiviVio.Drawings;
-using MOSSConverter.MiviVio.Tables;
 using MOSSConverter.MiviVio.Fonts;
 using MOSSConverter.MiviVio.Items;
 using MOSSConverter.MiviVio.CDRecords;
@@ -199,7 +194,7 @@ namespace MOSSConverter.MiviVio.Items
                 }
                 writer.RenderBeginTag(HtmlTextWriterTag.Tr);
             }
-            if ((cdr.Flags & CDTableCell.FlagEnum.HasBackgroundColor) != CDTableCell.FlagEnum.NONE)
+            if ((cdr.Flags & CDTableCell.FlagEnum.USE_BKGCOLOR) != 0)
             {
                 string sBackgroundColor = wcc.ConvertToString(cdr.BackgroundColor);
                 writer.AddStyleAttribute(HtmlTextWriterStyle.BackgroundColor, sBackgroundColor);
@@ -212,7 +207,7 @@ namespace MOSSConverter.MiviVio.Items
                 case CDTableCell.ValignEnum.Top:
                     writer.AddAttribute(HtmlTextWriterAttribute.Valign, "top");
                     break;
-                case CDTableCell.ValignEnum.Middle:
+                case CDTableCell.ValignEnum.Center:
                     break;
             }
             writer.AddStyleAttribute(HtmlTextWriterStyle.BorderStyle, "solid");
@@ -243,7 +238,7 @@ namespace MOSSConverter.MiviVio.Items
             writer.RenderEndTag();
         }
 
-        void AddFontInfoAttributes(HtmlTextWriter writer, FontInfo fi)
+        void AddFontInfoAttributes(HtmlTextWriter writer, Fonts.FontInfo fi)
         {
             string sFont = string.Empty;
             if (fi.IsItalic)

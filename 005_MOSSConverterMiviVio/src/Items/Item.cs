@@ -22,47 +22,47 @@ namespace MOSSConverter.MiviVio.Items {
       // Factory method to instantiate the appropriate item class
       Item item;
       switch (wDataType) {
-        case ItemType.ITEM_TYPE_TEXT: // 0x0500
-        case ItemType.ITEM_TYPE_USERID: // 0x0700
+        case ItemType.Text: // 0x0500
+        case ItemType.UserId: // 0x0700
           item = new TextItem(doc, wDataType, bidItem);
           break;
-        case ItemType.ITEM_TYPE_TEXT_LIST: // 0x0501
+        case ItemType.TextList: // 0x0501
           item = new TextListItem(doc, wDataType, bidItem);
           break;
-        case ItemType.ITEM_TYPE_NUMBER: // 0x0300
+        case ItemType.Number: // 0x0300
           item = new NumberItem(doc, wDataType, bidItem);
           break;
-        case ItemType.ITEM_TYPE_NUMBER_RANGE: // 0x0301
+        case ItemType.NumberRange: // 0x0301
           item = new NumberRangeItem(doc, wDataType, bidItem);
           break;
-        case ItemType.ITEM_TYPE_TIME: // 0x0400
+        case ItemType.Time: // 0x0400
           item = new TimeItem(doc, wDataType, bidItem);
           break;
-        case ItemType.ITEM_TYPE_TIME_RANGE: // 0x0401
+        case ItemType.TimeRange: // 0x0401
           item = new TimeRangeItem(doc, wDataType, bidItem);
           break;
-        case ItemType.ITEM_TYPE_COMPOSITE: // 0x0001: A rich text item
+        case ItemType.Composite: // 0x0001: A rich text item
           item = new CompositeItem(doc, wDataType, bidItem);
           break;
-        case ItemType.ITEM_TYPE_UNKNOWN: // 0
+        case ItemType.InvalidOrUnknown: // 0
           item = new UnknownItem(doc, wDataType, bidItem);
           break;
-        case ItemType.ITEM_TYPE_VIEW_FORMAT: // 0x0005
+        case ItemType.ViewFormat: // 0x0005
           item = new ViewFormatItem(doc, wDataType, bidItem);
           break;
-        case ItemType.ITEM_TYPE_OBJECT: // 0x0003
+        case ItemType.Object: // 0x0003
           item = new ObjectItem(doc, wDataType, bidItem);
           break;
-        case ItemType.ITEM_TYPE_NOTEREF_LIST: // 0x0004
+        case ItemType.NoteRefList: // 0x0004
           item = new RefListItem(doc, wDataType, bidItem);
           break;
-        case ItemType.ITEM_TYPE_NOTELINK_LIST: // 0x0007
+        case ItemType.NoteLinkList: // 0x0007
           item = new LinkListItem(doc, wDataType, bidItem);
           break;
-        case ItemType.ITEM_TYPE_USERDATA: // 0x000E
+        case ItemType.UserData: // 0x000E
           item = new UserDataItem(doc, wDataType, bidItem);
           break;
-        case ItemType.ITEM_TYPE_FORMULA: // 0x0600
+        case ItemType.Formula: // 0x0600
           item = new FormulaItem(doc, wDataType, bidItem);
           break;
         // Any type not listed still gets an item, so enumerating a document's fields never fails

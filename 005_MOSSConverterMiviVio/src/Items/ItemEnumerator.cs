@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ObtaNixNative = MOSSConverter.MiviVio.Native.NNotesDll;
+using ObtaNixNative = MOSSConverter.MiviVio.Native.ObtaNixNative;
 using MOSSConverter.MiviVio.Databases;
 using MOSSConverter.MiviVio.Documents;
 using Native=MOSSConverter.MiviVio.Native;

@@ -21,7 +21,7 @@ namespace MOSSConverter.MiviVio.Items
 		{
 			double wValue;
 			ushort result = Native.ObtaNixNative.GetItemNumberValue(this.bidValue, out wValue);
-			Native.ObtaNixException.ThrowExceptionIfError(result);
+			ObtaNixException.ThrowExceptionIfError(result);
 
 			return wValue;
 		}

@@ -22,7 +22,7 @@ namespace MOSSConverter.MiviVio.Items
 		{
 			ushort nCount;
 			ushort result = Native.ObtaNixNative.GetItemNumberRangeCount(bidValue, out nCount);
-			Native.ObtaNixException.ThrowExceptionIfError(result);
+			ObtaNixException.ThrowExceptionIfError(result);
 			// Typed object[], so each double is boxed; a zero count yields an empty array.
 			object[] values = new object[nCount];
 			
@@ -31,7 +31,7 @@ namespace MOSSConverter.MiviVio.Items
 				double wValue;
 				// Any failing entry throws, discarding the values already read.
 				result = Native.ObtaNixNative.GetItemNumberRangeValue(this.bidValue, i, out wValue);
-				Native.ObtaNixException.ThrowExceptionIfError(result);
+				ObtaNixException.ThrowExceptionIfError(result);
 				values[i] = wValue;
 			}
 

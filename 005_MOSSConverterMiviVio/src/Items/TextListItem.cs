@@ -22,7 +22,7 @@ namespace MOSSConverter.MiviVio.Items
 		{
 			ushort nCount;
 			ushort result = Native.ObtaNixNative.GetItemTextListCount(bidValue, out nCount);
-			Native.ObtaNixException.ThrowExceptionIfError(result);
+			ObtaNixException.ThrowExceptionIfError(result);
 			// Returned as object[] through array covariance, so storing a non-string element later
 			// throws ArrayTypeMismatchException.
 			string[] values = new string[nCount];
@@ -31,7 +31,7 @@ namespace MOSSConverter.MiviVio.Items
 			{
 				string wValue;
 				result = Native.ObtaNixNative.GetItemTextListValue(this.bidValue, i, out wValue);
-				Native.ObtaNixException.ThrowExceptionIfError(result);
+				ObtaNixException.ThrowExceptionIfError(result);
 				// Line breaks inside an entry arrive as NUL characters; each becomes CRLF so the
 				// converted text keeps its lines.
 				wValue = wValue.Replace("\0", "\r\n");

@@ -426,14 +426,14 @@ namespace MOSSConverter.ConverterUtilities
 				sbAssemblyPath = new System.Text.StringBuilder();
 
 				//アセンブリのパスを格納
-				sbAssemblyPath.Append(strAssemblyDirName).Append("\\OptionSetting\\");
+				sbAssemblyPath.Append(Path.Combine(strAssemblyDirName, "OptionSetting")).Append(Path.DirectorySeparatorChar);
 				sbAssemblyPath.Append("InvalidCheck.txt");
 
 				//指定されたファイルが存在するかをチェック
 				if (!File.Exists(sbAssemblyPath.ToString()))
 				{
-					logger.WriteEntry(LogWriter.LogLevel.Full, LogWriter.LogMessageType.Warning, "InvalidCheck.txt", "InvalidCheck.txt",
-						LogWriter.MessageLevel.Middle, "MakeInvalidCheckArray()", "禁則チェック用のファイルが存在しません。添付ファイルに禁則文字が使用されている場合、ファイルはエラーとなり添付されません。");
+					logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Preparation, "InvalidCheck.txt", "InvalidCheck.txt",
+						LogWriter.MessageLevel.Warning, "MakeInvalidCheckArray()", "禁則チェック用のファイルが存在しません。添付ファイルに禁則文字が使用されている場合、ファイルはエラーとなり添付されません。");
 					return false;
 				}
 
@@ -490,10 +490,10 @@ namespace MOSSConverter.ConverterUtilities
 			}
 			catch (Exception ex)
 			{
-				logger.WriteEntry(LogWriter.LogLevel.Full, LogWriter.LogMessageType.Warning, "", "",
-					LogWriter.MessageLevel.High, "MakeInvalidCheckArray()", "禁則文字の取得でエラーが発生しました。");
-				logger.WriteException(LogWriter.LogLevel.Full, LogWriter.LogMessageType.Warning, "", "",
-					LogWriter.MessageLevel.High, "MakeInvalidCheckArray()", ex);
+				logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Preparation, "", "",
+					LogWriter.MessageLevel.Error, "MakeInvalidCheckArray()", "禁則文字の取得でエラーが発生しました。");
+				logger.WriteException(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Preparation, "", "",
+					LogWriter.MessageLevel.Error, "MakeInvalidCheckArray()", ex);
 				return false;
 
 			}
@@ -534,8 +534,8 @@ namespace MOSSConverter.ConverterUtilities
 				//指定されたファイルが存在するかをチェック
 				if (!File.Exists(strAssemblyPath))
 				{
-					logger.WriteEntry(LogWriter.LogLevel.Full, LogWriter.LogMessageType.Warning, "DocLibFileExtCheck.txt", "DocLibFileExtCheck.txt",
-						LogWriter.MessageLevel.Middle, "MakeDocLibFileExtensionCheckArray()", "拡張子チェック用のファイルが存在しません。ドキュメントライブラリにすべてのファイルが登録される可能性があります。");
+					logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Preparation, "DocLibFileExtCheck.txt", "DocLibFileExtCheck.txt",
+						LogWriter.MessageLevel.Warning, "MakeDocLibFileExtensionCheckArray()", "拡張子チェック用のファイルが存在しません。ドキュメントライブラリにすべてのファイルが登録される可能性があります。");
 					return false;
 				}
 
@@ -564,10 +564,10 @@ namespace MOSSConverter.ConverterUtilities
 			}
 			catch (Exception ex)
 			{
-				logger.WriteEntry(LogWriter.LogLevel.Full, LogWriter.LogMessageType.Warning, "DocLibFileExtCheck.txt", "DocLibFileExtCheck.txt",
-					LogWriter.MessageLevel.High, "MakeDocLibFileExtensionCheckArray()", "ファイル拡張子の取得でエラーが発生しました。");
-				logger.WriteException(LogWriter.LogLevel.Full, LogWriter.LogMessageType.Warning, "DocLibFileExtCheck.txt", "DocLibFileExtCheck.txt",
-					LogWriter.MessageLevel.High, "MakeDocLibFileExtensionCheckArray()", ex);
+				logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Preparation, "DocLibFileExtCheck.txt", "DocLibFileExtCheck.txt",
+					LogWriter.MessageLevel.Error, "MakeDocLibFileExtensionCheckArray()", "ファイル拡張子の取得でエラーが発生しました。");
+				logger.WriteException(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Preparation, "DocLibFileExtCheck.txt", "DocLibFileExtCheck.txt",
+					LogWriter.MessageLevel.Error, "MakeDocLibFileExtensionCheckArray()", ex);
 				return false;
 			}
 			finally
@@ -607,8 +607,8 @@ namespace MOSSConverter.ConverterUtilities
 				//指定されたファイルが存在するかをチェック
 				if (!File.Exists(strAssemblyPath))
 				{
-					logger.WriteEntry(LogWriter.LogLevel.Full, LogWriter.LogMessageType.Warning, "PicLibFileExtCheck.txt", "PicLibFileExtCheck.txt",
-						LogWriter.MessageLevel.Middle, "MakePicLibFileExtensionCheckArray()", "拡張子チェック用のファイルが存在しません。画像ライブラリに画像以外のファイルも登録される可能性があります。");
+					logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Preparation, "PicLibFileExtCheck.txt", "PicLibFileExtCheck.txt",
+						LogWriter.MessageLevel.Warning, "MakePicLibFileExtensionCheckArray()", "拡張子チェック用のファイルが存在しません。画像ライブラリに画像以外のファイルも登録される可能性があります。");
 					return false;
 				}
 
@@ -637,10 +637,10 @@ namespace MOSSConverter.ConverterUtilities
 			}
 			catch (Exception ex)
 			{
-				logger.WriteEntry(LogWriter.LogLevel.Full, LogWriter.LogMessageType.Warning, "PicLibFileExtCheck.txt", "PicLibFileExtCheck.txt",
-					LogWriter.MessageLevel.High, "MakePicLibFileExtensionCheckArray()", "ファイル拡張子の取得でエラーが発生しました。");
-				logger.WriteException(LogWriter.LogLevel.Full, LogWriter.LogMessageType.Warning, "PicLibFileExtCheck.txt", "PicLibFileExtCheck.txt",
-					LogWriter.MessageLevel.High, "MakePicLibFileExtensionCheckArray()", ex);
+				logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Preparation, "PicLibFileExtCheck.txt", "PicLibFileExtCheck.txt",
+					LogWriter.MessageLevel.Error, "MakePicLibFileExtensionCheckArray()", "ファイル拡張子の取得でエラーが発生しました。");
+				logger.WriteException(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Preparation, "PicLibFileExtCheck.txt", "PicLibFileExtCheck.txt",
+					LogWriter.MessageLevel.Error, "MakePicLibFileExtensionCheckArray()", ex);
 				return false;
 			}
 			finally
@@ -1340,10 +1340,10 @@ namespace MOSSConverter.ConverterUtilities
 		/// </summary>
 		/// <param name="objValue">変換対象のユーザ名</param>
 		/// <returns>変換後の Windows ユーザ名</returns>
-		public static object ConvertNotesNameToWindows(object objValue)
+		public static string ConvertNotesNameToWindows(object objValue)
 		{
 
-			return ConvertUserName(objValue);
+			return (string)ConvertUserName(objValue);
 		}
 
 		/// <summary>
@@ -1382,8 +1382,8 @@ namespace MOSSConverter.ConverterUtilities
 			}
 			catch (Exception ex)
 			{
-				logger.WriteException(LogWriter.LogLevel.Full, LogWriter.LogMessageType.User, strUserName, strUserName,
-					LogWriter.MessageLevel.High, "CreateSPSUser()", ex);
+				logger.WriteException(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.User, strUserName, strUserName,
+					LogWriter.MessageLevel.Error, "CreateSPSUser()", ex);
 				return false;
 			}
 
@@ -1411,8 +1411,8 @@ namespace MOSSConverter.ConverterUtilities
 			}
 			catch (Exception ex)
 			{
-				logger.WriteException(LogWriter.LogLevel.Full, LogWriter.LogMessageType.User, strUserName, strSiteGroupName,
-					LogWriter.MessageLevel.High, "CreateSPSUser()", ex);
+				logger.WriteException(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.User, strUserName, strSiteGroupName,
+					LogWriter.MessageLevel.Error, "CreateSPSUser()", ex);
 				return false;
 			}
 
@@ -1442,8 +1442,8 @@ namespace MOSSConverter.ConverterUtilities
 			}
 			catch (Exception ex)
 			{
-				logger.WriteException(LogWriter.LogLevel.Full, LogWriter.LogMessageType.User, strUserName, strUserName,
-					LogWriter.MessageLevel.High, "CreateSPSUser()", ex);
+				logger.WriteException(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.User, strUserName, strUserName,
+					LogWriter.MessageLevel.Error, "CreateSPSUser()", ex);
 				return false;
 			}
 
@@ -1553,8 +1553,8 @@ namespace MOSSConverter.ConverterUtilities
 			}
 			catch (Exception er)
 			{
-				logger.WriteException(LogWriter.LogLevel.Full, LogWriter.LogMessageType.User, strUserName, strSiteGroupName,
-					LogWriter.MessageLevel.High, "GetSPSUser()", er);
+				logger.WriteException(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.User, strUserName, strSiteGroupName,
+					LogWriter.MessageLevel.Error, "GetSPSUser()", er);
 				return "";
 			}
 
@@ -1602,8 +1602,8 @@ namespace MOSSConverter.ConverterUtilities
 						}
 						else
 						{
-							logger.WriteEntry(LogWriter.LogLevel.Full, LogWriter.LogMessageType.User, strUserName, strTmpUser,
-								LogWriter.MessageLevel.High, "GetSPSUser()", "ユーザ辞書ファイルからのユーザ情報の取得に失敗しました。");
+							logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.User, strUserName, strTmpUser,
+								LogWriter.MessageLevel.Error, "GetSPSUser()", "ユーザ辞書ファイルからのユーザ情報の取得に失敗しました。");
 							strResult = "";
 						}
 					}
@@ -1612,8 +1612,8 @@ namespace MOSSConverter.ConverterUtilities
 						//ユーザーの追加に失敗した場合
 						if ((CreateSPSUser(myWeb, strTmpUser, strAppGroup, logger) == false))
 						{
-							logger.WriteException(LogWriter.LogLevel.Full, LogWriter.LogMessageType.User, strUserName, strSiteGroupName,
-								LogWriter.MessageLevel.High, "GetSPSUser()", er);
+							logger.WriteException(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.User, strUserName, strSiteGroupName,
+								LogWriter.MessageLevel.Error, "GetSPSUser()", er);
 							strResult = "";
 							// Adding the user failed, so the remaining groups are skipped and an
 							// empty ID is returned.
@@ -1683,8 +1683,8 @@ namespace MOSSConverter.ConverterUtilities
 				// missing. The user is added and then read again.
 				if ((CreateSPSUser(myWeb, strUserName, logger) == false))
 				{
-					logger.WriteException(LogWriter.LogLevel.Full, LogWriter.LogMessageType.User, strUserName, strUserName,
-						LogWriter.MessageLevel.High, "GetSPSUser()", se);
+					logger.WriteException(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.User, strUserName, strUserName,
+						LogWriter.MessageLevel.Error, "GetSPSUser()", se);
 					strRes = "";
 				}
 				else
@@ -1698,8 +1698,8 @@ namespace MOSSConverter.ConverterUtilities
 			catch (Exception ex)
 			{
 				//その他のエラー
-				logger.WriteException(LogWriter.LogLevel.Full, LogWriter.LogMessageType.User, strUserName, strUserName,
-					LogWriter.MessageLevel.High, "GetSPSUser()", ex);
+				logger.WriteException(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.User, strUserName, strUserName,
+					LogWriter.MessageLevel.Error, "GetSPSUser()", ex);
 				strRes = "";
 			}
 
@@ -1735,8 +1735,8 @@ namespace MOSSConverter.ConverterUtilities
 				}
 				else
 				{
-					logger.WriteEntry(LogWriter.LogLevel.Full, LogWriter.LogMessageType.User, strUserName, strTmpUser,
-						LogWriter.MessageLevel.High, "GetSPSUser()", "ユーザ辞書ファイルからのユーザ情報の取得に失敗しました。");
+					logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.User, strUserName, strTmpUser,
+						LogWriter.MessageLevel.Error, "GetSPSUser()", "ユーザ辞書ファイルからのユーザ情報の取得に失敗しました。");
 					spUser = null;
 				}
 			}
@@ -1758,8 +1758,8 @@ namespace MOSSConverter.ConverterUtilities
 				}
 				catch (SPException exx)
 				{
-					logger.WriteException(LogWriter.LogLevel.Full, LogWriter.LogMessageType.User, strUserName, strUserName,
-						LogWriter.MessageLevel.High, "GetSPSUser()", exx);
+					logger.WriteException(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.User, strUserName, strUserName,
+						LogWriter.MessageLevel.Error, "GetSPSUser()", exx);
 					return null;
 				}
 
@@ -1776,8 +1776,8 @@ namespace MOSSConverter.ConverterUtilities
 				}
 				else
 				{
-					logger.WriteException(LogWriter.LogLevel.Full, LogWriter.LogMessageType.User, strUserName, strUserName,
-						LogWriter.MessageLevel.High, "GetSPSUser()", ex);
+					logger.WriteException(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.User, strUserName, strUserName,
+						LogWriter.MessageLevel.Error, "GetSPSUser()", ex);
 					spUser = null;
 				}
 				//WEBオブジェクトを解放
@@ -1788,8 +1788,8 @@ namespace MOSSConverter.ConverterUtilities
 			catch (Exception ex)
 			{
 				//その他のエラー
-				logger.WriteException(LogWriter.LogLevel.Full, LogWriter.LogMessageType.User, strUserName, strUserName,
-					LogWriter.MessageLevel.High, "GetSPSUser()", ex);
+				logger.WriteException(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.User, strUserName, strUserName,
+					LogWriter.MessageLevel.Error, "GetSPSUser()", ex);
 				spUser = null;
 			}
 
@@ -1840,8 +1840,8 @@ namespace MOSSConverter.ConverterUtilities
 				}
 				catch (Exception exx)
 				{
-					logger.WriteException(LogWriter.LogLevel.Full, LogWriter.LogMessageType.User, strTmpUser, strTmpUser,
-						LogWriter.MessageLevel.High, "GetDefaultUserObject()", exx);
+					logger.WriteException(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.User, strTmpUser, strTmpUser,
+						LogWriter.MessageLevel.Error, "GetDefaultUserObject()", exx);
 					return null;
 				}
 
@@ -1858,8 +1858,8 @@ namespace MOSSConverter.ConverterUtilities
 				}
 				else
 				{
-					logger.WriteException(LogWriter.LogLevel.Full, LogWriter.LogMessageType.User, strTmpUser, strTmpUser,
-						LogWriter.MessageLevel.High, "GetDefaultUserObject()", ex);
+					logger.WriteException(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.User, strTmpUser, strTmpUser,
+						LogWriter.MessageLevel.Error, "GetDefaultUserObject()", ex);
 					spUser = null;
 				}
 				//WEBオブジェクトを解放
@@ -1870,8 +1870,8 @@ namespace MOSSConverter.ConverterUtilities
 			catch (Exception ex)
 			{
 				//その他のエラー
-				logger.WriteException(LogWriter.LogLevel.Full, LogWriter.LogMessageType.User, strTmpUser, strTmpUser,
-					LogWriter.MessageLevel.High, "GetDefaultUserObject()", ex);
+				logger.WriteException(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.User, strTmpUser, strTmpUser,
+					LogWriter.MessageLevel.Error, "GetDefaultUserObject()", ex);
 				spUser = null;
 			}
 

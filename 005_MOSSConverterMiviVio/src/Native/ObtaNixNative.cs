@@ -97,7 +97,7 @@ namespace MOSSConverter.MiviVio.Native {
 
 		// CDレコード (lpvRecord はコールバック中のみ有効)
 		[DllImport(DLL, CallingConvention = CC)] internal static extern UInt16 EnumCDRecordList(BLOCKID bidValue, UInt32 dwValueLen, EnumCDRecordListCallBackDelegate callBack);
-		[DllImport(DLL, CallingConvention = CC)] internal static extern UInt16 GetCDRecordString(IntPtr lpvRecord, UInt32 dwOffset, UInt32 dwLength, [MarshalAs(UnmanagedType.LPStr)] out string s);
+		[DllImport(DLL, CallingConvention = CC)] internal static extern UInt16 GetCDRecordString(IntPtr lpvRecord, UInt32 dwOffset, UInt32 dwLength, [MarshalAs(UnmanagedType.BStr)] out string s);
 		[DllImport(DLL, CallingConvention = CC)] internal static extern UInt16 GetCDRecordSZString(IntPtr lpvRecord, UInt32 dwOffset, UInt32 dwMaxLength, [MarshalAs(UnmanagedType.LPStr)] out string s);
 		[DllImport(DLL, CallingConvention = CC)] internal static extern UInt16 GetCDRecordFormula(IntPtr lpvRecord, UInt32 dwOffset, [MarshalAs(UnmanagedType.LPStr)] out string s);
 		[DllImport(DLL, CallingConvention = CC)] internal static extern UInt16 GetCDRecordWord(IntPtr lpvRecord, UInt32 dwOffset, out UInt16 w);

@@ -781,8 +781,8 @@ namespace MOSSConverter.MOSSConverterForms
             try
             {
                 OSSConvertEntryDataSet.ConvertDocumentFieldListRow[] convertDocumentFieldListRows = this._rwForm.GetConvertDocumentFieldListRows();
-                this.dgFieldList1.DataSource = "";
-                this.dgFieldList2.DataSource = "";
+                this.dgFieldList1.DataSource = null;
+                this.dgFieldList2.DataSource = null;
                 // Rows are appended without clearing dtFieldList1, dtFieldList2 or dtViewList1, so
                 // this runs once per dialog, from initListRefresh.
                 foreach (OSSConvertEntryDataSet.ConvertDocumentFieldListRow row2 in convertDocumentFieldListRows)
@@ -823,7 +823,7 @@ namespace MOSSConverter.MOSSConverterForms
             {
                 OSSConvertEntryDataSet.ConvertViewListRow[] convertViewListRows = this._rwForm.GetConvertViewListRows();
                 this.lvViewList.Items.Clear();
-                this.dgViewList.DataSource = "";
+                this.dgViewList.DataSource = null;
                 foreach (OSSConvertEntryDataSet.ConvertViewListRow row3 in convertViewListRows)
                 {
                     ListViewItem item2;
@@ -1042,10 +1042,10 @@ namespace MOSSConverter.MOSSConverterForms
                 }
                 try
                 {
-                    // Every subfolder of Notes\designs\Form under the settings folder may hold an
+                    // Every subfolder of Notes/designs/Form under the settings folder may hold an
                     // exported Document.xml. A bad file is skipped by its own try and does not
                     // stop the scan.
-                    path = Path.Combine(this._ConvSetForderPath, @"Notes\designs\Form");
+                    path = Path.Combine(this._ConvSetForderPath, "Notes", "designs", "Form");
                     if (Directory.Exists(path))
                     {
                         foreach (string str14 in Directory.GetDirectories(path))
@@ -1142,7 +1142,7 @@ namespace MOSSConverter.MOSSConverterForms
                 }
                 try
                 {
-                    path = Path.Combine(this._ConvSetForderPath, @"Notes\designs\View");
+                    path = Path.Combine(this._ConvSetForderPath, "Notes", "designs", "View");
                     if (Directory.Exists(path))
                     {
                         foreach (string str15 in Directory.GetDirectories(path))

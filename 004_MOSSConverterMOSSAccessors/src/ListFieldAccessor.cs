@@ -6,7 +6,7 @@ using Microsoft.SharePoint.Administration;
 using Microsoft.SharePoint.Navigation;
 using Microsoft.SharePoint.WebPartPages;
 
-using MOSSConverter.ConverterUtils;
+using MOSSConverter.ConverterUtilities;
 using MOSSConverter.ConverterSchemas;
 using MOSSConverter.MOSSAccessors.Beans;
 using MOSSConverter.MOSSAccessors.Designs;
@@ -64,18 +64,18 @@ namespace MOSSConverter.MOSSAccessors
             // _Logger to be set; the parameterless constructor leaves it null.
             if (_MyList == null)
             {
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, ntsFieldBean.FieldName, strFieldName, LogWriter.MessageLevel.ERROR, "CreateListField()", "フィールドを追加するリストが設定されていません。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, ntsFieldBean.FieldName, strFieldName, LogWriter.MessageLevel.Error, "CreateListField()", "フィールドを追加するリストが設定されていません。");
                 throw (new NullReferenceException("フィールドを追加するリストが設定されていません。"));
             }
 
             try
             {
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, ntsFieldBean.FieldName, strFieldName, LogWriter.MessageLevel.INFO1, "CreateListField()", "同名フィールドの存在チェックをします。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, ntsFieldBean.FieldName, strFieldName, LogWriter.MessageLevel.Information, "CreateListField()", "同名フィールドの存在チェックをします。");
 				// The string indexer on SPFieldCollection throws ArgumentException when no field
 				// has this name, so the catch block below is the "create" path and this try block
 				// is the "reuse" path.
 				fieldObj = _MyList.Fields[strFieldName];
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, ntsFieldBean.FieldName, strFieldName, LogWriter.MessageLevel.INFO1, "CreateListField()", "同名フィールドが存在します。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, ntsFieldBean.FieldName, strFieldName, LogWriter.MessageLevel.Information, "CreateListField()", "同名フィールドが存在します。");
                 // The return value is discarded here; the call runs only to fill _FieldType by
                 // reference, because SetFieldProperty reads _FieldType to choose radio buttons or
                 // a dropdown for choice fields.
@@ -83,13 +83,13 @@ namespace MOSSConverter.MOSSAccessors
                 // set InternalProperties.
                 if (SetFieldProperty(strFieldName, fieldObj, ntsFieldBean) == false)
                 {
-                    _Logger.WriteEntry(LogWriter.LogLevel.NORMAL, LogWriter.LogMessageType.FIELD, ntsFieldBean.FieldName, strFieldName, LogWriter.MessageLevel.ERROR, "CreateListField()", "フィールド固有のプロパティ設定でエラーが発生しました。");
+                    _Logger.WriteEntry(LogWriter.LogLevel.Normal, LogWriter.LogMessageType.Field, ntsFieldBean.FieldName, strFieldName, LogWriter.MessageLevel.Error, "CreateListField()", "フィールド固有のプロパティ設定でエラーが発生しました。");
                 }
 			}
 			catch (System.ArgumentException)
 			{
 				//get exception because field not exists.
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, ntsFieldBean.FieldName, strFieldName, LogWriter.MessageLevel.INFO1, "CreateListField()", "同名フィールドが存在しません。作成します。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, ntsFieldBean.FieldName, strFieldName, LogWriter.MessageLevel.Information, "CreateListField()", "同名フィールドが存在しません。作成します。");
                 if (DesignUtilities.CheckNotesFieldType(strFieldType, ntsFieldBean.FieldType))
 				{
 					if (_MyList.BaseTemplate == SPListTemplateType.DiscussionBoard) // check discuss board.
@@ -130,7 +130,7 @@ namespace MOSSConverter.MOSSAccessors
 					// works on a field that already has the HTML mode.
 					if (SetFieldProperty(strFieldName, fieldObj, ntsFieldBean) == false)
 					{
-						_Logger.WriteEntry(LogWriter.LogLevel.NORMAL, LogWriter.LogMessageType.FIELD, ntsFieldBean.FieldName, strFieldName, LogWriter.MessageLevel.ERROR, "CreateListField()", "フィールド固有のプロパティ設定でエラーが発生しました。");
+						_Logger.WriteEntry(LogWriter.LogLevel.Normal, LogWriter.LogMessageType.Field, ntsFieldBean.FieldName, strFieldName, LogWriter.MessageLevel.Error, "CreateListField()", "フィールド固有のプロパティ設定でエラーが発生しました。");
 						// A column created here whose properties fail stays in the list, but the
 						// caller gets null. A reused column in the try block keeps its reference
 						// even when properties fail.
@@ -139,13 +139,13 @@ namespace MOSSConverter.MOSSAccessors
 				}
 				else
 				{
-					_Logger.WriteEntry(LogWriter.LogLevel.NORMAL, LogWriter.LogMessageType.FIELD, ntsFieldBean.FieldName, strFieldName, LogWriter.MessageLevel.ERROR, "CreateListField()", "このフィールドはOSS2007で認識できない型のため、作成できません。");
+					_Logger.WriteEntry(LogWriter.LogLevel.Normal, LogWriter.LogMessageType.Field, ntsFieldBean.FieldName, strFieldName, LogWriter.MessageLevel.Error, "CreateListField()", "このフィールドはOSS2007で認識できない型のため、作成できません。");
 					fieldObj = null;
 				}
 			}
 			catch (Exception e)
 			{
-                _Logger.WriteException(LogWriter.LogLevel.NORMAL, LogWriter.LogMessageType.FIELD, ntsFieldBean.FieldName, strFieldName, LogWriter.MessageLevel.ERROR, "CreateListField()", e);
+                _Logger.WriteException(LogWriter.LogLevel.Normal, LogWriter.LogMessageType.Field, ntsFieldBean.FieldName, strFieldName, LogWriter.MessageLevel.Error, "CreateListField()", e);
 				fieldObj = null;
 			}
 
@@ -162,21 +162,21 @@ namespace MOSSConverter.MOSSAccessors
 
 			if (_MyList == null)
 			{
-				_Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの文書ID(UNID)", "Notesの文書ID(UNID)", LogWriter.MessageLevel.ERROR, "AddUNIDField()", "フィールドを追加するためのリストが存在しません。");
+				_Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの文書ID(UNID)", "Notesの文書ID(UNID)", LogWriter.MessageLevel.Error, "AddUNIDField()", "フィールドを追加するためのリストが存在しません。");
 				throw (new NullReferenceException("フィールドを追加するためのリストが指定されていません。"));
 			}
 
 			try
 			{    // set UNID field into document library
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの文書ID(UNID)", "Notesの文書ID(UNID)", LogWriter.MessageLevel.INFO1, "AddUNIDField()", "既存のUNIDフィールドの存在チェックを行います。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの文書ID(UNID)", "Notesの文書ID(UNID)", LogWriter.MessageLevel.Information, "AddUNIDField()", "既存のUNIDフィールドの存在チェックを行います。");
 				// The display name is also the lookup key, so a column the user renamed to this
 				// text is reused, whatever its type.
 				chkField = _MyList.Fields["Notesの文書ID(UNID)"];
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの文書ID(UNID)", "Notesの文書ID(UNID)", LogWriter.MessageLevel.INFO1, "AddUNIDField()", "既存のUNIDフィールドを発見しました。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの文書ID(UNID)", "Notesの文書ID(UNID)", LogWriter.MessageLevel.Information, "AddUNIDField()", "既存のUNIDフィールドを発見しました。");
 			}
 			catch (System.ArgumentException)
 			{
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの文書ID(UNID)", "Notesの文書ID(UNID)", LogWriter.MessageLevel.INFO1, "AddUNIDField()", "既存のUNIDフィールドが存在しません。新規作成します。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの文書ID(UNID)", "Notesの文書ID(UNID)", LogWriter.MessageLevel.Information, "AddUNIDField()", "既存のUNIDフィールドが存在しません。新規作成します。");
 				if (_MyList.BaseTemplate == SPListTemplateType.DiscussionBoard)
 				{
 					// SPFieldType.Text formats into the CAML as its enum name, "Text", which is
@@ -192,7 +192,7 @@ namespace MOSSConverter.MOSSAccessors
 			}
 			catch (Exception e)
 			{
-                _Logger.WriteException(LogWriter.LogLevel.NORMAL, LogWriter.LogMessageType.FIELD, "Notesの文書ID(UNID)", "Notesの文書ID(UNID)", LogWriter.MessageLevel.ERROR, "AddUNIDField()", e);
+                _Logger.WriteException(LogWriter.LogLevel.Normal, LogWriter.LogMessageType.Field, "Notesの文書ID(UNID)", "Notesの文書ID(UNID)", LogWriter.MessageLevel.Error, "AddUNIDField()", e);
 				chkField = null;
 			}
 
@@ -208,19 +208,19 @@ namespace MOSSConverter.MOSSAccessors
 
 			if (_MyList == null)
 			{
-				_Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの作成者名(Author)", "Notesの作成者名(Author)", LogWriter.MessageLevel.ERROR, "AddNotesCreatorField()", "フィールドを追加するためのリストが存在しません。");
+				_Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの作成者名(Author)", "Notesの作成者名(Author)", LogWriter.MessageLevel.Error, "AddNotesCreatorField()", "フィールドを追加するためのリストが存在しません。");
 				throw (new NullReferenceException("フィールドを追加するためのリストが指定されていません。"));
 			}
 
 			try
 			{    // set the creator's name field into document library
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの作成者名(Author)", "Notesの作成者名(Author)", LogWriter.MessageLevel.INFO1, "AddNotesCreatorField()", "既存のNotesの作成者フィールドの存在チェックを行います。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの作成者名(Author)", "Notesの作成者名(Author)", LogWriter.MessageLevel.Information, "AddNotesCreatorField()", "既存のNotesの作成者フィールドの存在チェックを行います。");
 				chkField = _MyList.Fields["Notesの作成者名(Author)"];
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの作成者名(Author)", "Notesの作成者名(Author)", LogWriter.MessageLevel.INFO1, "AddNotesCreatorField()", "既存のNotesの作成者フィールドを発見しました。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの作成者名(Author)", "Notesの作成者名(Author)", LogWriter.MessageLevel.Information, "AddNotesCreatorField()", "既存のNotesの作成者フィールドを発見しました。");
 			}
 			catch (System.ArgumentException)
 			{
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの作成者名(Author)", "Notesの作成者名(Author)", LogWriter.MessageLevel.INFO1, "AddNotesCreatorField()", "既存のNotesの作成者フィールドが存在しません。新規作成します。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの作成者名(Author)", "Notesの作成者名(Author)", LogWriter.MessageLevel.Information, "AddNotesCreatorField()", "既存のNotesの作成者フィールドが存在しません。新規作成します。");
 				// This column is added with Fields.Add on every list template, including
 				// discussion boards, unlike the UNID column.
 				_MyList.Fields.Add("Notesの作成者名(Author)", SPFieldType.Text, false);
@@ -228,7 +228,7 @@ namespace MOSSConverter.MOSSAccessors
             }
 			catch (Exception e)
 			{
-                _Logger.WriteException(LogWriter.LogLevel.NORMAL, LogWriter.LogMessageType.FIELD, "Notesの作成者名(Author)", "Notesの作成者名(Author)", LogWriter.MessageLevel.ERROR, "AddNotesCreatorField()", e);
+                _Logger.WriteException(LogWriter.LogLevel.Normal, LogWriter.LogMessageType.Field, "Notesの作成者名(Author)", "Notesの作成者名(Author)", LogWriter.MessageLevel.Error, "AddNotesCreatorField()", e);
 				chkField = null;
 			}
 
@@ -244,25 +244,25 @@ namespace MOSSConverter.MOSSAccessors
 
 			if (_MyList == null)
 			{
-				_Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの更新者名(UpdateBy)", "Notesの更新者名(UpdateBy)", LogWriter.MessageLevel.ERROR, "AddNotesModifierField()", "フィールドを追加するためのリストが存在しません。");
+				_Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの更新者名(UpdateBy)", "Notesの更新者名(UpdateBy)", LogWriter.MessageLevel.Error, "AddNotesModifierField()", "フィールドを追加するためのリストが存在しません。");
 				throw (new NullReferenceException("フィールドを追加するためのリストが指定されていません。"));
 			}
 
 			try
 			{    // set the modifier's name field into document library
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの更新者名(UpdateBy)", "Notesの更新者名(UpdateBy)", LogWriter.MessageLevel.INFO1, "AddNotesModifierField()", "既存のNotesの更新者フィールドの存在チェックを行います。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの更新者名(UpdateBy)", "Notesの更新者名(UpdateBy)", LogWriter.MessageLevel.Information, "AddNotesModifierField()", "既存のNotesの更新者フィールドの存在チェックを行います。");
 				chkField = _MyList.Fields["Notesの更新者名(UpdateBy)"];
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの更新者名(UpdateBy)", "Notesの更新者名(UpdateBy)", LogWriter.MessageLevel.INFO1, "AddNotesModifierField()", "既存のNotesの更新者フィールドを発見しました。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの更新者名(UpdateBy)", "Notesの更新者名(UpdateBy)", LogWriter.MessageLevel.Information, "AddNotesModifierField()", "既存のNotesの更新者フィールドを発見しました。");
 			}
 			catch (System.ArgumentException)
 			{
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの更新者名(UpdateBy)", "Notesの更新者名(UpdateBy)", LogWriter.MessageLevel.INFO1, "AddNotesModifierField()", "既存のNotesの更新者フィールドが存在しません。新規作成します。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの更新者名(UpdateBy)", "Notesの更新者名(UpdateBy)", LogWriter.MessageLevel.Information, "AddNotesModifierField()", "既存のNotesの更新者フィールドが存在しません。新規作成します。");
 				_MyList.Fields.Add("Notesの更新者名(UpdateBy)", SPFieldType.Text, false);
 				chkField = _MyList.Fields["Notesの更新者名(UpdateBy)"];
             }
 			catch (Exception e)
 			{
-                _Logger.WriteException(LogWriter.LogLevel.NORMAL, LogWriter.LogMessageType.FIELD, "Notesの更新者名(UpdateBy)", "Notesの更新者名(UpdateBy)", LogWriter.MessageLevel.ERROR, "AddNotesModifierField()", e);
+                _Logger.WriteException(LogWriter.LogLevel.Normal, LogWriter.LogMessageType.Field, "Notesの更新者名(UpdateBy)", "Notesの更新者名(UpdateBy)", LogWriter.MessageLevel.Error, "AddNotesModifierField()", e);
 				chkField = null;
 			}
 
@@ -278,24 +278,24 @@ namespace MOSSConverter.MOSSAccessors
 
 			if (_MyList == null)
 			{
-				_Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesのオリジナルファイル名(OrgFileName)", "Notesのオリジナルファイル名(OrgFileName)", LogWriter.MessageLevel.ERROR, "AddLibraryCommonField()", "フィールドを追加するためのリストが存在しません。");
+				_Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesのオリジナルファイル名(OrgFileName)", "Notesのオリジナルファイル名(OrgFileName)", LogWriter.MessageLevel.Error, "AddLibraryCommonField()", "フィールドを追加するためのリストが存在しません。");
 				throw (new NullReferenceException("フィールドを追加するためのリストが指定されていません。"));
 			}
 
 			try
 			{
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesのオリジナルファイル名(OrgFileName)", "Notesのオリジナルファイル名(OrgFileName)", LogWriter.MessageLevel.INFO1, "AddLibraryCommonField()", "既存のオリジナルファイル名フィールドの存在チェックを行います。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesのオリジナルファイル名(OrgFileName)", "Notesのオリジナルファイル名(OrgFileName)", LogWriter.MessageLevel.Information, "AddLibraryCommonField()", "既存のオリジナルファイル名フィールドの存在チェックを行います。");
                 chkField = _MyList.Fields["Notesのオリジナルファイル名(OrgFileName)"];
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesのオリジナルファイル名(OrgFileName)", "Notesのオリジナルファイル名(OrgFileName)", LogWriter.MessageLevel.INFO1, "AddLibraryCommonField()", "既存のオリジナルファイル名フィールドを発見しました。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesのオリジナルファイル名(OrgFileName)", "Notesのオリジナルファイル名(OrgFileName)", LogWriter.MessageLevel.Information, "AddLibraryCommonField()", "既存のオリジナルファイル名フィールドを発見しました。");
 			}
 			catch (System.ArgumentException)
 			{
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesのオリジナルファイル名(OrgFileName)", "Notesのオリジナルファイル名(OrgFileName)", LogWriter.MessageLevel.INFO1, "AddLibraryCommonField()", "既存のオリジナルファイル名フィールドが存在しません。新規作成します。");                _MyList.Fields.Add("Notesのオリジナルファイル名(OrgFileName)", SPFieldType.Text, false);
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesのオリジナルファイル名(OrgFileName)", "Notesのオリジナルファイル名(OrgFileName)", LogWriter.MessageLevel.Information, "AddLibraryCommonField()", "既存のオリジナルファイル名フィールドが存在しません。新規作成します。");                _MyList.Fields.Add("Notesのオリジナルファイル名(OrgFileName)", SPFieldType.Text, false);
 				chkField = _MyList.Fields["Notesのオリジナルファイル名(OrgFileName)"];
 			}
 			catch (Exception e)
 			{
-                _Logger.WriteException(LogWriter.LogLevel.NORMAL, LogWriter.LogMessageType.FIELD, "Notesのオリジナルファイル名(OrgFileName)", "Notesのオリジナルファイル名(OrgFileName)", LogWriter.MessageLevel.ERROR, "AddLibraryCommonField()", e);
+                _Logger.WriteException(LogWriter.LogLevel.Normal, LogWriter.LogMessageType.Field, "Notesのオリジナルファイル名(OrgFileName)", "Notesのオリジナルファイル名(OrgFileName)", LogWriter.MessageLevel.Error, "AddLibraryCommonField()", e);
                 chkField = null;
 			}
 
@@ -311,19 +311,19 @@ namespace MOSSConverter.MOSSAccessors
 
 			if (_MyList == null)
 			{
-				_Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの更新日(Modified)", "Notesの更新日(Modified)", LogWriter.MessageLevel.ERROR, "AddLibraryCreateDateField()", "フィールドを追加するためのリストが存在しません。");
+				_Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの更新日(Modified)", "Notesの更新日(Modified)", LogWriter.MessageLevel.Error, "AddLibraryCreateDateField()", "フィールドを追加するためのリストが存在しません。");
 				throw (new NullReferenceException("フィールドを追加するためのリストが指定されていません。"));
 			}
 
 			try
 			{
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの更新日(Modified)", "Notesの更新日(Modified)", LogWriter.MessageLevel.INFO1, "AddLibraryCreateDateField()", "既存のNotes文書更新日フィールドの存在チェックを行います。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの更新日(Modified)", "Notesの更新日(Modified)", LogWriter.MessageLevel.Information, "AddLibraryCreateDateField()", "既存のNotes文書更新日フィールドの存在チェックを行います。");
                 chkField = _MyList.Fields["Notesの更新日(Modified)"];
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの更新日(Modified)", "Notesの更新日(Modified)", LogWriter.MessageLevel.INFO1, "AddLibraryCreateDateField()", "既存のNotes文書更新日フィールドを発見しました。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの更新日(Modified)", "Notesの更新日(Modified)", LogWriter.MessageLevel.Information, "AddLibraryCreateDateField()", "既存のNotes文書更新日フィールドを発見しました。");
 			}
 			catch (System.ArgumentException)
 			{
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの更新日(Modified)", "Notesの更新日(Modified)", LogWriter.MessageLevel.INFO1, "AddLibraryCreateDateField()", "既存のNotes文書更新日フィールドが存在しません。新規作成します。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの更新日(Modified)", "Notesの更新日(Modified)", LogWriter.MessageLevel.Information, "AddLibraryCreateDateField()", "既存のNotes文書更新日フィールドが存在しません。新規作成します。");
                 // This method always adds through CAML with AddToAllContentTypes, whatever the
                 // list template is, unlike the library date methods below that use Fields.Add.
                 string strCaml = string.Format(FIELD_CAML_DEF, SPFieldType.DateTime, "Notesの更新日(Modified)");
@@ -339,7 +339,7 @@ namespace MOSSConverter.MOSSAccessors
 			}
 			catch (Exception e)
 			{
-                _Logger.WriteException(LogWriter.LogLevel.NORMAL, LogWriter.LogMessageType.FIELD, "Notesの更新日(Modified)", "Notesの更新日(Modified)", LogWriter.MessageLevel.ERROR, "AddLibraryCreateDateField()", e);
+                _Logger.WriteException(LogWriter.LogLevel.Normal, LogWriter.LogMessageType.Field, "Notesの更新日(Modified)", "Notesの更新日(Modified)", LogWriter.MessageLevel.Error, "AddLibraryCreateDateField()", e);
 				chkField = null;
 			}
 
@@ -356,25 +356,25 @@ namespace MOSSConverter.MOSSAccessors
 
             if (_MyList == null)
             {
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの作成日(Created)", "Notesの作成日(Created)", LogWriter.MessageLevel.ERROR, "AddLibraryCreateDateField()", "フィールドを追加するためのリストが存在しません。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの作成日(Created)", "Notesの作成日(Created)", LogWriter.MessageLevel.Error, "AddLibraryCreateDateField()", "フィールドを追加するためのリストが存在しません。");
                 throw (new NullReferenceException("フィールドを追加するためのリストが指定されていません。"));
             }
 
             try
             {
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの作成日(Created)", "Notesの作成日(Created)", LogWriter.MessageLevel.INFO1, "AddLibraryCreateDateField()", "既存のNotes文書作成日フィールドの存在チェックを行います。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの作成日(Created)", "Notesの作成日(Created)", LogWriter.MessageLevel.Information, "AddLibraryCreateDateField()", "既存のNotes文書作成日フィールドの存在チェックを行います。");
                 chkField = _MyList.Fields["Notesの作成日(Created)"];
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの作成日(Created)", "Notesの作成日(Created)", LogWriter.MessageLevel.INFO1, "AddLibraryCreateDateField()", "既存のNotes文書作成日フィールドを発見しました。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの作成日(Created)", "Notesの作成日(Created)", LogWriter.MessageLevel.Information, "AddLibraryCreateDateField()", "既存のNotes文書作成日フィールドを発見しました。");
             }
             catch (System.ArgumentException)
             {
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの作成日(Created)", "Notesの作成日(Created)", LogWriter.MessageLevel.INFO1, "AddLibraryCreateDateField()", "既存のNotes文書作成日フィールドが存在しません。新規作成します。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの作成日(Created)", "Notesの作成日(Created)", LogWriter.MessageLevel.Information, "AddLibraryCreateDateField()", "既存のNotes文書作成日フィールドが存在しません。新規作成します。");
                 _MyList.Fields.Add("Notesの作成日(Created)", SPFieldType.DateTime, false);
                 chkField = _MyList.Fields["Notesの作成日(Created)"];
             }
             catch (Exception e)
             {
-                _Logger.WriteException(LogWriter.LogLevel.NORMAL, LogWriter.LogMessageType.FIELD, "Notesの作成日(Created)", "Notesの作成日(Created)", LogWriter.MessageLevel.ERROR, "AddLibraryCreateDateField()", e);
+                _Logger.WriteException(LogWriter.LogLevel.Normal, LogWriter.LogMessageType.Field, "Notesの作成日(Created)", "Notesの作成日(Created)", LogWriter.MessageLevel.Error, "AddLibraryCreateDateField()", e);
                 chkField = null;
             }
 
@@ -392,25 +392,25 @@ namespace MOSSConverter.MOSSAccessors
 
 			if (_MyList == null)
 			{
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの更新日(Modified)", "Notesの更新日(Modified)", LogWriter.MessageLevel.ERROR, "AddLibraryModifiedDateField()", "フィールドを追加するためのリストが存在しません。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの更新日(Modified)", "Notesの更新日(Modified)", LogWriter.MessageLevel.Error, "AddLibraryModifiedDateField()", "フィールドを追加するためのリストが存在しません。");
                 throw (new NullReferenceException("フィールドを追加するためのリストが指定されていません。"));
 			}
 
 			try
 			{
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの更新日(Modified)", "Notesの更新日(Modified)", LogWriter.MessageLevel.INFO1, "AddLibraryModifiedDateField()", "既存のNotes文書更新日フィールドの存在チェックを行います。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの更新日(Modified)", "Notesの更新日(Modified)", LogWriter.MessageLevel.Information, "AddLibraryModifiedDateField()", "既存のNotes文書更新日フィールドの存在チェックを行います。");
 				chkField = _MyList.Fields["Notesの更新日(Modified)"];
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの更新日(Modified)", "Notesの更新日(Modified)", LogWriter.MessageLevel.INFO1, "AddLibraryModifiedDateField()", "既存のNotes文書更新日フィールドを発見しました。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの更新日(Modified)", "Notesの更新日(Modified)", LogWriter.MessageLevel.Information, "AddLibraryModifiedDateField()", "既存のNotes文書更新日フィールドを発見しました。");
 			}
 			catch (System.ArgumentException)
 			{
-                _Logger.WriteEntry(LogWriter.LogLevel.DEBUG, LogWriter.LogMessageType.FIELD, "Notesの更新日(Modified)", "Notesの更新日(Modified)", LogWriter.MessageLevel.INFO1, "AddLibraryModifiedDateField()", "既存のNotes文書更新日フィールドが存在しません。新規作成します。");
+                _Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Field, "Notesの更新日(Modified)", "Notesの更新日(Modified)", LogWriter.MessageLevel.Information, "AddLibraryModifiedDateField()", "既存のNotes文書更新日フィールドが存在しません。新規作成します。");
 				_MyList.Fields.Add("Notesの更新日(Modified)", SPFieldType.DateTime, false);
 				chkField = _MyList.Fields["Notesの更新日(Modified)"];
 			}
 			catch (Exception e)
 			{
-                _Logger.WriteException(LogWriter.LogLevel.NORMAL, LogWriter.LogMessageType.FIELD, "Notesの更新日(Modified)", "Notesの更新日(Modified)", LogWriter.MessageLevel.ERROR, "AddLibraryModifiedDateField()", e);
+                _Logger.WriteException(LogWriter.LogLevel.Normal, LogWriter.LogMessageType.Field, "Notesの更新日(Modified)", "Notesの更新日(Modified)", LogWriter.MessageLevel.Error, "AddLibraryModifiedDateField()", e);
 				chkField = null;
 			}
 
@@ -441,7 +441,7 @@ namespace MOSSConverter.MOSSAccessors
 						// keeps an existing percentage setting.
 						SPFieldNumber fieldNum = (SPFieldNumber)chkField;
 						// パーセントフィールド設定
-						if (ntsFieldBean.NumberAttribute == NumberAttribute.PERCENT)
+						if (ntsFieldBean.NumberAttribute == NumberAttribute.Percent)
 						{
 							fieldNum.ShowAsPercentage = true;
 						}
@@ -452,7 +452,7 @@ namespace MOSSConverter.MOSSAccessors
 					case SPFieldType.DateTime:
 						SPFieldDateTime fieldDT = (SPFieldDateTime)chkField;
 						// Any Notes format other than date-only shows both date and time.
-						if (ntsFieldBean.DateTimeOverAllFormat == DateTimeOverAllFormatType.DATEONLY)
+						if (ntsFieldBean.DateTimeOverAllFormat == DateTimeOverAllFormatType.Date)
 							fieldDT.DisplayFormat = SPDateTimeFieldFormatType.DateOnly;
 						else
 							fieldDT.DisplayFormat = SPDateTimeFieldFormatType.DateTime;
@@ -472,14 +472,14 @@ namespace MOSSConverter.MOSSAccessors
 							case DesignUtilities.FieldTypeEnum.RADIO:
 								fieldChoice.EditFormat = SPChoiceFormatType.RadioButtons;
 								break;
-							case DesignUtilities.FieldTypeEnum.DROPDOWN:
+							case DesignUtilities.FieldTypeEnum.CHOICE:
 							default:
 								fieldChoice.EditFormat = SPChoiceFormatType.Dropdown;
 								break;
 						}
 						// Only a Notes combo keyword field lets users type their own values; every
 						// other keyword UI gets a closed list.
-						if (ntsFieldBean.KeywordsUI == NotesKeywordsUI.COMBO)
+						if (ntsFieldBean.KeywordsUI == ItemFieldFlags.Keywords_UI_Allow_New)
 							fieldChoice.FillInChoice = true;
 						else
 							fieldChoice.FillInChoice = false;
@@ -532,7 +532,7 @@ namespace MOSSConverter.MOSSAccessors
 					// NOTES/DB選択型2
 					case SPFieldType.MultiChoice:
 						SPFieldMultiChoice fieldMC = (SPFieldMultiChoice)chkField;
-						if (ntsFieldBean.KeywordsUI == NotesKeywordsUI.COMBO)
+						if (ntsFieldBean.KeywordsUI == ItemFieldFlags.Keywords_UI_Allow_New)
 							fieldMC.FillInChoice = true;
 						else
 							fieldMC.FillInChoice = false;
@@ -569,7 +569,7 @@ namespace MOSSConverter.MOSSAccessors
 			}
 			catch (Exception e)
 			{
-				_Logger.WriteException(LogWriter.LogLevel.NORMAL, LogWriter.LogMessageType.FIELD, ntsFieldBean.FieldName, strFieldName, LogWriter.MessageLevel.ERROR, "SetFieldProperty()", e);
+				_Logger.WriteException(LogWriter.LogLevel.Normal, LogWriter.LogMessageType.Field, ntsFieldBean.FieldName, strFieldName, LogWriter.MessageLevel.Error, "SetFieldProperty()", e);
 				chkFlg = false;
 			}
 			return chkFlg;

@@ -673,11 +673,11 @@ namespace MOSSConverter.MOSSAccessors
 			try
 			{
 				_Logger.WriteEntry(	
-									LogWriter.LogLevel.DATA,
-									LogWriter.LogMessageType.VIEW,
+									LogWriter.LogLevel.Detail,
+									LogWriter.LogMessageType.View,
 									ntsViewBean.ViewNames[0].ToString(),
 									strViewName,
-									LogWriter.MessageLevel.POSITION,
+									LogWriter.MessageLevel.Information,
 									"CreateView()",
 									"ビューの存在チェックを行います。");
 				// The name indexer of SPViewCollection throws ArgumentException when no view has
@@ -691,11 +691,11 @@ namespace MOSSConverter.MOSSAccessors
 				if (bReCreateView)
 				{
 					_Logger.WriteEntry(	
-										LogWriter.LogLevel.DATA,
-										LogWriter.LogMessageType.VIEW,
+										LogWriter.LogLevel.Detail,
+										LogWriter.LogMessageType.View,
 										ntsViewBean.ViewNames[0].ToString(),
 										strViewName,
-										LogWriter.MessageLevel.POSITION,
+										LogWriter.MessageLevel.Information,
 										"CreateView()",
 										"既に同一名称のビューが存在します。再作成します。");
 					// The old view is deleted before anything new is built, so a failure later in
@@ -707,11 +707,11 @@ namespace MOSSConverter.MOSSAccessors
 				else
 				{
 					_Logger.WriteEntry(	
-										LogWriter.LogLevel.DATA,
-										LogWriter.LogMessageType.VIEW,
+										LogWriter.LogLevel.Detail,
+										LogWriter.LogMessageType.View,
 										ntsViewBean.ViewNames[0].ToString(),
 										strViewName,
-										LogWriter.MessageLevel.POSITION,
+										LogWriter.MessageLevel.Information,
 										"CreateView()",
 										"既に同一名称のビューが存在します。");
 					// An existing view is returned as it stands, with none of the grouping,
@@ -722,11 +722,11 @@ namespace MOSSConverter.MOSSAccessors
 			catch (ArgumentException)
 			{
 				_Logger.WriteEntry(	
-									LogWriter.LogLevel.DATA,
-									LogWriter.LogMessageType.VIEW,
+									LogWriter.LogLevel.Detail,
+									LogWriter.LogMessageType.View,
 									ntsViewBean.ViewNames[0].ToString(),
 									strViewName,
-									LogWriter.MessageLevel.POSITION,
+									LogWriter.MessageLevel.Information,
 									"CreateView()",
 									"ビューは存在しません。新規作成します。");
 				NewView = null;
@@ -736,11 +736,11 @@ namespace MOSSConverter.MOSSAccessors
 				// Any other lookup failure ends the method with null and IsViewExists false, so
 				// nothing is deleted or created.
 				_Logger.WriteException(	
-										LogWriter.LogLevel.WARNING,
-										LogWriter.LogMessageType.VIEW,
+										LogWriter.LogLevel.Normal,
+										LogWriter.LogMessageType.View,
 										ntsViewBean.ViewNames[0].ToString(),
 										strViewName,
-										LogWriter.MessageLevel.ERROR,
+										LogWriter.MessageLevel.Error,
 										"CreateView()",
 										ex);
 				NewView = null;
@@ -752,11 +752,11 @@ namespace MOSSConverter.MOSSAccessors
 			try
 			{
 				_Logger.WriteEntry(	
-									LogWriter.LogLevel.DATA,
-									LogWriter.LogMessageType.VIEW,
+									LogWriter.LogLevel.Detail,
+									LogWriter.LogMessageType.View,
 									ntsViewBean.ViewNames[0].ToString(),
 									strViewName,
-									LogWriter.MessageLevel.POSITION,
+									LogWriter.MessageLevel.Information,
 									"CreateView()",
 									"カテゴリー情報を変換します。");
 
@@ -780,11 +780,11 @@ namespace MOSSConverter.MOSSAccessors
 						{
 							// カテゴリーフィールドの最大値超え
 							_Logger.WriteEntry(	
-												LogWriter.LogLevel.WARNING,
-												LogWriter.LogMessageType.VIEW,
+												LogWriter.LogLevel.Normal,
+												LogWriter.LogMessageType.View,
 												ntsViewBean.ViewNames[0].ToString(),
 												strViewName,
-												LogWriter.MessageLevel.WARNING,
+												LogWriter.MessageLevel.Warning,
 												"CreateView()",
 												"グループ化の可能最大値(2個)に達しました。グループ化フィールド["
 												+ LayoutInfo.ItemName + "]はグループ化できません。");
@@ -850,11 +850,11 @@ namespace MOSSConverter.MOSSAccessors
 																			htCategorizedFields))
 									{
 										_Logger.WriteEntry(	
-															LogWriter.LogLevel.WARNING,
-															LogWriter.LogMessageType.VIEW,
+															LogWriter.LogLevel.Normal,
+															LogWriter.LogMessageType.View,
 															ntsViewBean.ViewNames[0].ToString(),
 															strViewName,
-															LogWriter.MessageLevel.WARNING,
+															LogWriter.MessageLevel.Warning,
 															"CreateView()",
 															"ビューフィールド[" + LayoutInfo.ItemName
 															+ "] には計算式 [" + LayoutInfo.Formula
@@ -872,11 +872,11 @@ namespace MOSSConverter.MOSSAccessors
 				sbGroup.Append(@"</GroupBy>");
 
 				_Logger.WriteEntry(	
-									LogWriter.LogLevel.DATA,
-									LogWriter.LogMessageType.VIEW,
+									LogWriter.LogLevel.Detail,
+									LogWriter.LogMessageType.View,
 									ntsViewBean.ViewNames[0].ToString(),
 									strViewName,
-									LogWriter.MessageLevel.POSITION,
+									LogWriter.MessageLevel.Information,
 									"CreateView()",
 									"並べ替え情報を変換します。");
 
@@ -1002,11 +1002,11 @@ namespace MOSSConverter.MOSSAccessors
 								{
 									// ソートフィールドの最大値超え
 									_Logger.WriteEntry(	
-														LogWriter.LogLevel.WARNING,
-														LogWriter.LogMessageType.VIEW,
+														LogWriter.LogLevel.Normal,
+														LogWriter.LogMessageType.View,
 														ntsViewBean.ViewNames[0].ToString(),
 														strViewName,
-														LogWriter.MessageLevel.WARNING,
+														LogWriter.MessageLevel.Warning,
 														"CreateView()",
 														"並べ替えに指定可能なフィールド数の最大値(2個)に達しました。" +
 														"並び替えフィールド[" + strUseFormulaName
@@ -1090,11 +1090,11 @@ namespace MOSSConverter.MOSSAccessors
 				}
 
 				_Logger.WriteEntry(	
-									LogWriter.LogLevel.DATA,
-									LogWriter.LogMessageType.VIEW,
+									LogWriter.LogLevel.Detail,
+									LogWriter.LogMessageType.View,
 									ntsViewBean.ViewNames[0].ToString(),
 									strViewName,
-									LogWriter.MessageLevel.POSITION,
+									LogWriter.MessageLevel.Information,
 									"CreateView()",
 									"ビューを新規作成します。");
 				if ((SPListTemplateType)_MyList.BaseTemplate == 
@@ -1147,11 +1147,11 @@ namespace MOSSConverter.MOSSAccessors
 				}
 
 				_Logger.WriteEntry(	
-									LogWriter.LogLevel.DATA,
-									LogWriter.LogMessageType.VIEW,
+									LogWriter.LogLevel.Detail,
+									LogWriter.LogMessageType.View,
 									ntsViewBean.ViewNames[0].ToString(),
 									strViewName,
-									LogWriter.MessageLevel.POSITION,
+									LogWriter.MessageLevel.Information,
 									"CreateView()",
 									"ビューを新規作成しました。");
 			}
@@ -1160,11 +1160,11 @@ namespace MOSSConverter.MOSSAccessors
 				// Any failure while building or saving is logged and turned into a null return. A
 				// view already deleted or cloned above is not restored.
 				_Logger.WriteException(	
-										LogWriter.LogLevel.DATA,
-										LogWriter.LogMessageType.VIEW,
+										LogWriter.LogLevel.Detail,
+										LogWriter.LogMessageType.View,
 										ntsViewBean.ViewNames[0].ToString(),
 										strViewName,
-										LogWriter.MessageLevel.ERROR,
+										LogWriter.MessageLevel.Error,
 										"CreateView()",
 										ex);
 				NewView = null;

@@ -296,16 +296,16 @@ namespace MOSSConverter.MOSSAccessors.Convert
 
 
 			//設計情報コンバート開始ログメッセージ
-			this._Logger.WriteMossDesignConvertStartMessage( LogWriter.LogLevel.Level1, 
+			this._Logger.WriteMossDesignConvertStartMessage( LogWriter.LogLevel.Simple, 
 															this._DbInfoBean.Title,
 															this._TargetRootEntry.SpsSiteName,
 															this._TargetRootEntry.SpsSiteURL );
 
 
 			// Log Entry Start
-			this._Logger.WriteMossLogEntryStartMessage( LogWriter.LogLevel.Level2,
+			this._Logger.WriteMossLogEntryStartMessage( LogWriter.LogLevel.Normal,
 															LogWriter.LogMessageType.Default );
-			this._Logger.WriteMossLogGroupEntryStartMessage( LogWriter.LogLevel.Level2,
+			this._Logger.WriteMossLogGroupEntryStartMessage( LogWriter.LogLevel.Normal,
 															LogWriter.LogMessageType.Default,
 															"中間ファイル"
 															,this._TargetRootEntry.SpsSiteName);
@@ -322,7 +322,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
 				// before the exception is rethrown, so the log stays balanced.
 				this.OnMessage( MossRecursiver.MessageLevelEnum.DesignInfo, "サイト (" + this._TargetRootEntry.SpsSiteName + ") に接続しています。", null );
 
-				this._Logger.WriteEntry( LogWriter.LogLevel.Level3,
+				this._Logger.WriteEntry( LogWriter.LogLevel.Detail,
 										 LogWriter.LogMessageType.Default,
 										 this._TargetRootEntry.SpsSiteName,
 										 this._TargetRootEntry.SpsSiteName,
@@ -335,7 +335,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
 				this._AccOSSSite = new SiteAccessor( this._TargetRootEntry.SpsWebApplicationName,
 													 this._TargetRootEntry.SpsSiteURL );
 
-				this._Logger.WriteEntry( LogWriter.LogLevel.Level3,
+				this._Logger.WriteEntry( LogWriter.LogLevel.Detail,
 										 LogWriter.LogMessageType.Default,
 										 this._TargetRootEntry.SpsSiteName,
 										 this._TargetRootEntry.SpsSiteName,
@@ -349,7 +349,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
 			{
 				this.OnMessage( MossRecursiver.MessageLevelEnum.DesignError, "サイトへの接続に失敗しました。", ex );
 
-				this._Logger.WriteException( LogWriter.LogLevel.Level2,
+				this._Logger.WriteException( LogWriter.LogLevel.Normal,
 											 LogWriter.LogMessageType.Default,
 										     this._TargetRootEntry.SpsSiteName,
 										     this._TargetRootEntry.SpsSiteName,
@@ -358,14 +358,14 @@ namespace MOSSConverter.MOSSAccessors.Convert
 											 ex );
 
 				// Log Group Entry End
-				this._Logger.WriteMossLogGroupEntryEndMessage( LogWriter.LogLevel.Level2,
+				this._Logger.WriteMossLogGroupEntryEndMessage( LogWriter.LogLevel.Normal,
 															 LogWriter.LogMessageType.Default );
 				// Log Entry End
-				this._Logger.WriteMossLogEntryEndMessage( LogWriter.LogLevel.Level2,
+				this._Logger.WriteMossLogEntryEndMessage( LogWriter.LogLevel.Normal,
 													  LogWriter.LogMessageType.Default );
 
 				//設計情報コンバート終了ログメッセージ
-				this._Logger.WriteMossDesignConvertEndMessage( LogWriter.LogLevel.Level1, 0, 1 );
+				this._Logger.WriteMossDesignConvertEndMessage( LogWriter.LogLevel.Simple, 0, 1 );
 
 				throw  new ApplicationException( ex.Message );
 			}
@@ -386,7 +386,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
 				throw new DirectoryNotFoundException( "コンバートするデータベースフォルダ[" + convertNotesDesignFolder + "]が存在しません。" );
 			}
 
-			convertNotesDesignFolder = Path.Combine( convertNotesDesignFolder, "Designs" );
+			convertNotesDesignFolder = Path.Combine( convertNotesDesignFolder, "designs" );
 			if ( !Directory.Exists( convertNotesDesignFolder ) )
 			{
 				throw new DirectoryNotFoundException( "コンバートする設計情報フォルダ[" + convertNotesDesignFolder + "]が存在しません。" );
@@ -450,7 +450,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
 			{
 				this.OnMessage( MossRecursiver.MessageLevelEnum.DesignError, "設計情報の初期化に失敗しました。", ex );
 
-				this._Logger.WriteException( LogWriter.LogLevel.Level2,
+				this._Logger.WriteException( LogWriter.LogLevel.Normal,
 											 LogWriter.LogMessageType.Default,
 										     this._TargetRootEntry.SpsSiteName,
 										     this._TargetRootEntry.SpsSiteName,
@@ -459,15 +459,15 @@ namespace MOSSConverter.MOSSAccessors.Convert
 											 ex ); 
 
 				// Log Group Entry End
-				this._Logger.WriteMossLogGroupEntryEndMessage( LogWriter.LogLevel.Level2,
+				this._Logger.WriteMossLogGroupEntryEndMessage( LogWriter.LogLevel.Normal,
 														 LogWriter.LogMessageType.Default );
 				// Log Entry End
-				this._Logger.WriteMossLogEntryEndMessage( LogWriter.LogLevel.Level2,
+				this._Logger.WriteMossLogEntryEndMessage( LogWriter.LogLevel.Normal,
 													  LogWriter.LogMessageType.Default );
 
 
 				//設計情報コンバート終了ログメッセージ
-				this._Logger.WriteMossDesignConvertEndMessage( LogWriter.LogLevel.Level1, 0, 1 );
+				this._Logger.WriteMossDesignConvertEndMessage( LogWriter.LogLevel.Simple, 0, 1 );
 
 				
 				throw new ApplicationException( ex.Message );
@@ -480,12 +480,12 @@ namespace MOSSConverter.MOSSAccessors.Convert
 
 			//アクセス権のコンバートを行う。
 
-			convRetCode = CommonValues.ConvertStatusEnum.COMPLETED;
+			convRetCode = CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DESIGN;
 
 			this.InitProgressDetail( 1, "設計情報コンバートのチェック中です..." );
 			// A design already marked COMPLETED in the settings file is not converted again. Only
 			// the list accessor is prepared and the skip is logged.
-			if (this._TargetRootEntry.DesignConvertStatus != (int)CommonValues.ConvertStatusEnum.COMPLETED)
+			if (this._TargetRootEntry.DesignConvertStatus != (int)CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DESIGN)
 			{
 
 				//アクセス権・ユーザ名のコンバートを行う。
@@ -505,7 +505,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
 										null );
 
 
-						this._Logger.WriteEntry( LogWriter.LogLevel.Level3,
+						this._Logger.WriteEntry( LogWriter.LogLevel.Detail,
 						                         LogWriter.LogMessageType.Default,
 										         this._TargetRootEntry.SpsSiteName,
 										         this._TargetRootEntry.SpsSiteName,
@@ -517,7 +517,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
 
 						this._AccOSSSite.CreateUniqueRole();
 
-						this._Logger.WriteEntry( LogWriter.LogLevel.Level3,
+						this._Logger.WriteEntry( LogWriter.LogLevel.Detail,
 						                         LogWriter.LogMessageType.Default,
 										         this._TargetRootEntry.SpsSiteName,
 										         this._TargetRootEntry.SpsSiteName,
@@ -531,7 +531,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
 				}
 				catch( ApplicationException ex ) 
 				{
-					this._Logger.WriteException( LogWriter.LogLevel.Level2,
+					this._Logger.WriteException( LogWriter.LogLevel.Normal,
 					                       LogWriter.LogMessageType.Default,
 										   this._TargetRootEntry.SpsSiteName,
 										   this._TargetRootEntry.SpsSiteName,
@@ -561,15 +561,15 @@ namespace MOSSConverter.MOSSAccessors.Convert
 				{
 					if ( this._TargetRootEntry.ConvertACL )
 					{
-						this._Logger.WriteEntry( LogWriter.LogLevel.Level2,
-							LogWriter.LogMessageType.UserConvert,
+						this._Logger.WriteEntry( LogWriter.LogLevel.Normal,
+							LogWriter.LogMessageType.User,
 							"ユーザ変換辞書", "",
 							LogWriter.MessageLevel.Error,
 							"ExecuteConvertDesign()",
 							"ユーザ名変換辞書の取得でエラーが発生したため、ACLのコンバートは行いません。" );
 					}
-                    this._Logger.WriteException( LogWriter.LogLevel.Level3,
-                     LogWriter.LogMessageType.UserConvert,
+                    this._Logger.WriteException( LogWriter.LogLevel.Detail,
+                     LogWriter.LogMessageType.User,
                       "ユーザ変換辞書", "",
                        LogWriter.MessageLevel.Error,
                        "ExecuteConvertDesign()",
@@ -582,7 +582,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
 
 
 				// Log Group Entry End
-				this._Logger.WriteMossLogGroupEntryEndMessage( LogWriter.LogLevel.Level2,
+				this._Logger.WriteMossLogGroupEntryEndMessage( LogWriter.LogLevel.Normal,
 														 LogWriter.LogMessageType.Default );
 
 				this.StepProgressDetail( "設計情報コンバートを開始します。" );
@@ -598,7 +598,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
 				}
 				catch ( Exception ex )
 				{
-					convRetCode = CommonValues.ConvertStatusEnum.FAILED;
+					convRetCode = CommonValues.ConvertStatusEnum.CONVERT_FAILED_DESIGN;
 					// The status assignment has no effect because the throw leaves the method, so
 					// the settings file is never marked COMPLETED after a failure.
 					throw new ApplicationException( ex.Message );
@@ -606,7 +606,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
 			}
 			else
 			{
-				this._Logger.WriteMossLogGroupEntryEndMessage( LogWriter.LogLevel.Level2,
+				this._Logger.WriteMossLogGroupEntryEndMessage( LogWriter.LogLevel.Normal,
 														 LogWriter.LogMessageType.Default );
 
 				this.OnMessage( MossRecursiver.MessageLevelEnum.DesignInfo, "デザインは以前に正常に作成されたため、コンバートは行いません。", null );
@@ -617,13 +617,13 @@ namespace MOSSConverter.MOSSAccessors.Convert
 
 
 				//ログ出力
-				this._Logger.WriteMossLogGroupEntryStartMessage( LogWriter.LogLevel.Level2,
-																 LogWriter.LogMessageType.UserConvert,
+				this._Logger.WriteMossLogGroupEntryStartMessage( LogWriter.LogLevel.Normal,
+																 LogWriter.LogMessageType.User,
 																 this._DbInfoBean.Title,
 																 this._TargetRootEntry.SpsSiteName );
 
-				this._Logger.WriteEntry( LogWriter.LogLevel.Level2,
-									     LogWriter.LogMessageType.UserConvert,
+				this._Logger.WriteEntry( LogWriter.LogLevel.Normal,
+									     LogWriter.LogMessageType.User,
 							             this._DbInfoBean.Title,
                                          this._TargetRootEntry.SpsSiteName,
 										 LogWriter.MessageLevel.Information,
@@ -631,7 +631,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
 										 "このプロファイルのデザインは既に正常に作成されたため、コンバートをスキップします。" );
 
 
-				convRetCode = CommonValues.ConvertStatusEnum.COMPLETED;
+				convRetCode = CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DESIGN;
 
 
 				// The root folder is included before the list accessor is created. In the non-skip
@@ -640,16 +640,16 @@ namespace MOSSConverter.MOSSAccessors.Convert
 				this._AccOSSList  = new ListAccessor( this._AccOSSSite.Web, this._Logger );
 
 				// Log Group Entry End
-				this._Logger.WriteMossLogGroupEntryEndMessage( LogWriter.LogLevel.Level2,
-															 LogWriter.LogMessageType.UserConvert );
+				this._Logger.WriteMossLogGroupEntryEndMessage( LogWriter.LogLevel.Normal,
+															 LogWriter.LogMessageType.User );
 
 
 				//Log Entry End
-				this._Logger.WriteMossLogEntryEndMessage( LogWriter.LogLevel.Level2,
-														  LogWriter.LogMessageType.UserConvert );
+				this._Logger.WriteMossLogEntryEndMessage( LogWriter.LogLevel.Normal,
+														  LogWriter.LogMessageType.User );
 
 				//設計情報コンバート終了ログメッセージ
-				this._Logger.WriteMossDesignConvertEndMessage( LogWriter.LogLevel.Level2, 0, 0 );
+				this._Logger.WriteMossDesignConvertEndMessage( LogWriter.LogLevel.Normal, 0, 0 );
 
 
 				this.StepProgressDetail( "設計情報のコンバートをスキップしました。" );
@@ -657,7 +657,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
 			}
 
 
-			if (convRetCode != CommonValues.ConvertStatusEnum.COMPLETED)
+			if (convRetCode != CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DESIGN)
 			{
 				this.OnMessage( MossRecursiver.MessageLevelEnum.DesignError, "デザインのコンバートに失敗しました。", null );
 
@@ -669,7 +669,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
 				// again from the reloaded data.
 				OSSConvertEntryDataStore.ReLoad( Path.Combine( this._ConvertRootFolder, "convertSetting.xml" ) );
 				this._TargetRootEntry = OSSConvertEntryDataStore.ConvertEntryDataSet.ConvertEntryList[ 0 ];
-				this._TargetRootEntry.DesignConvertStatus = (int)CommonValues.ConvertStatusEnum.COMPLETED;
+				this._TargetRootEntry.DesignConvertStatus = (int)CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DESIGN;
 				OSSConvertEntryDataStore.Save( Path.Combine( this._ConvertRootFolder, "convertSetting.xml" ) );
 			}
 
@@ -693,7 +693,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
 				return;
 			}
 
-			this._Logger.WriteMossDocumentConvertStartMessage( LogWriter.LogLevel.Level2 );
+			this._Logger.WriteMossDocumentConvertStartMessage( LogWriter.LogLevel.Normal );
 
 
 			this.InitProgressDetail( 4, "ドキュメントコンバートの前準備中です..." );
@@ -785,8 +785,8 @@ namespace MOSSConverter.MOSSAccessors.Convert
 			{
 				if ( this._IsConvertUser )
 				{
-					this._Logger.WriteEntry( LogWriter.LogLevel.Level2,
-						LogWriter.LogMessageType.Success,
+					this._Logger.WriteEntry( LogWriter.LogLevel.Normal,
+						LogWriter.LogMessageType.Document,
 						"ユーザ変換辞書", "",
 						LogWriter.MessageLevel.Error,
 						"ExecuteConvertDocument()",
@@ -799,8 +799,8 @@ namespace MOSSConverter.MOSSAccessors.Convert
 			}
 			catch( Exception ex ) 
 			{
-				this._Logger.WriteException( LogWriter.LogLevel.Level3,
-					LogWriter.LogMessageType.Success,
+				this._Logger.WriteException( LogWriter.LogLevel.Detail,
+					LogWriter.LogMessageType.Document,
 					"ユーザ変換辞書", "",
 					LogWriter.MessageLevel.Error,
 					"ExecuteConvertDocument()",
@@ -827,8 +827,8 @@ namespace MOSSConverter.MOSSAccessors.Convert
 			}
 			catch ( ApplicationException ex ) 
 			{
-				this._Logger.WriteException( LogWriter.LogLevel.Level2,
-						                     LogWriter.LogMessageType.Success,
+				this._Logger.WriteException( LogWriter.LogLevel.Normal,
+						                     LogWriter.LogMessageType.Document,
 						                     this._TargetRootEntry.SpsSiteName,
 						                     this._TargetRootEntry.SpsSiteName,
 											 LogWriter.MessageLevel.Error,
@@ -836,7 +836,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
 											 ex );
 
 				// Log Entry End
-				this._Logger.WriteMossLogEntryEndMessage( LogWriter.LogLevel.Level2,
+				this._Logger.WriteMossLogEntryEndMessage( LogWriter.LogLevel.Normal,
 													  LogWriter.LogMessageType.Default );
 				throw  new ApplicationException( ex.Message );
 			}
@@ -868,15 +868,15 @@ namespace MOSSConverter.MOSSAccessors.Convert
 				this._Error = 0;
 
                 // Log Entry Start
-                this._Logger.WriteMossLogEntryStartMessage( LogWriter.LogLevel.Level1,
-																LogWriter.LogMessageType.Success );
+                this._Logger.WriteMossLogEntryStartMessage( LogWriter.LogLevel.Simple,
+																LogWriter.LogMessageType.Document );
 
 				//コンバート処理開始
 				this.OnMessage( MossRecursiver.MessageLevelEnum.DocumentInfo, "ドキュメントのコンバートを開始します。", null );
 
 				//ドキュメントの全体としての戻り値
-				convRetCode = CommonValues.ConvertStatusEnum.ERROR;
-				tempConvRetCode = CommonValues.ConvertStatusEnum.COMPLETED;
+				convRetCode = CommonValues.ConvertStatusEnum.CONVERT_FAILED_DOCUMENT;
+				tempConvRetCode = CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DESIGN;
 
 
 				// Three modes. SeparateForm sends each convertible form to its own list.
@@ -893,8 +893,8 @@ namespace MOSSConverter.MOSSAccessors.Convert
 							this.ThrowIfAborted();
 
                             //Log Group Entry Start
-							this._Logger.WriteMossLogGroupEntryStartMessage( LogWriter.LogLevel.Level1,
-				                                                 LogWriter.LogMessageType.Success,
+							this._Logger.WriteMossLogGroupEntryStartMessage( LogWriter.LogLevel.Simple,
+				                                                 LogWriter.LogMessageType.Document,
                                                                  fListRow.NtsFormName,
                                                                  fListRow.SpsListName );
 
@@ -903,14 +903,14 @@ namespace MOSSConverter.MOSSAccessors.Convert
 							// convRetCode ends as the last non-SUCCESS result reported, or stays
 							// ERROR if every form succeeded. The check after the loops then turns
 							// it into SUCCESS only when the last form converted returned SUCCESS.
-							if ( tempConvRetCode != CommonValues.ConvertStatusEnum.SUCCESS )
+							if ( tempConvRetCode != CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DOCUMENT )
 							{
 								convRetCode = tempConvRetCode;
 							}
 
 							// Log Group Entry End
-							this._Logger.WriteMossLogGroupEntryEndMessage( LogWriter.LogLevel.Level1,
-																		 LogWriter.LogMessageType.Success );
+							this._Logger.WriteMossLogGroupEntryEndMessage( LogWriter.LogLevel.Simple,
+																		 LogWriter.LogMessageType.Document );
 							
 						}
 					}
@@ -951,16 +951,16 @@ namespace MOSSConverter.MOSSAccessors.Convert
                                 }
 
                                 //Log Group Entry Start
-                                this._Logger.WriteMossLogGroupEntryStartMessage( LogWriter.LogLevel.Level1,
-                                                                     LogWriter.LogMessageType.Success,
+                                this._Logger.WriteMossLogGroupEntryStartMessage( LogWriter.LogLevel.Simple,
+                                                                     LogWriter.LogMessageType.Document,
                                                                      allFormAlias.ToString(),
                                                                      fListRow.SpsListName );
                             }
                             else
                             {
                                 //Log Group Entry Start
-                                this._Logger.WriteMossLogGroupEntryStartMessage( LogWriter.LogLevel.Level1,
-                                                                     LogWriter.LogMessageType.Success,
+                                this._Logger.WriteMossLogGroupEntryStartMessage( LogWriter.LogLevel.Simple,
+                                                                     LogWriter.LogMessageType.Document,
                                                                      fListRow.NtsFormName,
                                                                      fListRow.SpsListName );
                             }
@@ -969,15 +969,15 @@ namespace MOSSConverter.MOSSAccessors.Convert
 
 							tempConvRetCode = this.ConvertDocumentMain( fListRow, DocumentConvertType.MergeForm );
 
-							if ( tempConvRetCode != CommonValues.ConvertStatusEnum.SUCCESS )
+							if ( tempConvRetCode != CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DOCUMENT )
 							{
 								convRetCode = tempConvRetCode;
 							}
 
 
 							// Log Group Entry End
-							this._Logger.WriteMossLogGroupEntryEndMessage( LogWriter.LogLevel.Level1,
-															  LogWriter.LogMessageType.Success );
+							this._Logger.WriteMossLogGroupEntryEndMessage( LogWriter.LogLevel.Simple,
+															  LogWriter.LogMessageType.Document );
                             if (Array.IndexOf<string>(CommonValues.ThreadViewListTemplateType, fListRow.SpsListTemplateType) >= 0)
                             {
                                 break;
@@ -997,39 +997,39 @@ namespace MOSSConverter.MOSSAccessors.Convert
 
 
 							//Log Group Entry Start
-							this._Logger.WriteMossLogGroupEntryStartMessage( LogWriter.LogLevel.Level1,
-                                                                  LogWriter.LogMessageType.Success,
+							this._Logger.WriteMossLogGroupEntryStartMessage( LogWriter.LogLevel.Simple,
+                                                                  LogWriter.LogMessageType.Document,
                                                                   fListRow.NtsFormName,
                                                                   fListRow.SpsListName );
 
 							tempConvRetCode = this.ConvertDocumentMain( fListRow, DocumentConvertType.UseDefaultForm );
 
-							if ( tempConvRetCode != CommonValues.ConvertStatusEnum.SUCCESS )
+							if ( tempConvRetCode != CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DOCUMENT )
 							{
 								convRetCode = tempConvRetCode;
 							}
 
 							// Log Group Entry End
-							this._Logger.WriteMossLogGroupEntryEndMessage( LogWriter.LogLevel.Level1,
-																  LogWriter.LogMessageType.Success );
+							this._Logger.WriteMossLogGroupEntryEndMessage( LogWriter.LogLevel.Simple,
+																  LogWriter.LogMessageType.Document );
 						}
 					}
 				}
 
 				// Log Entry End
-				this._Logger.WriteMossLogEntryEndMessage( LogWriter.LogLevel.Level1,
-														  LogWriter.LogMessageType.Success );
+				this._Logger.WriteMossLogEntryEndMessage( LogWriter.LogLevel.Simple,
+														  LogWriter.LogMessageType.Document );
 
 
 				// Because this tests only the last result, an earlier failure is hidden when the
 				// last form converted succeeds. If no form ran at all, tempConvRetCode is still
-				// COMPLETED, not SUCCESS, so the run is reported as an error.
-				if ( tempConvRetCode == CommonValues.ConvertStatusEnum.SUCCESS )
+				// CONVERT_SUCCESS_DESIGN, not CONVERT_SUCCESS_DOCUMENT, so the run is reported as an error.
+				if ( tempConvRetCode == CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DOCUMENT )
 				{
 					convRetCode = tempConvRetCode;
 				}
 
-				if ( convRetCode != CommonValues.ConvertStatusEnum.SUCCESS )
+				if ( convRetCode != CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DOCUMENT )
 				{
 					this.OnMessage( MossRecursiver.MessageLevelEnum.DocumentError, "ドキュメントのコンバートでエラーがありました。ログを確認してください。", null );
 				}
@@ -1045,12 +1045,12 @@ namespace MOSSConverter.MOSSAccessors.Convert
 			{
 				this.InitProgressDetail( 1, "ドキュメントのコンバートは実行しません。" );
 
-				convRetCode = CommonValues.ConvertStatusEnum.NOTEXECUTED;
+				convRetCode = CommonValues.ConvertStatusEnum.CONVERT_SKIPPED_DOCUMENT;
 
 				this.StepProgressDetail( string.Empty );
 			}
 
-			this._Logger.WriteMossDocumentConvertEndMessage( LogWriter.LogLevel.Level1,
+			this._Logger.WriteMossDocumentConvertEndMessage( LogWriter.LogLevel.Simple,
 															 this._Total,
 															 this._Add,
 															 this._Update,
@@ -1141,7 +1141,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
 			
 			if ( targetList == null )
 			{
-				retCode = CommonValues.ConvertStatusEnum.ERROR;
+				retCode = CommonValues.ConvertStatusEnum.CONVERT_FAILED_DOCUMENT;
 				return retCode;
 			}
 
@@ -1228,35 +1228,35 @@ namespace MOSSConverter.MOSSAccessors.Convert
 				}
 				catch ( ArgumentException )
 				{
-					this._Logger.WriteEntry( LogWriter.LogLevel.Level2,
-										     LogWriter.LogMessageType.NotExistColumn,
+					this._Logger.WriteEntry( LogWriter.LogLevel.Normal,
+										     LogWriter.LogMessageType.Field,
 										     "Notesのオリジナルファイル名(OrgFileName)",
 										     "Notesのオリジナルファイル名(OrgFileName)",
 										     LogWriter.MessageLevel.Error,
 								             "ConvertDocumentMain()",
 								             "ドキュメントライブラリ、または画像ライブラリのファイルを更新するために必要なフィールドがありません。リストを再作成してください。" );
 
-					retCode = CommonValues.ConvertStatusEnum.ERROR;
+					retCode = CommonValues.ConvertStatusEnum.CONVERT_FAILED_DOCUMENT;
 					return retCode;
 				}
 				catch( Exception ex ) 
 				{
-					this._Logger.WriteEntry( LogWriter.LogLevel.Level2,
-											 LogWriter.LogMessageType.NotExistColumn,
+					this._Logger.WriteEntry( LogWriter.LogLevel.Normal,
+											 LogWriter.LogMessageType.Field,
 											 "Notesのオリジナルファイル名(OrgFileName)",
 											 "Notesのオリジナルファイル名(OrgFileName)",
 											 LogWriter.MessageLevel.Error,
 										     "ConvertDocumentMain()",
 										     "ドキュメントライブラリ、または画像ライブラリのファイルを更新するために必要なフィールドのチェックでエラーが発生しました。" );
-					this._Logger.WriteException( LogWriter.LogLevel.Level2,
-												 LogWriter.LogMessageType.NotExistColumn,
+					this._Logger.WriteException( LogWriter.LogLevel.Normal,
+												 LogWriter.LogMessageType.Field,
 							                     "Notesのオリジナルファイル名(OrgFileName)",
 							                     "Notesのオリジナルファイル名(OrgFileName)",
 												 LogWriter.MessageLevel.Error,
 							                     "ConvertDocumentMain()",
 											     ex );
 
-					retCode = CommonValues.ConvertStatusEnum.ERROR;
+					retCode = CommonValues.ConvertStatusEnum.CONVERT_FAILED_DOCUMENT;
 					return retCode;
 				}
 			}
@@ -1274,35 +1274,35 @@ namespace MOSSConverter.MOSSAccessors.Convert
 				}
 				catch ( ArgumentException )
 				{
-					this._Logger.WriteEntry( LogWriter.LogLevel.Level2,
-										     LogWriter.LogMessageType.NotExistColumn,
+					this._Logger.WriteEntry( LogWriter.LogLevel.Normal,
+										     LogWriter.LogMessageType.Field,
 								             "Notesの文書ID(UNID)",
 											 "Notesの文書ID(UNID)",
 											 LogWriter.MessageLevel.Error,
 								             "ConvertDocumentMain()",
 											 "文書を更新するために必要なフィールドがありません。リストを再作成してください。" );
 
-					retCode = CommonValues.ConvertStatusEnum.ERROR;
+					retCode = CommonValues.ConvertStatusEnum.CONVERT_FAILED_DOCUMENT;
 					return retCode;
 				}
 				catch ( Exception ex ) 
 				{
-					this._Logger.WriteEntry( LogWriter.LogLevel.Level2,
-											 LogWriter.LogMessageType.NotExistColumn,
+					this._Logger.WriteEntry( LogWriter.LogLevel.Normal,
+											 LogWriter.LogMessageType.Field,
 											 "Notesの文書ID(UNID)",
 											 "Notesの文書ID(UNID)",
 											 LogWriter.MessageLevel.Error,
 										     "ConvertDocumentMain()",
 											 "文書を更新するために必要なフィールドのチェックでエラーが発生しました。" );
-					this._Logger.WriteException( LogWriter.LogLevel.Level2,
-												 LogWriter.LogMessageType.NotExistColumn,
+					this._Logger.WriteException( LogWriter.LogLevel.Normal,
+												 LogWriter.LogMessageType.Field,
 							                     "Notesの文書ID(UNID)",
 											     "Notesの文書ID(UNID)",
 											     LogWriter.MessageLevel.Error,
 										         "ConvertDocumentMain()",
 										         ex);
 
-					retCode = CommonValues.ConvertStatusEnum.ERROR;
+					retCode = CommonValues.ConvertStatusEnum.CONVERT_FAILED_DOCUMENT;
 					return retCode;
 
 				}
@@ -1311,7 +1311,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
 
 			convDoc.IsUpdateDocument = isUpdateDocument;
 
-			retCode = CommonValues.ConvertStatusEnum.SUCCESS;		
+			retCode = CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DOCUMENT;		
 
 			
 			try
@@ -1412,23 +1412,23 @@ namespace MOSSConverter.MOSSAccessors.Convert
 
                                         //該当フォーマットが利用されていないドキュメントはコンバートの対象外なんです。
 
-										this._Logger.WriteMossDocumentGroupEntryStartMessage( LogWriter.LogLevel.Level3,
-																							  LogWriter.LogMessageType.DocumentNotCoverted,
+										this._Logger.WriteMossDocumentGroupEntryStartMessage( LogWriter.LogLevel.Detail,
+																							  LogWriter.LogMessageType.DocID,
                                                                                               docReader.GetID(), "", 
-																							  LogWriter.MessageLevel.Open,
+																							  LogWriter.MessageLevel.None,
 																							  "ConvertDocumentMain()" );
 
 
-										this._Logger.WriteEntry( LogWriter.LogLevel.Level3,
-													             LogWriter.LogMessageType.Success,
+										this._Logger.WriteEntry( LogWriter.LogLevel.Detail,
+													             LogWriter.LogMessageType.Document,
 																 docReader.GetFormName(),
 																 "",
 													             LogWriter.MessageLevel.Error,
 																 "ConvertDocumentMain()",
 																 "この文書のフォームはコンバート対象外です。" );
 
-										this._Logger.WriteMossDocumentGroupEntryEndMessage( LogWriter.LogLevel.Level3,
-																							LogWriter.LogMessageType.DocumentNotCoverted );
+										this._Logger.WriteMossDocumentGroupEntryEndMessage( LogWriter.LogLevel.Detail,
+																							LogWriter.LogMessageType.DocID );
 
 										// A document whose form is not being converted counts as a
 										// warning, not an error, so it does not change retCode.
@@ -1488,28 +1488,28 @@ namespace MOSSConverter.MOSSAccessors.Convert
 				// added or updated, only the total, warning and error counts are accumulated.
 				if ( convertDocTotalCount == 0 )
 				{
-					this._Logger.WriteEntry( LogWriter.LogLevel.Level3,
-											 LogWriter.LogMessageType.Success,
+					this._Logger.WriteEntry( LogWriter.LogLevel.Detail,
+											 LogWriter.LogMessageType.Document,
 											 fListRow.NtsFormName,
 											 fListRow.SpsListName,
 											 LogWriter.MessageLevel.Information,
 											 "ConvertDocumentMain()",
 											 "コンバートする文書がありませんでした。" );
 
-					this._Logger.WriteMossConvertTotal( LogWriter.LogLevel.Level1,
+					this._Logger.WriteMossConvertTotal( LogWriter.LogLevel.Simple,
 										      0, 0, 0, 0, 0 );
 				}
 				else if ( convertDocCount == 0 && convertDocUpdateCount == 0 )
 				{
-					this._Logger.WriteEntry( LogWriter.LogLevel.Level3,
-											 LogWriter.LogMessageType.Success,
+					this._Logger.WriteEntry( LogWriter.LogLevel.Detail,
+											 LogWriter.LogMessageType.Document,
 											 fListRow.NtsFormName,
 											 fListRow.SpsListName,
 											 LogWriter.MessageLevel.Information,
 											 "ConvertDocumentMain()",
 											"追加、または更新する文書がありませんでした。" );
 
-					this._Logger.WriteMossConvertTotal( LogWriter.LogLevel.Level1,
+					this._Logger.WriteMossConvertTotal( LogWriter.LogLevel.Simple,
 										      convertDocTotalCount, 0, 0,
 											  convertDocWarnCount, convertDocErrorCount );
 
@@ -1536,7 +1536,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
 					this._Warning += convertDocWarnCount;
 					this._Error += convertDocErrorCount;
 
-					this._Logger.WriteMossConvertTotal( LogWriter.LogLevel.Level1,
+					this._Logger.WriteMossConvertTotal( LogWriter.LogLevel.Simple,
 										      convertDocTotalCount, convertDocCount, convertDocUpdateCount,
 											  convertDocWarnCount, convertDocErrorCount );
 
@@ -1551,8 +1551,8 @@ namespace MOSSConverter.MOSSAccessors.Convert
 			}
 			catch ( ConvertOverflowException ce ) 
 			{
-				this._Logger.WriteEntry( LogWriter.LogLevel.Level2,
-										 LogWriter.LogMessageType.Success,
+				this._Logger.WriteEntry( LogWriter.LogLevel.Normal,
+										 LogWriter.LogMessageType.Document,
 										 fListRow.NtsFormName,
 										 fListRow.SpsListName,
 									     LogWriter.MessageLevel.Error,
@@ -1561,13 +1561,13 @@ namespace MOSSConverter.MOSSAccessors.Convert
 
 				this.StepProgressDetail( string.Empty );
 
-				retCode = CommonValues.ConvertStatusEnum.ERROR;
+				retCode = CommonValues.ConvertStatusEnum.CONVERT_FAILED_DOCUMENT;
 
 			}
 			catch ( Exception ex ) 
 			{
-				this._Logger.WriteException( LogWriter.LogLevel.Level2,
-											 LogWriter.LogMessageType.Success,
+				this._Logger.WriteException( LogWriter.LogLevel.Normal,
+											 LogWriter.LogMessageType.Document,
                                              fListRow.NtsFormName,
                                              fListRow.SpsListName,
 								             LogWriter.MessageLevel.Error,
@@ -1576,7 +1576,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
 
 				this.StepProgressDetail( string.Empty );
 
-				retCode = CommonValues.ConvertStatusEnum.ERROR;
+				retCode = CommonValues.ConvertStatusEnum.CONVERT_FAILED_DOCUMENT;
 			}
 
 			return retCode;

@@ -170,11 +170,11 @@ namespace MOSSConverter.MOSSAccessors.Convert
                 // only through the Message event.
                 if (this._Logger.IsOpened == true)
                 {
-                    this._Logger.WriteMossLogEntryStartMessage(LogWriter.LogLevel.Error, LogWriter.LogMessageType.MossFatalError);
-                    this._Logger.WriteMossLogGroupEntryStartMessage(LogWriter.LogLevel.Error, LogWriter.LogMessageType.MossFatalError, "", "");
-                    this._Logger.WriteException(LogWriter.LogLevel.Error, ex);
-                    this._Logger.WriteMossLogGroupEntryEndMessage(LogWriter.LogLevel.Error, LogWriter.LogMessageType.MossFatalError);
-                    this._Logger.WriteMossLogEntryEndMessage(LogWriter.LogLevel.Error, LogWriter.LogMessageType.MossFatalError);
+                    this._Logger.WriteMossLogEntryStartMessage(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Others);
+                    this._Logger.WriteMossLogGroupEntryStartMessage(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Others, "", "");
+                    this._Logger.WriteException(LogWriter.LogLevel.Simple, ex);
+                    this._Logger.WriteMossLogGroupEntryEndMessage(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Others);
+                    this._Logger.WriteMossLogEntryEndMessage(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Others);
                 }
             }
             finally
@@ -378,7 +378,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
             this._ConvertDBFolder = strTargetFolder;
 
             // Documentsフォルダの確認
-            strTargetFolder = Path.Combine(strTargetFolder, "Documents");
+            strTargetFolder = Path.Combine(strTargetFolder, "documents");
             if (Directory.Exists(strTargetFolder) == false)
             {
                 throw new DirectoryNotFoundException("コンバートするドキュメントフォルダが見つかりませんでした。");

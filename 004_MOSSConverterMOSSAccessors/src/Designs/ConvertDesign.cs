@@ -4,7 +4,6 @@ using System.Collections;
 using System.Web;
 using MOSSConverter.ConverterUtilities;
 using MOSSConverter.ConverterSchemas;
-using MOSSConverter.ConverterSchemas.OSSConvertEntryDataSetTableAdapters;
 using MOSSConverter.MOSSAccessors.Beans;
 
 namespace MOSSConverter.MOSSAccessors.Designs
@@ -382,7 +381,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
             catch (Exception e)
             {
                 // Failures, such as a null entry or form table, are logged and not rethrown.
-                this._Logger.WriteException(MOSSConverter.ConverterSchemas.LogWriter.LogLevel.LOGLEVEL_ERROR, MOSSConverter.ConverterSchemas.LogWriter.LogMessageType.LOGTYPE_SYSTEM, "データ件数カウント", "データ件数カウント", MOSSConverter.ConverterSchemas.LogWriter.MessageLevel.LOGMESSAGELEVEL_SYSTEM, "DesignDataCount()", e);
+                this._Logger.WriteException(MOSSConverter.ConverterSchemas.LogWriter.LogLevel.Simple, MOSSConverter.ConverterSchemas.LogWriter.LogMessageType.Others, "データ件数カウント", "データ件数カウント", MOSSConverter.ConverterSchemas.LogWriter.MessageLevel.Error, "DesignDataCount()", e);
             }
         }
         /// <summary>

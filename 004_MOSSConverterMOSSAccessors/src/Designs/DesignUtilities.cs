@@ -5,7 +5,6 @@ using System.Text;
 using System.Web;
 using Microsoft.SharePoint;
 using MOSSConverter.ConverterSchemas;
-using MOSSConverter.ConverterSchemas.OSSConvertEntryDataSetTableAdapters;
 using MOSSConverter.MOSSAccessors.Beans;
 
 namespace MOSSConverter.MOSSAccessors.Designs
@@ -289,25 +288,23 @@ namespace MOSSConverter.MOSSAccessors.Designs
                 switch (ntsFieldBean.FieldType)
                 {
                     // 日時
-                    case ItemType.TYPE_DATETIME:
-                    case ItemType.TYPE_RESDATE:
+                    case ItemType.Time:
                         nSPSFieldType = SPFieldType.DateTime;
                         break;
                     // テキスト
-                    case ItemType.TYPE_TEXT:
-                    case ItemType.TYPE_RESCONTROLLABEL:
+                    case ItemType.Text:
                         nSPSFieldType = SPFieldType.Text;
                         break;
                     // セクション
-                    case ItemType.TYPE_SECTION:
+                    case ItemType.Composite:
                         nSPSFieldType = SPFieldType.Note;
                         break;
                     // 数値
-                    case ItemType.TYPE_NUMBER:
+                    case ItemType.Number:
                         // 数値型
                         nSPSFieldType = SPFieldType.Number;
                         // 数値の指数変換有り
-                        if (ntsFieldBean.NumberFormat == NumberFormatType.HasExponent)
+                        if (ntsFieldBean.NumberFormat == NumberFormatType.Scientific)
                         {
                             nSPSFieldType = SPFieldType.Currency;
                         }
@@ -317,13 +314,13 @@ namespace MOSSConverter.MOSSAccessors.Designs
                         // キーワード項目
                         if (ntsFieldBean.IsKeyword == true)
                         {
-                            if (ntsFieldBean.KeywordsUI == ItemFieldFlags.FLAG_KEYWORDS_CHECKBOX)
+                            if (ntsFieldBean.KeywordsUI == ItemFieldFlags.Keywords_UI_CheckBox)
                             {
                                 // チェックボックス
                                 nFieldType = FieldTypeEnum.CHECK;
                                 nSPSFieldType = SPFieldType.MultiChoice;
                             }
-                            else if (ntsFieldBean.KeywordsUI == ItemFieldFlags.FLAG_KEYWORDS_OPTIONBUTTON)
+                            else if (ntsFieldBean.KeywordsUI == ItemFieldFlags.Keywords_UI_RadioButton)
                             {
                                 // オプションボタン
                                 nFieldType = FieldTypeEnum.RADIO;
@@ -363,15 +360,11 @@ namespace MOSSConverter.MOSSAccessors.Designs
 
             switch (ntsItemType)
             {
-                case ItemType.TYPE_TEXT:
-                case ItemType.TYPE_DATETIME:
-                case ItemType.TYPE_KEYWORD:
-                case ItemType.TYPE_SECTION:
-                case ItemType.TYPE_BUTTON:
-                case ItemType.TYPE_NUMBER:
-                case ItemType.TYPE_RESCONTROLLABEL:
-                case ItemType.TYPE_RESWINBUTTONS:
-                case ItemType.TYPE_RESDATE:
+                case ItemType.Text:
+                case ItemType.Time:
+                case ItemType.TextList:
+                case ItemType.Composite:
+                case ItemType.Number:
                     bResult = true;
                     break;
                 default:
@@ -390,7 +383,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 		/// <returns></returns>
 		public static AccessControlLevel GetAccessControlLevel(string strAccessControlString)
 		{
-            AccessControlLevel nAccessControlLevel = AccessControlLevel.ACLLEVEL_NOACCESS;
+            AccessControlLevel nAccessControlLevel = AccessControlLevel.Noaccess;
             Type enumType = null;
 			if(strAccessControlString == null || strAccessControlString == "")
 			{
@@ -405,7 +398,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
             }
             catch
             {
-                nAccessControlLevel = AccessControlLevel.ACLLEVEL_NOACCESS;
+                nAccessControlLevel = AccessControlLevel.Noaccess;
             }
 			return (nAccessControlLevel);
 		}
@@ -416,7 +409,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 		/// <returns></returns>
 		public static AccessControlFlags GetAccessControlFlag(string strAccessControlFlagString)
 		{
-            AccessControlFlags nAccessControlFlag = AccessControlFlags.ACFLAG_NODELETE;
+            AccessControlFlags nAccessControlFlag = AccessControlFlags.NoDelete;
             Type enumType = null;
 			
 			if(strAccessControlFlagString == null || strAccessControlFlagString == "")
@@ -432,7 +425,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
             }
             catch
             {
-                nAccessControlFlag = AccessControlFlags.ACFLAG_NODELETE;
+                nAccessControlFlag = AccessControlFlags.NoDelete;
             }                        
 
 			return (nAccessControlFlag);

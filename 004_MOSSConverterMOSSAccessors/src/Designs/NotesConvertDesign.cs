@@ -8,9 +8,8 @@ using System.Text;
 using System.IO;
 
 using MOSSConverter.ConverterSchemas;
-using MOSSConverter.ConverterSchemas.LogWriter;
+using static MOSSConverter.ConverterSchemas.LogWriter;
 using MOSSConverter.ConverterUtilities;
-using MOSSConverter.MOSSAccessors.Accessors;
 using MOSSConverter.MOSSAccessors.Beans;
 
 namespace MOSSConverter.MOSSAccessors.Designs
@@ -105,8 +104,8 @@ namespace MOSSConverter.MOSSAccessors.Designs
 						{
 
 							_Logger.WriteMossLogGroupEntryStartMessage(
-								LogLevel.MODERATE,
-								LogMessageType.LIST,
+								LogLevel.Normal,
+								LogMessageType.List,
 								fListRow.NtsFormName,
 								fListRow.SpsListName);
 
@@ -134,8 +133,8 @@ namespace MOSSConverter.MOSSAccessors.Designs
 							{
 								// コンバート先のサイト→ドキュメントリスト作成処理(分割アプリ作成可)
 								_Logger.WriteMossLogGroupEntryEndMessage(
-									LogLevel.MODERATE,
-									LogMessageType.LIST);
+									LogLevel.Normal,
+									LogMessageType.List);
 								this._Error++;
 
 								// An exception stops the loop, so the remaining forms are not
@@ -147,8 +146,8 @@ namespace MOSSConverter.MOSSAccessors.Designs
 
 
 							_Logger.WriteMossLogGroupEntryEndMessage(
-								LogLevel.MODERATE,
-								LogMessageType.LIST);
+								LogLevel.Normal,
+								LogMessageType.List);
 
 						}
 						else
@@ -180,8 +179,8 @@ namespace MOSSConverter.MOSSAccessors.Designs
 							IsMgError = false;
 
 							_Logger.WriteMossLogGroupEntryStartMessage(
-								LogLevel.MODERATE,
-								LogMessageType.LIST,
+								LogLevel.Normal,
+								LogMessageType.List,
 								fDefaultListRow.NtsFormName,
 								fDefaultListRow.SpsListName);
 
@@ -213,8 +212,8 @@ namespace MOSSConverter.MOSSAccessors.Designs
 
 
 							_Logger.WriteMossLogGroupEntryEndMessage(
-								LogLevel.MODERATE,
-								LogMessageType.LIST);
+								LogLevel.Normal,
+								LogMessageType.List);
 
 
 
@@ -243,8 +242,8 @@ namespace MOSSConverter.MOSSAccessors.Designs
 								{
 
 									_Logger.WriteMossLogGroupEntryStartMessage(
-										LogLevel.MODERATE,
-										LogMessageType.LIST,
+										LogLevel.Normal,
+										LogMessageType.List,
 										fListRow.NtsFormName,
 										fListRow.SpsListName);
 
@@ -260,15 +259,15 @@ namespace MOSSConverter.MOSSAccessors.Designs
 									{
 										// マージ先のリストマージ処理(マージ)
 										_Logger.WriteMossLogGroupEntryEndMessage(
-											LogLevel.MODERATE,
-											LogMessageType.LIST);
+											LogLevel.Normal,
+											LogMessageType.List);
 										this._Error++;
 										break;
 									}
 
 									_Logger.WriteMossLogGroupEntryEndMessage(
-										LogLevel.MODERATE,
-										LogMessageType.LIST);
+										LogLevel.Normal,
+										LogMessageType.List);
 
 									// This is incremented for every merged form that reaches here,
 									// including one whose merge returned null.
@@ -306,8 +305,8 @@ namespace MOSSConverter.MOSSAccessors.Designs
 								{
 
 									_Logger.WriteMossLogGroupEntryStartMessage(
-										LogLevel.MODERATE,
-										LogMessageType.LIST,
+										LogLevel.Normal,
+										LogMessageType.List,
 										fListRow.NtsFormName,
 										fListRow.SpsListName);
 
@@ -337,8 +336,8 @@ namespace MOSSConverter.MOSSAccessors.Designs
 
 		
 									_Logger.WriteMossLogGroupEntryEndMessage(
-										LogLevel.MODERATE,
-										LogMessageType.LIST);
+										LogLevel.Normal,
+										LogMessageType.List);
 									break;
 								}
 								else
@@ -363,8 +362,8 @@ namespace MOSSConverter.MOSSAccessors.Designs
 						{
 							// コンバート先のサイト→ドキュメントリスト作成処理(分割アプリ作成可)
 							this._Logger.WriteMossLogGroupEntryStartMessage(
-								LogLevel.MODERATE,
-								LogMessageType.LIST,
+								LogLevel.Normal,
+								LogMessageType.List,
 								ffListRow.NtsFormName,
 								ffListRow.SpsListName);
 
@@ -392,7 +391,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 								this._Error++;
 							}
 
-							this._Logger.WriteMossLogGroupEntryEndMessage(LogLevel.MODERATE, LogMessageType.LIST);
+							this._Logger.WriteMossLogGroupEntryEndMessage(LogLevel.Normal, LogMessageType.List);
 							// Total is incremented here even when the fallback list failed and
 							// Error was also incremented.
 							this._Total++;
@@ -409,11 +408,11 @@ namespace MOSSConverter.MOSSAccessors.Designs
 			catch (Exception e)
 			{
 				this._Logger.WriteException(
-					LogLevel.MODERATE,
-					LogMessageType.LIST,
+					LogLevel.Normal,
+					LogMessageType.List,
 					_DbInfoBean.Title,
 					_TargetEntry.SpsSiteName,
-					MessageLevel.ERROR,
+					MessageLevel.Error,
 					"ExecuteDesignConvert()",
 					e);
 
@@ -426,13 +425,13 @@ namespace MOSSConverter.MOSSAccessors.Designs
 				this.DisposeIndex();
 				this.DisposeViewIndex();
 
-				this._Logger.WriteMossLogEntryEndMessage(LogLevel.MODERATE, LogMessageType.LIST);
-				this._Logger.WriteMossDesignConvertEndMessage(LogLevel.MODERATE, this._Total, this._Error);
+				this._Logger.WriteMossLogEntryEndMessage(LogLevel.Normal, LogMessageType.List);
+				this._Logger.WriteMossDesignConvertEndMessage(LogLevel.Normal, this._Total, this._Error);
 			}
 
 			// The status is set only when no exception escaped. A run with counted errors still
 			// ends up marked as converted.
-			this._TargetEntry.DesignConvertStatus = DesignConvertStatusEnum.CON_DESIGN;
+			this._TargetEntry.DesignConvertStatus = (int)CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DESIGN;
 		}
 
 		/// <summary>
@@ -674,7 +673,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 									{
 											#region $MULTIVALUESEPARATORキーワード
 
-										case ItemFieldFlags.MULTIVALUESEPARATORKEYWORD:
+										case ItemFieldFlags.Keywords:
 											XmlNode xMultivalueSeparatorFormula = null;
 
 											xMultivalueSeparatorFormula = null;
@@ -700,7 +699,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 
 											htKeywords = new Hashtable();
 
-											XmlNodeList xNodeKeywords = fReader.GetKeywords(xNodeField);
+											XmlNodeList xNodeKeywords = fReader.GetKeywords(xNodeField).ChildNodes;
 
 											foreach(XmlNode xNodeKeyword in xNodeKeywords)
 											{
@@ -739,7 +738,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 													}
 													catch(ArgumentException)
 													{
-														this._Logger.WriteEntry(LogLevel.MODERATE, LogMessageType.KEYWORD, String.Empty, String.Empty, MessageLevel.WARNING, "CreateNotesIndex()", String.Format("値={0}, 内容={1}:キーワードに含まれるこの値は既に登録されているため、スキップします。", strSort, strData));
+														this._Logger.WriteEntry(LogLevel.Normal, LogMessageType.Field, String.Empty, String.Empty, MessageLevel.Warning, "CreateNotesIndex()", String.Format("値={0}, 内容={1}:キーワードに含まれるこの値は既に登録されているため、スキップします。", strSort, strData));
 													}
 													catch(Exception)
 													{
@@ -759,22 +758,22 @@ namespace MOSSConverter.MOSSAccessors.Designs
 										
 											#region $NAMESコモンユーザー名入力支援
 
-										case ItemFieldFlags.KEYWORDS_AUTHORS:
-											ntsFieldBean.KeywordsUI		= ItemFieldFlags.KEYWORDS_AUTHORS;
+										case ItemFieldFlags.ReadWriters:
+											ntsFieldBean.KeywordsUI		= ItemFieldFlags.ReadWriters;
 											
 											break;
 											#endregion	
 										
 											#region $READERSコモンユーザー名入力支援
-										case ItemFieldFlags.KEYWORDS_READERS:
-											ntsFieldBean.KeywordsUI		= ItemFieldFlags.KEYWORDS_READERS;																					
+										case ItemFieldFlags.Readers:
+											ntsFieldBean.KeywordsUI		= ItemFieldFlags.Readers;																					
 											break;
 											#endregion	
 										
 										
 											#region $USERSコモンユーザー名入力支援
-										case ItemFieldFlags.KEYWORDS_USERS:
-											ntsFieldBean.KeywordsUI		= ItemFieldFlags.KEYWORDS_USERS;
+										case ItemFieldFlags.Names:
+											ntsFieldBean.KeywordsUI		= ItemFieldFlags.Names;
 											break;
 											#endregion			
 									}							
@@ -785,7 +784,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 
 								switch(ntsFieldBean.FieldType)
 								{
-									case ItemType.TYPE_TEXT_NUMBER:
+									case ItemType.Number:
 										XmlNode xNumberFormat = null;
 
 										// 数値タイプ情報の取得
@@ -796,7 +795,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 										ntsFieldBean.NumberFormat = (NumberFormatType)Enum.Parse(typeof(NumberFormatType), xNumberFormat.Attributes[FormReader.ATTR_FORMAT].Value);
 										ntsFieldBean.NumberAttribute = (NumberAttribute)Enum.Parse(typeof(NumberAttribute), xNumberFormat.Attributes[FormReader.ATTR_ATTRIBUTES].Value);
 										break;
-									case ItemType.TYPE_TEXT_TIME:
+									case ItemType.Time:
 										XmlNode xDateTimeFormat = null;
 
 										// 日時タイプ情報の取得
@@ -901,11 +900,11 @@ namespace MOSSConverter.MOSSAccessors.Designs
 								// column is not sorted.
 								switch((ViewColumnFormatSortOrder)Enum.Parse(typeof(ViewColumnFormatSortOrder), strSort))
 								{
-									case ViewColumnFormatSortOrder.ASCENDING:
+									case ViewColumnFormatSortOrder.Ascending:
 										ntsViewColBean.IsSort = true;
 										ntsViewColBean.IsSortDescending = false;
 										break;
-									case ViewColumnFormatSortOrder.DESCENDING:
+									case ViewColumnFormatSortOrder.Descending:
 										ntsViewColBean.IsSort = true;
 										ntsViewColBean.IsSortDescending = true;
 										break;
@@ -1002,7 +1001,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 					if(f.ConvertForm && f.GetConvertDocumentFieldListRows().Length == 0)
 					{
 						// デフォルトドキュメント設定作成メッセージ
-						this._Logger.WriteEntry(LogLevel.MODERATE, LogMessageType.DOCUMENT, f.NtsFormName, f.SpsListName, MessageLevel.INFO, "CreateDefaultDocumentFieldList()", "(別々のリストに展開)プロファイルにコンバートするフィールド設定が存在しません。デフォルトフォームの設定を使用して作成します。");
+						this._Logger.WriteEntry(LogLevel.Normal, LogMessageType.Document, f.NtsFormName, f.SpsListName, MessageLevel.Information, "CreateDefaultDocumentFieldList()", "(別々のリストに展開)プロファイルにコンバートするフィールド設定が存在しません。デフォルトフォームの設定を使用して作成します。");
 
 						ntsFormBean = this.GetNotesForm(f.FormID);
 
@@ -1034,7 +1033,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 					if(f.ConvertForm && f.GetConvertDocumentFieldListRows().Length == 0)
 					{
 						// デフォルトドキュメント設定作成メッセージ
-						this._Logger.WriteEntry(LogLevel.MODERATE, LogMessageType.DOCUMENT, f.NtsFormName, f.SpsListName, MessageLevel.INFO, "CreateDefaultDocumentFieldList()", "(マージして展開)プロファイルにコンバートするフィールド設定が存在しません。デフォルトフォームの設定を使用して作成します。");
+						this._Logger.WriteEntry(LogLevel.Normal, LogMessageType.Document, f.NtsFormName, f.SpsListName, MessageLevel.Information, "CreateDefaultDocumentFieldList()", "(マージして展開)プロファイルにコンバートするフィールド設定が存在しません。デフォルトフォームの設定を使用して作成します。");
 
 						ntsFormBean = this.GetNotesForm(f.FormID);
 
@@ -1063,7 +1062,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 					if(f.DefaultForm && f.ConvertForm && f.GetConvertDocumentFieldListRows().Length == 0)
 					{
 						// デフォルトドキュメント設定作成メッセージ
-						this._Logger.WriteEntry(LogLevel.MODERATE, LogMessageType.DOCUMENT, f.NtsFormName, f.SpsListName, MessageLevel.INFO, "CreateDefaultDocumentFieldList()", "(単一リスト展開)プロファイルにコンバートするフィールド設定が存在しません。デフォルトフォームの設定を使用して作成します。");
+						this._Logger.WriteEntry(LogLevel.Normal, LogMessageType.Document, f.NtsFormName, f.SpsListName, MessageLevel.Information, "CreateDefaultDocumentFieldList()", "(単一リスト展開)プロファイルにコンバートするフィールド設定が存在しません。デフォルトフォームの設定を使用して作成します。");
 						
 						ntsFormBean = this.GetNotesForm(f.FormID);
 
@@ -1164,11 +1163,11 @@ namespace MOSSConverter.MOSSAccessors.Designs
 				}
 				catch(ArgumentException)
 				{
-					this._Logger.WriteEntry(LogLevel.MODERATE, LogMessageType.FIELD, fListRow.SpsListName, fListRow.SpsListName, MessageLevel.ERROR, "SetDefaultSPSListFieldsToRow()", "指定されたリストが存在しないため、デフォルトフィールドの設定ができませんでした。");
+					this._Logger.WriteEntry(LogLevel.Normal, LogMessageType.Field, fListRow.SpsListName, fListRow.SpsListName, MessageLevel.Error, "SetDefaultSPSListFieldsToRow()", "指定されたリストが存在しないため、デフォルトフィールドの設定ができませんでした。");
 				}
 				catch(Exception e)
 				{
-					this._Logger.WriteException(LogLevel.MODERATE, LogMessageType.FIELD, fListRow.SpsListName, fListRow.SpsListName, MessageLevel.ERROR, "SetDefaultSPSListFieldsToRow()", e);
+					this._Logger.WriteException(LogLevel.Normal, LogMessageType.Field, fListRow.SpsListName, fListRow.SpsListName, MessageLevel.Error, "SetDefaultSPSListFieldsToRow()", e);
 				}
 				finally
 				{
@@ -1320,7 +1319,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 			// already edited is left as it is.
 			if(fListRow.GetConvertViewListRows().Length == 0)
 			{
-				this._Logger.WriteEntry(LogLevel.MODERATE, LogMessageType.DOCUMENT, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.INFO, "GetNotesViewToRows()", "ビューの設定が存在しないため、デフォルトの設定を作成します。");
+				this._Logger.WriteEntry(LogLevel.Normal, LogMessageType.Document, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.Information, "GetNotesViewToRows()", "ビューの設定が存在しないため、デフォルトの設定を作成します。");
 
 				foreach(String kView in this._ViewIndex.Keys)
 				{
@@ -1413,20 +1412,20 @@ namespace MOSSConverter.MOSSAccessors.Designs
 						// リストが存在していない場合の処理
 						if (!fListRow.SpsListCreate)
 						{
-							this._Logger.WriteEntry(LogLevel.MODERATE, LogMessageType.FIELD, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.ERROR, "CreateSPSListAndView()", "リストが存在しませんが、新規作成モードではありません。");
+							this._Logger.WriteEntry(LogLevel.Normal, LogMessageType.Field, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.Error, "CreateSPSListAndView()", "リストが存在しませんが、新規作成モードではありません。");
 							spsList = null;
 						}
 						else
 						{
 							// リスト未存在かつ新規作成モードの場合
-							this._Logger.WriteEntry(LogLevel.VERBOSE, LogMessageType.FIELD, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.INFO, "CreateSPSListAndView()", "リストを新規作成します。");
+							this._Logger.WriteEntry(LogLevel.Detail, LogMessageType.Field, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.Information, "CreateSPSListAndView()", "リストを新規作成します。");
 							spsList = this.CreateSPSList(ntsFormBean, fListRow);
 						}
 					}
 					else if(fListRow.SpsListCreate && this._TargetEntry.ListAddErrorContinue)
 					{
 						// リスト存在するが同じ名前で作成する場合、リストを削除するオプションがONの場合
-						this._Logger.WriteEntry(LogLevel.VERBOSE, LogMessageType.FIELD, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.INFO, "CreateSPSListAndView()", "既存リストを削除します。");
+						this._Logger.WriteEntry(LogLevel.Detail, LogMessageType.Field, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.Information, "CreateSPSListAndView()", "既存リストを削除します。");
 						// The existing list is dropped only when both create mode and
 						// ListAddErrorContinue are set. Its content is lost.
 						this._AccOSSList.DeleteList(fListRow.SpsListName);
@@ -1436,13 +1435,13 @@ namespace MOSSConverter.MOSSAccessors.Designs
 					else if (fListRow.SpsListCreate)
 					{
 						// リストが存在し、新規作成モードだがリストを存在する場合にリストを削除しないモードの場合:エラー
-						this._Logger.WriteEntry(LogLevel.MODERATE, LogMessageType.FIELD, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.ERROR, "CreateSPSListAndView()", "リストが存在していますが、新規作成モードになっています。対象となるSharePointのリストを削除後に再実行してください。");
+						this._Logger.WriteEntry(LogLevel.Normal, LogMessageType.Field, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.Error, "CreateSPSListAndView()", "リストが存在していますが、新規作成モードになっています。対象となるSharePointのリストを削除後に再実行してください。");
 						spsList = null;
 					}
 					else
 					{
 						// リスト存在し、新規作成モードでなければ、リスト及びフィールドは作られないため、取得できたリストをそのまま返す。
-						this._Logger.WriteEntry(LogLevel.VERBOSE, LogMessageType.FIELD, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.INFO, "CreateSPSListAndView()", "リストは既に存在します。");
+						this._Logger.WriteEntry(LogLevel.Detail, LogMessageType.Field, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.Information, "CreateSPSListAndView()", "リストは既に存在します。");
 						// An existing list without create mode is updated in place and not
 						// rebuilt.
 						spsList = this._AccOSSList.UpdateList(fListRow.SpsListName, fListRow, ntsFormBean, this._DbInfoBean.ReplicaID);
@@ -1481,7 +1480,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 
 							if(blListViewCreate)
 							{
-								this._Logger.WriteEntry(LogLevel.VERBOSE, LogMessageType.VIEW, vrow.NtsViewName, vrow.SpsViewName, MessageLevel.INFO, "CreateSPSListAndView()", "ビューを作成します。");
+								this._Logger.WriteEntry(LogLevel.Detail, LogMessageType.View, vrow.NtsViewName, vrow.SpsViewName, MessageLevel.Information, "CreateSPSListAndView()", "ビューを作成します。");
 								notesViewBean = this.GetNotesView(vrow.NtsViewName);
 
 								if(notesViewBean != null)
@@ -1511,7 +1510,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 								else
 								{
 									// 解析済みのビューに該当しない場合はコンバートできない
-									this._Logger.WriteEntry(LogLevel.VERBOSE, LogMessageType.VIEW, vrow.NtsViewName, vrow.SpsViewName, MessageLevel.WARNING, "CreateSPSListAndView()", "指定されたビューはSharePointにコンバートできないタイプです。");
+									this._Logger.WriteEntry(LogLevel.Detail, LogMessageType.View, vrow.NtsViewName, vrow.SpsViewName, MessageLevel.Warning, "CreateSPSListAndView()", "指定されたビューはSharePointにコンバートできないタイプです。");
 								}
 
 								// Views that are skipped or cannot be converted do not move the
@@ -1532,7 +1531,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 			}
 			else
 			{
-				this._Logger.WriteEntry(LogLevel.MODERATE,LogMessageType.FIELD,fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.INFO, "CreateSPSListAndView()", "変換フラグがOFFのためスキップします。");
+				this._Logger.WriteEntry(LogLevel.Normal,LogMessageType.Field,fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.Information, "CreateSPSListAndView()", "変換フラグがOFFのためスキップします。");
 			}
 			
 			return spsList;
@@ -1571,12 +1570,12 @@ namespace MOSSConverter.MOSSAccessors.Designs
 						if (!fListRow.SpsListCreate)
 						{
 							// ユーザーがテンプレートの作成を望まなかった場合
-							this._Logger.WriteEntry(LogLevel.MODERATE, LogMessageType.FIELD, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.ERROR, "CreateSPSListAndViewDefault()", "デフォルトリストが存在しませんが、新規作成モードではありません。");
+							this._Logger.WriteEntry(LogLevel.Normal, LogMessageType.Field, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.Error, "CreateSPSListAndViewDefault()", "デフォルトリストが存在しませんが、新規作成モードではありません。");
 						}
 						else
 						{
 							// リスト未存在かつ新規作成モードの場合
-							this._Logger.WriteEntry(LogLevel.VERBOSE, LogMessageType.FIELD, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.INFO, "CreateSPSListAndViewDefault()", "デフォルトリストを新規作成します。");
+							this._Logger.WriteEntry(LogLevel.Detail, LogMessageType.Field, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.Information, "CreateSPSListAndViewDefault()", "デフォルトリストを新規作成します。");
 							spsList					= this.CreateSPSList(ntsFormBean, fListRow);
 
 							// 新規作成モードの場合はリストが既に存在しているが内容が空のリストでしかなく
@@ -1588,7 +1587,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 					{
 						// リスト存在するが、同じ名前のリストを作成する場合かつ、
 						// リストを削除するオプションがONの場合
-						this._Logger.WriteEntry(LogLevel.VERBOSE, LogMessageType.FIELD, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.INFO, "CreateSPSListAndViewDefault()", "既存リストを削除します。");
+						this._Logger.WriteEntry(LogLevel.Detail, LogMessageType.Field, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.Information, "CreateSPSListAndViewDefault()", "既存リストを削除します。");
 						this._AccOSSList.DeleteList(fListRow.SpsListName);
 						spsList					= null;
 
@@ -1598,14 +1597,14 @@ namespace MOSSConverter.MOSSAccessors.Designs
 						&& !this._IsCreatedListNow)
 					{
 						// リストが存在し、新規作成モードだが既に新規作成したリストではない場合: NG
-						this._Logger.WriteEntry(LogLevel.MODERATE, LogMessageType.FIELD, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.ERROR, "CreateSPSListAndViewDefault()", "リストが存在していますが、新規作成モードになっています。対象となるSharePointのリストを削除後に再実行してください。");
+						this._Logger.WriteEntry(LogLevel.Normal, LogMessageType.Field, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.Error, "CreateSPSListAndViewDefault()", "リストが存在していますが、新規作成モードになっています。対象となるSharePointのリストを削除後に再実行してください。");
 						spsList = null;
 					}
 					else
 					{
 						// 単一モードで作成する時のデフォルトリストの場合でリストが存在する場合で、フラグが新規作成モードの場合以外
 						// リスト存在し、対象リストが作成中の新規リスト以外ならばそのまま返す。
-						this._Logger.WriteEntry(LogLevel.VERBOSE, LogMessageType.FIELD, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.INFO, "CreateSPSListAndViewDefault()", "リストは既に存在します。");
+						this._Logger.WriteEntry(LogLevel.Detail, LogMessageType.Field, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.Information, "CreateSPSListAndViewDefault()", "リストは既に存在します。");
 						spsList					= this._AccOSSList.UpdateList(fListRow.SpsListName, fListRow, ntsFormBean, this._DbInfoBean.ReplicaID);
 					}
 
@@ -1634,7 +1633,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 						{
 							if(blListViewCreate)
 							{
-								this._Logger.WriteEntry(LogLevel.VERBOSE, LogMessageType.VIEW, vrow.NtsViewName, vrow.SpsViewName, MessageLevel.INFO, "CreateSPSListAndView()", "ビューを作成します。");
+								this._Logger.WriteEntry(LogLevel.Detail, LogMessageType.View, vrow.NtsViewName, vrow.SpsViewName, MessageLevel.Information, "CreateSPSListAndView()", "ビューを作成します。");
 
 								// Unlike the separate-list path, no null check is made here. A
 								// view that is not in the index is passed on unchanged to
@@ -1673,7 +1672,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 			}
 			else
 			{
-				this._Logger.WriteEntry(LogLevel.MODERATE, LogMessageType.FIELD, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.INFO, "CreateSPSListAndView()", "デフォルトリストの変換フラグがOFFのためスキップします。");
+				this._Logger.WriteEntry(LogLevel.Normal, LogMessageType.Field, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.Information, "CreateSPSListAndView()", "デフォルトリストの変換フラグがOFFのためスキップします。");
 			}
 			
 			return spsList;
@@ -1703,7 +1702,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 					if (spsList == null)
 					{
 						// マージしようとしているリストが存在しないためエラー
-						this._Logger.WriteEntry(LogLevel.MODERATE, LogMessageType.FIELD, fDefaultListRow.NtsFormName, fDefaultListRow.SpsListName, MessageLevel.ERROR, "CreateSPSListAndViewMerge()", "マージしようとしているリストが存在しません。");
+						this._Logger.WriteEntry(LogLevel.Normal, LogMessageType.Field, fDefaultListRow.NtsFormName, fDefaultListRow.SpsListName, MessageLevel.Error, "CreateSPSListAndViewMerge()", "マージしようとしているリストが存在しません。");
 						spsList = null;
 						return null;
 					}
@@ -1739,7 +1738,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 			}
 			else
 			{
-				this._Logger.WriteEntry(LogLevel.MODERATE, LogMessageType.FIELD, fListRow.NtsFormName, fDefaultListRow.SpsListName, MessageLevel.INFO, "CreateSPSListAndViewMerge()", "マージするリストの変換フラグがOFFのためスキップします。");
+				this._Logger.WriteEntry(LogLevel.Normal, LogMessageType.Field, fListRow.NtsFormName, fDefaultListRow.SpsListName, MessageLevel.Information, "CreateSPSListAndViewMerge()", "マージするリストの変換フラグがOFFのためスキップします。");
 			}
 			
 			return spsList;
@@ -1824,7 +1823,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 			}
 			catch(Exception e)
 			{
-				this._Logger.WriteException(LogLevel.MODERATE, LogMessageType.FIELD, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.ERROR, "CreateSPSList()", e);
+				this._Logger.WriteException(LogLevel.Normal, LogMessageType.Field, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.Error, "CreateSPSList()", e);
 				spList = null;
 			}
 

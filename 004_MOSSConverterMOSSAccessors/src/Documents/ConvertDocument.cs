@@ -52,10 +52,10 @@ namespace MOSSConverter.MOSSAccessors.Documents {
     #region Define Const Field
 
     /// <summary>添付ファイル用保存フォルダ名</summary>
-    protected const string ATTCHMENT_FOLDER_NAME = "Attachments";
+    protected const string ATTCHMENT_FOLDER_NAME = "attachments";
 
     /// <summary>画像ファイル用保存フォルダ名</summary>
-    protected const string IMAGE_FOLDER_NAME     = "Images";
+    protected const string IMAGE_FOLDER_NAME     = "images";
 
     /// <summary>作成者</summary>
     protected const string ITEM_CREATER          = "作成者";
@@ -469,11 +469,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
         // UNIDのセットに失敗
         _Logger.WriteException(
-          LogWriter.LogLevel.LEVEL_ERROR,
-          LogWriter.LogMessageType.MESSAGE_TYPE_DOCUMENT,
+          LogWriter.LogLevel.Simple,
+          LogWriter.LogMessageType.Document,
           "Notesの文書ID(UNID)",
           "Notesの文書ID(UNID)",
-          LogWriter.MessageLevel.LEVEL_NONE,
+          LogWriter.MessageLevel.Error,
           "AddUNID()",
           ex);
         iReturnValue = (int)DocumentConvertStatus.CONVERT_ERROR;
@@ -505,11 +505,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
         // オリジナルファイル名のセットに失敗
         _Logger.WriteException(
-          LogWriter.LogLevel.LEVEL_ERROR,
-          LogWriter.LogMessageType.MESSAGE_TYPE_DOCUMENT,
+          LogWriter.LogLevel.Simple,
+          LogWriter.LogMessageType.Document,
           "Notesのオリジナルファイル名(OrgFileName)",
           "Notesのオリジナルファイル名(OrgFileName)",
-          LogWriter.MessageLevel.LEVEL_NONE,
+          LogWriter.MessageLevel.Error,
           "AddOrgFileName()",
           exc);
         iReturnValue = (int)DocumentConvertStatus.CONVERT_ERROR;
@@ -582,11 +582,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
             // タイトルの取得に失敗
             _Logger.WriteException(
-              LogWriter.LogLevel.LEVEL_ERROR,
-              LogWriter.LogMessageType.MESSAGE_TYPE_FIELD,
+              LogWriter.LogLevel.Simple,
+              LogWriter.LogMessageType.DocField,
               strNtsField,
               strField,
-              LogWriter.MessageLevel.LEVEL_NONE,
+              LogWriter.MessageLevel.Error,
               "GetDocumentTitle()",
               ex);
             strTitle = "";
@@ -597,11 +597,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
         // タイトルの取得に失敗
         _Logger.WriteException(
-          LogWriter.LogLevel.LEVEL_ERROR,
-          LogWriter.LogMessageType.MESSAGE_TYPE_FIELD,
+          LogWriter.LogLevel.Simple,
+          LogWriter.LogMessageType.DocField,
           strNtsField,
           strField,
-          LogWriter.MessageLevel.LEVEL_NONE,
+          LogWriter.MessageLevel.Error,
           "GetDocumentTitle()",
           exc);
         strTitle = "";
@@ -674,20 +674,20 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
             // 作成者のドメインユーザ名が取得できなかったら
             _Logger.WriteEntry(
-              LogWriter.LogLevel.LEVEL_ERROR,
-              LogWriter.LogMessageType.MESSAGE_TYPE_USER,
+              LogWriter.LogLevel.Simple,
+              LogWriter.LogMessageType.User,
               notesAuthor,
               "",
-              LogWriter.MessageLevel.LEVEL_NONE,
+              LogWriter.MessageLevel.Error,
               "GetLibCommonInfo()",
               "Notesの作成者からドメインユーザ名を取得できませんでした。");
 
             _Logger.WriteException(
-              LogWriter.LogLevel.LEVEL_DEBUG,
-              LogWriter.LogMessageType.MESSAGE_TYPE_USER,
+              LogWriter.LogLevel.Detail,
+              LogWriter.LogMessageType.User,
               notesAuthor,
               "",
-              LogWriter.MessageLevel.LEVEL_NONE,
+              LogWriter.MessageLevel.Error,
               "GetLibCommonInfo()",
               ex);
             authorString = null;
@@ -698,11 +698,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
             // 書き込み先リストに対応するユーザが存在するか、チェックを開始
             _Logger.WriteEntry(
-              LogWriter.LogLevel.LEVEL_DEBUG,
-              LogWriter.LogMessageType.MESSAGE_TYPE_USER,
+              LogWriter.LogLevel.Detail,
+              LogWriter.LogMessageType.User,
               notesAuthor,
               authorString,
-              LogWriter.MessageLevel.LEVEL_START,
+              LogWriter.MessageLevel.Information,
               "GetLibCommonInfo()",
               "文書作成者を変換します。");
 
@@ -721,11 +721,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
                 _UserDocCreatedBy = CommonFunctions.GetDefaultUserObject(_MyWebSite, _IsSearchEnableWeb, _Logger);
 
                 _Logger.WriteEntry(
-                  LogWriter.LogLevel.LEVEL_ERROR,
-                  LogWriter.LogMessageType.MESSAGE_TYPE_USER,
+                  LogWriter.LogLevel.Simple,
+                  LogWriter.LogMessageType.User,
                   notesAuthor,
                   notesAuthor,
-                  LogWriter.MessageLevel.LEVEL_WARNING,
+                  LogWriter.MessageLevel.Warning,
                   "GetLibCommonInfo()",
                   "文書作成者を取得できなかったため、リストのデフォルトユーザーで登録します。");
 
@@ -742,11 +742,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
               _UserDocCreatedBy = CommonFunctions.GetDefaultUserObject(_MyWebSite, _IsSearchEnableWeb, _Logger);
 
               _Logger.WriteEntry(
-                LogWriter.LogLevel.LEVEL_ERROR,
-                LogWriter.LogMessageType.MESSAGE_TYPE_USER,
+                LogWriter.LogLevel.Simple,
+                LogWriter.LogMessageType.User,
                 notesAuthor,
                 notesAuthor,
-                LogWriter.MessageLevel.LEVEL_WARNING,
+                LogWriter.MessageLevel.Warning,
                 "GetLibCommonInfo()",
                 "文書作成者のWindowsユーザ名を取得できなかったため、リストのデフォルトユーザーで登録します。");
 
@@ -755,11 +755,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
             else {
 
               _Logger.WriteEntry(
-                LogWriter.LogLevel.LEVEL_ERROR,
-                LogWriter.LogMessageType.MESSAGE_TYPE_USER,
+                LogWriter.LogLevel.Simple,
+                LogWriter.LogMessageType.User,
                 notesAuthor,
                 notesAuthor,
-                LogWriter.MessageLevel.LEVEL_NONE,
+                LogWriter.MessageLevel.Error,
                 "GetLibCommonInfo()",
                 "文書作成者の取得に失敗しました。");
 
@@ -771,11 +771,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
           // 文書作成者の変換でエラー
           _Logger.WriteException(
-            LogWriter.LogLevel.LEVEL_ERROR,
-            LogWriter.LogMessageType.MESSAGE_TYPE_USER,
+            LogWriter.LogLevel.Simple,
+            LogWriter.LogMessageType.User,
             notesAuthor,
             notesAuthor,
-            LogWriter.MessageLevel.LEVEL_NONE,
+            LogWriter.MessageLevel.Error,
             "GetLibCommonInfo()",
             exc);
 
@@ -783,11 +783,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
             _UserDocCreatedBy = CommonFunctions.GetDefaultUserObject(_MyWebSite, _IsSearchEnableWeb, _Logger);
 
             _Logger.WriteEntry(
-              LogWriter.LogLevel.LEVEL_ERROR,
-              LogWriter.LogMessageType.MESSAGE_TYPE_USER,
+              LogWriter.LogLevel.Simple,
+              LogWriter.LogMessageType.User,
               notesAuthor,
               notesAuthor,
-              LogWriter.MessageLevel.LEVEL_WARNING,
+              LogWriter.MessageLevel.Warning,
               "GetLibCommonInfo()",
               "文書作成者の変換でエラーが発生したため、リストのデフォルトユーザーで登録します。");
 
@@ -796,11 +796,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
           else {
 
             _Logger.WriteEntry(
-              LogWriter.LogLevel.LEVEL_ERROR,
-              LogWriter.LogMessageType.MESSAGE_TYPE_USER,
+              LogWriter.LogLevel.Simple,
+              LogWriter.LogMessageType.User,
               notesAuthor,
               notesAuthor,
-              LogWriter.MessageLevel.LEVEL_WARNING,
+              LogWriter.MessageLevel.Warning,
               "GetLibCommonInfo()",
               "文書作成者の変換でエラーが発生しました。ユーザの登録に失敗しました。");
 
@@ -823,20 +823,20 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
             // 更新者のドメインユーザ名が取得できなかったら
             _Logger.WriteEntry(
-              LogWriter.LogLevel.LEVEL_ERROR,
-              LogWriter.LogMessageType.MESSAGE_TYPE_USER,
+              LogWriter.LogLevel.Simple,
+              LogWriter.LogMessageType.User,
               notesLastUpdate,
               "",
-              LogWriter.MessageLevel.LEVEL_NONE,
+              LogWriter.MessageLevel.Error,
               "GetLibCommonInfo()",
               "Notesの最終更新者からドメインユーザ名を取得できませんでした。");
 
             _Logger.WriteException(
-              LogWriter.LogLevel.LEVEL_DEBUG,
-              LogWriter.LogMessageType.MESSAGE_TYPE_USER,
+              LogWriter.LogLevel.Detail,
+              LogWriter.LogMessageType.User,
               notesLastUpdate,
               "",
-              LogWriter.MessageLevel.LEVEL_NONE,
+              LogWriter.MessageLevel.Error,
               "GetLibCommonInfo()",
               ex);
 
@@ -848,11 +848,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
             // 書き込み先リストに対応するユーザが存在するか、チェックを開始
             _Logger.WriteEntry(
-              LogWriter.LogLevel.LEVEL_DEBUG,
-              LogWriter.LogMessageType.MESSAGE_TYPE_USER,
+              LogWriter.LogLevel.Detail,
+              LogWriter.LogMessageType.User,
               notesLastUpdate,
               authorString,
-              LogWriter.MessageLevel.LEVEL_START,
+              LogWriter.MessageLevel.Information,
               "GetLibCommonInfo()",
               "文書更新者を変換します。");
 
@@ -870,11 +870,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
                 _UserDocModifiedBy = CommonFunctions.GetDefaultUserObject(_MyWebSite, _IsSearchEnableWeb, _Logger);
 
                 _Logger.WriteEntry(
-                  LogWriter.LogLevel.LEVEL_ERROR,
-                  LogWriter.LogMessageType.MESSAGE_TYPE_USER,
+                  LogWriter.LogLevel.Simple,
+                  LogWriter.LogMessageType.User,
                   notesLastUpdate,
                   notesLastUpdate,
-                  LogWriter.MessageLevel.LEVEL_WARNING,
+                  LogWriter.MessageLevel.Warning,
                   "GetLibCommonInfo()",
                   "文書更新者を取得できなかったため、リストのデフォルトユーザーで登録します。");
 
@@ -891,11 +891,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
               _UserDocModifiedBy = CommonFunctions.GetDefaultUserObject(_MyWebSite, _IsSearchEnableWeb, _Logger);
 
               _Logger.WriteEntry(
-                LogWriter.LogLevel.LEVEL_ERROR,
-                LogWriter.LogMessageType.MESSAGE_TYPE_USER,
+                LogWriter.LogLevel.Simple,
+                LogWriter.LogMessageType.User,
                 notesLastUpdate,
                 notesLastUpdate,
-                LogWriter.MessageLevel.LEVEL_WARNING,
+                LogWriter.MessageLevel.Warning,
                 "GetLibCommonInfo()",
                 "文書更新者のWindowsユーザ名を取得できなかったため、リストのデフォルトユーザーで登録します。");
 
@@ -904,11 +904,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
             else {
 
               _Logger.WriteEntry(
-                LogWriter.LogLevel.LEVEL_ERROR,
-                LogWriter.LogMessageType.MESSAGE_TYPE_USER,
+                LogWriter.LogLevel.Simple,
+                LogWriter.LogMessageType.User,
                 notesLastUpdate,
                 notesLastUpdate,
-                LogWriter.MessageLevel.LEVEL_NONE,
+                LogWriter.MessageLevel.Error,
                 "GetLibCommonInfo()",
                 "文書更新者の取得に失敗しました。");
 
@@ -920,11 +920,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
           // 文書更新者の変換でエラー
           _Logger.WriteException(
-            LogWriter.LogLevel.LEVEL_ERROR,
-            LogWriter.LogMessageType.MESSAGE_TYPE_USER,
+            LogWriter.LogLevel.Simple,
+            LogWriter.LogMessageType.User,
             notesLastUpdate,
             notesLastUpdate,
-            LogWriter.MessageLevel.LEVEL_NONE,
+            LogWriter.MessageLevel.Error,
             "GetLibCommonInfo()",
             exc);
 
@@ -932,11 +932,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
             _UserDocModifiedBy = CommonFunctions.GetDefaultUserObject(_MyWebSite, _IsSearchEnableWeb, _Logger);
 
             _Logger.WriteEntry(
-              LogWriter.LogLevel.LEVEL_ERROR,
-              LogWriter.LogMessageType.MESSAGE_TYPE_USER,
+              LogWriter.LogLevel.Simple,
+              LogWriter.LogMessageType.User,
               notesLastUpdate,
               notesLastUpdate,
-              LogWriter.MessageLevel.LEVEL_WARNING,
+              LogWriter.MessageLevel.Warning,
               "GetLibCommonInfo()",
               "文書更新者の変換でエラーが発生したため、リストのデフォルトユーザーで登録します。");
 
@@ -945,11 +945,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
           else {
 
             _Logger.WriteEntry(
-              LogWriter.LogLevel.LEVEL_ERROR,
-              LogWriter.LogMessageType.MESSAGE_TYPE_USER,
+              LogWriter.LogLevel.Simple,
+              LogWriter.LogMessageType.User,
               notesLastUpdate,
               notesLastUpdate,
-              LogWriter.MessageLevel.LEVEL_WARNING,
+              LogWriter.MessageLevel.Warning,
               "GetLibCommonInfo()",
               "文書更新者の変換でエラーが発生しました。ユーザの登録に失敗しました。");
 
@@ -977,11 +977,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
           // デフォルトユーザの取得に失敗
           _Logger.WriteException(
-            LogWriter.LogLevel.LEVEL_ERROR,
-            LogWriter.LogMessageType.MESSAGE_TYPE_USER,
+            LogWriter.LogLevel.Simple,
+            LogWriter.LogMessageType.User,
             "デフォルトユーザ",
             "デフォルトユーザ",
-            LogWriter.MessageLevel.LEVEL_NONE,
+            LogWriter.MessageLevel.Error,
             "GetLibCommonInfo()",
             ex);
         }
@@ -1002,11 +1002,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
         // 作成日・更新日の取得に失敗
         _Logger.WriteException(
-          LogWriter.LogLevel.LEVEL_ERROR,
-          LogWriter.LogMessageType.MESSAGE_TYPE_FIELD,
+          LogWriter.LogLevel.Simple,
+          LogWriter.LogMessageType.DocField,
           "作成日・更新日",
           "作成日・更新日",
-          LogWriter.MessageLevel.LEVEL_NONE,
+          LogWriter.MessageLevel.Error,
           "GetLibCommonInfo()",
           exc);
         returnCode = (int)DocumentConvertStatus.CONVERT_ERROR;
@@ -1031,7 +1031,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
       SPO.SPRoleAssignment           spRoleAssignment = null;
       SPO.SPRoleDefinition           spRoleDefinition = null;
       SPO.SPPrincipal                principalUser;
-      CommonValues.ACLEntryEnum      aclEntryResult   = CommonValues.ACLEntryEnum.ACL_ENTRY_ENUM_NONE;
+      CommonValues.ACLEntryEnum      aclEntryResult   = CommonValues.ACLEntryEnum.ACL_DEF;
 
       bool    isFullName = false;
       bool    isHasUniqueRole;
@@ -1069,7 +1069,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
           foreach(XmlNode curNode in nodeReaders.ChildNodes) {
 
             notesName    = curNode.InnerText;
-            aclEntryResult = CommonValues.ACLEntryEnum.ACL_ENTRY_ENUM_NONE;
+            aclEntryResult = CommonValues.ACLEntryEnum.ACL_DEF;
 
             // 指定されたNotesユーザ名に対応するWindowsユーザ名を取得する
             try {
@@ -1079,24 +1079,24 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
               // Windowsのユーザ名が取得できなかったら
               _Logger.WriteEntry(
-                LogWriter.LogLevel.LEVEL_ERROR,
-                LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                LogWriter.LogLevel.Simple,
+                LogWriter.LogMessageType.User,
                 notesName,
                 "",
-                LogWriter.MessageLevel.LEVEL_NONE,
+                LogWriter.MessageLevel.Error,
                 "AddListACL()",
                 "Windowsドメインユーザ名を取得できませんでした。");
 
               _Logger.WriteException(
-                LogWriter.LogLevel.LEVEL_DEBUG,
-                LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                LogWriter.LogLevel.Detail,
+                LogWriter.LogMessageType.User,
                 notesName,
                 "",
-                LogWriter.MessageLevel.LEVEL_NONE,
+                LogWriter.MessageLevel.Error,
                 "AddListACL()",
                 ex);
               windowsName = null;
-              aclEntryResult = CommonValues.ACLEntryEnum.ACL_ENTRY_ENUM_WARNING;
+              aclEntryResult = CommonValues.ACLEntryEnum.ACL_ERR;
             }
 
             if(windowsName != null) {
@@ -1106,11 +1106,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
                 // 書き込み先リストに対応するユーザが存在するか、チェックを開始
                 _Logger.WriteEntry(
-                  LogWriter.LogLevel.LEVEL_DEBUG,
-                  LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                  LogWriter.LogLevel.Detail,
+                  LogWriter.LogMessageType.User,
                   notesName,
                   windowsName,
-                  LogWriter.MessageLevel.LEVEL_START,
+                  LogWriter.MessageLevel.Information,
                   "AddListACL()",
                   "ユーザがリストに登録済みかチェックします。");
 
@@ -1136,64 +1136,64 @@ namespace MOSSConverter.MOSSAccessors.Documents {
                   if(spRoleAssignment != null) {
 
                     _Logger.WriteEntry(
-                      LogWriter.LogLevel.LEVEL_DEBUG,
-                      LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                      LogWriter.LogLevel.Detail,
+                      LogWriter.LogMessageType.User,
                       notesName,
                       windowsName,
-                      LogWriter.MessageLevel.LEVEL_START,
+                      LogWriter.MessageLevel.Information,
                       "AddListACL()",
                       "ユーザは既にサイトに登録されています。");
 
-                    aclEntryResult = CommonValues.ACLEntryEnum.ACL_ENTRY_ENUM_EXIST;
+                    aclEntryResult = CommonValues.ACLEntryEnum.ACL_UPD;
                   }
                   // Webにユーザが存在しなくて辞書オンリーの場合
                   else if(!isHasUniqueRole && (!_IsEveryItemAccessConvert)) {
 
                     _Logger.WriteEntry(
-                      LogWriter.LogLevel.LEVEL_DEBUG,
-                      LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                      LogWriter.LogLevel.Detail,
+                      LogWriter.LogMessageType.User,
                       notesName,
                       windowsName,
-                      LogWriter.MessageLevel.LEVEL_START,
+                      LogWriter.MessageLevel.Information,
                       "AddListACL()",
                       "ユーザがリストに存在しません。リストは親サイトから権限を継承しているため、ユーザを登録できません。");
 
-                    aclEntryResult = CommonValues.ACLEntryEnum.ACL_ENTRY_ENUM_WARNING;
+                    aclEntryResult = CommonValues.ACLEntryEnum.ACL_ERR;
                   }
                   // ユーザーが存在しなくて辞書と文書も回す場合
                   else {
                     // 新規登録
-                    aclEntryResult = CommonValues.ACLEntryEnum.ACL_ENTRY_ENUM_CREATE;
+                    aclEntryResult = CommonValues.ACLEntryEnum.ACL_ADD;
                   }
                 }
                 // SharePointユーザに存在しない場合
                 catch(SPO.SPException) {
 
                   // 新規登録
-                  aclEntryResult = CommonValues.ACLEntryEnum.ACL_ENTRY_ENUM_CREATE;
+                  aclEntryResult = CommonValues.ACLEntryEnum.ACL_ADD;
                 }
                 // SharePointユーザの取得でエラー
                 catch(Exception exc) {
 
                   _Logger.WriteEntry(
-                    LogWriter.LogLevel.LEVEL_ERROR,
-                    LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                    LogWriter.LogLevel.Simple,
+                    LogWriter.LogMessageType.User,
                     notesName,
                     windowsName,
-                    LogWriter.MessageLevel.LEVEL_NONE,
+                    LogWriter.MessageLevel.Error,
                     "AddListACL()",
                     "ユーザ情報の取得でエラーが発生しました。");
                   _Logger.WriteException(
-                    LogWriter.LogLevel.LEVEL_ERROR,
-                    LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                    LogWriter.LogLevel.Simple,
+                    LogWriter.LogMessageType.User,
                     notesName,
                     windowsName,
-                    LogWriter.MessageLevel.LEVEL_NONE,
+                    LogWriter.MessageLevel.Error,
                     "AddListACL()",
                     exc);
 
                   // ワーニング
-                  aclEntryResult = CommonValues.ACLEntryEnum.ACL_ENTRY_ENUM_WARNING;
+                  aclEntryResult = CommonValues.ACLEntryEnum.ACL_ERR;
                 }
               }
               // 取得したお自分ユーザ名FulLName表記がnull "" で
@@ -1201,11 +1201,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
               else {
 
                 _Logger.WriteEntry(
-                  LogWriter.LogLevel.LEVEL_ERROR,
-                  LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                  LogWriter.LogLevel.Simple,
+                  LogWriter.LogMessageType.User,
                   notesName,
                   windowsName,
-                  LogWriter.MessageLevel.LEVEL_NONE,
+                  LogWriter.MessageLevel.Error,
                   "AddListACL()",
                   "Windowsユーザ名を取得できませんでした。");
               }
@@ -1214,20 +1214,20 @@ namespace MOSSConverter.MOSSAccessors.Documents {
             switch(aclEntryResult) {
 
               // ワーニング
-              case CommonValues.ACLEntryEnum.ACL_ENTRY_ENUM_WARNING:
+              case CommonValues.ACLEntryEnum.ACL_ERR:
               // 未設定
-              case CommonValues.ACLEntryEnum.ACL_ENTRY_ENUM_NONE:
+              case CommonValues.ACLEntryEnum.ACL_DEF:
                 break;
 
               // 新規
-              case CommonValues.ACLEntryEnum.ACL_ENTRY_ENUM_CREATE:
+              case CommonValues.ACLEntryEnum.ACL_ADD:
 
                 _Logger.WriteEntry(
-                  LogWriter.LogLevel.LEVEL_DEBUG,
-                  LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                  LogWriter.LogLevel.Detail,
+                  LogWriter.LogMessageType.User,
                   notesName,
                   windowsName,
-                  LogWriter.MessageLevel.LEVEL_NONE,
+                  LogWriter.MessageLevel.Error,
                   "AddListACL()",
                   "ユーザを新規登録します。");
 
@@ -1249,19 +1249,19 @@ namespace MOSSConverter.MOSSAccessors.Documents {
                 catch(Exception exc) {
 
                   _Logger.WriteEntry(
-                    LogWriter.LogLevel.LEVEL_ERROR,
-                    LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                    LogWriter.LogLevel.Simple,
+                    LogWriter.LogMessageType.User,
                     notesName,
                     windowsName,
-                    LogWriter.MessageLevel.LEVEL_NONE,
+                    LogWriter.MessageLevel.Error,
                     "AddListACL()",
                     "ユーザの登録でエラーが発生しました。");
                   _Logger.WriteException(
-                    LogWriter.LogLevel.LEVEL_ERROR,
-                    LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                    LogWriter.LogLevel.Simple,
+                    LogWriter.LogMessageType.User,
                     notesName,
                     windowsName,
-                    LogWriter.MessageLevel.LEVEL_NONE,
+                    LogWriter.MessageLevel.Error,
                     "AddListACL()",
                     exc);
                 }
@@ -1283,19 +1283,19 @@ namespace MOSSConverter.MOSSAccessors.Documents {
                 catch(Exception exc) {
 
                   _Logger.WriteEntry(
-                    LogWriter.LogLevel.LEVEL_ERROR,
-                    LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                    LogWriter.LogLevel.Simple,
+                    LogWriter.LogMessageType.User,
                     notesName,
                     windowsName,
-                    LogWriter.MessageLevel.LEVEL_NONE,
+                    LogWriter.MessageLevel.Error,
                     "AddListACL()",
                     "ユーザのアクセス権更新でエラーが発生しました。");
                   _Logger.WriteException(
-                    LogWriter.LogLevel.LEVEL_ERROR,
-                    LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                    LogWriter.LogLevel.Simple,
+                    LogWriter.LogMessageType.User,
                     notesName,
                     windowsName,
-                    LogWriter.MessageLevel.LEVEL_NONE,
+                    LogWriter.MessageLevel.Error,
                     "AddListACL()",
                     exc);
                 }
@@ -1315,7 +1315,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
             foreach(XmlNode curNode in nodeReadWriters.ChildNodes) {
 
               notesName    = curNode.InnerText;
-              aclEntryResult = CommonValues.ACLEntryEnum.ACL_ENTRY_ENUM_NONE;
+              aclEntryResult = CommonValues.ACLEntryEnum.ACL_DEF;
 
               // 指定されたNotesユーザ名に対応するWindowsユーザ名を取得する
               try {
@@ -1325,24 +1325,24 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
                 // Windowsのユーザ名が取得できなかったら
                 _Logger.WriteEntry(
-                  LogWriter.LogLevel.LEVEL_ERROR,
-                  LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                  LogWriter.LogLevel.Simple,
+                  LogWriter.LogMessageType.User,
                   notesName,
                   "",
-                  LogWriter.MessageLevel.LEVEL_NONE,
+                  LogWriter.MessageLevel.Error,
                   "AddListACL()",
                   "Windowsドメインユーザ名を取得できませんでした。");
 
                 _Logger.WriteException(
-                  LogWriter.LogLevel.LEVEL_DEBUG,
-                  LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                  LogWriter.LogLevel.Detail,
+                  LogWriter.LogMessageType.User,
                   notesName,
                   "",
-                  LogWriter.MessageLevel.LEVEL_NONE,
+                  LogWriter.MessageLevel.Error,
                   "AddListACL()",
                   ex);
                 windowsName = null;
-                aclEntryResult = CommonValues.ACLEntryEnum.ACL_ENTRY_ENUM_WARNING;
+                aclEntryResult = CommonValues.ACLEntryEnum.ACL_ERR;
               }
 
               if(windowsName != null) {
@@ -1352,11 +1352,11 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
                   // 書き込み先リストに対応するユーザが存在するか、チェックを開始
                   _Logger.WriteEntry(
-                    LogWriter.LogLevel.LEVEL_DEBUG,
-                    LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                    LogWriter.LogLevel.Detail,
+                    LogWriter.LogMessageType.User,
                     notesName,
                     windowsName,
-                    LogWriter.MessageLevel.LEVEL_START,
+                    LogWriter.MessageLevel.Information,
                     "AddListACL()",
                     "ユーザがリストに登録済みかチェックします。");
 
@@ -1382,75 +1382,75 @@ namespace MOSSConverter.MOSSAccessors.Documents {
                     if(spRoleAssignment != null) {
 
                       _Logger.WriteEntry(
-                        LogWriter.LogLevel.LEVEL_DEBUG,
-                        LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                        LogWriter.LogLevel.Detail,
+                        LogWriter.LogMessageType.User,
                         notesName,
                         windowsName,
-                        LogWriter.MessageLevel.LEVEL_START,
+                        LogWriter.MessageLevel.Information,
                         "AddListACL()",
                         "ユーザは既にサイトに登録されています。");
 
-                      aclEntryResult = CommonValues.ACLEntryEnum.ACL_ENTRY_ENUM_EXIST;
+                      aclEntryResult = CommonValues.ACLEntryEnum.ACL_UPD;
                     }
                     // Webにユーザが存在しなくて辞書オンリーの場合
                     else if(!isHasUniqueRole && (!_IsEveryItemAccessConvert)) {
 
                       _Logger.WriteEntry(
-                        LogWriter.LogLevel.LEVEL_DEBUG,
-                        LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                        LogWriter.LogLevel.Detail,
+                        LogWriter.LogMessageType.User,
                         notesName,
                         windowsName,
-                        LogWriter.MessageLevel.LEVEL_START,
+                        LogWriter.MessageLevel.Information,
                         "AddListACL()",
                         "ユーザがリストに存在しません。リストは親サイトから権限を継承しているため、ユーザを登録できません。");
 
-                      aclEntryResult = CommonValues.ACLEntryEnum.ACL_ENTRY_ENUM_WARNING;
+                      aclEntryResult = CommonValues.ACLEntryEnum.ACL_ERR;
                     }
                     // ユーザーが存在しなくて辞書と文書も回す場合
                     else {
                       // 新規登録
-                      aclEntryResult = CommonValues.ACLEntryEnum.ACL_ENTRY_ENUM_CREATE;
+                      aclEntryResult = CommonValues.ACLEntryEnum.ACL_ADD;
                     }
                   }
                   // SharePointユーザに存在しない場合
                   catch(SPO.SPException) {
 
                     // 新規登録
-                    aclEntryResult = CommonValues.ACLEntryEnum.ACL_ENTRY_ENUM_CREATE;
+                    aclEntryResult = CommonValues.ACLEntryEnum.ACL_ADD;
                   }
                   // SharePointユーザの取得でエラー
                   catch(Exception exc) {
 
                     _Logger.WriteEntry(
-                      LogWriter.LogLevel.LEVEL_ERROR,
-                      LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                      LogWriter.LogLevel.Simple,
+                      LogWriter.LogMessageType.User,
                       notesName,
                       windowsName,
-                      LogWriter.MessageLevel.LEVEL_NONE,
+                      LogWriter.MessageLevel.Error,
                       "AddListACL()",
                       "ユーザ情報の取得でエラーが発生しました。");
                     _Logger.WriteException(
-                      LogWriter.LogLevel.LEVEL_ERROR,
-                      LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                      LogWriter.LogLevel.Simple,
+                      LogWriter.LogMessageType.User,
                       notesName,
                       windowsName,
-                      LogWriter.MessageLevel.LEVEL_NONE,
+                      LogWriter.MessageLevel.Error,
                       "AddListACL()",
                       exc);
 
                     // ワーニング
-                    aclEntryResult = CommonValues.ACLEntryEnum.ACL_ENTRY_ENUM_WARNING;
+                    aclEntryResult = CommonValues.ACLEntryEnum.ACL_ERR;
                   }
                 }
                 // 取得したお自分ユーザ名FulLName表記がnull "" で
                 // NotesFullName と同一であれば
                 else {
                   _Logger.WriteEntry(
-                    LogWriter.LogLevel.LEVEL_ERROR,
-                    LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                    LogWriter.LogLevel.Simple,
+                    LogWriter.LogMessageType.User,
                     notesName,
                     windowsName,
-                    LogWriter.MessageLevel.LEVEL_NONE,
+                    LogWriter.MessageLevel.Error,
                     "AddListACL()",
                     "Windowsユーザ名を取得できませんでした。");
                 }
@@ -1459,20 +1459,20 @@ namespace MOSSConverter.MOSSAccessors.Documents {
               switch(aclEntryResult) {
 
                 // ワーニング
-                case CommonValues.ACLEntryEnum.ACL_ENTRY_ENUM_WARNING:
+                case CommonValues.ACLEntryEnum.ACL_ERR:
                 // 未設定
-                case CommonValues.ACLEntryEnum.ACL_ENTRY_ENUM_NONE:
+                case CommonValues.ACLEntryEnum.ACL_DEF:
                   break;
 
                 // 新規
-                case CommonValues.ACLEntryEnum.ACL_ENTRY_ENUM_CREATE:
+                case CommonValues.ACLEntryEnum.ACL_ADD:
 
                   _Logger.WriteEntry(
-                    LogWriter.LogLevel.LEVEL_DEBUG,
-                    LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                    LogWriter.LogLevel.Detail,
+                    LogWriter.LogMessageType.User,
                     notesName,
                     windowsName,
-                    LogWriter.MessageLevel.LEVEL_NONE,
+                    LogWriter.MessageLevel.Error,
                     "AddListACL()",
                     "ユーザを新規登録します。");
 
@@ -1489,19 +1489,19 @@ namespace MOSSConverter.MOSSAccessors.Documents {
                   catch(Exception exc) {
 
                     _Logger.WriteEntry(
-                      LogWriter.LogLevel.LEVEL_ERROR,
-                      LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                      LogWriter.LogLevel.Simple,
+                      LogWriter.LogMessageType.User,
                       notesName,
                       windowsName,
-                      LogWriter.MessageLevel.LEVEL_NONE,
+                      LogWriter.MessageLevel.Error,
                       "AddListACL()",
                       "ユーザの登録でエラーが発生しました。");
                     _Logger.WriteException(
-                      LogWriter.LogLevel.LEVEL_ERROR,
-                      LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                      LogWriter.LogLevel.Simple,
+                      LogWriter.LogMessageType.User,
                       notesName,
                       windowsName,
-                      LogWriter.MessageLevel.LEVEL_NONE,
+                      LogWriter.MessageLevel.Error,
                       "AddListACL()",
                       exc);
                   }
@@ -1519,19 +1519,19 @@ namespace MOSSConverter.MOSSAccessors.Documents {
                   catch(Exception exc) {
 
                     _Logger.WriteEntry(
-                      LogWriter.LogLevel.LEVEL_ERROR,
-                      LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                      LogWriter.LogLevel.Simple,
+                      LogWriter.LogMessageType.User,
                       notesName,
                       windowsName,
-                      LogWriter.MessageLevel.LEVEL_NONE,
+                      LogWriter.MessageLevel.Error,
                       "AddListACL()",
                       "ユーザのアクセス権更新でエラーが発生しました。");
                     _Logger.WriteException(
-                      LogWriter.LogLevel.LEVEL_ERROR,
-                      LogWriter.LogMessageType.MESSAGE_TYPE_AUTH,
+                      LogWriter.LogLevel.Simple,
+                      LogWriter.LogMessageType.User,
                       notesName,
                       windowsName,
-                      LogWriter.MessageLevel.LEVEL_NONE,
+                      LogWriter.MessageLevel.Error,
                       "AddListACL()",
                       exc);
                   }
@@ -1545,19 +1545,19 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
         // アイテム毎のアクセス権
         _Logger.WriteEntry(
-          LogWriter.LogLevel.LEVEL_ERROR,
-          LogWriter.LogMessageType.MESSAGE_TYPE_LIST,
+          LogWriter.LogLevel.Simple,
+          LogWriter.LogMessageType.List,
           "アイテム毎のアクセス権",
           "アイテム毎のアクセス権",
-          LogWriter.MessageLevel.LEVEL_NONE,
+          LogWriter.MessageLevel.Error,
           "AddListACL()",
           "セキュリティの付与でエラーが発生しました。");
         _Logger.WriteException(
-          LogWriter.LogLevel.LEVEL_ERROR,
-          LogWriter.LogMessageType.MESSAGE_TYPE_LIST,
+          LogWriter.LogLevel.Simple,
+          LogWriter.LogMessageType.List,
           "アイテム毎のアクセス権",
           "アイテム毎のアクセス権",
-          LogWriter.MessageLevel.LEVEL_NONE,
+          LogWriter.MessageLevel.Error,
           "AddListACL()",
           exc);
       }
@@ -1670,7 +1670,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
       SPO.SPRoleDefinition spRoleDefinition   = null;
       UniqueRoleEnum       enumRole           = UniqueRoleEnum.UNIQUE_ROLE_READER;
-      AccessControlLevel   enumAccessRole     = ConverterSchemas.AccessControlLevel.ACCESS_CONTROL_READ;
+      AccessControlLevel   enumAccessRole     = ConverterSchemas.AccessControlLevel.Reader;
 
       string[]             arrayUniqueRoles   = null;
       string               strRole            = string.Empty;
@@ -1718,10 +1718,10 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
           // 引数により、書き込むDefaultロールを決定し、ユニークロール名を決定する
           if(bReaders) {
-            enumAccessRole = AccessControlLevel.ACCESS_CONTROL_READ;
+            enumAccessRole = AccessControlLevel.Reader;
           }
           else {
-            enumAccessRole = AccessControlLevel.ACCESS_CONTROL_EDIT;
+            enumAccessRole = AccessControlLevel.Author;
           }
 
           strRole = DesignUtilities.DefaultRoleStrings[(int)enumAccessRole];

@@ -59,8 +59,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
 						}
 						catch (Exception ex)
 						{
-							_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAuthor, convertNotesName, "", LogWriter.MessageLevel.NORMAL, "AddCommon()", "Notesの作成者からドメインユーザ名を取得できませんでした。");
-							_Logger.WriteException(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAuthor, convertNotesName, "", LogWriter.MessageLevel.NORMAL, "AddCommon()", ex);
+							_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.User, convertNotesName, "", LogWriter.MessageLevel.Error, "AddCommon()", "Notesの作成者からドメインユーザ名を取得できませんでした。");
+							_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.User, convertNotesName, "", LogWriter.MessageLevel.Error, "AddCommon()", ex);
 							// Cleared so the empty-name branch below decides between the default
 							// user and failure, the same way as a name that could not be
 							// converted.
@@ -68,7 +68,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 						}
 						if (windowsName != string.Empty)
 						{
-							_Logger.WriteEntry(LogWriter.LogLevel.INFO, LogWriter.LogMessageType.DocWriteAuthor, convertNotesName, windowsName, LogWriter.MessageLevel.HIGH, "AddCommon()", "文書作成者を変換します。");
+							_Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.User, convertNotesName, windowsName, LogWriter.MessageLevel.Information, "AddCommon()", "文書作成者を変換します。");
 
 							spsName = CommonFunctions.GetSPSUser(_MyWebSite, windowsName, _Logger);
 							if (spsName != "")
@@ -79,7 +79,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 							{
 								if (this._IsConvertDefaultUser)
 								{
-									_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAuthor, convertNotesName, convertNotesName, LogWriter.MessageLevel.Warning, "AddCommon()", "文書作成者を取得できなかったため、リストのデフォルトユーザーで登録します。");
+									_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.User, convertNotesName, convertNotesName, LogWriter.MessageLevel.Warning, "AddCommon()", "文書作成者を取得できなかったため、リストのデフォルトユーザーで登録します。");
 									this._DocumentConvertWarningCount++;
 								}
 								else
@@ -92,27 +92,27 @@ namespace MOSSConverter.MOSSAccessors.Documents
 						{
 							if (this._IsConvertDefaultUser)
 							{
-								_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAuthor, convertNotesName, convertNotesName, LogWriter.MessageLevel.Warning, "AddCommon()", "文書作成者のWindowsユーザ名を取得できなかったため、リストのデフォルトユーザーで登録します。");
+								_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.User, convertNotesName, convertNotesName, LogWriter.MessageLevel.Warning, "AddCommon()", "文書作成者のWindowsユーザ名を取得できなかったため、リストのデフォルトユーザーで登録します。");
 								this._DocumentConvertWarningCount++;
 							}
 							else
 							{
-								_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAuthor, convertNotesName, convertNotesName, LogWriter.MessageLevel.NORMAL, "AddCommon()", "文書作成者の登録に失敗しました。");
+								_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.User, convertNotesName, convertNotesName, LogWriter.MessageLevel.Error, "AddCommon()", "文書作成者の登録に失敗しました。");
 								iReturn = -2;
 							}
 						}
 					}
 					catch (Exception ex)
 					{
-						_Logger.WriteException(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAuthor, convertNotesName, convertNotesName, LogWriter.MessageLevel.NORMAL, "AddCommon()", ex);
+						_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.User, convertNotesName, convertNotesName, LogWriter.MessageLevel.Error, "AddCommon()", ex);
 						if (this._IsConvertDefaultUser)
 						{
-							_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAuthor, convertNotesName, convertNotesName, LogWriter.MessageLevel.Warning, "AddCommon()", "文書作成者の変換でエラーが発生したため、リストのデフォルトユーザーで登録します。");
+							_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.User, convertNotesName, convertNotesName, LogWriter.MessageLevel.Warning, "AddCommon()", "文書作成者の変換でエラーが発生したため、リストのデフォルトユーザーで登録します。");
 							this._DocumentConvertWarningCount++;
 						}
 						else
 						{
-							_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAuthor, convertNotesName, convertNotesName, LogWriter.MessageLevel.NORMAL, "AddCommon()", "文書作成者の変換でエラーが発生しました。ユーザの登録に失敗しました。");
+							_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.User, convertNotesName, convertNotesName, LogWriter.MessageLevel.Error, "AddCommon()", "文書作成者の変換でエラーが発生しました。ユーザの登録に失敗しました。");
 							iReturn = -2;
 						}
 					}
@@ -134,13 +134,13 @@ namespace MOSSConverter.MOSSAccessors.Documents
 						}
 						catch (Exception ex)
 						{
-							_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAuthor, notesName, "", LogWriter.MessageLevel.NORMAL, "AddCommon()", "Notesの更新者からドメインユーザ名を取得できませんでした。");
-							_Logger.WriteException(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAuthor, notesName, "", LogWriter.MessageLevel.NORMAL, "AddCommon()", ex);
+							_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.User, notesName, "", LogWriter.MessageLevel.Error, "AddCommon()", "Notesの更新者からドメインユーザ名を取得できませんでした。");
+							_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.User, notesName, "", LogWriter.MessageLevel.Error, "AddCommon()", ex);
 							windowsName = string.Empty;
 						}
 						if (windowsName != string.Empty)
 						{
-							_Logger.WriteEntry(LogWriter.LogLevel.INFO, LogWriter.LogMessageType.DocWriteAuthor, notesName, windowsName, LogWriter.MessageLevel.HIGH, "AddCommon()", "文書更新者を変換します。");
+							_Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.User, notesName, windowsName, LogWriter.MessageLevel.Information, "AddCommon()", "文書更新者を変換します。");
 
 							spsName = CommonFunctions.GetSPSUser(_MyWebSite, windowsName, _Logger);
 							if (spsName != "")
@@ -151,7 +151,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 							{
 								if (this._IsConvertDefaultUser)
 								{
-									_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAuthor, notesName, notesName, LogWriter.MessageLevel.Warning, "AddCommon()", "文書更新者を取得できなかったため、リストのデフォルトユーザーで登録します。");
+									_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.User, notesName, notesName, LogWriter.MessageLevel.Warning, "AddCommon()", "文書更新者を取得できなかったため、リストのデフォルトユーザーで登録します。");
 									this._DocumentConvertWarningCount++;
 								}
 								else
@@ -164,28 +164,28 @@ namespace MOSSConverter.MOSSAccessors.Documents
 						{
 							if (this._IsConvertDefaultUser)
 							{
-								_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAuthor, notesName, notesName, LogWriter.MessageLevel.Warning, "AddCommon()", "文書更新者のWindowsユーザ名を取得できなかったため、リストのデフォルトユーザーで登録します。");
+								_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.User, notesName, notesName, LogWriter.MessageLevel.Warning, "AddCommon()", "文書更新者のWindowsユーザ名を取得できなかったため、リストのデフォルトユーザーで登録します。");
 								this._DocumentConvertWarningCount++;
 							}
 							else
 							{
-								_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAuthor, notesName, notesName, LogWriter.MessageLevel.NORMAL, "AddCommon()", "文書更新者の登録に失敗しました。");
+								_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.User, notesName, notesName, LogWriter.MessageLevel.Error, "AddCommon()", "文書更新者の登録に失敗しました。");
 								iReturn = -2;
 							}
 						}
 					}
 					catch (Exception ex)
 					{
-						_Logger.WriteException(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAuthor, notesName, notesName, LogWriter.MessageLevel.NORMAL, "AddCommon()", ex);
+						_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.User, notesName, notesName, LogWriter.MessageLevel.Error, "AddCommon()", ex);
 
 						if (this._IsConvertDefaultUser)
 						{
-							_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAuthor, notesName, notesName, LogWriter.MessageLevel.Warning, "AddCommon()", "文書更新者の変換でエラーが発生したため、リストのデフォルトユーザーで登録します。");
+							_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.User, notesName, notesName, LogWriter.MessageLevel.Warning, "AddCommon()", "文書更新者の変換でエラーが発生したため、リストのデフォルトユーザーで登録します。");
 							this._DocumentConvertWarningCount++;
 						}
 						else
 						{
-							_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAuthor, notesName, notesName, LogWriter.MessageLevel.NORMAL, "AddCommon()", "文書更新者の変換でエラーが発生しました。ユーザの登録に失敗しました。");
+							_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.User, notesName, notesName, LogWriter.MessageLevel.Error, "AddCommon()", "文書更新者の変換でエラーが発生しました。ユーザの登録に失敗しました。");
 							iReturn = -2;
 						}
 					}
@@ -219,7 +219,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 			}
 			catch (Exception ex)
 			{
-				_Logger.WriteException(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWrite, "", "", LogWriter.MessageLevel.NORMAL, "AddCommon()", ex);
+				_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Document, "", "", LogWriter.MessageLevel.Error, "AddCommon()", ex);
 				iReturn = -2;
 			}
 
@@ -274,7 +274,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 						// column.
 						targetField = CommonFunctions.GetInternalName(this._MyList, spsField);
 
-						_Logger.WriteEntry(LogWriter.LogLevel.INFO, LogWriter.LogMessageType.DocWriteField, notesField, spsField, LogWriter.MessageLevel.HIGH, "AddForm()", "フィールドにデータをセットします。");
+						_Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.DocField, notesField, spsField, LogWriter.MessageLevel.Information, "AddForm()", "フィールドにデータをセットします。");
 						try
 						{
 							//Notesドキュメントに目的のフィールドデータが存在するかをチェックする
@@ -300,7 +300,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 							}
 							catch
 							{
-								_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteField, notesField, spsField, LogWriter.MessageLevel.NORMAL, "AddForm()", "Notesフォームからデータを取得できませんでした。該当するフィールドが存在しない可能性があります。スキップします。");
+								_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.DocField, notesField, spsField, LogWriter.MessageLevel.Error, "AddForm()", "Notesフォームからデータを取得できませんでした。該当するフィールドが存在しない可能性があります。スキップします。");
 								// The flag's name is inverted: true means the Notes field could
 								// not be read, and the row only raises the warning count.
 								hasNotesField = true;
@@ -328,7 +328,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 												}
 												catch (Exception ex)
 												{
-													_Logger.WriteException(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteField, notesField, spsField, LogWriter.MessageLevel.NORMAL, "AddForm()", ex);
+													_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.DocField, notesField, spsField, LogWriter.MessageLevel.Error, "AddForm()", ex);
 												}
 											}
 											else if (notesField == "更新者名")
@@ -340,7 +340,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 												}
 												catch (Exception ex)
 												{
-													_Logger.WriteException(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteField, notesField, spsField, LogWriter.MessageLevel.NORMAL, "AddForm()", ex);
+													_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.DocField, notesField, spsField, LogWriter.MessageLevel.Error, "AddForm()", ex);
 												}
 											}
 										}
@@ -373,7 +373,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 												// a warning is logged.
 												if (spsText.MaxLength < strSource.Length)
 												{
-													_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteField, notesField, spsField, LogWriter.MessageLevel.Warning, "AddForm()", string.Format("文字列の長さが{0}文字を超えているため、{1}文字以降の文字はカットして登録します。", spsText.MaxLength, spsText.MaxLength));
+													_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.DocField, notesField, spsField, LogWriter.MessageLevel.Warning, "AddForm()", string.Format("文字列の長さが{0}文字を超えているため、{1}文字以降の文字はカットして登録します。", spsText.MaxLength, spsText.MaxLength));
 													myListItem[targetField] = strSource.Substring(0, spsText.MaxLength);
 												}
 												else
@@ -388,7 +388,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 												spsText = (SPFieldText)mySPField;
 												if (spsText.MaxLength < strSource.Length)
 												{
-													_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteField, notesField, spsField, LogWriter.MessageLevel.Warning, "AddForm()", string.Format("文字列の長さが{0}文字を超えているため、{1}文字以降の文字はカットして登録します。", spsText.MaxLength, spsText.MaxLength));
+													_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.DocField, notesField, spsField, LogWriter.MessageLevel.Warning, "AddForm()", string.Format("文字列の長さが{0}文字を超えているため、{1}文字以降の文字はカットして登録します。", spsText.MaxLength, spsText.MaxLength));
 													myListItem[targetField] = strSource.Substring(0, spsText.MaxLength);
 												}
 												else
@@ -417,11 +417,11 @@ namespace MOSSConverter.MOSSAccessors.Documents
 												{
 													if (mySPField.Type == SPFieldType.Number)
 													{
-														_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteField, notesField, spsField, LogWriter.MessageLevel.NORMAL, "AddForm()", "(数値フィールド)型が正しくありません。データのセットをスキップします。");
+														_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.DocField, notesField, spsField, LogWriter.MessageLevel.Error, "AddForm()", "(数値フィールド)型が正しくありません。データのセットをスキップします。");
 													}
 													else if (mySPField.Type == SPFieldType.Currency)
 													{
-														_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteField, notesField, spsField, LogWriter.MessageLevel.NORMAL, "AddForm()", "(通貨フィールド)型が正しくありません。データのセットをスキップします。");
+														_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.DocField, notesField, spsField, LogWriter.MessageLevel.Error, "AddForm()", "(通貨フィールド)型が正しくありません。データのセットをスキップします。");
 													}
 
 												}
@@ -475,7 +475,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 												}
 												else
 												{
-													_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteField, notesField, spsField, LogWriter.MessageLevel.NORMAL, "AddForm()", "(日付フィールド)型が正しくありません。データのセットをスキップします。");
+													_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.DocField, notesField, spsField, LogWriter.MessageLevel.Error, "AddForm()", "(日付フィールド)型が正しくありません。データのセットをスキップします。");
 												}
 											}
 											else
@@ -564,7 +564,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 											// The value begins with the separator and each kept
 											// keyword is followed by it, which is the stored form
 											// of a multi-choice value.
-											sbResult.Append(this.CONBINE_STRING);
+											sbResult.Append(CONBINE_STRING);
 											foreach (XmlNode keyword in myItem.ChildNodes)
 											{
 												try
@@ -577,7 +577,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 												}
 												if (strChoices != "")
 												{
-													sbResult.Append(strChoices).Append(this.CONBINE_STRING);
+													sbResult.Append(strChoices).Append(CONBINE_STRING);
 												}
 											}
 
@@ -642,8 +642,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
 						}
 						catch (Exception ex)
 						{
-							_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteField, notesField, spsField, LogWriter.MessageLevel.NORMAL, "AddForm()", "フィールドの変換に失敗しました。");
-							_Logger.WriteException(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteField, notesField, spsField, LogWriter.MessageLevel.NORMAL, "AddForm()", ex);
+							_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.DocField, notesField, spsField, LogWriter.MessageLevel.Error, "AddForm()", "フィールドの変換に失敗しました。");
+							_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.DocField, notesField, spsField, LogWriter.MessageLevel.Error, "AddForm()", ex);
 							if (mySPField != null)
 							{
 								mySPField.ReadOnlyField = isReadOnly;
@@ -657,7 +657,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 			}
 			catch (Exception ex)
 			{
-				_Logger.WriteException(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteField, notesField, spsField, LogWriter.MessageLevel.NORMAL, "AddForm()", ex);
+				_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.DocField, notesField, spsField, LogWriter.MessageLevel.Error, "AddForm()", ex);
 				iReturn = -2;
 			}
 
@@ -718,18 +718,18 @@ namespace MOSSConverter.MOSSAccessors.Documents
 							spsFileName = CommonFunctions.CheckSameNameFile(mySPAttachmentCollection, fileName, Path.GetExtension(filePath));
 							if (spsFileName == fileName)
 							{
-								_Logger.WriteEntry(LogWriter.LogLevel.INFO, LogWriter.LogMessageType.DocWriteAttach, fileName, spsFileName, LogWriter.MessageLevel.HIGH, "AddFiles()", "ファイルを添付します。");
+								_Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Attachment, fileName, spsFileName, LogWriter.MessageLevel.Information, "AddFiles()", "ファイルを添付します。");
 							}
 							else
 							{
-								_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAttach, fileName, spsFileName, LogWriter.MessageLevel.Warning, "AddFiles()", "同名のファイルが既に登録済みのため、ファイル名を変換して添付します。");
+								_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Attachment, fileName, spsFileName, LogWriter.MessageLevel.Warning, "AddFiles()", "同名のファイルが既に登録済みのため、ファイル名を変換して添付します。");
 							}
 
 							// Names longer than 128 characters are refused with a warning, and the
 							// loop carries on with the next file.
 							if (spsFileName.Length > 128)
 							{
-								_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAttach, spsFileName, spsFileName, LogWriter.MessageLevel.NORMAL, "AddFiles()", "ファイル名がSPSの許容範囲(128文字)を超えています。添付できません。");
+								_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Attachment, spsFileName, spsFileName, LogWriter.MessageLevel.Error, "AddFiles()", "ファイル名がSPSの許容範囲(128文字)を超えています。添付できません。");
 								this._DocumentConvertWarningCount++;
 							}
 							else
@@ -740,7 +740,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 								// refused while a later 0.5 MB one is still added.
 								if ((this._AttachFileTotalSize + myStream.Length) > this._AttachFileSize)
 								{
-									_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAttach, spsFileName, spsFileName, LogWriter.MessageLevel.NORMAL, "AddFiles()", "SPSに添付可能な最大サイズを超えました。このファイルは添付できません。");
+									_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Attachment, spsFileName, spsFileName, LogWriter.MessageLevel.Error, "AddFiles()", "SPSに添付可能な最大サイズを超えました。このファイルは添付できません。");
 									this._DocumentConvertWarningCount++;
 								}
 								else
@@ -753,7 +753,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 										string convertedFileName = CommonFunctions.CheckInvalidCharacter(spsFileName);
 										if (spsFileName != convertedFileName)
 										{
-											_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAttach, spsFileName, convertedFileName, LogWriter.MessageLevel.Warning, "AddFiles()", "ファイル名に禁則文字が使用されているため、ファイル名を変換して登録します。");
+											_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Attachment, spsFileName, convertedFileName, LogWriter.MessageLevel.Warning, "AddFiles()", "ファイル名に禁則文字が使用されているため、ファイル名を変換して登録します。");
 										}
 										mySPAttachmentCollection.Add(convertedFileName, buffer);
 									}
@@ -766,14 +766,14 @@ namespace MOSSConverter.MOSSAccessors.Documents
 						}
 						else
 						{
-							_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAttach, fileName, "", LogWriter.MessageLevel.NORMAL, "AddFiles()", "このファイルはSharePointによりブロックされているタイプのファイルのため、添付できません。");
+							_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Attachment, fileName, "", LogWriter.MessageLevel.Error, "AddFiles()", "このファイルはSharePointによりブロックされているタイプのファイルのため、添付できません。");
 							this._DocumentConvertWarningCount++;
 						}
 					}
 					catch (Exception ex)
 					{
-						_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAttach, fileName, "", LogWriter.MessageLevel.NORMAL, "AddFiles()", "添付ファイルの登録でエラーが発生しました。");
-						_Logger.WriteException(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAttach, fileName, "", LogWriter.MessageLevel.NORMAL, "AddFiles()", ex);
+						_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Attachment, fileName, "", LogWriter.MessageLevel.Error, "AddFiles()", "添付ファイルの登録でエラーが発生しました。");
+						_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Attachment, fileName, "", LogWriter.MessageLevel.Error, "AddFiles()", ex);
 						iReturn = -2;
 						// The first failing file ends the loop, so later attachments are not
 						// tried; the stream is still closed by finally.
@@ -782,8 +782,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
 				}
 				catch (Exception ex)
 				{
-					_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAttach, fileName, "", LogWriter.MessageLevel.NORMAL, "AddFiles()", "添付ファイルの登録でエラーが発生しました。");
-					_Logger.WriteException(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteAttach, fileName, "", LogWriter.MessageLevel.NORMAL, "AddFiles()", ex);
+					_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Attachment, fileName, "", LogWriter.MessageLevel.Error, "AddFiles()", "添付ファイルの登録でエラーが発生しました。");
+					_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Attachment, fileName, "", LogWriter.MessageLevel.Error, "AddFiles()", ex);
 					iReturn = -2;
 					break;
 				}
@@ -851,16 +851,16 @@ namespace MOSSConverter.MOSSAccessors.Documents
 							spsFileName = CommonFunctions.CheckSameNameFile(mySPAttachmentCollection, fileName, Path.GetExtension(filePath));
 							if (spsFileName == fileName)
 							{
-								_Logger.WriteEntry(LogWriter.LogLevel.INFO, LogWriter.LogMessageType.DocWriteImage, fileName, spsFileName, LogWriter.MessageLevel.HIGH, "AddImages()", "イメージファイルを添付します。");
+								_Logger.WriteEntry(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.Image, fileName, spsFileName, LogWriter.MessageLevel.Information, "AddImages()", "イメージファイルを添付します。");
 							}
 							else
 							{
-								_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteImage, fileName, spsFileName, LogWriter.MessageLevel.Warning, "AddImages()", "同名のイメージファイルが既に登録済みのため、ファイル名を変換して添付します。");
+								_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Image, fileName, spsFileName, LogWriter.MessageLevel.Warning, "AddImages()", "同名のイメージファイルが既に登録済みのため、ファイル名を変換して添付します。");
 							}
 
 							if (spsFileName.Length > 128)
 							{
-								_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteImage, spsFileName, spsFileName, LogWriter.MessageLevel.NORMAL, "AddImages()", "イメージファイル名がSPSの許容範囲(128文字)を超えています。添付できません。");
+								_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Image, spsFileName, spsFileName, LogWriter.MessageLevel.Error, "AddImages()", "イメージファイル名がSPSの許容範囲(128文字)を超えています。添付できません。");
 								this._DocumentConvertWarningCount++;
 							}
 							else
@@ -869,7 +869,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 								// attachments take priority over images for the size budget.
 								if ((this._AttachFileTotalSize + myStream.Length) > this._AttachFileSize)
 								{
-									_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteImage, spsFileName, spsFileName, LogWriter.MessageLevel.NORMAL, "AddImages()", "SPSに添付可能な最大サイズを超えました。このファイルは添付できません。");
+									_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Image, spsFileName, spsFileName, LogWriter.MessageLevel.Error, "AddImages()", "SPSに添付可能な最大サイズを超えました。このファイルは添付できません。");
 									this._DocumentConvertWarningCount++;
 								}
 								else
@@ -880,7 +880,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 										string convertedFileName = CommonFunctions.CheckInvalidCharacter(spsFileName);
 										if (spsFileName != convertedFileName)
 										{
-											_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteImage, spsFileName, convertedFileName, LogWriter.MessageLevel.Warning, "AddImages()", "イメージファイル名に禁則文字が使用されているため、ファイル名を変換して登録します。");
+											_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Image, spsFileName, convertedFileName, LogWriter.MessageLevel.Warning, "AddImages()", "イメージファイル名に禁則文字が使用されているため、ファイル名を変換して登録します。");
 										}
 										mySPAttachmentCollection.Add(convertedFileName, buffer);
 									}
@@ -893,22 +893,22 @@ namespace MOSSConverter.MOSSAccessors.Documents
 						}
 						else
 						{
-							_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteImage, fileName, "", LogWriter.MessageLevel.NORMAL, "AddImages()", "このイメージファイルはSharePointによりブロックされているタイプのファイルのため、添付できません。");
+							_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Image, fileName, "", LogWriter.MessageLevel.Error, "AddImages()", "このイメージファイルはSharePointによりブロックされているタイプのファイルのため、添付できません。");
 							this._DocumentConvertWarningCount++;
 						}
 					}
 					catch (Exception ex)
 					{
-						_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteImage, fileName, "", LogWriter.MessageLevel.NORMAL, "AddImages()", "イメージファイルの登録でエラーが発生しました。");
-						_Logger.WriteException(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteImage, fileName, "", LogWriter.MessageLevel.NORMAL, "AddImages()", ex);
+						_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Image, fileName, "", LogWriter.MessageLevel.Error, "AddImages()", "イメージファイルの登録でエラーが発生しました。");
+						_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Image, fileName, "", LogWriter.MessageLevel.Error, "AddImages()", ex);
 						iReturn = -2;
 						break;
 					}
 				}
 				catch (Exception ex)
 				{
-					_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteImage, fileName, "", LogWriter.MessageLevel.NORMAL, "AddImages()", "イメージファイルの登録でエラーが発生しました。");
-					_Logger.WriteException(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteImage, fileName, "", LogWriter.MessageLevel.NORMAL, "AddImages()", ex);
+					_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Image, fileName, "", LogWriter.MessageLevel.Error, "AddImages()", "イメージファイルの登録でエラーが発生しました。");
+					_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Image, fileName, "", LogWriter.MessageLevel.Error, "AddImages()", ex);
 					iReturn = -2;
 					break;
 				}
@@ -969,8 +969,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
 			}
 			catch (Exception ex)
 			{
-				_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteField, this._DocReader.GetID(), "", LogWriter.MessageLevel.NORMAL, "AddDocumentSub()", "文書のコンバートでエラーが発生しました。");
-				_Logger.WriteException(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteField, this._DocReader.GetID(), "", LogWriter.MessageLevel.NORMAL, "AddDocumentSub()", ex);
+				_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.DocField, this._DocReader.GetID(), "", LogWriter.MessageLevel.Error, "AddDocumentSub()", "文書のコンバートでエラーが発生しました。");
+				_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.DocField, this._DocReader.GetID(), "", LogWriter.MessageLevel.Error, "AddDocumentSub()", ex);
 				// An exception from Update or Delete marks every step failed, so the caller counts
 				// the document as an error and skips the ACL and the final Update.
 				iReturn[0] = -2;
@@ -1013,14 +1013,14 @@ namespace MOSSConverter.MOSSAccessors.Documents
 				{
 					//ドキュメントID(UNID)をキーに、リストアイテムを取得する
 					sbQuery = new StringBuilder();
-					sbQuery.Append(this.QUERY_BEGIN_START);
+					sbQuery.Append(QUERY_BEGIN_START);
 					// Items are matched on the Notes document ID column, looked up by its internal
 					// name so the CAML query uses the name it requires.
 					visibleUnid = CommonFunctions.GetInternalName(this._MyList, "Notesの文書ID(UNID)");
 					sbQuery.Append(visibleUnid);
-					sbQuery.Append(this.QUERY_BEGIN_END);
+					sbQuery.Append(QUERY_BEGIN_END);
 					sbQuery.Append(this._DocReader.GetID());
-					sbQuery.Append(this.QUERY_END);
+					sbQuery.Append(QUERY_END);
 
 					myQuery = new SPQuery();
 					myQuery.Query = sbQuery.ToString();
@@ -1039,25 +1039,25 @@ namespace MOSSConverter.MOSSAccessors.Documents
 						isUpdate = true;
 
 						//ログの開始
-						_Logger.WriteMossDocumentGroupEntryStartMessage(LogWriter.LogLevel.Error, LogWriter.LogMessageType.MossDocument, this._DocReader.GetID(), "", LogWriter.MessageLevel.LOW, "AddDocument()");
+						_Logger.WriteMossDocumentGroupEntryStartMessage(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Document, this._DocReader.GetID(), "", LogWriter.MessageLevel.None, "AddDocument()");
 
 						// A newer SharePoint item is treated as edited there and left unchanged;
 						// only a strictly newer source updates it.
 						if (dateTarget > dateSource)
 						{
-							_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteField, this._DocReader.GetID(), "", LogWriter.MessageLevel.Warning, "AddDocument()", "該当する文書は、SharePoint上で変更されている可能性があるため、更新はスキップします。");
+							_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.DocField, this._DocReader.GetID(), "", LogWriter.MessageLevel.Warning, "AddDocument()", "該当する文書は、SharePoint上で変更されている可能性があるため、更新はスキップします。");
 
 						}
 						else if (dateTarget == dateSource)
 						{
-							_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteField, this._DocReader.GetID(), "", LogWriter.MessageLevel.Warning, "AddDocument()", "該当する文書は変更されていないため、更新は行いません。");
+							_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.DocField, this._DocReader.GetID(), "", LogWriter.MessageLevel.Warning, "AddDocument()", "該当する文書は変更されていないため、更新は行いません。");
 						}
 						else
 						{
 							//文書の変換
 							this._DocTitle = this.GetDocumentTitle(myItems);
 
-							_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteField, this._DocReader.GetID(), "", LogWriter.MessageLevel.HIGH, "AddDocument()", "文書を更新モードで変換します。");
+							_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.DocField, this._DocReader.GetID(), "", LogWriter.MessageLevel.Information, "AddDocument()", "文書を更新モードで変換します。");
 							iResult = this.AddDocumentSub(updateItem);
 
 							// すべてのアイテムアクセス権を付与オプションチェック
@@ -1078,7 +1078,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 								dealUrl = this._MyList.DefaultViewUrl.Substring(this._MyList.DefaultViewUrl.IndexOf("/Lists/"));
 								dealUrl = dealUrl.Substring(0, dealUrl.LastIndexOf("/"));
 								accessUrl = accessUrl + dealUrl + "/DispForm.aspx?ID=" + updateItem.ID.ToString();
-								_Logger.WriteMossDocumentInformation(LogWriter.LogLevel.Error, accessUrl, this._DocTitle, this._DocumentConvertWarningCount);
+								_Logger.WriteMossDocumentInformation(LogWriter.LogLevel.Simple, accessUrl, this._DocTitle, this._DocumentConvertWarningCount);
 							}
 							else
 							{
@@ -1088,7 +1088,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 						this._DocumentConvertTotalCount++;
 
 						//ログの終了
-						_Logger.WriteMossDocumentGroupEntryEndMessage(LogWriter.LogLevel.Error, LogWriter.LogMessageType.MossDocument);
+						_Logger.WriteMossDocumentGroupEntryEndMessage(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Document);
 
 						// Forces a collection after each item to free the file buffers and
 						// SharePoint objects held for it.
@@ -1104,7 +1104,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 					myListItem = this._MyList.Items.Add();
 
 					//ログの開始
-					_Logger.WriteMossDocumentGroupEntryStartMessage(LogWriter.LogLevel.Error, LogWriter.LogMessageType.MossDocument, this._DocReader.GetID(), "", LogWriter.MessageLevel.LOW, "AddDocument()");
+					_Logger.WriteMossDocumentGroupEntryStartMessage(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Document, this._DocReader.GetID(), "", LogWriter.MessageLevel.None, "AddDocument()");
 
 					//文書の変換
 					this._DocTitle = this.GetDocumentTitle(myItems);
@@ -1127,7 +1127,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 						dealUrl = this._MyList.DefaultViewUrl.Substring(this._MyList.DefaultViewUrl.IndexOf("/Lists/"));
 						dealUrl = dealUrl.Substring(0, dealUrl.LastIndexOf("/"));
 						accessUrl = accessUrl + dealUrl + "/DispForm.aspx?ID=" + myListItem.ID.ToString();
-						_Logger.WriteMossDocumentInformation(LogWriter.LogLevel.Error, accessUrl, this._DocTitle, this._DocumentConvertWarningCount);
+						_Logger.WriteMossDocumentInformation(LogWriter.LogLevel.Simple, accessUrl, this._DocTitle, this._DocumentConvertWarningCount);
 					}
 					else
 					{
@@ -1136,18 +1136,18 @@ namespace MOSSConverter.MOSSAccessors.Documents
 					this._DocumentConvertTotalCount++;
 
 					//ログの終了
-					_Logger.WriteMossDocumentGroupEntryEndMessage(LogWriter.LogLevel.Error, LogWriter.LogMessageType.MossDocument);
+					_Logger.WriteMossDocumentGroupEntryEndMessage(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Document);
 
 					GC.Collect();
 				}
 			}
 			catch (Exception ex)
 			{
-				_Logger.WriteEntry(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteField, this._DocReader.GetID(), "", LogWriter.MessageLevel.NORMAL, "AddDocument()", "文書のコンバートでエラーが発生しました。");
-				_Logger.WriteException(LogWriter.LogLevel.Error, LogWriter.LogMessageType.DocWriteField, this._DocReader.GetID(), "", LogWriter.MessageLevel.NORMAL, "AddDocument()", ex);
+				_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.DocField, this._DocReader.GetID(), "", LogWriter.MessageLevel.Error, "AddDocument()", "文書のコンバートでエラーが発生しました。");
+				_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.DocField, this._DocReader.GetID(), "", LogWriter.MessageLevel.Error, "AddDocument()", ex);
 				// Closes the log group opened above, so an exception does not leave it open; if
 				// the failure came before a group was started, only the end marker is written.
-				_Logger.WriteMossDocumentGroupEntryEndMessage(LogWriter.LogLevel.Error, LogWriter.LogMessageType.MossDocument);
+				_Logger.WriteMossDocumentGroupEntryEndMessage(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Document);
 				this._DocumentConvertErrorCount++;
 			}
 		}

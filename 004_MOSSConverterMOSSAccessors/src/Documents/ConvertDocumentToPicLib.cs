@@ -8,7 +8,7 @@ using System.Collections.Specialized;
 using MOSSConverter.MOSSAccessors;
 using MOSSConverter.ConverterSchemas;
 using MOSSConverter.ConverterUtilities;
-using MOSSConverter.ConverterSchemas.LogWriter;
+using static MOSSConverter.ConverterSchemas.LogWriter;
 using Microsoft.SharePoint;
 
 namespace MOSSConverter.MOSSAccessors.Documents
@@ -30,6 +30,14 @@ namespace MOSSConverter.MOSSAccessors.Documents
         public ConvertDocumentToPicLib()
 		{
 		}
+
+        /// <summary>
+        /// 登録するファイルの拡張子をチェックする（画像ライブラリ用の拡張子）
+        /// </summary>
+        protected virtual bool CheckFileExtension(string strFileName)
+        {
+            return CommonFunctions.CheckPicLibFileExtension(_IsPicLibExtCheck, strFileName);
+        }
 
         #region ファイルの変換処理
 
@@ -77,18 +85,18 @@ namespace MOSSConverter.MOSSAccessors.Documents
                         catch (Exception err)
                         {
                             //作成者がNotes名からSPS名に変換できなかった場合
-                            this._Logger.WriteEntry(LogLevel.WARN, LogMessageType.REGIST_FILE, strCreateBy, "",
-                                MessageLevel.HIGN, "AddCommon()", "Notesの作成者からドメインユーザ名を取得できませんでした。");
-                            this._Logger.WriteException(LogLevel.WARN, LogMessageType.REGIST_FILE, strCreateBy, "",
-                                MessageLevel.HIGN, "AddCommon()", err);
+                            this._Logger.WriteEntry(LogLevel.Simple, LogMessageType.User, strCreateBy, "",
+                                MessageLevel.Error, "AddCommon()", "Notesの作成者からドメインユーザ名を取得できませんでした。");
+                            this._Logger.WriteException(LogLevel.Simple, LogMessageType.User, strCreateBy, "",
+                                MessageLevel.Error, "AddCommon()", err);
                             strCreateInfo = string.Empty;
                         }
 
                         //作成者のユーザ情報を求める
                         if (strCreateInfo != string.Empty)
                         {
-                            _Logger.WriteEntry(LogLevel.INFO, LogMessageType.REGIST_FILE, strCreateBy, strCreateInfo,
-                                MessageLevel.LOW, "AddCommon()", "文書作成者を変換します。");
+                            _Logger.WriteEntry(LogLevel.Detail, LogMessageType.User, strCreateBy, strCreateInfo,
+                                MessageLevel.Information, "AddCommon()", "文書作成者を変換します。");
                             strCreateSpsUser = CommonFunctions.GetSPSUser(_MyWebSite, strCreateInfo, _Logger);
                             //文書作成者の名前＝NotesのaccountNameでUserIDを取得する
                             if (strCreateSpsUser != "")
@@ -101,8 +109,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                 //リストのデフォルトユーザで登録
                                 if (_IsConvertDefaultUser)
                                 {
-                                    _Logger.WriteEntry(LogLevel.WARN, LogMessageType.REGIST_FILE, strCreateBy, strCreateBy,
-                                        MessageLevel.MIDDLE, "AddCommon()", "文書作成者を取得できなかったため、リストのデフォルトユーザーで登録します。");
+                                    _Logger.WriteEntry(LogLevel.Simple, LogMessageType.User, strCreateBy, strCreateBy,
+                                        MessageLevel.Warning, "AddCommon()", "文書作成者を取得できなかったため、リストのデフォルトユーザーで登録します。");
                                     _DocumentConvertWarningCount++;
                                 }
                                 else
@@ -120,32 +128,32 @@ namespace MOSSConverter.MOSSAccessors.Documents
                             //リストのデフォルトユーザで登録
                             if (_IsConvertDefaultUser)
                             {
-                                _Logger.WriteEntry(LogLevel.WARN, LogMessageType.REGIST_FILE, strCreateBy, strCreateBy,
-                                    MessageLevel.MIDDLE, "AddCommon()", "文書作成者のWindowsユーザ名を取得できなかったため、リストのデフォルトユーザーで登録します。");
+                                _Logger.WriteEntry(LogLevel.Simple, LogMessageType.User, strCreateBy, strCreateBy,
+                                    MessageLevel.Warning, "AddCommon()", "文書作成者のWindowsユーザ名を取得できなかったため、リストのデフォルトユーザーで登録します。");
                                 _DocumentConvertWarningCount++;
                             }
                             else
                             {
-                                _Logger.WriteEntry(LogLevel.WARN, LogMessageType.REGIST_FILE, strCreateBy, strCreateBy,
-                                    MessageLevel.HIGN, "AddCommon()", "文書作成者の登録に失敗しました。");
+                                _Logger.WriteEntry(LogLevel.Simple, LogMessageType.User, strCreateBy, strCreateBy,
+                                    MessageLevel.Error, "AddCommon()", "文書作成者の登録に失敗しました。");
                                 intResult = RESULT_ERROR;
                             }
                         }
                     }
                     catch (Exception err)
                     {
-                        _Logger.WriteException(LogLevel.WARN, LogMessageType.REGIST_FILE, strCreateBy, strCreateBy,
-                            MessageLevel.HIGN, "AddCommon()", err);
+                        _Logger.WriteException(LogLevel.Simple, LogMessageType.User, strCreateBy, strCreateBy,
+                            MessageLevel.Error, "AddCommon()", err);
                         if (_IsConvertDefaultUser)
                         {
-                            _Logger.WriteEntry(LogLevel.WARN, LogMessageType.REGIST_FILE, strCreateBy, strCreateBy,
-                                MessageLevel.MIDDLE, "AddCommon()", "文書作成者の変換でエラーが発生したため、リストのデフォルトユーザーで登録します。");
+                            _Logger.WriteEntry(LogLevel.Simple, LogMessageType.User, strCreateBy, strCreateBy,
+                                MessageLevel.Warning, "AddCommon()", "文書作成者の変換でエラーが発生したため、リストのデフォルトユーザーで登録します。");
                             _DocumentConvertWarningCount++;
                         }
                         else
                         {
-                            _Logger.WriteEntry(LogLevel.WARN, LogMessageType.REGIST_FILE, strCreateBy, strCreateBy,
-                                MessageLevel.HIGN, "AddCommon()", "文書作成者の変換でエラーが発生しました。ユーザの登録に失敗しました。");
+                            _Logger.WriteEntry(LogLevel.Simple, LogMessageType.User, strCreateBy, strCreateBy,
+                                MessageLevel.Error, "AddCommon()", "文書作成者の変換でエラーが発生しました。ユーザの登録に失敗しました。");
                             intResult = RESULT_ERROR;
                         }
                     }
@@ -173,18 +181,18 @@ namespace MOSSConverter.MOSSAccessors.Documents
                         catch (Exception err)
                         {
                             //更新者がNotes名からSPS名に変換できなかった場合
-                            this._Logger.WriteEntry(LogLevel.WARN, LogMessageType.REGIST_FILE, strUpdateBy, "",
-                                MessageLevel.HIGN, "AddCommon()", "Notesの更新者からドメインユーザ名を取得できませんでした。");
-                            this._Logger.WriteException(LogLevel.WARN, LogMessageType.REGIST_FILE, strUpdateBy, "",
-                                MessageLevel.HIGN, "AddCommon()", err);
+                            this._Logger.WriteEntry(LogLevel.Simple, LogMessageType.User, strUpdateBy, "",
+                                MessageLevel.Error, "AddCommon()", "Notesの更新者からドメインユーザ名を取得できませんでした。");
+                            this._Logger.WriteException(LogLevel.Simple, LogMessageType.User, strUpdateBy, "",
+                                MessageLevel.Error, "AddCommon()", err);
                             strUpdateInfo = string.Empty;
                         }
 
                         //更新者のユーザ情報を求める
                         if (strUpdateInfo != string.Empty)
                         {
-                            _Logger.WriteEntry(LogLevel.INFO, LogMessageType.REGIST_FILE, strUpdateBy, strUpdateInfo,
-                                MessageLevel.LOW, "AddCommon()", "文書更新者を変換します。");
+                            _Logger.WriteEntry(LogLevel.Detail, LogMessageType.User, strUpdateBy, strUpdateInfo,
+                                MessageLevel.Information, "AddCommon()", "文書更新者を変換します。");
                             strUpdateSpsUser = CommonFunctions.GetSPSUser(_MyWebSite, strUpdateInfo, _Logger);
                             //更新者の名前＝NotesのaccountNameでUserIDを取得する
                             if (strUpdateSpsUser != "")
@@ -197,8 +205,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                 //リストのデフォルトユーザで登録
                                 if (_IsConvertDefaultUser)
                                 {
-                                    _Logger.WriteEntry(LogLevel.WARN, LogMessageType.REGIST_FILE, strUpdateBy, strUpdateBy,
-                                        MessageLevel.MIDDLE, "AddCommon()", "文書更新者を取得できなかったため、リストのデフォルトユーザーで登録します。");
+                                    _Logger.WriteEntry(LogLevel.Simple, LogMessageType.User, strUpdateBy, strUpdateBy,
+                                        MessageLevel.Warning, "AddCommon()", "文書更新者を取得できなかったため、リストのデフォルトユーザーで登録します。");
                                     _DocumentConvertWarningCount++;
                                 }
                                 else
@@ -213,32 +221,32 @@ namespace MOSSConverter.MOSSAccessors.Documents
                             //リストのデフォルトユーザで登録
                             if (_IsConvertDefaultUser)
                             {
-                                _Logger.WriteEntry(LogLevel.WARN, LogMessageType.REGIST_FILE, strUpdateBy, strUpdateBy,
-                                    MessageLevel.MIDDLE, "AddCommon()", "文書更新者のWindowsユーザ名を取得できなかったため、リストのデフォルトユーザーで登録します。");
+                                _Logger.WriteEntry(LogLevel.Simple, LogMessageType.User, strUpdateBy, strUpdateBy,
+                                    MessageLevel.Warning, "AddCommon()", "文書更新者のWindowsユーザ名を取得できなかったため、リストのデフォルトユーザーで登録します。");
                                 _DocumentConvertWarningCount++;
                             }
                             else
                             {
-                                _Logger.WriteEntry(LogLevel.WARN, LogMessageType.REGIST_FILE, strUpdateBy, strUpdateBy,
-                                    MessageLevel.HIGN, "AddCommon()", "文書更新者の登録に失敗しました。");
+                                _Logger.WriteEntry(LogLevel.Simple, LogMessageType.User, strUpdateBy, strUpdateBy,
+                                    MessageLevel.Error, "AddCommon()", "文書更新者の登録に失敗しました。");
                                 intResult = RESULT_ERROR;
                             }
                         }
                     }
                     catch (Exception err)
                     {
-                        _Logger.WriteException(LogLevel.WARN, LogMessageType.REGIST_FILE, strUpdateBy, strUpdateBy,
-                            MessageLevel.HIGN, "AddCommon()", err);
+                        _Logger.WriteException(LogLevel.Simple, LogMessageType.User, strUpdateBy, strUpdateBy,
+                            MessageLevel.Error, "AddCommon()", err);
                         if (_IsConvertDefaultUser)
                         {
-                            _Logger.WriteEntry(LogLevel.WARN, LogMessageType.REGIST_FILE, strUpdateBy, strUpdateBy,
-                                MessageLevel.MIDDLE, "AddCommon()", "文書更新者の変換でエラーが発生したため、リストのデフォルトユーザーで登録します。");
+                            _Logger.WriteEntry(LogLevel.Simple, LogMessageType.User, strUpdateBy, strUpdateBy,
+                                MessageLevel.Warning, "AddCommon()", "文書更新者の変換でエラーが発生したため、リストのデフォルトユーザーで登録します。");
                             _DocumentConvertWarningCount++;
                         }
                         else
                         {
-                            _Logger.WriteEntry(LogLevel.WARN, LogMessageType.REGIST_FILE, strUpdateBy, strUpdateBy,
-                                MessageLevel.HIGN, "AddCommon()", "文書更新者の変換でエラーが発生しました。ユーザの登録に失敗しました。");
+                            _Logger.WriteEntry(LogLevel.Simple, LogMessageType.User, strUpdateBy, strUpdateBy,
+                                MessageLevel.Error, "AddCommon()", "文書更新者の変換でエラーが発生しました。ユーザの登録に失敗しました。");
                             intResult = RESULT_ERROR;
                         }
                     }
@@ -265,8 +273,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
             }
             catch (Exception err)
             {
-                this._Logger.WriteException(LogLevel.WARN, LogMessageType.REGIST_COMMON, "", "",
-                    MessageLevel.HIGN, "AddCommon()", err);
+                this._Logger.WriteException(LogLevel.Simple, LogMessageType.Document, "", "",
+                    MessageLevel.Error, "AddCommon()", err);
                 intResult = RESULT_ERROR;
             }
             return intResult;
@@ -319,8 +327,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
                         strFormItemName = myItemRow.NtsDocField;
                         strSPSlistName = myItemRow.SpsListField;
                         strSPSinterName = CommonFunctions.GetInternalName(_MyList, strSPSlistName);
-                        _Logger.WriteEntry(LogLevel.INFO, LogMessageType.CONVERT_FIELD, strFormItemName, strSPSlistName,
-                            MessageLevel.LOW, "AddForm()", "フィールドにデータをセットします。");
+                        _Logger.WriteEntry(LogLevel.Detail, LogMessageType.DocField, strFormItemName, strSPSlistName,
+                            MessageLevel.Information, "AddForm()", "フィールドにデータをセットします。");
                         try
                         {
                             try
@@ -343,8 +351,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
                             }
                             catch
                             {
-                                _Logger.WriteEntry(LogLevel.WARN, LogMessageType.CONVERT_FIELD, strFormItemName, strSPSlistName,
-                                    MessageLevel.HIGN, "AddForm()", "Notesフォームからデータを取得できませんでした。該当するフィールドが存在しない可能性があります。スキップします。");
+                                _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocField, strFormItemName, strSPSlistName,
+                                    MessageLevel.Error, "AddForm()", "Notesフォームからデータを取得できませんでした。該当するフィールドが存在しない可能性があります。スキップします。");
                                 blnNonExist = true;
                             }
                             // xml -> splistitem（SPS登録用データ）
@@ -372,8 +380,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                                 }
                                                 catch (Exception err)
                                                 {
-                                                    this._Logger.WriteException(LogLevel.WARN, LogMessageType.CONVERT_FIELD,
-                                                        strFormItemName, strSPSlistName, MessageLevel.HIGN, "AddForm()", err);
+                                                    this._Logger.WriteException(LogLevel.Simple, LogMessageType.DocField,
+                                                        strFormItemName, strSPSlistName, MessageLevel.Error, "AddForm()", err);
                                                 }
                                             }
                                             // 更新者名
@@ -385,8 +393,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                                 }
                                                 catch (Exception err)
                                                 {
-                                                    this._Logger.WriteException(LogLevel.WARN, LogMessageType.CONVERT_FIELD,
-                                                        strFormItemName, strSPSlistName, MessageLevel.HIGN, "AddForm()", err);
+                                                    this._Logger.WriteException(LogLevel.Simple, LogMessageType.DocField,
+                                                        strFormItemName, strSPSlistName, MessageLevel.Error, "AddForm()", err);
                                                 }
                                             }
                                         }
@@ -413,8 +421,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                                 SPFieldText myFieldText = (SPFieldText)myField;
                                                 if (myFieldText.MaxLength < strWork.Length)
                                                 {
-                                                    _Logger.WriteEntry(LogLevel.WARN, LogMessageType.CONVERT_FIELD, strFormItemName,
-                                                        strSPSlistName, MessageLevel.MIDDLE, "AddForm()",
+                                                    _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocField, strFormItemName,
+                                                        strSPSlistName, MessageLevel.Warning, "AddForm()",
                                                         string.Format("文字列の長さが{0}文字を超えているため、{1}文字以降の文字はカットして登録します。", myFieldText.MaxLength, myFieldText.MaxLength));
                                                     ((SPItem)myListItem)[strSPSinterName] = strWork.Substring(0, myFieldText.MaxLength);
                                                 }
@@ -429,8 +437,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                                 SPFieldText myFieldText = (SPFieldText)myField;
                                                 if (myFieldText.MaxLength < strWork.Length)
                                                 {
-                                                    _Logger.WriteEntry(LogLevel.WARN, LogMessageType.CONVERT_FIELD, strFormItemName,
-                                                        strSPSlistName, MessageLevel.MIDDLE, "AddForm()",
+                                                    _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocField, strFormItemName,
+                                                        strSPSlistName, MessageLevel.Warning, "AddForm()",
                                                         string.Format("文字列の長さが{0}文字を超えているため、{1}文字以降の文字はカットして登録します。", myFieldText.MaxLength, myFieldText.MaxLength));
                                                     ((SPItem)myListItem)[strSPSinterName] = strWork.Substring(0, myFieldText.MaxLength);
                                                 }
@@ -461,13 +469,13 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                                 {
                                                     if (myField.Type == SPFieldType.Number)
                                                     {
-                                                        _Logger.WriteEntry(LogLevel.WARN, LogMessageType.CONVERT_FIELD, strFormItemName,
-                                                            strSPSlistName, MessageLevel.HIGN, "AddForm()", "(数値フィールド)型が正しくありません。データのセットをスキップします。");
+                                                        _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocField, strFormItemName,
+                                                            strSPSlistName, MessageLevel.Error, "AddForm()", "(数値フィールド)型が正しくありません。データのセットをスキップします。");
                                                     }
                                                     else if (myField.Type == SPFieldType.Currency)
                                                     {
-                                                        _Logger.WriteEntry(LogLevel.WARN, LogMessageType.CONVERT_FIELD, strFormItemName,
-                                                            strSPSlistName, MessageLevel.HIGN, "AddForm()", "(通貨フィールド)型が正しくありません。データのセットをスキップします。");
+                                                        _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocField, strFormItemName,
+                                                            strSPSlistName, MessageLevel.Error, "AddForm()", "(通貨フィールド)型が正しくありません。データのセットをスキップします。");
                                                     }
                                                 }
                                             }
@@ -505,8 +513,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                                 if (strWork.Length > 255)
                                                 {
                                                     strWork = strWork.Substring(0, 255);
-                                                    _Logger.WriteEntry(LogLevel.WARN, LogMessageType.CONVERT_FIELD, strFormItemName,
-                                                        strSPSlistName, MessageLevel.MIDDLE, "AddForm()", "文字列の長さが255文字を超えているため、255文字以降の文字はカットして登録します。");
+                                                    _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocField, strFormItemName,
+                                                        strSPSlistName, MessageLevel.Warning, "AddForm()", "文字列の長さが255文字を超えているため、255文字以降の文字はカットして登録します。");
                                                 }
                                                 ((SPItem)myListItem)[strSPSinterName] = strWork;
                                             }
@@ -523,8 +531,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                                 }
                                                 else
                                                 {
-                                                    _Logger.WriteEntry(LogLevel.WARN, LogMessageType.CONVERT_FIELD,
-                                                        strFormItemName, strSPSlistName, MessageLevel.HIGN,
+                                                    _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocField,
+                                                        strFormItemName, strSPSlistName, MessageLevel.Error,
                                                         "AddForm()", "(日付フィールド)型が正しくありません。データのセットをスキップします。");
                                                 }
                                             }
@@ -691,10 +699,10 @@ namespace MOSSConverter.MOSSAccessors.Documents
                         }
                         catch (Exception err)
                         {
-                            _Logger.WriteEntry(LogLevel.WARN, LogMessageType.CONVERT_FIELD, strFormItemName, strSPSlistName,
-                                MessageLevel.HIGN, "AddForm()", "フィールドの変換に失敗しました。");
-                            _Logger.WriteException(LogLevel.WARN, LogMessageType.CONVERT_FIELD, strFormItemName, strSPSlistName,
-                                MessageLevel.HIGN, "AddForm()", err);
+                            _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocField, strFormItemName, strSPSlistName,
+                                MessageLevel.Error, "AddForm()", "フィールドの変換に失敗しました。");
+                            _Logger.WriteException(LogLevel.Simple, LogMessageType.DocField, strFormItemName, strSPSlistName,
+                                MessageLevel.Error, "AddForm()", err);
                             // myField is null when the failure happened before the field lookup,
                             // so there is no read-only flag to restore.
                             if (myField != null)
@@ -708,8 +716,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
             }
             catch (Exception err)
             {
-                this._Logger.WriteException(LogLevel.WARN, LogMessageType.CONVERT_FIELD, strFormItemName, strSPSlistName,
-                    MessageLevel.HIGN, "AddForm()", err);
+                this._Logger.WriteException(LogLevel.Simple, LogMessageType.DocField, strFormItemName, strSPSlistName,
+                    MessageLevel.Error, "AddForm()", err);
                 intResult = RESULT_ERROR;
             }
             return intResult;
@@ -746,8 +754,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
             // 添付ファイルが存在しない場合は終了する。
             if (!_DocReader.GetAttachments().HasChildNodes)
             {
-                _Logger.WriteEntry(LogLevel.WARN, LogMessageType.SANSHOW_DOCUMENT, _DocReader.GetID(), "",
-                    MessageLevel.LOW, "AddDocLibFiles()", "この文書には添付ファイルがありません。");
+                _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocID, _DocReader.GetID(), "",
+                    MessageLevel.Information, "AddDocLibFiles()", "この文書には添付ファイルがありません。");
                 intResult = RESULT_NOFILE;
                 return intResult;
             }
@@ -780,40 +788,40 @@ namespace MOSSConverter.MOSSAccessors.Documents
                             // SPSでブロックされているファイル拡張子でない場合、ファイルを登録する。
                             if (CommonFunctions.IsNoBlockedFile(_EntryListRow.SpsWebApplicationName, (string)strOrgname))
                             {
-                                _Logger.WriteMossDocumentGroupEntryStartMessage(LogLevel.WARN,
-                                    LogMessageType.FILE_LOG_MESSAGE, strOrgname, "",
-                                    MessageLevel.NORMAL, "AddDocLibFiles()");
+                                _Logger.WriteMossDocumentGroupEntryStartMessage(LogLevel.Simple,
+                                    LogMessageType.Document, strOrgname, "",
+                                    MessageLevel.None, "AddDocLibFiles()");
 
                                 // SPSの文書ライブラリに登録されている同名ファイルを検索する
                                 // 同名が在った時には変換するファイル名を変更。
                                 strFileName = CommonFunctions.CheckSameNameFile(myFileCols, strOrgname, Path.GetExtension(strFilePath));
                                 if (strFileName == strOrgname)
                                 {
-                                    _Logger.WriteEntry(LogLevel.INFO, LogMessageType.FILE_REMARK, strOrgname, strFileName,
-                                        MessageLevel.LOW, "AddDocLibFiles()", "ファイルを登録します。");
+                                    _Logger.WriteEntry(LogLevel.Detail, LogMessageType.FileID, strOrgname, strFileName,
+                                        MessageLevel.Information, "AddDocLibFiles()", "ファイルを登録します。");
                                 }
                                 else
                                 {
-                                    _Logger.WriteEntry(LogLevel.WARN, LogMessageType.FILE_REMARK, strOrgname, strFileName,
-                                        MessageLevel.MIDDLE, "AddDocLibFiles()", "同名のファイルが既に登録済みのため、ファイル名を変換して添付します。");
+                                    _Logger.WriteEntry(LogLevel.Simple, LogMessageType.FileID, strOrgname, strFileName,
+                                        MessageLevel.Warning, "AddDocLibFiles()", "同名のファイルが既に登録済みのため、ファイル名を変換して添付します。");
                                 }
                                 // 名前が長いファイルはSPSに登録出来ない。
                                 if (strFileName.Length > 128)
                                 {
-                                    _Logger.WriteEntry(LogLevel.WARN, LogMessageType.FILE_REMARK, strFileName, strFileName,
-                                        MessageLevel.HIGN, "AddDocLibFiles()", "ファイル名がSPSの許容範囲(128文字)を超えています。添付できません。");
+                                    _Logger.WriteEntry(LogLevel.Simple, LogMessageType.FileID, strFileName, strFileName,
+                                        MessageLevel.Error, "AddDocLibFiles()", "ファイル名がSPSの許容範囲(128文字)を超えています。添付できません。");
                                     _DocumentConvertWarningCount++;
                                 }
                                 // 添付する拡張子が画像向けならば、ファイルを登録する。
                                 else
                                 {
-                                    if (CommonFunctions.CheckPicLibFileExtension(_IsPicLibExtCheck, strOrgname))
+                                    if (CheckFileExtension(strOrgname))
                                     {
                                         // 添付ファイル総計を超えていないこと
                                         if ((_AttachFileTotalSize + fsFileStream.Length) > _AttachFileSize)
                                         {
-                                            this._Logger.WriteEntry(LogLevel.WARN, LogMessageType.FILE_REMARK, strFileName, strFileName,
-                                                MessageLevel.HIGN, "AddDocLibFiles()", "SPSに添付可能な最大サイズを超えました。このファイルは添付できません。");
+                                            this._Logger.WriteEntry(LogLevel.Simple, LogMessageType.FileID, strFileName, strFileName,
+                                                MessageLevel.Error, "AddDocLibFiles()", "SPSに添付可能な最大サイズを超えました。このファイルは添付できません。");
                                             _DocumentConvertWarningCount++;
                                         }
                                         else
@@ -829,8 +837,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                                 string strReplaceName = CommonFunctions.CheckInvalidCharacter(strFileName);
                                                 if (strFileName != strReplaceName)
                                                 {
-                                                    _Logger.WriteEntry(LogLevel.WARN, LogMessageType.FILE_REMARK, strFileName, strReplaceName,
-                                                        MessageLevel.MIDDLE, "AddDocLibFiles()", "ファイル名に禁則文字が使用されているため、ファイル名を変換して登録します。");
+                                                    _Logger.WriteEntry(LogLevel.Simple, LogMessageType.FileID, strFileName, strReplaceName,
+                                                        MessageLevel.Warning, "AddDocLibFiles()", "ファイル名に禁則文字が使用されているため、ファイル名を変換して登録します。");
                                                 }
 
                                                 // ファイルの登録
@@ -885,42 +893,42 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                                     + "/Forms/DispForm.aspx?ID=" + uploadFile.Item.ID.ToString();
 
                                                 _Logger.WriteMossDocumentInformation
-                                                    (LogLevel.WARN, strDspFormUrl, strOrgname, this._DocumentConvertWarningCount);
+                                                    (LogLevel.Simple, strDspFormUrl, strOrgname, this._DocumentConvertWarningCount);
 
                                             }
                                         }
                                     }
                                     else
                                     {
-                                        this._Logger.WriteEntry(LogLevel.WARN, LogMessageType.SANSHOW_DOCUMENT, strOrgname, strOrgname,
-                                            MessageLevel.LOW, "AddDocLibFiles()", "ファイルは、登録対象外の拡張子を持っているため、登録しません。");
+                                        this._Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocID, strOrgname, strOrgname,
+                                            MessageLevel.Information, "AddDocLibFiles()", "ファイルは、登録対象外の拡張子を持っているため、登録しません。");
 
                                         _DocumentConvertWarningCount++;
                                     }
                                 }
-                                _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.WARN,
-                                    LogMessageType.FILE_LOG_MESSAGE);
+                                _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.Simple,
+                                    LogMessageType.Document);
                             }
                             else
                             {
-                                _Logger.WriteMossDocumentGroupEntryStartMessage(LogLevel.WARN,
-                                    LogMessageType.FILE_LOG_MESSAGE, strOrgname, "",
-                                    MessageLevel.NORMAL, "AddDocLibFiles()");
-                                _Logger.WriteEntry(LogLevel.WARN, LogMessageType.FILE_REMARK, (string)strOrgname,
-                                    "", MessageLevel.HIGN, "AddDocLibFiles()", "このファイルはSharePointによりブロックされているタイプのファイルのため、添付できません。");
-                                _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.WARN,
-                                    LogMessageType.FILE_LOG_MESSAGE);
+                                _Logger.WriteMossDocumentGroupEntryStartMessage(LogLevel.Simple,
+                                    LogMessageType.Document, strOrgname, "",
+                                    MessageLevel.None, "AddDocLibFiles()");
+                                _Logger.WriteEntry(LogLevel.Simple, LogMessageType.FileID, (string)strOrgname,
+                                    "", MessageLevel.Error, "AddDocLibFiles()", "このファイルはSharePointによりブロックされているタイプのファイルのため、添付できません。");
+                                _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.Simple,
+                                    LogMessageType.Document);
                                 _DocumentConvertWarningCount++;
                             }
                         }
                         catch (Exception err)
                         {
-                            _Logger.WriteEntry(LogLevel.WARN, LogMessageType.SANSHOW_DOCUMENT, (string)strOrgname, "",
-                                MessageLevel.HIGN, "AddDocLibFiles()", "添付ファイルの登録でエラーが発生しました。");
-                            _Logger.WriteException(LogLevel.WARN, LogMessageType.SANSHOW_DOCUMENT, (string)strOrgname, "",
-                                MessageLevel.HIGN, "AddDocLibFiles()", err);
-                            _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.WARN,
-                                LogMessageType.FILE_LOG_MESSAGE);
+                            _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocID, (string)strOrgname, "",
+                                MessageLevel.Error, "AddDocLibFiles()", "添付ファイルの登録でエラーが発生しました。");
+                            _Logger.WriteException(LogLevel.Simple, LogMessageType.DocID, (string)strOrgname, "",
+                                MessageLevel.Error, "AddDocLibFiles()", err);
+                            _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.Simple,
+                                LogMessageType.Document);
                             intResult = RESULT_ERROR;
                             break;
                         }
@@ -929,12 +937,12 @@ namespace MOSSConverter.MOSSAccessors.Documents
                     }
                     catch (Exception err)
                     {
-                        _Logger.WriteEntry(LogLevel.WARN, LogMessageType.SANSHOW_DOCUMENT, (string)strOrgname, "",
-                            MessageLevel.HIGN, "AddDocLibFiles()", "添付ファイルの登録でエラーが発生しました。");
-                        _Logger.WriteException(LogLevel.WARN, LogMessageType.SANSHOW_DOCUMENT, (string)strOrgname, "",
-                            MessageLevel.HIGN, "AddDocLibFiles()", err);
-                        _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.WARN,
-                            LogMessageType.FILE_LOG_MESSAGE);
+                        _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocID, (string)strOrgname, "",
+                            MessageLevel.Error, "AddDocLibFiles()", "添付ファイルの登録でエラーが発生しました。");
+                        _Logger.WriteException(LogLevel.Simple, LogMessageType.DocID, (string)strOrgname, "",
+                            MessageLevel.Error, "AddDocLibFiles()", err);
+                        _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.Simple,
+                            LogMessageType.Document);
                         intResult = RESULT_ERROR;
                         break;
                     }
@@ -995,8 +1003,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
             // 画像ファイルが存在しない場合は終了する。
             if (!_DocReader.GetImages().HasChildNodes)
             {
-                _Logger.WriteEntry(LogLevel.WARN, LogMessageType.FILE_REMARK, _DocReader.GetID(), "",
-                    MessageLevel.LOW,"AddPicLibImages()", "この文書には画像ファイルがありません。");
+                _Logger.WriteEntry(LogLevel.Simple, LogMessageType.FileID, _DocReader.GetID(), "",
+                    MessageLevel.Information,"AddPicLibImages()", "この文書には画像ファイルがありません。");
                 intResult = RESULT_NOFILE;
                 return intResult;
             }
@@ -1026,32 +1034,32 @@ namespace MOSSConverter.MOSSAccessors.Documents
                             // SPSでブロックされているファイル拡張子でない場合、ファイルを登録する。
                             if (CommonFunctions.IsNoBlockedFile(_EntryListRow.SpsWebApplicationName, (string)strOrgname))
                             {
-                                _Logger.WriteMossDocumentGroupEntryStartMessage(LogLevel.WARN,
-                                    LogMessageType.FILE_LOG_MESSAGE, strOrgname, "",
-                                    MessageLevel.NORMAL, "AddPicLibImages()");
+                                _Logger.WriteMossDocumentGroupEntryStartMessage(LogLevel.Simple,
+                                    LogMessageType.Document, strOrgname, "",
+                                    MessageLevel.None, "AddPicLibImages()");
                                 // SPSの文書ライブラリに登録されている同名ファイルを検索する
                                 // 同名が在った時には変換するファイル名を変更。
                                 strFileName = CommonFunctions.CheckSameNameFile(myFileCols, strOrgname, Path.GetExtension(strFilePath));
                                 if (strFileName != strOrgname)
                                 {
-                                    _Logger.WriteEntry(LogLevel.WARN, LogMessageType.FILE_REMARK, strOrgname, strFileName,
-                                        MessageLevel.MIDDLE, "AddPicLibImages()", "同名のファイルが既に登録済みのため、ファイル名を変換して添付します。");
+                                    _Logger.WriteEntry(LogLevel.Simple, LogMessageType.FileID, strOrgname, strFileName,
+                                        MessageLevel.Warning, "AddPicLibImages()", "同名のファイルが既に登録済みのため、ファイル名を変換して添付します。");
                                 }
                                 // 名前が長いファイルはSPSに登録出来ない。
                                 if (strFileName.Length > 128)
                                 {
-                                    _Logger.WriteEntry(LogLevel.WARN, LogMessageType.FILE_REMARK, strFileName, strFileName,
-                                        MessageLevel.HIGN, "AddPicLibImages()", "ファイル名がSPSの許容範囲(128文字)を超えています。添付できません。");
+                                    _Logger.WriteEntry(LogLevel.Simple, LogMessageType.FileID, strFileName, strFileName,
+                                        MessageLevel.Error, "AddPicLibImages()", "ファイル名がSPSの許容範囲(128文字)を超えています。添付できません。");
                                     _DocumentConvertWarningCount++;
                                 }
                                 else if ((_AttachFileTotalSize + fsFileStream.Length) > _AttachFileSize)
                                 {
-                                    _Logger.WriteEntry(LogLevel.WARN, LogMessageType.FILE_REMARK, strFileName, strFileName,
-                                        MessageLevel.HIGN, "AddPicLibImages()", "SPSに添付可能な最大サイズを超えました。このファイルは添付できません。");
+                                    _Logger.WriteEntry(LogLevel.Simple, LogMessageType.FileID, strFileName, strFileName,
+                                        MessageLevel.Error, "AddPicLibImages()", "SPSに添付可能な最大サイズを超えました。このファイルは添付できません。");
                                     _DocumentConvertWarningCount++;
                                 }
                                 // 添付する拡張子が画像向けならば、ファイルを登録する。
-                                else if (CommonFunctions.CheckPicLibFileExtension(_IsPicLibExtCheck, strOrgname))
+                                else if (CheckFileExtension(strOrgname))
                                 { 
                                     // 添付ファイル計算用
                                     _AttachFileTotalSize = _AttachFileTotalSize + fsFileStream.Length;
@@ -1062,8 +1070,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                         string strReplaceName = CommonFunctions.CheckInvalidCharacter(strFileName);
                                         if (strFileName != strReplaceName)
                                         {
-                                            _Logger.WriteEntry(LogLevel.WARN, LogMessageType.FILE_REMARK, strFileName, strReplaceName,
-                                                MessageLevel.MIDDLE, "AddPicLibImages()", "ファイル名に禁則文字が使用されているため、ファイル名を変換して登録します。");
+                                            _Logger.WriteEntry(LogLevel.Simple, LogMessageType.FileID, strFileName, strReplaceName,
+                                                MessageLevel.Warning, "AddPicLibImages()", "ファイル名に禁則文字が使用されているため、ファイル名を変換して登録します。");
                                         }
                                         // 作成者・更新者が取得できている場合は、作成者・更新者・日時を指定して登録する
                                         if (this._UserDocCreatedBy == null || this._UserDocModifiedBy == null)
@@ -1087,8 +1095,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                             {
                                                 //管理者のみ更新作成日を変更できるので登録できないとき
                                                 uploadFile = myFileCols.Add(strReplaceName, aBinary);
-                                                _Logger.WriteEntry(LogLevel.WARN, LogMessageType.FILE_REMARK, strReplaceName, "",
-                                                    MessageLevel.MIDDLE, "AddPicLibImages()", "作成者、更新者、作成日、更新日を登録することができませんでした。作成者、更新者はデフォルトのユーザ、作成日、更新日は当ツールの実行日で登録しました。");
+                                                _Logger.WriteEntry(LogLevel.Simple, LogMessageType.FileID, strReplaceName, "",
+                                                    MessageLevel.Warning, "AddPicLibImages()", "作成者、更新者、作成日、更新日を登録することができませんでした。作成者、更新者はデフォルトのユーザ、作成日、更新日は当ツールの実行日で登録しました。");
                                             }
                                         }
                                     }
@@ -1116,8 +1124,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                             {
                                                 //管理者のみ更新作成日を変更できるので登録できないとき
                                                 uploadFile = myFileCols.Add(strFileName, aBinary);
-                                                _Logger.WriteEntry(LogLevel.WARN, LogMessageType.FILE_REMARK, strFileName, "",
-                                                    MessageLevel.MIDDLE, "AddPicLibImages()", "作成者、更新者、作成日、更新日を登録することができませんでした。作成者、更新者はデフォルトのユーザ、作成日、更新日は当ツールの実行日で登録しました。");
+                                                _Logger.WriteEntry(LogLevel.Simple, LogMessageType.FileID, strFileName, "",
+                                                    MessageLevel.Warning, "AddPicLibImages()", "作成者、更新者、作成日、更新日を登録することができませんでした。作成者、更新者はデフォルトのユーザ、作成日、更新日は当ツールの実行日で登録しました。");
                                             }
                                         }
                                     }
@@ -1162,40 +1170,40 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                         strDspFormUrl = strConvertUrl + "/" + uploadFile.Url.Substring(0, uploadFile.Url.LastIndexOf("/"))
                                             + "/Forms/DispForm.aspx?ID=" + uploadFile.Item.ID.ToString();
                                         _Logger.WriteMossDocumentInformation
-                                            (LogLevel.WARN, strDspFormUrl, strOrgname, this._DocumentConvertWarningCount);
+                                            (LogLevel.Simple, strDspFormUrl, strOrgname, this._DocumentConvertWarningCount);
 
                                     }
                                 }
                                 else
                                 {
-                                    _Logger.WriteEntry(LogLevel.WARN, LogMessageType.SANSHOW_DOCUMENT, strOrgname, strOrgname,
-                                        MessageLevel.LOW, "AddPicLibImages()", "このファイルは拡張子が登録対象外のため、登録しません。");
+                                    _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocID, strOrgname, strOrgname,
+                                        MessageLevel.Information, "AddPicLibImages()", "このファイルは拡張子が登録対象外のため、登録しません。");
 
                                     _DocumentConvertWarningCount++;
                                 }
-                                _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.WARN,
-                                    LogMessageType.FILE_LOG_MESSAGE);
+                                _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.Simple,
+                                    LogMessageType.Document);
                             }
                             else
                             {
-                                _Logger.WriteMossDocumentGroupEntryStartMessage(LogLevel.WARN,
-                                    LogMessageType.FILE_LOG_MESSAGE, strOrgname, "",
-                                    MessageLevel.NORMAL, "AddPicLibImages()");
-                                _Logger.WriteEntry(LogLevel.WARN, LogMessageType.FILE_REMARK, (string)strOrgname,
-                                    "", MessageLevel.HIGN, "AddPicLibImages()", "このファイルはSharePointによりブロックされているタイプのファイルのため、添付できません。");
-                                _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.WARN,
-                                    LogMessageType.FILE_LOG_MESSAGE);
+                                _Logger.WriteMossDocumentGroupEntryStartMessage(LogLevel.Simple,
+                                    LogMessageType.Document, strOrgname, "",
+                                    MessageLevel.None, "AddPicLibImages()");
+                                _Logger.WriteEntry(LogLevel.Simple, LogMessageType.FileID, (string)strOrgname,
+                                    "", MessageLevel.Error, "AddPicLibImages()", "このファイルはSharePointによりブロックされているタイプのファイルのため、添付できません。");
+                                _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.Simple,
+                                    LogMessageType.Document);
                                 _DocumentConvertWarningCount++;
                             }
                         }
                         catch (Exception err)
                         {
-                            _Logger.WriteEntry(LogLevel.WARN, LogMessageType.SANSHOW_DOCUMENT, (string)strOrgname, "",
-                                MessageLevel.HIGN, "AddPicLibImages()", "イメージファイルの登録でエラーが発生しました。");
-                            _Logger.WriteException(LogLevel.WARN, LogMessageType.SANSHOW_DOCUMENT, (string)strOrgname, "",
-                                MessageLevel.HIGN, "AddPicLibImages()", err);
-                            _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.WARN,
-                                LogMessageType.FILE_LOG_MESSAGE);
+                            _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocID, (string)strOrgname, "",
+                                MessageLevel.Error, "AddPicLibImages()", "イメージファイルの登録でエラーが発生しました。");
+                            _Logger.WriteException(LogLevel.Simple, LogMessageType.DocID, (string)strOrgname, "",
+                                MessageLevel.Error, "AddPicLibImages()", err);
+                            _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.Simple,
+                                LogMessageType.Document);
                             intResult = RESULT_ERROR;
                             break;
                         }
@@ -1204,12 +1212,12 @@ namespace MOSSConverter.MOSSAccessors.Documents
                     }
                     catch (Exception err)
                     {
-                        _Logger.WriteEntry(LogLevel.WARN, LogMessageType.SANSHOW_DOCUMENT, (string)strOrgname, "",
-                            MessageLevel.HIGN, "AddPicLibImages()", "イメージファイルの登録でエラーが発生しました。");
-                        _Logger.WriteException(LogLevel.WARN, LogMessageType.SANSHOW_DOCUMENT, (string)strOrgname, "",
-                            MessageLevel.HIGN, "AddPicLibImages()", err);
-                        _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.WARN,
-                            LogMessageType.FILE_LOG_MESSAGE);
+                        _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocID, (string)strOrgname, "",
+                            MessageLevel.Error, "AddPicLibImages()", "イメージファイルの登録でエラーが発生しました。");
+                        _Logger.WriteException(LogLevel.Simple, LogMessageType.DocID, (string)strOrgname, "",
+                            MessageLevel.Error, "AddPicLibImages()", err);
+                        _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.Simple,
+                            LogMessageType.Document);
                         intResult = RESULT_ERROR;
                         break;
                     }
@@ -1301,8 +1309,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                 // SPS側の更新日がNotesの更新日以降であれば登録しない。
                                 if (dtSpsList >= _DtDocModifiedBy)
                                 {
-                                    _Logger.WriteEntry(LogLevel.WARN, LogMessageType.SANSHOW_DOCUMENT, strFileName, strFileName,
-                                        MessageLevel.MIDDLE, "CheckAndAddFiles()", "該当ファイルはNotesのファイルと同じか、または新しいため、登録しません。");
+                                    _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocID, strFileName, strFileName,
+                                        MessageLevel.Warning, "CheckAndAddFiles()", "該当ファイルはNotesのファイルと同じか、または新しいため、登録しません。");
                                     uploadFile = null;
                                     break;
                                 }
@@ -1319,8 +1327,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
                             {
                                 // A checked-out file is never overwritten; the document is skipped
                                 // and null is returned so no metadata is written for it.
-                                this._Logger.WriteEntry(LogLevel.WARN, LogMessageType.SANSHOW_DOCUMENT, strFileName, strFileName,
-                                    MessageLevel.HIGN, "CheckAndAddFiles()", "該当ファイルはチェックアウト中のため、登録できません。");
+                                this._Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocID, strFileName, strFileName,
+                                    MessageLevel.Error, "CheckAndAddFiles()", "該当ファイルはチェックアウト中のため、登録できません。");
                                 uploadFile = null;
                                 break;
                             }
@@ -1351,8 +1359,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
                         {
                             //管理者のみ更新作成日を変更できるので登録できないとき
                             uploadFile = myFileCols.Add(strFileName, byteData);
-                            _Logger.WriteEntry(LogLevel.WARN, LogMessageType.SANSHOW_DOCUMENT, strFileName, "",
-                                MessageLevel.MIDDLE, "CheckAndAddFiles()", "作成者、更新者、作成日、更新日を登録することができませんでした。作成者、更新者はデフォルトのユーザ、作成日、更新日は当ツールの実行日で登録しました。");
+                            _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocID, strFileName, "",
+                                MessageLevel.Warning, "CheckAndAddFiles()", "作成者、更新者、作成日、更新日を登録することができませんでした。作成者、更新者はデフォルトのユーザ、作成日、更新日は当ツールの実行日で登録しました。");
                         }
                     }
                 }
@@ -1361,10 +1369,10 @@ namespace MOSSConverter.MOSSAccessors.Documents
             {
                 // Any failure here is logged and swallowed; the caller sees null and moves on, so
                 // an upload error never aborts the remaining attachments.
-                this._Logger.WriteEntry(LogLevel.WARN, LogMessageType.SANSHOW_DOCUMENT, strFileName, strFileName,
-                    MessageLevel.HIGN, "CheckAndAddFiles()", "ドキュメントライブラリへの登録でエラーが発生しました。");
-                this._Logger.WriteException(LogLevel.WARN, LogMessageType.SANSHOW_DOCUMENT, strFileName, strFileName,
-                    MessageLevel.HIGN, "CheckAndAddFiles()", err);
+                this._Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocID, strFileName, strFileName,
+                    MessageLevel.Error, "CheckAndAddFiles()", "ドキュメントライブラリへの登録でエラーが発生しました。");
+                this._Logger.WriteException(LogLevel.Simple, LogMessageType.DocID, strFileName, strFileName,
+                    MessageLevel.Error, "CheckAndAddFiles()", err);
             }
             return uploadFile;
         }
@@ -1397,10 +1405,10 @@ namespace MOSSConverter.MOSSAccessors.Documents
             }
             catch (Exception err)
             {
-                _Logger.WriteEntry(LogLevel.WARN, LogMessageType.CONVERT_FIELD, _DocReader.GetID(), "",
-                    MessageLevel.HIGN, "AddDocumentSub()", "文書のコンバートでエラーが発生しました。");
-                _Logger.WriteException(LogLevel.WARN, LogMessageType.CONVERT_FIELD, _DocReader.GetID(), "",
-                    MessageLevel.HIGN, "AddDocumentSub()", err);
+                _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocField, _DocReader.GetID(), "",
+                    MessageLevel.Error, "AddDocumentSub()", "文書のコンバートでエラーが発生しました。");
+                _Logger.WriteException(LogLevel.Simple, LogMessageType.DocField, _DocReader.GetID(), "",
+                    MessageLevel.Error, "AddDocumentSub()", err);
                 intResult[0] = RESULT_ERROR;
                 intResult[1] = RESULT_ERROR;
                 intResult[2] = RESULT_ERROR;
@@ -1429,11 +1437,11 @@ namespace MOSSConverter.MOSSAccessors.Documents
             {
                 InitializeCounter();    // 個数カウント初期化
                 _Logger.WriteMossDocumentGroupEntryStartMessage(
-                    LogLevel.WARN,
-                    LogMessageType.CONVERT_DOCUMENT,
+                    LogLevel.Simple,
+                    LogMessageType.Document,
                     _DocReader.GetID(),
                     "",
-                    MessageLevel.NORMAL, "AddDocument()");
+                    MessageLevel.None, "AddDocument()");
                 //更新モードである場合
                 if (_IsUpdateListItem)
                 {
@@ -1473,23 +1481,23 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                 "Notesの文書の最終更新日(" + dtWrite.ToLongDateString() + " " + dtWrite.ToLongTimeString() + ")" +
                                 " SPSの文書の最終更新日(" + dtSpsWrite.ToLongDateString() + " " + dtSpsWrite.ToLongTimeString() + ")";
                             _Logger.WriteEntry(
-                                LogLevel.WARN,
-                                LogMessageType.CONVERT_FIELD,
+                                LogLevel.Simple,
+                                LogMessageType.DocField,
                                 _DocReader.GetID(),
                                 "",
-                                MessageLevel.MIDDLE,
+                                MessageLevel.Warning,
                                 "AddDocument()",
                                 strAddValue + " 文書は、SharePoint上のものが最新のため、更新の必要はありません。スキップします。");
                         }
                         else if (dtSpsWrite == dtWrite)
                         {
-                            _Logger.WriteEntry(LogLevel.WARN, LogMessageType.CONVERT_FIELD, _DocReader.GetID(), "",
-                                MessageLevel.MIDDLE, "AddDocument()", "該当する文書は変更されていないため、更新は行いません。");
+                            _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocField, _DocReader.GetID(), "",
+                                MessageLevel.Warning, "AddDocument()", "該当する文書は変更されていないため、更新は行いません。");
                         }
                         else
                         {
-                            _Logger.WriteEntry(LogLevel.WARN, LogMessageType.CONVERT_FIELD, _DocReader.GetID(), "",
-                                MessageLevel.LOW, "AddDocument()", "文書を更新モードで変換します。");
+                            _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocField, _DocReader.GetID(), "",
+                                MessageLevel.Information, "AddDocument()", "文書を更新モードで変換します。");
                             //削除する
                             myListItemCols.DeleteItemById(intGetID);
                             blnDelete = true;
@@ -1537,7 +1545,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                             }
                         }
                         _Logger.WriteMossDocumentInformation(
-                            LogLevel.WARN, "", this._DocTitle, this._DocumentConvertWarningCount);
+                            LogLevel.Simple, "", this._DocTitle, this._DocumentConvertWarningCount);
                         GC.Collect();
                     }
                 }
@@ -1581,22 +1589,22 @@ namespace MOSSConverter.MOSSAccessors.Documents
                         }
                     }
                     _Logger.WriteMossDocumentInformation(
-                        LogLevel.WARN, "", this._DocTitle, this._DocumentConvertWarningCount);
+                        LogLevel.Simple, "", this._DocTitle, this._DocumentConvertWarningCount);
                     GC.Collect();
                 }
                 _Logger.WriteMossDocumentGroupEntryEndMessage(
-                    LogLevel.WARN,
-                    LogMessageType.CONVERT_DOCUMENT);
+                    LogLevel.Simple,
+                    LogMessageType.Document);
             }
             catch (Exception err)
             {
-                _Logger.WriteEntry(LogLevel.WARN, LogMessageType.CONVERT_FIELD, _DocReader.GetID(), "",
-                    MessageLevel.HIGN, "AddDocument()", "文書のコンバートでエラーが発生しました。");
-                _Logger.WriteException(LogLevel.WARN, LogMessageType.CONVERT_FIELD, _DocReader.GetID(), "",
-                    MessageLevel.HIGN, "AddDocument()", err);
+                _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocField, _DocReader.GetID(), "",
+                    MessageLevel.Error, "AddDocument()", "文書のコンバートでエラーが発生しました。");
+                _Logger.WriteException(LogLevel.Simple, LogMessageType.DocField, _DocReader.GetID(), "",
+                    MessageLevel.Error, "AddDocument()", err);
                 _Logger.WriteMossDocumentGroupEntryEndMessage(
-                    LogLevel.WARN,
-                    LogMessageType.CONVERT_DOCUMENT);
+                    LogLevel.Simple,
+                    LogMessageType.Document);
                 _DocumentConvertErrorCount++;
             }
         }

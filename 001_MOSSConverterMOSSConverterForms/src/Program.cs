@@ -1,6 +1,9 @@
 using System;
 using System.Windows.Forms;
 
+// The tests drive the main window's jobs (ProcessItem and the converters here are internal).
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("MOSSConverter.Tests")]
+
 namespace MOSSConverter.MOSSConverterForms
 {
 	static class Program

@@ -7,6 +7,7 @@ using Xunit;
 
 namespace MOSSConverter.Tests
 {
+    [Collection("SharePointFarm")]
     public class SchemasTests
     {
         internal static string NewFolder()

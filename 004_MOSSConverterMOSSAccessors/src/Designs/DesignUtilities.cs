@@ -285,7 +285,8 @@ namespace MOSSConverter.MOSSAccessors.Designs
             // 共通データ型以外の時
             else
             {
-                switch (ntsFieldBean.FieldType)
+                // キーワード項目(TextまたはTextList)はデフォルトの選択肢の判定へ
+                switch (ntsFieldBean.IsKeyword ? ItemType.InvalidOrUnknown : ntsFieldBean.FieldType)
                 {
                     // 日時
                     case ItemType.Time:

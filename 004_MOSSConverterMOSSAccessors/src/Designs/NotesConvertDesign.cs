@@ -776,6 +776,12 @@ namespace MOSSConverter.MOSSAccessors.Designs
 											ntsFieldBean.KeywordsUI		= ItemFieldFlags.Names;
 											break;
 											#endregion			
+										// キーワードの表示形式(チェックボックス・ラジオボタン・新規値の許可)
+										case ItemFieldFlags.Keywords_UI_CheckBox:
+										case ItemFieldFlags.Keywords_UI_RadioButton:
+										case ItemFieldFlags.Keywords_UI_Allow_New:
+											ntsFieldBean.KeywordsUI		= (ItemFieldFlags)Enum.Parse(typeof(ItemFieldFlags), s);
+											break;
 									}							
 								}
 								#endregion

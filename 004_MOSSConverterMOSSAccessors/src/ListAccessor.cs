@@ -176,7 +176,7 @@ namespace MOSSConverter.MOSSAccessors
 						strRole = DesignUtilities.UniqueRoleStrings[(int)GetUniqueRole(level, bNoDelete)][0];
 					}
 
-					string strWindowsName = (string)CommonFunctions.ConvertNotesNameToWindows(aclInfo.ACLName);
+					string strWindowsName = CommonFunctions.ConvertNotesNameToWindows(aclInfo.ACLName);
 					SPRoleAssignment spRoleAssignment = new SPRoleAssignment(strWindowsName, "", "", "");
 					spRoleAssignment.RoleDefinitionBindings.Add(_MyWeb.RoleDefinitions[strRole]);
 					spList.RoleAssignments.Add(spRoleAssignment);

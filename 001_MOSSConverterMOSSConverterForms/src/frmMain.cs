@@ -478,7 +478,14 @@ namespace MOSSConverter.MOSSConverterForms
 				MessageBox.Show("ログファイルがありません。", "ログ", MessageBoxButtons.OK, MessageBoxIcon.Information);
 				return;
 			}
-			Process.Start(log);
+			try
+			{
+				Process.Start(log);
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message + "\r\n" + log, "ログ", MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
 		}
 
 		private void lvJobs_ColumnClick(object sender, ColumnClickEventArgs e)

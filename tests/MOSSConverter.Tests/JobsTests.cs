@@ -94,6 +94,42 @@ namespace MOSSConverter.Tests
         }
 
         [Fact]
+        public void LogThatCannotBeOpenedIsReportedAndTheWindowStaysOpen()
+        {
+            string dir = SchemasTests.NewFolder();
+            using (frmMain frm = Open(dir))
+            {
+                Call(frm, "AddJob", new ConvertToXMLFiles(Path.Combine(dir, "Notes")), "エクスポート");
+                RunAll(frm);
+                ListView jobs = Get<ListView>(frm, "lvJobs");
+                ProcessItem item = (ProcessItem)jobs.Items[0].Tag;
+                // The failed export (no Database.xml) wrote no log: one is put where the job names it.
+                string log = Path.Combine(item.LogFilePath, item.LogFileName);
+                File.WriteAllText(log, "<log/>");
+                jobs.Items[0].Selected = true;
+                // No program opens .xml files on this machine, so starting the log fails; the timer closes the message.
+                string shown = null;
+                using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 })
+                {
+                    timer.Tick += delegate
+                    {
+                        Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != frm);
+                        if (box != null)
+                        {
+                            shown = box.Text + ":" + box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                            box.Close();
+                        }
+                    };
+                    timer.Start();
+                    Call(frm, "btLog_Click", null, null);
+                }
+                Assert.StartsWith("ログ:", shown);
+                Assert.EndsWith(log, shown);
+                Assert.True(frm.Visible && !frm.IsDisposed);
+            }
+        }
+
+        [Fact]
         public void OptionsSavedAreReadBackAndCancelledEditsAreDropped()
         {
             string cwd = Environment.CurrentDirectory;
@@ -168,7 +204,8 @@ namespace MOSSConverter.Tests
             Assert.Equal("連絡", (string)list.Attribute("title"));
             Assert.Empty(list.Elements("Item"));
         }
-            [Fact]
+
+        [Fact]
         public void ConversionJobOfAnExportedProfileCompletesWithTheDocumentLimitAndLeavesItsLog()
         {
             string dir = SchemasTests.NewFolder(), prof = Path.Combine(dir, "p"), logs = Path.Combine(dir, "log");

@@ -1643,10 +1643,10 @@ namespace MOSSConverter.ConverterUtilities
 			}
 
 			//取得したWebオブジェクトを解放する
-			if (spWeb != null)
+			// When bSearchEnableWeb is false, or myWeb has its own role assignments, spWeb is the
+			// caller's myWeb, which stays open for the caller.
+			if (spWeb != null && spWeb != myWeb)
 			{
-				// When bSearchEnableWeb is false, spWeb is the caller's myWeb, so the caller's web
-				// is also disposed here.
 				spWeb.Dispose();
 				spWeb = null;
 			}
@@ -1781,7 +1781,10 @@ namespace MOSSConverter.ConverterUtilities
 					spUser = null;
 				}
 				//WEBオブジェクトを解放
-				spWeb.Dispose();
+				if (spWeb != myWeb)
+				{
+					spWeb.Dispose();
+				}
 				spWeb = null;
 
 			}
@@ -1863,7 +1866,10 @@ namespace MOSSConverter.ConverterUtilities
 					spUser = null;
 				}
 				//WEBオブジェクトを解放
-				spWeb.Dispose();
+				if (spWeb != myWeb)
+				{
+					spWeb.Dispose();
+				}
 				spWeb = null;
 
 			}

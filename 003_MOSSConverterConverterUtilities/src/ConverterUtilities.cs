@@ -279,10 +279,7 @@ namespace MOSSConverter.ConverterUtilities
                     }
                     else
                     {
-                        if (strMsgTitle != null)
-                        {
-                            MessageBox.Show(objEx.Message, strMsgTitle, MessageBoxButtons.OK, (MessageBoxIcon)exLevel);
-                        }
+                        MessageBox.Show(objEx.Message, strMsgTitle, MessageBoxButtons.OK, (MessageBoxIcon)exLevel);
                     }
 
                     objSBTemp.Append("-- Exception (").Append(exLevel.ToString()).Append(")\n");

@@ -212,18 +212,20 @@ namespace MOSSConverter.ConverterUtilities
 		{
 			//Alias要素をすべてつなげ、結果を返す。
 			string functionReturnValue = "";
+			bool bFirst = true;
 
 			try
 			{
 				foreach (string alias in strAliases)
 				{
 					//最初の１つを除く
-					if (functionReturnValue != "")
+					if (!bFirst)
 					{
 						// The separator must match ALIASCONVERTMARK_CHAR so that
 						// ConvertStringToAlias can split the string again.
 						functionReturnValue = functionReturnValue + "|";
 					}
+					bFirst = false;
 					functionReturnValue = functionReturnValue + alias;
 				}
 			}
@@ -363,9 +365,8 @@ namespace MOSSConverter.ConverterUtilities
 			{
 				//拡張子を取り出す
 				nExtPos = strFileName.LastIndexOf(".");
-				// When there is no dot, LastIndexOf returns -1, which this check does not catch.
-				// The whole name is then compared as the extension.
-				if (nExtPos == 0 || nExtPos == strFileName.Length)
+				// A name with no dot, or whose last dot is its first or last character, is refused.
+				if (nExtPos <= 0 || nExtPos == strFileName.Length - 1)
 				{
 					return false;
 				}
@@ -1212,6 +1213,7 @@ namespace MOSSConverter.ConverterUtilities
 			{
 				ApplicationException newApEx = new ApplicationException("ユーザー辞書の作成時にエラーが発生しました。（設定XMLファイルの取得に失敗しました。）");
 				newApEx.Source = "MakeNotesToWindowsNameDictionary";
+				_NotesToWindowsNameDictionary = null;
 				throw newApEx;
 			}
 
@@ -1263,6 +1265,7 @@ namespace MOSSConverter.ConverterUtilities
 			{
 				ApplicationException newApEx = new ApplicationException("ユーザー辞書の作成時にエラーが発生しました。（設定XMLファイルの解析に失敗しました。）");
 				newApEx.Source = "MakeNotesToWindowsNameDictionary";
+				_NotesToWindowsNameDictionary = null;
 				throw newApEx;
 			}
 		}
@@ -1589,8 +1592,8 @@ namespace MOSSConverter.ConverterUtilities
 					try
 					{
 						// ConvertUserName throws when the name is not in the dictionary. That
-						// lands in the catch below, which then tries to add strTmpUser, which is
-						// still the value from before this call.
+						// lands in the catch below with strTmpUser still empty, so no user is
+						// added and an empty ID is returned.
 						strTmpUser = (string)ConvertUserName(strUserName);
 						// A result equal to the input is treated as a failed conversion and
 						// returns an empty ID.
@@ -1610,7 +1613,7 @@ namespace MOSSConverter.ConverterUtilities
 					catch (Exception er)
 					{
 						//ユーザーの追加に失敗した場合
-						if ((CreateSPSUser(myWeb, strTmpUser, strAppGroup, logger) == false))
+						if (strTmpUser == "" || (CreateSPSUser(myWeb, strTmpUser, strAppGroup, logger) == false))
 						{
 							logger.WriteException(LogWriter.LogLevel.Detail, LogWriter.LogMessageType.User, strUserName, strSiteGroupName,
 								LogWriter.MessageLevel.Error, "GetSPSUser()", er);
@@ -1951,15 +1954,18 @@ namespace MOSSConverter.ConverterUtilities
 							}
 							catch
 							{
+								chlidWeb.Dispose();
 								continue; //見つからなかった場合は次へ
 							}
 						}
 						//下位の含めて処理をする
 						if (GetSPSChildSite(chlidWeb, strUrl, ref getSPSite, ref getSPWeb))
 						{
+							chlidWeb.Dispose();
 							bRes = true; //見つかった場合は返す
 							break;
 						}
+						chlidWeb.Dispose();
 					}
 				}
 			}
@@ -2168,6 +2174,8 @@ namespace MOSSConverter.ConverterUtilities
 			//変換フォーム情報
 			OSSConvertEntryDataSet.ConvertFormListDataTable formListTable = null;
 
+			SPSite opSPSSite = null;
+
 			SPWeb opSPSWeb = null;
 
 			SPList opSPSList = null;
@@ -2191,7 +2199,8 @@ namespace MOSSConverter.ConverterUtilities
 				formListTable = MOSSConverter.ConverterSchemas.OSSConvertEntryDataStore.ConvertEntryDataSet.ConvertFormList;
 
 				//SharePointサイトのWEBを取得する
-				opSPSWeb = (new SPSite(rootEntry.SpsSiteURL)).OpenWeb();
+				opSPSSite = new SPSite(rootEntry.SpsSiteURL);
+				opSPSWeb = opSPSSite.OpenWeb();
 
 				//移行フォームのリストを1つずつ取得して削除
 				foreach (OSSConvertEntryDataSet.ConvertFormListRow form in formListTable)
@@ -2276,6 +2285,10 @@ namespace MOSSConverter.ConverterUtilities
 				{
 					opSPSWeb.Dispose();
 				}
+				if (opSPSSite != null)
+				{
+					opSPSSite.Dispose();
+				}
 			}
 		}
 		/// <summary>
@@ -2290,6 +2303,7 @@ namespace MOSSConverter.ConverterUtilities
 			//要約情報データテーブルにデータをセットする情報。
 			DataRow viewRow = null;
 			//SPSサイト情報。
+			SPSite opSPSSite = null;
 			SPWeb opSPSWeb = null;
 
 			try
@@ -2312,7 +2326,8 @@ namespace MOSSConverter.ConverterUtilities
 				spsListTable.Columns.Add("ListQuick", Type.GetType("System.String"));
 
 				//指定先のURLから対象のWEBオブジェクトを取得する
-				opSPSWeb = new SPSite(rootEntry.SpsSiteURL).OpenWeb();
+				opSPSSite = new SPSite(rootEntry.SpsSiteURL);
+				opSPSWeb = opSPSSite.OpenWeb();
 				//情報を取得し表に出力する
 				foreach (SPList opList in opSPSWeb.Lists)
 				{
@@ -2359,6 +2374,10 @@ namespace MOSSConverter.ConverterUtilities
 				{
 					opSPSWeb.Dispose();
 				}
+				if (opSPSSite != null)
+				{
+					opSPSSite.Dispose();
+				}
 			}
 		}
 
@@ -2383,6 +2402,7 @@ namespace MOSSConverter.ConverterUtilities
 			string strOldView = "";
 
 			//Webオブジェクト
+			SPSite opSPSSite = null;
 			SPWeb opSite = null;
 			//Listオブジェクト
 			SPList opList = null;
@@ -2407,7 +2427,8 @@ namespace MOSSConverter.ConverterUtilities
 				{
 					throw new NullReferenceException("プロファイルフォーム情報の取得に失敗しました。");
 				}
-				opSite = (new SPSite(rootEntry.SpsSiteURL)).OpenWeb();
+				opSPSSite = new SPSite(rootEntry.SpsSiteURL);
+				opSite = opSPSSite.OpenWeb();
 
 				//各ビュー用のデータテーブルを作成し､フィールドを作成します。
 				fieldInfoTable = new DataTable("FieldInfoTable");
@@ -2524,6 +2545,10 @@ namespace MOSSConverter.ConverterUtilities
 				if (opSite != null)
 				{
 					opSite.Dispose();
+				}
+				if (opSPSSite != null)
+				{
+					opSPSSite.Dispose();
 				}
 			}
 		}

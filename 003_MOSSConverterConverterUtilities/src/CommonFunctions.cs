@@ -365,8 +365,9 @@ namespace MOSSConverter.ConverterUtilities
 			{
 				//拡張子を取り出す
 				nExtPos = strFileName.LastIndexOf(".");
-				// A name with no dot, or whose last dot is its first or last character, is refused.
-				if (nExtPos <= 0 || nExtPos == strFileName.Length - 1)
+				// A name whose last dot is its first or last character is refused; a name with no dot
+				// (LastIndexOf returns -1) is compared as a whole.
+				if (nExtPos == 0 || nExtPos == strFileName.Length - 1)
 				{
 					return false;
 				}

@@ -341,8 +341,8 @@ namespace MOSSConverter.MOSSAccessors.Designs
             {
                 tmpPath = DOC_ROOT + strXPath.Replace(REPLACE_STRING, DOC_ACCESSOR);
                 // The name is inserted after prefixing, so it stays unprefixed inside the
-                // predicate.
-                tmpPath = string.Format(tmpPath, strName);
+                // predicate; a name holding an apostrophe is put in double quotes instead.
+                tmpPath = string.Format(strName.IndexOf('\'') < 0 ? tmpPath : tmpPath.Replace("'{0}'", "\"{0}\""), strName);
                 tmpNode = _IMDocument.SelectSingleNode(tmpPath, _IMNamespaceMgr);
                 if (tmpNode != null)
                 {
@@ -464,10 +464,9 @@ namespace MOSSConverter.MOSSAccessors.Designs
             {
                 foreach (XmlNode node in parentNode.ChildNodes)
                 {
-                    // A child without a name attribute, such as a text or comment node, throws
-                    // here. The catch then returns null for the whole search, even when a later
-                    // child would match.
-                    if (node.Attributes[ATTR_NAME].Value.Equals(strName, StringComparison.OrdinalIgnoreCase))
+                    // A child without a name attribute, such as a text or comment node, is passed
+                    // over.
+                    if (node.Attributes != null && node.Attributes[ATTR_NAME] != null && node.Attributes[ATTR_NAME].Value.Equals(strName, StringComparison.OrdinalIgnoreCase))
                     {
                         ret = node;
                         break;
@@ -503,7 +502,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
                 // strXPath must contain a {0} placeholder for strName; otherwise the name is
                 // ignored.
                 tmpPath = DOC_ROOT + strXPath.Replace(REPLACE_STRING, DOC_ACCESSOR);
-                tmpPath = string.Format(tmpPath, strName);
+                tmpPath = string.Format(strName.IndexOf('\'') < 0 ? tmpPath : tmpPath.Replace("'{0}'", "\"{0}\""), strName);
                 rtnNode = _IMDocument.SelectSingleNode(tmpPath, _IMNamespaceMgr);
             }
             catch

@@ -81,8 +81,8 @@ namespace MOSSConverter.MOSSAccessors.Designs
         /// </summary>
         public static string TYPE_RICHTEXT = "Composite";
         /// <summary>
-        /// Filled in with string.Format; a name holding an apostrophe breaks the XPath, and the
-        /// lookup then yields null.
+        /// Filled in with string.Format; a name holding an apostrophe is put in double quotes
+        /// instead.
         /// </summary>
         public static string WHERE_CONDITION = "[@name='{0}']";
 
@@ -224,7 +224,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
                 // strXPath is used as a format string, so it must hold a "{0}" slot (such as
                 // WHERE_CONDITION) for strName, and any literal braces in it would make Format
                 // throw, which the catch turns into null.
-                buffer = string.Format(buffer, strName);
+                buffer = string.Format(strName.IndexOf('\'') < 0 ? buffer : buffer.Replace("'{0}'", "\"{0}\""), strName);
                 xml = _IMDocument.SelectSingleNode(buffer, _IMNamespaceMgr);
                 if (xml != null)
                 {
@@ -334,10 +334,8 @@ namespace MOSSConverter.MOSSAccessors.Designs
                 // names resolve to the earliest in document order.
                 foreach (XmlNode xmlChildNode in parentNode.ChildNodes)
                 {
-                    // A child without a name attribute makes Attributes[ATTR_NAME] null and
-                    // throws; the catch then returns null for the whole search, even if a later
-                    // child would have matched.
-                    if (xmlChildNode.Attributes[ATTR_NAME].Value.Equals(strName, StringComparison.OrdinalIgnoreCase))
+                    // A child without a name attribute, or a text or comment node, is passed over.
+                    if (xmlChildNode.Attributes != null && xmlChildNode.Attributes[ATTR_NAME] != null && xmlChildNode.Attributes[ATTR_NAME].Value.Equals(strName, StringComparison.OrdinalIgnoreCase))
                     {
                         xmlNode = xmlChildNode;
                         break;
@@ -370,7 +368,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
             try
             {
                 buffer = DOC_ROOT + strXPath.Replace(REPLACE_STRING, DOC_ACCESSOR);
-                buffer = string.Format(buffer, strName);
+                buffer = string.Format(strName.IndexOf('\'') < 0 ? buffer : buffer.Replace("'{0}'", "\"{0}\""), strName);
                 xmlNode = _IMDocument.SelectSingleNode(buffer, _IMNamespaceMgr);
             }
             catch

@@ -71,8 +71,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
 
         #region WHERE CONDITION
         /// <summary>
-        /// The slash inside '{0}' is not protected. A name value that contains "/" or "'" would be
-        /// rewritten or would break the XPath.
+        /// Filled in with string.Format after the "/" rewrite; a name holding an apostrophe is put
+        /// in double quotes instead.
         /// </summary>
         public static string WHERE_CONDITION = "[@name='{0}']";
         #endregion
@@ -195,7 +195,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                 // The name is formatted into the path after the slash rewrite, so slashes inside
                 // strName are not prefixed. Braces in the path that are not placeholders make
                 // Format throw, and that case returns null.
-                strXPathWithNS = string.Format(strXPathWithNS, strName);
+                strXPathWithNS = string.Format(strName.IndexOf('\'') < 0 ? strXPathWithNS : strXPathWithNS.Replace("'{0}'", "\"{0}\""), strName);
 
                 objNode = _IMDocument.SelectSingleNode(strXPathWithNS,
                                                        _IMNamespaceMgr);
@@ -267,10 +267,9 @@ namespace MOSSConverter.MOSSAccessors.Documents
             {
                 foreach (XmlNode objChildNode in parentNode.ChildNodes) 
                 {
-                    // If any child lacks a name attribute, or is a text or comment node with null
-                    // Attributes, the exception ends the search and null is returned, even when a
-                    // later child would have matched.
-                    if (objChildNode.Attributes[ATTR_NAME].Value.Equals(strName,StringComparison.OrdinalIgnoreCase) ) 
+                    // A child that lacks a name attribute, or is a text or comment node with null
+                    // Attributes, is passed over.
+                    if (objChildNode.Attributes != null && objChildNode.Attributes[ATTR_NAME] != null && objChildNode.Attributes[ATTR_NAME].Value.Equals(strName,StringComparison.OrdinalIgnoreCase) ) 
                     {
                         objNode = objChildNode;
                         break;
@@ -297,7 +296,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                     strXPath.Replace(REPLACE_STRING, DOC_ACCESSOR);
                 // Unlike GetStringByXPath, this returns the node itself, and the same formatting
                 // rules apply.
-                strXPathWithNS = string.Format(strXPathWithNS, strName);
+                strXPathWithNS = string.Format(strName.IndexOf('\'') < 0 ? strXPathWithNS : strXPathWithNS.Replace("'{0}'", "\"{0}\""), strName);
                 objNode = _IMDocument.SelectSingleNode(strXPathWithNS,
                                                        _IMNamespaceMgr);
             }

@@ -737,10 +737,7 @@ namespace MOSSConverter.MOSSAccessors.Convert
 			}
 			catch 
 			{
-                // In this catch, the result of the document-library builder is stored in the
-                // picture-library flag. The picture-library block below overwrites that flag in
-                // every case.
-                this._IsPicLibExtCheck = CommonFunctions.MakeDocLibFileExtensionCheckArray( this._Logger );
+                this._IsDocLibExtCheck = CommonFunctions.MakeDocLibFileExtensionCheckArray( this._Logger );
 			}
 
 			//画像ライブラリの拡張子チェック用配列を作成する。
@@ -1472,12 +1469,14 @@ namespace MOSSConverter.MOSSAccessors.Convert
 							//中止処理抛出处理情报是再度没有处理，而且抛出。
 							throw ;
 						}
+						catch ( ConvertOverflowException ) 
+						{
+							// The overflow goes on as it is to its own handler further down.
+							throw ;
+						}
 						catch ( Exception ex ) 
 						{
-							// Any other failure, including the overflow exception, is rewrapped as
-							// ApplicationException. The ConvertOverflowException handler further
-							// down therefore never sees the overflow, which ends up in the general
-							// Exception handler.
+							// Any other failure is rewrapped as ApplicationException.
 							throw new ApplicationException( ex.Message );
 						}
 					} //４階層目のループ

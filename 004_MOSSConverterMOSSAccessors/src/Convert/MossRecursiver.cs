@@ -237,12 +237,14 @@ namespace MOSSConverter.MOSSAccessors.Convert
             }
             catch
             {
+                // A missing Notes folder leaves nothing to convert, so its error goes on to
+                // DoProcess.
+                if (this._ConvertDBFolder == null)
+                    throw;
                 // 例外の発生している項目は 0 件として扱う。
                 this._ConvertDocumentNumber = 0;
             }
 
-            // A counting failure is swallowed here; if the Notes folder was missing,
-            // _ConvertDBFolder stays null when passed on below.
             this.StepProgressDetail("初期化しました。");
 
             // Notesデータベースクラス

@@ -389,9 +389,8 @@ namespace MOSSConverter.MOSSAccessors.Designs
         /// </summary>
         protected virtual void ProgressDetailStepup()
         {
-            // Raises the event directly, so it throws NullReferenceException when no handler is
-            // attached.
-            ProgressDetailStep();
+            if (ProgressDetailStep != null)
+                ProgressDetailStep();
         }
 
         #endregion

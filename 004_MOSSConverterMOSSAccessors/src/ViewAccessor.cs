@@ -730,6 +730,7 @@ namespace MOSSConverter.MOSSAccessors
 									"CreateView()",
 									"ビューは存在しません。新規作成します。");
 				NewView = null;
+				_IsViewExists = false;
 			}
 			catch (Exception ex)
 			{

@@ -1530,8 +1530,9 @@ namespace MOSSConverter.MOSSAccessors.Designs
 
 
 				}
-				catch
+				catch(Exception e)
 				{
+					this._Logger.WriteException(LogLevel.Normal, LogMessageType.Field, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.Error, "CreateSPSListAndView()", e);
 					spsList = null;
 				}
 			}
@@ -1671,8 +1672,9 @@ namespace MOSSConverter.MOSSAccessors.Designs
 						}
 					}
 				}
-				catch
+				catch(Exception e)
 				{
+					this._Logger.WriteException(LogLevel.Normal, LogMessageType.Field, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.Error, "CreateSPSListAndViewDefault()", e);
 					spsList = null;
 				}
 			}

@@ -614,8 +614,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                                 myField.Update();
                                                 myField = myFieldChoice;
                                             }
+                                            ((SPItem)myListItem)[strSPSinterName] = strSetItem;
                                         }
-                                        ((SPItem)myListItem)[strSPSinterName] = strSetItem;
                                         break;
                                     case SPFieldType.MultiChoice:  //	複数選択項目からの変換
                                         if (xmlItem != null)

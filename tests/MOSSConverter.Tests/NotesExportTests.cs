@@ -62,7 +62,7 @@ namespace MOSSConverter.Tests
             return "title = テスト\ncreated = 2008-01-01 09:00:00\nmodified = 2008-01-02 09:00:00\nroles = Admin\n"
                 + "acl = manager person Admin CN=A/O=B\n"
                 + Note("form default", U + "F01", "2008-01-01 09:00:00", "$TITLE text summary = 日報|rpt\n$Body composite - = "
-                    + Text("金額") + Field("Amount", 768, "02010100") + "\n")
+                    + Text("金額") + Field("Amount", 768, "02010100") + Field("When", 1024, "00000000") + "\n")
                 + Note("view", U + "F02", "2008-01-01 09:00:00", "$TITLE text summary = 一覧\n$ViewFormat viewformat = " + vf + "\n")
                 + Doc("1", "件名1", "2008-02-01 10:00:00") + Doc("2", subject2, modified2);
         }
@@ -120,10 +120,14 @@ namespace MOSSConverter.Tests
             Export(dir, WriteDatabase(dir, SmallDatabase()));
 
             Assert.Equal("テスト", XDocument.Load(Path.Combine(dir, "Database.xml")).Root.Elements().First(e => e.Name.LocalName == "title").Value);
-            XElement field = Load(dir, "designs", "Form", "日報").Descendants(D + "field").Single();
+            XElement[] fields = Load(dir, "designs", "Form", "日報").Descendants(D + "field").ToArray();
+            XElement field = fields[0];
             Assert.Equal(new[] { "Amount", "Number", "2", "Fixed", "Punctuated" }, new[] { (string)field.Attribute("name"),
                 (string)field.Attribute("type"), (string)field.Element(D + "numberFormat").Attribute("digits"),
                 (string)field.Element(D + "numberFormat").Attribute("format"), (string)field.Element(D + "numberFormat").Attribute("attributes") });
+            // a time field keeps its date/time format and gets no number format
+            Assert.Equal(new[] { "When:Time:dateTimeFormat" }, fields.Skip(1).Select(f => (string)f.Attribute("name") + ":"
+                + (string)f.Attribute("type") + ":" + string.Join(",", f.Elements().Select(e => e.Name.LocalName).Where(n => n.EndsWith("Format")))));
             XElement[] cols = Load(dir, "designs", "View", "一覧").Descendants(D + "column").ToArray();
             Assert.Equal(new[] { "Cat:Ascending:true", "Subject:Descending:false" }, cols.Select(c => (string)c.Attribute("name") + ":"
                 + c.Element(D + "sortOrder").Value + ":" + c.Element(D + "isSortCategorize").Value));
@@ -179,6 +183,22 @@ namespace MOSSConverter.Tests
             Assert.Contains("<a href=\"" + DocumentPlaceHolder.MakeLinkUrlString("notes:///" + link) + "\" title=\"link\"><img", html);
             Assert.Equal("abc", File.ReadAllText(Path.Combine(dir, "documents", "000", "000", "attachments", "a.txt")));
             Assert.Equal(Gif, File.ReadAllBytes(Path.Combine(dir, "documents", "000", "000", "images", "Image1.gif")));
+        }
+
+        [Fact]
+        public void PixelSizedGraphicAndBitmapWithPatternsButNoColorTable()
+        {
+            string dir = SchemasTests.NewFolder();
+            // version 3 graphic, size 20x10 in pixels, resized; an 8x1 monochrome bitmap: one segment, no colour table, one pattern
+            string body = L(0x99, Le(20, 2) + Le(10, 2) + Le(0, 12) + Le(1, 2) + Le(2, 1) + Le(1, 1) + Le(0, 2))
+                + L(149, Le(0, 16) + Le(8, 2) + Le(1, 2) + Le(1, 2) + Le(1, 2) + Le(1, 2) + Le(1, 2) + Le(0, 2) + Le(1, 2))
+                + L(150, Le(0, 8) + Le(1, 2) + Le(2, 2) + "0180") + L(152, Le(0, 24));
+            Export(dir, WriteDatabase(dir, "title = R\n" + Note("document", U + "D01", "2008-01-01 09:00:00", "Body composite - = " + body + "\n")));
+
+            Assert.Contains("<img width=\"20\" height=\"10\" border=\"0\" src=\"" + DocumentPlaceHolder.MakeImageUrlString("Image1.bmp"),
+                Item(Load(dir, "documents", "000", "000"), "Body"));
+            using (var bmp = new System.Drawing.Bitmap(Path.Combine(dir, "documents", "000", "000", "images", "Image1.bmp")))
+                Assert.Equal(new[] { "ffffffff", "ff000000" }, new[] { bmp.GetPixel(0, 0).Name, bmp.GetPixel(1, 0).Name });
         }
 
         [Fact]

@@ -57,7 +57,7 @@ namespace MOSSConverter.MiviVio.CDRecords
 
             if (tag.PatternCount > 0)
             {
-                CDPatternTable cdp = (CDPatternTable)cds[iRecord + (int)uSegment + 1];
+                CDPatternTable cdp = (CDPatternTable)cds[iRecord + (int)uSegment + (tag.ColorCount > 0 ? 1 : 0)];
                 bPatternTable = cdp.GetTable();
             }
 

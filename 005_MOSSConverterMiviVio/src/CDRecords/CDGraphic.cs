@@ -58,9 +58,9 @@ namespace MOSSConverter.MiviVio.CDRecords
             get
             {
                 Size sz;
-                // Only versions above VERSION3 may store the destination size in pixels; the flag
-                // is ignored for older versions.
-                if (tag.Version > VersionEnum.VERSION3 && (tag.bFlags & FlagEnum.DESTSIZE_IS_PIXELS) != 0)
+                // From VERSION3 on the destination size may be stored in pixels; the flag is
+                // ignored for older versions.
+                if (tag.Version >= VersionEnum.VERSION3 && (tag.bFlags & FlagEnum.DESTSIZE_IS_PIXELS) != 0)
                 {
                     sz = new Size(tag.DestSize.width, tag.DestSize.height);
                 }

@@ -3,6 +3,9 @@ using Microsoft.Win32;
 using ObtaNixNative = MOSSConverter.MiviVio.Native.ObtaNixNative;
 using System.Threading;
 
+// The tests reach internal members of the items (their constructors are internal).
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("MOSSConverter.Tests")]
+
 namespace MOSSConverter.MiviVio
 {
     /// <summary>

@@ -202,6 +202,18 @@ namespace MOSSConverter.Tests
         }
 
         [Fact]
+        public void ItemCollectionContainsItsOwnItems()
+        {
+            string dir = SchemasTests.NewFolder();
+            using (Database db = new Database(WriteDatabase(dir, SmallDatabase())))
+            using (var form = db.FindFormDocument("rpt"))
+            {
+                var items = new MOSSConverter.MiviVio.Items.ItemCollection(form, form.Handle);
+                Assert.True(items.Contains(items.First()));
+            }
+        }
+
+        [Fact]
         public void TextDumpListsDatabaseDesignsAndDocumentItems()
         {
             string dir = SchemasTests.NewFolder();

@@ -45,7 +45,8 @@ namespace MOSSConverter.MiviVio.Databases
 
         /// <summary>
         /// Each handle is zeroed before its close result is checked. If one close throws, a later
-        /// call to Dispose therefore never closes that handle again.
+        /// call to Dispose therefore never closes that handle again. From the finalizer a failed
+        /// close is not thrown, since an exception on the finalizer thread ends the process.
         /// </summary>
         protected virtual void Dispose(bool fDisposing)
         {
@@ -58,7 +59,8 @@ namespace MOSSConverter.MiviVio.Databases
 
                 nRetCode = ObtaNixNative.CloseDatabase(hDBData);
                 hDBData = IntPtr.Zero;
-                ObtaNixException.ThrowExceptionIfError(nRetCode);
+                if (fDisposing)
+                    ObtaNixException.ThrowExceptionIfError(nRetCode);
             }
 
             if (hDBView != IntPtr.Zero)
@@ -67,7 +69,8 @@ namespace MOSSConverter.MiviVio.Databases
 
                 nRetCode = ObtaNixNative.CloseDatabase(hDBView);
                 hDBView = IntPtr.Zero;
-                ObtaNixException.ThrowExceptionIfError(nRetCode);
+                if (fDisposing)
+                    ObtaNixException.ThrowExceptionIfError(nRetCode);
             }
 
             if (hColDesigns != 0)
@@ -76,7 +79,8 @@ namespace MOSSConverter.MiviVio.Databases
 
                 nRetCode = ObtaNixNative.CloseDocumentCollection(hColDesigns);
                 hColDesigns = 0;
-                ObtaNixException.ThrowExceptionIfError(nRetCode);
+                if (fDisposing)
+                    ObtaNixException.ThrowExceptionIfError(nRetCode);
             }
 
             if (hColDocuments != 0)
@@ -85,7 +89,8 @@ namespace MOSSConverter.MiviVio.Databases
 
                 nRetCode = ObtaNixNative.CloseDocumentCollection(hColDocuments);
                 hColDocuments = 0;
-                ObtaNixException.ThrowExceptionIfError(nRetCode);
+                if (fDisposing)
+                    ObtaNixException.ThrowExceptionIfError(nRetCode);
             }
 
             fDisposed = true;

@@ -87,7 +87,9 @@ namespace MOSSConverter.MiviVio.Documents
 			{
 				ushort wResult = ObtaNixNative.CloseDocument(hNote);
 				hNote = IntPtr.Zero;
-				ObtaNixException.ThrowExceptionIfError(wResult);
+				// From the finalizer a failed close is not thrown: it would end the process.
+				if (fDisposing)
+					ObtaNixException.ThrowExceptionIfError(wResult);
 			}
 
 			fDisposed = true;

@@ -55,10 +55,11 @@ namespace MOSSConverter.MiviVio.Items
 
         public bool Contains(Item item)
         {
-            // Nothing is cached, so each call walks the note's items again from the start.
+            // Nothing is cached, so each call walks the note's items again from the start. Each
+            // walk makes new Item objects, so an item is matched by its document and item block.
             foreach (Item current in this)
             {
-                if (Object.Equals(current, item))
+                if (item != null && item.Document == doc && current.bidItem.Equals(item.bidItem))
                 {
                     return true;
                 }

@@ -987,6 +987,9 @@ namespace MOSSConverter.MOSSConverterForms
             }
             catch (Exception)
             {
+                // Without the target list's columns and views no rows are made, so the dialog
+                // opens empty and the next opening reads the list again.
+                return;
             }
             // Table 0 supplies the existing list columns (SpsListField, SpsListFieldType). Table 1
             // supplies the existing list views (SpsViewName).
@@ -1288,7 +1291,8 @@ namespace MOSSConverter.MOSSConverterForms
                     }
                     if (checker != null)
                     {
-                        table = checker.ExecuteCheck(this.dtFieldList2);
+                        // The rows go in the grid's order, which a click on a column header sorts.
+                        table = checker.ExecuteCheck(this.dtFieldList2.DefaultView.ToTable());
                     }
                 }
                 else
@@ -1301,9 +1305,8 @@ namespace MOSSConverter.MOSSConverterForms
                 foreach (DataRow row6 in table.Rows)
                 {
                     // Table rows and grid rows are paired by position through index.
-                    // ExecuteCheck's result must keep the row count and order of dtFieldList2, and
-                    // dgFieldList2 must show rows in table order. Otherwise the highlight lands on
-                    // the wrong row.
+                    // ExecuteCheck's result keeps the row count and order of the view that
+                    // dgFieldList2 shows, so each result lands on its own row.
                     if (Convert.ToBoolean(row6["ErrorResult"].ToString()) && Convert.ToBoolean(this.dgFieldList2.Rows[index].Cells["ConvertField"].Value.ToString()))
                     {
                         num++;

@@ -570,6 +570,7 @@ namespace MOSSConverter.MOSSConverterForms
 				frm.ShowDialog(this);
 			}
 			catch (Exception err){}
+			frm.Dispose();
 		}
 
         /// <summary>
@@ -592,6 +593,7 @@ namespace MOSSConverter.MOSSConverterForms
 				}
 			}
 			catch (Exception err){}
+			frm.Dispose();
 		}
         #region ビジュアル
 

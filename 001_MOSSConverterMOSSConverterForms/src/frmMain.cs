@@ -366,8 +366,8 @@ namespace MOSSConverter.MOSSConverterForms
 		private void btSiteSelect_Click(object sender, EventArgs e)
 		{
 			frmSitesSelect frm = new frmSitesSelect();
-			// With no cache the dialog has told the user and closed itself in its constructor.
-			if (frm.IsDisposed || frm.ShowDialog(this) != DialogResult.OK || frm.SelectSiteURL == "")
+			// With no cache the dialog has told the user and closes itself with Cancel.
+			if (frm.ShowDialog(this) != DialogResult.OK || frm.SelectSiteURL == "")
 			{
 				return;
 			}

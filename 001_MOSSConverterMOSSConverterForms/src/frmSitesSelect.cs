@@ -234,12 +234,16 @@ namespace MOSSConverter.MOSSConverterForms
             // This stays disabled until CreatTreeView has at least one row to select.
             lbOK.Enabled = false;
             initWebAppList();
-            // No application has a site cache file, so the caller gets Cancel.
+            // No application has a site cache file, so the caller gets Cancel. Closing here, before
+            // the handle exists, would dispose the form, so it closes once it is loaded.
             if (this.cbWebAppName.Items.Count == 0)
             {
                 //初期webAppファイルがないので強制的に終了
-                DialogResult = System.Windows.Forms.DialogResult.Cancel;
-                Close();
+                this.Load += delegate
+                {
+                    DialogResult = System.Windows.Forms.DialogResult.Cancel;
+                    Close();
+                };
             }
 
         }
@@ -514,6 +518,8 @@ namespace MOSSConverter.MOSSConverterForms
             bool adminFlg = false;
             //サイトテーブルを初期化
             this.tvSitesList.Nodes.Clear();
+            // OK is enabled again below only if the new list has a row to select.
+            lbOK.Enabled = false;
 
             //DataTableのインデックスを初期化　
             TreeViewDTIndex = 0;

@@ -136,6 +136,36 @@ namespace MOSSConverter.Tests
         }
 
         [Fact]
+        public void SitesSelectWithoutACacheReturnsCancel()
+        {
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = SchemasTests.NewFolder();
+            // The timer closes the message that tells of the missing cache.
+            using (Timer timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += delegate
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
+                    {
+                        box.Close();
+                    }
+                };
+                timer.Start();
+                try
+                {
+                    using (frmSitesSelect frm = new frmSitesSelect())
+                    {
+                        Assert.Equal(DialogResult.Cancel, frm.ShowDialog());
+                    }
+                }
+                finally
+                {
+                    Environment.CurrentDirectory = cwd;
+                }
+            }
+        }
+
+        [Fact]
         public void SetFormSavesANewListSettingIntoTheFormRow()
         {
             OSSConvertEntryDataSet ds = Profile("Main", true);
@@ -164,6 +194,37 @@ namespace MOSSConverter.Tests
                 Assert.Equal(new[] { "作成者名 [TYPE_COMMONDATA]", "更新者名 [TYPE_COMMONDATA]", "Subject [Text]" }, cells("dgFieldList2", "dspNtsFieldName"));
                 Assert.Equal(new[] { "ByDate" }, cells("dgViewList", "SpsViewName"));
                 Assert.Contains("すべてのアイテム", Texts(Get<ListView>(frm, "lvViewList")));
+            }
+        }
+
+        [Fact]
+        public void SetFieldViewOpensWithoutRowsWhenTheTargetListCannotBeRead()
+        {
+            OSSConvertEntryDataSet ds = Profile("連絡", false);
+            ds.ConvertEntryList[0].SpsSiteURL = "http://none";
+            using (frmConvertSetFieldView frm = new frmConvertSetFieldView(ds, ds.ConvertFormList[0], Export()))
+            {
+                Assert.Equal(0, Get<DataGridView>(frm, "dgFieldList2").Rows.Count);
+            }
+            // With no rows made, the next opening reads the list again.
+            Assert.Equal(0, ds.ConvertDocumentFieldList.Count);
+        }
+
+        [Fact]
+        public void SetFieldViewFlagsAReservedNameOnItsOwnRowAfterSorting()
+        {
+            OSSConvertEntryDataSet ds = Profile("連絡", false);
+            ds.ConvertFormList[0].SpsListTemplateType = "Announcements";
+            using (frmConvertSetFieldView frm = new frmConvertSetFieldView(ds, ds.ConvertFormList[0], Export()))
+            {
+                frm.Show();
+                // The Subject row (the last of three) gets the template's column name タイトル.
+                Get<DataTable>(frm, "dtFieldList2").Rows[2]["SpsListField"] = "タイトル";
+                DataGridView grid = Get<DataGridView>(frm, "dgFieldList2");
+                grid.Sort(grid.Columns["SpsFieldName"], System.ComponentModel.ListSortDirection.Descending);
+                Assert.Equal(1, frm.GetType().GetMethod("errorCheck", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(frm, null));
+                Assert.Equal(new object[] { "タイトル" }, grid.Rows.Cast<DataGridViewRow>()
+                    .Where(r => r.Cells["SpsFieldName"].Style.BackColor == System.Drawing.Color.PeachPuff).Select(r => r.Cells["SpsFieldName"].Value));
             }
         }
 

@@ -34,12 +34,12 @@ namespace MOSSConverter.ConverterSchemas
         private static void SaveConvertEntryDataSet(string strProfileFullName)
         {
             // Without pending changes nothing is written, so an unchanged table never touches the
-            // file. AcceptChanges runs before the write, so if SaveToFile throws, the edits are
-            // already marked accepted and a later Save skips them.
+            // file. AcceptChanges runs after the write, so if SaveToFile throws, the edits stay
+            // pending and a later Save writes them.
             if (_DsConvertEntry.HasChanges())
             {
-                _DsConvertEntry.AcceptChanges();
                 XmlAccessor.SaveToFile(_DsConvertEntry, strProfileFullName);
+                _DsConvertEntry.AcceptChanges();
             }
         }
 

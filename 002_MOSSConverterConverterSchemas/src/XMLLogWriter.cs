@@ -163,16 +163,20 @@ namespace MOSSConverter.ConverterSchemas {
         public override void CloseLogFile() {
 
             if (_XmlWriter != null) {
-                _XmlWriter.WriteEndElement();
-                _XmlWriter.WriteEndDocument();
+                try {
+                    _XmlWriter.WriteEndElement();
+                    _XmlWriter.WriteEndDocument();
 
-                // Flush comes before Close so buffered output is on disk before the stream is
-                // released.
-                _XmlWriter.Flush();
-                _XmlWriter.Close();
-                // Setting the writer to null makes every later write call a no-op instead of
-                // writing to a closed writer.
-                _XmlWriter = null;
+                    // Flush comes before Close so buffered output is on disk before the stream is
+                    // released.
+                    _XmlWriter.Flush();
+                } finally {
+                    // The file is released even when a writer in error state throws above.
+                    _XmlWriter.Close();
+                    // Setting the writer to null makes every later write call a no-op instead of
+                    // writing to a closed writer.
+                    _XmlWriter = null;
+                }
             }
         }
 
@@ -777,14 +781,18 @@ namespace MOSSConverter.ConverterSchemas {
 
                     if (logMsgType == LogMessageType.Document) {
 
-                        if(logLevel != LogLevel.None) {
+                        if(logLevel != LogLevel.None && _OutputLogLevel >= logLevel) {
                             _XmlWriter.WriteEndElement();
                             _XmlWriter.Flush();
                         }
 
                     } else if (logLevel != LogLevel.None && logLevel != LogLevel.Simple) {
-                        _XmlWriter.WriteEndElement();
-                        _XmlWriter.Flush();
+                        // As in the SharePoint version, only a group whose start was written is
+                        // closed.
+                        if (_OutputLogLevel >= logLevel) {
+                            _XmlWriter.WriteEndElement();
+                            _XmlWriter.Flush();
+                        }
                     }
                 }
             }catch {
@@ -798,7 +806,7 @@ namespace MOSSConverter.ConverterSchemas {
 
                     if (logMsgType == LogMessageType.Document) {
 
-                        if(logLevel != LogLevel.None) {
+                        if(logLevel != LogLevel.None && _OutputLogLevel >= logLevel) {
                             _XmlWriter.WriteEndElement();
                             _XmlWriter.Flush();
                         }
@@ -1077,8 +1085,9 @@ namespace MOSSConverter.ConverterSchemas {
                             _XmlWriter.WriteAttributeString(ATTR_MSG_ID, strMsgID);
                             _XmlWriter.WriteAttributeString(ATTR_MSG_START_DATETIME, oNow.ToString(DATETIME_FORMAT));
                             // Line breaks become spaces so each message stays on one line.
-                            // "a\r\nb" becomes "a  b", with two spaces.
-                            _XmlWriter.WriteString(strMsg.Replace("\r", " ").Replace("\n", " "));
+                            // "a\r\nb" becomes "a  b", with two spaces. A null message is written
+                            // as an empty one, so the element is still closed.
+                            _XmlWriter.WriteString((strMsg ?? "").Replace("\r", " ").Replace("\n", " "));
                             _XmlWriter.WriteEndElement();
                             _XmlWriter.Flush();
 
@@ -1098,7 +1107,7 @@ namespace MOSSConverter.ConverterSchemas {
                                 _XmlWriter.WriteAttributeString(ATTR_MSG_LEVEL, MessageLevelAsString[(int)msgLevel]);
                                 _XmlWriter.WriteAttributeString(ATTR_MSG_ID, strMsgID);
                                 _XmlWriter.WriteAttributeString(ATTR_MSG_START_DATETIME, oNow.ToString(DATETIME_FORMAT));
-                                _XmlWriter.WriteString(strMsg.Replace("\r", " ").Replace("\n", " "));
+                                _XmlWriter.WriteString((strMsg ?? "").Replace("\r", " ").Replace("\n", " "));
                                 _XmlWriter.WriteEndElement();
                                 _XmlWriter.Flush();
                             }
@@ -1123,8 +1132,7 @@ namespace MOSSConverter.ConverterSchemas {
                 // inner message, inner type, inner stack.
                 while (true) {
                     this.WriteEntry(logLevel, LogMessageType.Others, DEFAULT_STRING, DEFAULT_STRING, MessageLevel.None, DEFAULT_STRING, ex.GetType().ToString());
-                    // A null StackTrace makes WriteEntry throw inside its own try, so that entry
-                    // is skipped and the loop goes on.
+                    // A null StackTrace is written as an empty entry.
                     this.WriteEntry(logLevel, LogMessageType.Others, DEFAULT_STRING, DEFAULT_STRING, MessageLevel.None, DEFAULT_STRING, ex.StackTrace);
 
                     if (ex.InnerException == null) {

@@ -28,6 +28,9 @@ namespace MOSSConverter.Tests
             log.OpenLogFile();
             Assert.True(log.IsOpened);
             log.WriteMossLogGroupEntryStartMessage(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Document, "from", "to");
+            // A Normal group left out at Simple is not closed either.
+            log.WriteNotesDocumentGroupEntryStartMessage(LogWriter.LogLevel.Normal, LogWriter.LogMessageType.DocID, "doc", LogWriter.MessageLevel.None, "id");
+            log.WriteNotesDocumentGroupEntryEndMessage(LogWriter.LogLevel.Normal, LogWriter.LogMessageType.DocID);
             log.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.List, "a", "b", LogWriter.MessageLevel.Error, "E1", "kept");
             log.WriteEntry(LogWriter.LogLevel.Normal, LogWriter.LogMessageType.List, "a", "b", LogWriter.MessageLevel.Information, "I1", "dropped");
             log.WriteMossLogGroupEntryEndMessage(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Document);
@@ -40,6 +43,22 @@ namespace MOSSConverter.Tests
             Assert.Equal(new[] { "kept" }, group.Elements("LogMessage").Select(e => e.Value));
             Assert.Equal("E", (string)group.Element("LogMessage").Attribute("MsgLevel"));
             Assert.Equal(new[] { "after" }, doc.Root.Elements("LogMessage").Select(e => e.Value));
+        }
+
+        [Fact]
+        public void ProfileEditsThatFailedToBeWrittenAreWrittenByTheNextSave()
+        {
+            string file = Path.Combine(NewFolder(), "p", "convertSetting.xml");
+            OSSConvertEntryDataStore.Load(file);
+            OSSConvertEntryDataSet.ConvertEntryListRow entry = OSSConvertEntryDataStore.ConvertEntryDataSet.ConvertEntryList.NewConvertEntryListRow();
+            entry.SpsSiteURL = "http://t";
+            OSSConvertEntryDataStore.ConvertEntryDataSet.ConvertEntryList.AddConvertEntryListRow(entry);
+            // The profile folder is missing, so the first write fails.
+            Assert.ThrowsAny<IOException>(() => OSSConvertEntryDataStore.Save(file));
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            OSSConvertEntryDataStore.Save(file);
+            OSSConvertEntryDataStore.ReLoad(file);
+            Assert.Equal("http://t", OSSConvertEntryDataStore.ConvertEntryDataSet.ConvertEntryList[0].SpsSiteURL);
         }
 
         [Fact]

@@ -80,10 +80,11 @@ namespace MOSSConverter.MOSSConverterForms
                 }
                 catch (System.Exception)
                 {
-                    // Only this pair is compared as text; the mode stays numeric for the rest of
-                    // the sort.
                     item1Value = item1.SubItems[col].Text;
                     item2Value = item2.SubItems[col].Text;
+                    // After one failed parse, this and every later comparison use text until the
+                    // flag is set again through ListViewSorterSet.
+                    _SortIntFlg = false;
                 }
             }
             else

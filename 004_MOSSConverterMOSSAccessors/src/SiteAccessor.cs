@@ -27,7 +27,7 @@ namespace MOSSConverter.MOSSAccessors
         public SPSite Site { get { return _MySite; } }
         public SPWeb Web { get { return _MyWeb; } }
         /// <summary>
-        /// Bytes when the web application was found, but the raw value 50 when it was not.
+        /// In bytes; 50 MB when the web application was not found.
         /// </summary>
         public long AttachmentMaxSize { get { return _AttachmentMaxSize; } }
         string _SiteUrl = "";
@@ -116,8 +116,8 @@ namespace MOSSConverter.MOSSAccessors
                 }
                 else
                 {
-                    // No conversion here, so the value stays 50, not 50 MB in bytes.
-                    _AttachmentMaxSize = DEFAULT_MAX_ATTACH_SIZE;
+                    // The default in megabytes, converted to bytes as on the branch above.
+                    _AttachmentMaxSize = DEFAULT_MAX_ATTACH_SIZE * MB_TO_BYTES;
                 }
                 // The limit is fetched before the site is opened, so a bad URL fails only after
                 // it.

@@ -176,23 +176,61 @@ namespace MOSSConverter.Tests
             Assert.Equal((int)CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DESIGN, OSSConvertEntryDataStore.ConvertEntryDataSet.ConvertEntryList[0].DesignConvertStatus);
         }
 
-        [Fact]
-        public void UpdateModeUpdatesTheChangedDocumentAndASecondRunSkipsTheDesign()
+        [Theory]
+        [InlineData("Hanako Sato", "変更後", "4 0 1")]
+        [InlineData("Jiro Suzuki", "2件目の日報", "4 0 0")]   // an author without an account: the item is kept as it was
+        public void UpdateModeUpdatesTheChangedDocumentAndASecondRunSkipsTheDesign(string author, string subject, string counts)
         {
             string dir = Profile("GenericList", null);
             Assert.Empty(Convert(dir));
-            Copy(Path.Combine(dir, "Notes", "documents"), "000/001", "000/001", "2件目の日報<", "変更後<", "09:15:00<", "09:20:00<");
+            Copy(Path.Combine(dir, "Notes", "documents"), "000/001", "000/001", "2件目の日報<", "変更後<", "09:15:00<", "09:20:00<", "Hanako Sato/O=Sample</a", author + "/O=Sample</a");
             OSSConvertEntryDataStore.Load(Setting(dir));
             OSSConvertEntryDataStore.ConvertEntryDataSet.ConvertEntryList[0].UpdateDocument = true;
             OSSConvertEntryDataStore.Save(Setting(dir));
+            string before = Value(Items(Named(Farm(dir), "List", "title", "日報"), "6C3A9E10B2F4C1A849257455000B0002").Single(), "Modified");
 
             Assert.Empty(Convert(dir));
 
             XElement list = Named(Farm(dir), "List", "title", "日報");
             Assert.Equal(4, list.Elements("Item").Count());
-            Assert.Equal("変更後", Value(Items(list, "6C3A9E10B2F4C1A849257455000B0002").Single(), "Subject"));
+            XElement item = Items(list, "6C3A9E10B2F4C1A849257455000B0002").Single();
+            Assert.Equal(subject, Value(item, "Subject"));
+            Assert.Equal(subject == "変更後" ? "2008-05-03T09:20:00" : before, Value(item, "Modified"));
             Assert.Single(list.Elements("View").Where(v => (string)v.Attribute("name") == "日付別"));
-            Assert.Equal("4 0 1", Counts(dir));
+            Assert.Equal(counts, Counts(dir));
+        }
+
+        /// <summary>An attachment named only by its name attribute, a title with line breaks, and a web application the
+        /// farm lacks (the default size limit, 50 MB, holds).</summary>
+        [Theory]
+        [InlineData("GenericList", "W", "報告書.txt Image1.gif")]
+        [InlineData("GenericList", "無い", "報告書.txt Image1.gif")]
+        [InlineData("DocumentLibrary", "W", "5月の売上報告-報告書.txt 5月の売上報告-Image1.gif")]
+        public void AttachmentsWithoutRefAndTitlesWithLineBreaksConvert(string template, string webApplication, string files)
+        {
+            string dir = Profile(template, e => e.SpsWebApplicationName = webApplication);
+            Copy(Path.Combine(dir, "Notes", "documents"), "000/000", "000/000", " ref=\"報告書.txt\"", "", "<value>5月の売上報告<", "<value>5月の&#xD;&#xA;売上&#xD;&#xA;報告<");
+            Assert.Empty(Convert(dir));
+
+            XElement[] items = Items(Named(Farm(dir), "List", "title", "日報"), B1);
+            Assert.Equal(files, string.Join(" ", template == "GenericList" ? items[0].Elements("Attachment").Select(a => (string)a.Attribute("name"))
+                : items.Select(i => (string)i.Attribute("file"))));
+        }
+
+        /// <summary>Template fields that take the Notes author (common data) after the title row get nothing, not the title.</summary>
+        [Theory]
+        [InlineData("Announcements", "本文 有効期限", "Expires")]
+        [InlineData("PictureLibrary", "画像の作成日", "ImageCreateDate")]
+        public void CommonDataInANonTextFieldTakesNoValueOfTheRowBefore(string template, string fields, string name)
+        {
+            string dir = Profile(template, e => e.SeparateForm = true);
+            OSSConvertEntryDataStore.Load(Setting(dir));
+            foreach (OSSConvertEntryDataSet.ConvertDocumentFieldListRow row in OSSConvertEntryDataStore.ConvertEntryDataSet.ConvertDocumentFieldList)
+                if (fields.Split(' ').Contains(row.SpsListField)) { row.NtsDocField = "作成者名"; row.NtsDocFieldType = "TYPE_COMMONDATA"; }
+            OSSConvertEntryDataStore.Save(Setting(dir));
+            Convert(dir);
+
+            Assert.Null(Value(Items(Named(Farm(dir), "List", "title", "日報"), B1)[0], name));
         }
 
         [Fact]

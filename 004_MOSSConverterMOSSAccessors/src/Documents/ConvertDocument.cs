@@ -612,17 +612,19 @@ namespace MOSSConverter.MOSSAccessors.Documents {
         // 検索キーワードに改行が含まれるとサーチエラー8000040Eが発生するため、取り除く
         // CR換算
         iCheck = strTitle.IndexOf("\r");
-        if(iCheck >= 0) {
+        while(iCheck >= 0) {
           returnWord = strTitle.Substring(0, iCheck);
           returnWord += strTitle.Substring(iCheck + 1);
           strTitle = returnWord;
+          iCheck = strTitle.IndexOf("\r");
         }
         // LF換算
         iCheck = strTitle.IndexOf("\n");
-        if(iCheck >= 0) {
+        while(iCheck >= 0) {
           returnWord = strTitle.Substring(0, iCheck);
           returnWord += strTitle.Substring(iCheck + 1);
           strTitle = returnWord;
+          iCheck = strTitle.IndexOf("\n");
         }
       }
 

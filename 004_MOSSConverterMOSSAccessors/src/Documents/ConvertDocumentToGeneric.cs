@@ -194,7 +194,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 					mySPField.ReadOnlyField = isReadOnly;
 				}
 				// Stop before the dates when a user could not be mapped and no fallback to the
-				// list's default user is allowed; the caller then deletes the item.
+				// list's default user is allowed; the caller then deletes the item it added.
 				if (iReturn == -2)
 					return iReturn;
 
@@ -267,6 +267,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 					{
 						hasNotesField = false;
 						isCommonData = false;
+						myItem = null;
 						notesField = myRow.NtsDocField;
 						spsField = myRow.SpsListField;
 						// Values are written through the internal name, while the field object is
@@ -281,8 +282,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 							try
 							{
 								// Common-data rows have no matching Notes item; they take the
-								// author or editor from the document itself, and myItem keeps its
-								// value from the previous row.
+								// author or editor from the document itself, and myItem stays null.
 								if (myRow.NtsDocFieldType == "TYPE_COMMONDATA")
 								{
 									//共通データ
@@ -686,10 +686,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
 			foreach (XmlNode item in this._DocReader.GetAttachments().ChildNodes)
 			{
 				//添付ファイル名の取得
-				fileName = item.Attributes[DocumentReader.ATTR_REF].Value;
-				// An absent attribute makes Attributes[...] null and .Value throws, and that
-				// exception is not caught here; the name attribute is only used when the ref
-				// attribute is present but its value is null.
+				// Without the ref attribute, the name attribute gives the file name.
+				fileName = item.Attributes[DocumentReader.ATTR_REF]?.Value;
 				if (fileName == null)
 				{
 					fileName = item.Attributes[DocumentReader.ATTR_NAME].Value;
@@ -940,6 +938,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
 			// whether the caller keeps the item; failures in slots 1 to 4 leave it saved with
 			// partial data.
 			int[] iReturn = new int[5];
+			// A new item has no ID until its first Update; an existing item being updated has one.
+			bool isNewItem = myListItem.ID == 0;
 			iReturn[0] = -1;
 			iReturn[1] = -1;
 			iReturn[2] = -1;
@@ -947,10 +947,13 @@ namespace MOSSConverter.MOSSAccessors.Documents
 			iReturn[4] = -1;
 			try
 			{
-				// The item is saved once before anything is written, so it has an ID and an
+				// A new item is saved once before anything is written, so it has an ID and an
 				// attachment URL prefix; AddForm builds attachment and image links in Note fields
-				// from that prefix.
-				myListItem.Update();
+				// from that prefix. An existing item has both and is saved only by the caller.
+				if (isNewItem)
+				{
+					myListItem.Update();
+				}
 
 				//文書の登録
 				iReturn[0] = this.AddCommon(myListItem);
@@ -964,7 +967,12 @@ namespace MOSSConverter.MOSSAccessors.Documents
 				else
 				{
 					//共通データの登録でエラーが発生したら、アイテムを削除する
-					myListItem.Delete();
+					// Only the item added for this document is deleted; an existing item that was
+					// to be updated is left as it was, since the caller does not save it.
+					if (isNewItem)
+					{
+						myListItem.Delete();
+					}
 				}
 			}
 			catch (Exception ex)
@@ -1068,8 +1076,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
 
 							if (iResult[0] != -2)
 							{
-								// This second save persists the field, attachment and ACL changes
-								// made after the first Update in AddDocumentSub.
+								// This save persists the field, attachment and ACL changes made
+								// in AddDocumentSub, which does not save an existing item.
 								updateItem.Update();
 								this._DocumentConvertUpdateCount++;
 

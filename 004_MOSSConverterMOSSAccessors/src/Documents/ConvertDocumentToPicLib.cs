@@ -324,6 +324,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                         // hold values from the previous row.
                         blnNonExist = false;
                         blnCommon = false;
+                        xmlItem = null;
                         strFormItemName = myItemRow.NtsDocField;
                         strSPSlistName = myItemRow.SpsListField;
                         strSPSinterName = CommonFunctions.GetInternalName(_MyList, strSPSlistName);
@@ -761,10 +762,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
             }
             foreach (XmlNode node in _DocReader.GetAttachments().ChildNodes)
             {
-                strOrgname = node.Attributes[DocumentReader.ATTR_REF].Value; //　（添付ファイルの）添付元ファイル名
-                // An Attributes[...] lookup on a missing attribute yields null, so reading .Value
-                // throws before this null check can apply; the fallback to the name attribute only
-                // works when the ref attribute exists with a null value.
+                strOrgname = node.Attributes[DocumentReader.ATTR_REF]?.Value; //　（添付ファイルの）添付元ファイル名
+                // Without the ref attribute, the name attribute gives the file name.
                 if (strOrgname == null) strOrgname = node.Attributes[DocumentReader.ATTR_NAME].Value;
                 strFilePath = Path.Combine(_TargetDir, ATTCHMENT_FOLDER_NAME);
                 strFilePath = Path.Combine(strFilePath, strOrgname);

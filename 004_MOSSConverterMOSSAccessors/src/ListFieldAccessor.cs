@@ -330,10 +330,10 @@ namespace MOSSConverter.MOSSAccessors
 				_MyList.Fields.AddFieldAsXml(strCaml, false, SPAddFieldOptions.AddToAllContentTypes);
 				chkField = _MyList.Fields["Notesの更新日(Modified)"];
 				// This cast holds because the CAML above declares the type DateTime. The [today]
-				// formula fills the date in on items saved without a value.
+				// default value fills the date in on items saved without a value.
 				SPFieldDateTime fieldDT = (SPFieldDateTime)chkField;
 				fieldDT.DisplayFormat = SPDateTimeFieldFormatType.DateTime;
-				fieldDT.DefaultFormula = "[today]";
+				fieldDT.DefaultValue = "[today]";
 				fieldDT.Update();
 				chkField = fieldDT;
 			}

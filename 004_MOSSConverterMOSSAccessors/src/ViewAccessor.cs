@@ -442,10 +442,6 @@ namespace MOSSConverter.MOSSAccessors
 							strInternalName = DesignUtilities.GetInternalName(_MyList, "最終更新日時");
 						}
 					}
-					else
-					{
-						strInternalName = "";
-					}
 					if (strInternalName != "")
 					{
 						myViewFields.Add(strInternalName);

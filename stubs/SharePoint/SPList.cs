@@ -205,6 +205,7 @@ namespace Microsoft.SharePoint
         public bool Hidden { get { return E.Flag("hidden"); } }
         public bool ReadOnlyField { get { return E.Flag("readOnly"); } set { E.SetAttributeValue("readOnly", value); } }
         public string Description { get { return E.A("description"); } set { E.SetAttributeValue("description", value); } }
+        public string DefaultValue { get { return E.A("default"); } set { E.SetAttributeValue("default", value); } }
         public virtual void Update() { Farm.Save(); }
     }
 
@@ -232,7 +233,6 @@ namespace Microsoft.SharePoint
     {
         internal SPFieldDateTime(XElement e) : base(e) { }
         public SPDateTimeFieldFormatType DisplayFormat { get { return Farm.Parse<SPDateTimeFieldFormatType>(E.A("format") == "" ? "DateTime" : E.A("format")); } set { E.SetAttributeValue("format", value.ToString()); } }
-        public string DefaultFormula { get { return E.A("defaultFormula"); } set { E.SetAttributeValue("defaultFormula", value); } }
     }
 
     public class SPFieldMultiChoice : SPField

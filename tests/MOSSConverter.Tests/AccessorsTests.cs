@@ -5,6 +5,7 @@ using Microsoft.SharePoint;
 using MOSSConverter.ConverterSchemas;
 using MOSSConverter.MOSSAccessors;
 using MOSSConverter.MOSSAccessors.Beans;
+using MOSSConverter.MOSSAccessors.Designs;
 using Xunit;
 
 namespace MOSSConverter.Tests
@@ -58,6 +59,16 @@ namespace MOSSConverter.Tests
             AddField(ds, form, bean, "Body", "Composite", true);
             accessor.UpdateList("メモ", form, bean, "");
             Assert.Equal(SPFieldType.Note, new SPSite("http://t").OpenWeb().Lists["メモ"].Fields["Body"].Type);
+
+            // The discussion update date column that is made here defaults to today.
+            Assert.Equal("[today]", new ListFieldAccessor(list, new XmlLogWriter()).AddDiscussionUpdateDateField().DefaultValue);
+        }
+
+        [Fact]
+        public void DesignReadersGiveNoNamesBeforeAFileIsLoaded()
+        {
+            Assert.Empty(new NotesViewReader().GetViewNames());
+            Assert.Empty(new NotesFormReader().GetFormNames());
         }
     }
 }

@@ -158,6 +158,8 @@ namespace MOSSConverter.Tests
             Assert.Contains("<GroupBy Collapse=\"TRUE\"><FieldRef Name=\"Category\"></FieldRef></GroupBy><OrderBy Override=\"TRUE\"><FieldRef Name=\"Category\" Ascending=\"TRUE\">"
                 + "</FieldRef><FieldRef Name=\"ReportDate\" Ascending=\"FALSE\"></FieldRef>", (string)view.Attribute("query"));
             Assert.Equal(template == "DiscussionBoard", view.Elements("ViewField").Any(f => (string)f.Attribute("name") == "BodyAndMore"));
+            // The list's modified column, which the Notes view lacks, is added.
+            Assert.Contains(view.Elements("ViewField"), f => ((string)f.Attribute("name")).EndsWith("Modified"));
 
             XElement[] items = Items(list, B1);
             Assert.Equal(new[] { "5月の売上報告", "CORP\\taro", "2008-05-01T10:00:00", "1200", ";#営業;#開発;#", "未着手" }, new[] { Value(items[0], "Title"),
@@ -231,6 +233,30 @@ namespace MOSSConverter.Tests
             Convert(dir);
 
             Assert.Null(Value(Items(Named(Farm(dir), "List", "title", "日報"), B1)[0], name));
+        }
+
+        /// <summary>A form whose list is not made (no list, not to be created) is an error of the run, in separate and
+        /// single-list mode; a merged form without its design (folder gone) is a design error.</summary>
+        [Theory]
+        [InlineData(true, false, "SpsListCreate", "1 1")]
+        [InlineData(false, true, "SpsListCreate", "0 1")]
+        [InlineData(false, false, "連絡", "2 1")]
+        public void AFormThatFailsIsReportedAsAnError(bool separate, bool defaultForm, string change, string designCounts)
+        {
+            string dir = Profile("GenericList", e => { e.SeparateForm = separate; e.DefaultForm = defaultForm; });
+            OSSConvertEntryDataStore.Load(Setting(dir));
+            if (change == "SpsListCreate")
+                OSSConvertEntryDataStore.ConvertEntryDataSet.ConvertFormList[0].SpsListCreate = false;
+            else
+                Directory.Delete(Path.Combine(dir, "Notes", "designs", "Form", change), true);
+            OSSConvertEntryDataStore.Save(Setting(dir));
+
+            List<string> errors = Convert(dir);
+
+            XElement design = XDocument.Load(Path.Combine(dir, "log.xml")).Descendants("DesignDateTime").Last();
+            Assert.Equal(designCounts, (string)design.Element("TotalCount") + " " + (string)design.Element("ErrorCount"));
+            if (change == "SpsListCreate")
+                Assert.Equal(new[] { "ドキュメントのコンバートでエラーがありました。ログを確認してください。 " }, errors);
         }
 
         [Fact]

@@ -875,7 +875,8 @@ namespace MOSSConverter.MOSSAccessors.Convert
 				this.OnMessage( MossRecursiver.MessageLevelEnum.DocumentInfo, "ドキュメントのコンバートを開始します。", null );
 
 				//ドキュメントの全体としての戻り値
-				convRetCode = CommonValues.ConvertStatusEnum.CONVERT_FAILED_DOCUMENT;
+				// CONVERT_SUCCESS_DESIGN in either variable means that no form has failed, or run, yet.
+				convRetCode = CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DESIGN;
 				tempConvRetCode = CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DESIGN;
 
 
@@ -900,9 +901,9 @@ namespace MOSSConverter.MOSSAccessors.Convert
 
 							tempConvRetCode = this.ConvertDocumentMain( fListRow, DocumentConvertType.SeparateForm );
 
-							// convRetCode ends as the last non-SUCCESS result reported, or stays
-							// ERROR if every form succeeded. The check after the loops then turns
-							// it into SUCCESS only when the last form converted returned SUCCESS.
+							// convRetCode ends as the last non-SUCCESS result reported. The check
+							// after the loops turns it into SUCCESS only when no form failed and
+							// at least one ran.
 							if ( tempConvRetCode != CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DOCUMENT )
 							{
 								convRetCode = tempConvRetCode;
@@ -1021,10 +1022,11 @@ namespace MOSSConverter.MOSSAccessors.Convert
 														  LogWriter.LogMessageType.Document );
 
 
-				// Because this tests only the last result, an earlier failure is hidden when the
-				// last form converted succeeds. If no form ran at all, tempConvRetCode is still
-				// CONVERT_SUCCESS_DESIGN, not CONVERT_SUCCESS_DOCUMENT, so the run is reported as an error.
-				if ( tempConvRetCode == CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DOCUMENT )
+				// Any earlier failure has replaced convRetCode, so it is kept even when the last form
+				// succeeds. If no form ran at all, tempConvRetCode is still CONVERT_SUCCESS_DESIGN,
+				// not CONVERT_SUCCESS_DOCUMENT, so the run is reported as an error.
+				if ( convRetCode == CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DESIGN
+					 && tempConvRetCode == CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DOCUMENT )
 				{
 					convRetCode = tempConvRetCode;
 				}

@@ -250,8 +250,9 @@ namespace MOSSConverter.MOSSAccessors.Designs
 									try
 									{
 										
-										// A null return is not counted as an error. Only an
-										// exception is, and it also stops the remaining forms.
+										// A null return is not counted as an error here (a failed
+										// update counts itself). An exception is, and it also
+										// stops the remaining forms.
 										targetList = this.CreateSPSListAndViewMerge(notesFormBean, fListRow, mergeFormBean, fDefaultListRow);
 
 									}
@@ -355,10 +356,10 @@ namespace MOSSConverter.MOSSAccessors.Designs
 						}
 
 					
-						// This fallback runs when no DefaultForm row produced a list. If no design
-						// form was marked default, ffListRow is still null, and the outer catch
-						// logs and rethrows the error.
-						if (! IsDfGetTarget)
+						// This fallback runs when no DefaultForm row produced a list, and only if a
+						// design form marked default was met before; without one, ffListRow is
+						// still null and there is nothing to fall back to.
+						if (! IsDfGetTarget && ffListRow != null)
 						{
 							// コンバート先のサイト→ドキュメントリスト作成処理(分割アプリ作成可)
 							this._Logger.WriteMossLogGroupEntryStartMessage(
@@ -1720,8 +1721,12 @@ namespace MOSSConverter.MOSSAccessors.Designs
 							// which adds that form's fields to it.
 							spsList					= this._AccOSSList.UpdateList(fDefaultListRow.SpsListName, fListRow, ntsFormBean, this._DbInfoBean.ReplicaID);
 						}
-						catch
+						catch (Exception e)
 						{
+							// The caller counts a null result as merged, so the failure is
+							// logged and counted as an error here.
+							this._Logger.WriteException(LogLevel.Normal, LogMessageType.Field, fListRow.NtsFormName, fDefaultListRow.SpsListName, MessageLevel.Error, "CreateSPSListAndViewMerge()", e);
+							this._Error++;
 							spsList					= null;
 						}
 					}

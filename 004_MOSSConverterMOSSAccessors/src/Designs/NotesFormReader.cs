@@ -116,7 +116,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
 
         /// <summary>
         /// Returns the inner text of each child of the form names element, in document order. If
-        /// that element is missing, objNode is null and the loop throws a NullReferenceException.
+        /// that element is missing, or no file is loaded, the list is empty.
         /// </summary>
         public override ArrayList GetFormNames()
         {
@@ -125,6 +125,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
             objNode = GetNodeByXPath(ELEMENT_FORMNAMES);
 
             arrFormNames = new ArrayList();
+            if (objNode == null) { return arrFormNames; }
             foreach (XmlNode objNameNode in objNode.ChildNodes)
             {
                 arrFormNames.Add(objNameNode.InnerText);

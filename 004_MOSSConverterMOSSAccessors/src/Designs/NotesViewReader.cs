@@ -80,7 +80,8 @@ namespace MOSSConverter.MOSSAccessors.Designs
             XmlNode wkNode = null;
             wkNode = this.GetNodeByXPath(ELEMENT_VIEWNAMES);
             arrList = new ArrayList();
-            // If the element is missing, wkNode is null and this line throws.
+            // Before the file is loaded, or without a names element, the list is empty.
+            if (wkNode == null) { return arrList; }
             foreach (XmlNode nd in wkNode.ChildNodes)
             {
                 arrList.Add(nd.InnerText);

@@ -1025,10 +1025,10 @@ namespace MOSSConverter.MOSSAccessors.Convert
 				// Any earlier failure has replaced convRetCode, so it is kept even when the last form
 				// succeeds. If no form ran at all, tempConvRetCode is still CONVERT_SUCCESS_DESIGN,
 				// not CONVERT_SUCCESS_DOCUMENT, so the run is reported as an error.
-				if ( convRetCode == CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DESIGN
-					 && tempConvRetCode == CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DOCUMENT )
+				if ( convRetCode == CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DESIGN )
 				{
-					convRetCode = tempConvRetCode;
+					convRetCode = tempConvRetCode == CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DOCUMENT
+						? tempConvRetCode : CommonValues.ConvertStatusEnum.CONVERT_FAILED_DOCUMENT;
 				}
 
 				if ( convRetCode != CommonValues.ConvertStatusEnum.CONVERT_SUCCESS_DOCUMENT )

@@ -42,6 +42,26 @@ namespace MOSSConverter.Tests
             o.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, new object[] { null, null });
         }
 
+        /// <summary>Runs the action while a timer closes each message box it shows; returns the last one's "title:text".</summary>
+        internal static string CloseMessageBoxes(Action action)
+        {
+            string shown = null;
+            using (Timer timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += delegate
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
+                    {
+                        shown = box.Text + ":" + Get<string>(box, "msgbox_text");
+                        box.Close();
+                    }
+                };
+                timer.Start();
+                action();
+            }
+            return shown;
+        }
+
         // A profile folder holding an export (forms Main, the default, and Sub; view ByDate), with the farm in use.
         static string Export()
         {
@@ -140,28 +160,20 @@ namespace MOSSConverter.Tests
         {
             string cwd = Environment.CurrentDirectory;
             Environment.CurrentDirectory = SchemasTests.NewFolder();
-            // The timer closes the message that tells of the missing cache.
-            using (Timer timer = new Timer { Interval = 50 })
+            // The message that tells of the missing cache is closed.
+            try
             {
-                timer.Tick += delegate
-                {
-                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
-                    {
-                        box.Close();
-                    }
-                };
-                timer.Start();
-                try
+                CloseMessageBoxes(() =>
                 {
                     using (frmSitesSelect frm = new frmSitesSelect())
                     {
                         Assert.Equal(DialogResult.Cancel, frm.ShowDialog());
                     }
-                }
-                finally
-                {
-                    Environment.CurrentDirectory = cwd;
-                }
+                });
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
             }
         }
 

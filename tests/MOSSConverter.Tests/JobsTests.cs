@@ -107,22 +107,8 @@ namespace MOSSConverter.Tests
                 string log = Path.Combine(item.LogFilePath, item.LogFileName);
                 File.WriteAllText(log, "<log/>");
                 jobs.Items[0].Selected = true;
-                // No program opens .xml files on this machine, so starting the log fails; the timer closes the message.
-                string shown = null;
-                using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 })
-                {
-                    timer.Tick += delegate
-                    {
-                        Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != frm);
-                        if (box != null)
-                        {
-                            shown = box.Text + ":" + box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
-                            box.Close();
-                        }
-                    };
-                    timer.Start();
-                    Call(frm, "btLog_Click", null, null);
-                }
+                // No program opens .xml files on this machine, so starting the log fails; the message is closed.
+                string shown = FormsTests.CloseMessageBoxes(() => Call(frm, "btLog_Click", null, null));
                 Assert.StartsWith("ログ:", shown);
                 Assert.EndsWith(log, shown);
                 Assert.True(frm.Visible && !frm.IsDisposed);

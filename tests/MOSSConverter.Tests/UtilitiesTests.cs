@@ -2,9 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
-using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Linq;
 using MOSSConverter.ConverterSchemas;
@@ -85,23 +83,9 @@ namespace MOSSConverter.Tests
         [Fact]
         public void WarningForAFailedConversionIsShownInADialog()
         {
-            // The timer closes the message box that the null alias string's warning shows.
-            string shown = null;
-            using (Timer timer = new Timer { Interval = 50 })
-            {
-                timer.Tick += delegate
-                {
-                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
-                    if (box != null)
-                    {
-                        shown = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
-                        box.Close();
-                    }
-                };
-                timer.Start();
-                Assert.Null(CommonFunctions.ConvertStringToAlias((string)null));
-            }
-            Assert.Equal(Record.Exception(() => ((string)null).Split('|')).Message, shown);
+            // The message box that the null alias string's warning shows, with no title.
+            string shown = FormsTests.CloseMessageBoxes(() => Assert.Null(CommonFunctions.ConvertStringToAlias((string)null)));
+            Assert.Equal(":" + Record.Exception(() => ((string)null).Split('|')).Message, shown);
         }
 
         [Fact]

@@ -261,7 +261,7 @@ namespace MOSSConverter.MOSSAccessors.DatabaseInfos
                 // Formatting happens after the prefix is added, so the value in strName is not
                 // itself prefixed. XPath has no escape inside a literal, so a name holding an
                 // apostrophe (O'Brien) is put in double quotes instead.
-                tmpPath = string.Format(strName.IndexOf('\'') < 0 ? tmpPath : tmpPath.Replace("'{0}'", "\"{0}\""), strName);
+                tmpPath = Designs.DesignUtilities.FormatXPath(tmpPath, strName);
                 tmpNode = _IMDocument.SelectSingleNode(tmpPath, _IMNamespaceMgr);
                 if (tmpNode != null)
                 {
@@ -353,7 +353,7 @@ namespace MOSSConverter.MOSSAccessors.DatabaseInfos
                 // Example: ELEMENT_FLAGS with name "X" becomes
                 // "db:database/db:acl/db:ac[@name='X']/db:flags".
                 tmpPath = DB_ROOT + strXPath.Replace(REPLACE_STRING, DB_ACCESSOR);
-                tmpPath = string.Format(strName.IndexOf('\'') < 0 ? tmpPath : tmpPath.Replace("'{0}'", "\"{0}\""), strName);
+                tmpPath = Designs.DesignUtilities.FormatXPath(tmpPath, strName);
                 rtnNode = _IMDocument.SelectSingleNode(tmpPath, _IMNamespaceMgr);
             }
             catch

@@ -48,6 +48,15 @@ namespace MOSSConverter.MOSSAccessors.Designs
 		public static string[] DefaultRoleStrings = new string[]{"制限付きアクセス", "投稿", "閲覧", "投稿", "承認", "デザイン", "フル コントロール"};
 
         /// <summary>
+        /// Puts the name into the '{0}' literal of the XPath. XPath has no escape inside a literal, so a
+        /// name holding an apostrophe (O'Brien) is put in double quotes instead.
+        /// </summary>
+        public static string FormatXPath(string strXPath, string strName)
+        {
+            return string.Format(strName.IndexOf('\'') < 0 ? strXPath : strXPath.Replace("'{0}'", "\"{0}\""), strName);
+        }
+
+        /// <summary>
         /// Returns the list column mapped to a Notes field, or an empty string if none; a matching
         /// row whose ConvertField is off is skipped, so a later row with the same Notes name can
         /// still win.

@@ -342,7 +342,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
                 tmpPath = DOC_ROOT + strXPath.Replace(REPLACE_STRING, DOC_ACCESSOR);
                 // The name is inserted after prefixing, so it stays unprefixed inside the
                 // predicate; a name holding an apostrophe is put in double quotes instead.
-                tmpPath = string.Format(strName.IndexOf('\'') < 0 ? tmpPath : tmpPath.Replace("'{0}'", "\"{0}\""), strName);
+                tmpPath = DesignUtilities.FormatXPath(tmpPath, strName);
                 tmpNode = _IMDocument.SelectSingleNode(tmpPath, _IMNamespaceMgr);
                 if (tmpNode != null)
                 {
@@ -502,7 +502,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
                 // strXPath must contain a {0} placeholder for strName; otherwise the name is
                 // ignored.
                 tmpPath = DOC_ROOT + strXPath.Replace(REPLACE_STRING, DOC_ACCESSOR);
-                tmpPath = string.Format(strName.IndexOf('\'') < 0 ? tmpPath : tmpPath.Replace("'{0}'", "\"{0}\""), strName);
+                tmpPath = DesignUtilities.FormatXPath(tmpPath, strName);
                 rtnNode = _IMDocument.SelectSingleNode(tmpPath, _IMNamespaceMgr);
             }
             catch

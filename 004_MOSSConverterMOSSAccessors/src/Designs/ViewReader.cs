@@ -224,7 +224,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
                 // strXPath is used as a format string, so it must hold a "{0}" slot (such as
                 // WHERE_CONDITION) for strName, and any literal braces in it would make Format
                 // throw, which the catch turns into null.
-                buffer = string.Format(strName.IndexOf('\'') < 0 ? buffer : buffer.Replace("'{0}'", "\"{0}\""), strName);
+                buffer = DesignUtilities.FormatXPath(buffer, strName);
                 xml = _IMDocument.SelectSingleNode(buffer, _IMNamespaceMgr);
                 if (xml != null)
                 {
@@ -368,7 +368,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
             try
             {
                 buffer = DOC_ROOT + strXPath.Replace(REPLACE_STRING, DOC_ACCESSOR);
-                buffer = string.Format(strName.IndexOf('\'') < 0 ? buffer : buffer.Replace("'{0}'", "\"{0}\""), strName);
+                buffer = DesignUtilities.FormatXPath(buffer, strName);
                 xmlNode = _IMDocument.SelectSingleNode(buffer, _IMNamespaceMgr);
             }
             catch

@@ -195,7 +195,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                 // The name is formatted into the path after the slash rewrite, so slashes inside
                 // strName are not prefixed. Braces in the path that are not placeholders make
                 // Format throw, and that case returns null.
-                strXPathWithNS = string.Format(strName.IndexOf('\'') < 0 ? strXPathWithNS : strXPathWithNS.Replace("'{0}'", "\"{0}\""), strName);
+                strXPathWithNS = Designs.DesignUtilities.FormatXPath(strXPathWithNS, strName);
 
                 objNode = _IMDocument.SelectSingleNode(strXPathWithNS,
                                                        _IMNamespaceMgr);
@@ -296,7 +296,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                     strXPath.Replace(REPLACE_STRING, DOC_ACCESSOR);
                 // Unlike GetStringByXPath, this returns the node itself, and the same formatting
                 // rules apply.
-                strXPathWithNS = string.Format(strName.IndexOf('\'') < 0 ? strXPathWithNS : strXPathWithNS.Replace("'{0}'", "\"{0}\""), strName);
+                strXPathWithNS = Designs.DesignUtilities.FormatXPath(strXPathWithNS, strName);
                 objNode = _IMDocument.SelectSingleNode(strXPathWithNS,
                                                        _IMNamespaceMgr);
             }

@@ -97,7 +97,6 @@ namespace MOSSConverter.ConverterSchemas {
         public override void OpenLogFile() {
 
             XmlWriterSettings oSettings     = null;
-            string strEncoding = string.Empty;
             string strStyleSheet = string.Empty;
 
             // Null and empty are both rejected. A path made only of spaces passes this check and
@@ -675,7 +674,6 @@ namespace MOSSConverter.ConverterSchemas {
         public override void WriteNotesDocumentGroupEntryStartMessage(LogLevel logLevel, LogMessageType logMsgType, string strFrom, MessageLevel msgLevel, string strMsgID) {
 
             DateTime oNow;
-            Int32 nOutputLevel          = 0;
 
             oNow = System.DateTime.Now;
 
@@ -704,9 +702,7 @@ namespace MOSSConverter.ConverterSchemas {
 
                             // For other configured levels, the message is written when its level's
                             // enum value is not above the configured one.
-                            nOutputLevel    = (Int32)_OutputLogLevel;
-
-                            if (nOutputLevel >= (Int32)logLevel) {
+                            if (_OutputLogLevel >= logLevel) {
                                 _XmlWriter.WriteStartElement(ELEMENT_DETAIL_SPECIALMESSAGE);
                                 _XmlWriter.WriteAttributeString(ATTR_SPECIALMSG_LOGLEVEL, logLevel.ToString());
                                 _XmlWriter.WriteAttributeString(ATTR_SPECIALMSG_TYPE, LogMessageTypeAsString[(int)logMsgType]);
@@ -726,7 +722,6 @@ namespace MOSSConverter.ConverterSchemas {
         public override void WriteMossDocumentGroupEntryStartMessage(LogLevel logLevel, LogMessageType logMsgType, string strFrom, string strTo, MessageLevel msgLevel, string strMsgID) {
 
             DateTime oNow;
-            Int32 nOutputLevel          = 0;
 
             oNow = System.DateTime.Now;
 
@@ -753,9 +748,7 @@ namespace MOSSConverter.ConverterSchemas {
 
                         default:
 
-                            nOutputLevel    = (Int32)_OutputLogLevel;
-
-                            if (nOutputLevel >= (Int32)logLevel) {
+                            if (_OutputLogLevel >= logLevel) {
                                 _XmlWriter.WriteStartElement(ELEMENT_DETAIL_SPECIALMESSAGE);
                                 _XmlWriter.WriteAttributeString(ATTR_SPECIALMSG_LOGLEVEL, logLevel.ToString());
                                 _XmlWriter.WriteAttributeString(ATTR_SPECIALMSG_TYPE, LogMessageTypeAsString[(int)logMsgType]);
@@ -812,8 +805,7 @@ namespace MOSSConverter.ConverterSchemas {
                         }
 
                     } else if (logLevel != LogLevel.None && logLevel != LogLevel.Simple) {
-                        // This compares the enum values directly, like the integer comparison in
-                        // the start methods.
+                        // This compares the enum values directly, as the start methods do.
                         if (_OutputLogLevel >= logLevel) {
                             _XmlWriter.WriteEndElement();
                             _XmlWriter.Flush();
@@ -825,8 +817,6 @@ namespace MOSSConverter.ConverterSchemas {
         }
         //ログ情報項目(Notes変換)
         public override void WriteNotesDocumentInformation(LogLevel logLevel, string strUrl, string strTitle, Int32 nWarning) {
-
-            Int32 nOutputLevel = 0;
 
             try {
                 if (_XmlWriter != null) {
@@ -855,9 +845,7 @@ namespace MOSSConverter.ConverterSchemas {
 
                         default:
 
-                            nOutputLevel    = (Int32)_OutputLogLevel;
-
-                            if (nOutputLevel >= (Int32)logLevel) {
+                            if (_OutputLogLevel >= logLevel) {
                                 if(strUrl != null && strUrl != "") {
                                     _XmlWriter.WriteStartElement(ELEMENT_DETAIL_ITEMURL);
                                     _XmlWriter.WriteString(strUrl);
@@ -880,8 +868,6 @@ namespace MOSSConverter.ConverterSchemas {
         //ログ情報項目(SharePoint変換)
         public override void WriteMossDocumentInformation(LogLevel logLevel, string strUrl, string strTitle, Int32 nWarning) {
             
-            Int32 nOutputLevel = 0;
-
             try {
                 if (_XmlWriter != null) {
 
@@ -908,9 +894,7 @@ namespace MOSSConverter.ConverterSchemas {
 
                         default:
 
-                            nOutputLevel    = (Int32)_OutputLogLevel;
-
-                            if (nOutputLevel >= (Int32)logLevel) {
+                            if (_OutputLogLevel >= logLevel) {
 
                                 if(strUrl != null && strUrl != "") {
                                     _XmlWriter.WriteStartElement(ELEMENT_DETAIL_ITEMURL);
@@ -933,8 +917,6 @@ namespace MOSSConverter.ConverterSchemas {
         }
         //ログ集計メッセージ(Notes変換)
         public override void WriteNotesConvertTotal(LogLevel logLevel, Int32 nTotal, Int32 nAdded, Int32 nUpdated, Int32 nWarning, Int32 nError) {
-
-            Int32 nOutputLevel = 0;
 
             try {
                 if (_XmlWriter != null) {
@@ -966,9 +948,7 @@ namespace MOSSConverter.ConverterSchemas {
 
                         default:
 
-                            nOutputLevel    = (Int32)_OutputLogLevel;
-
-                            if (nOutputLevel >= (Int32)logLevel) {
+                            if (_OutputLogLevel >= logLevel) {
                                 _XmlWriter.WriteStartElement(ELEMENT_DETAIL_TOTAL);
                                 _XmlWriter.WriteString(nTotal.ToString());
                                 _XmlWriter.WriteEndElement();
@@ -995,8 +975,6 @@ namespace MOSSConverter.ConverterSchemas {
         //ログ集計メッセージ(SharePoint変換)
         public override void WriteMossConvertTotal(LogLevel logLevel, Int32 nTotal, Int32 nAdded, Int32 nUpdated, Int32 nWarning, Int32 nError) {
 
-            Int32 nOutputLevel = 0;
-
             try {
                 if (_XmlWriter != null) {
 
@@ -1027,9 +1005,7 @@ namespace MOSSConverter.ConverterSchemas {
 
                         default:
 
-                            nOutputLevel    = (Int32)_OutputLogLevel;
-
-                            if (nOutputLevel >= (Int32)logLevel) {
+                            if (_OutputLogLevel >= logLevel) {
 
                                 _XmlWriter.WriteStartElement(ELEMENT_DETAIL_TOTAL);
                                 _XmlWriter.WriteString(nTotal.ToString());
@@ -1063,7 +1039,6 @@ namespace MOSSConverter.ConverterSchemas {
         public override void WriteEntry(LogLevel logLevel, LogMessageType logMsgType, string strFrom, string strTo, MessageLevel msgLevel, string strMsgID, string strMsg) {
 
             DateTime oNow;
-            Int32 nOutputLevel          = 0;
 
             oNow = System.DateTime.Now;
 
@@ -1095,9 +1070,7 @@ namespace MOSSConverter.ConverterSchemas {
 
                         default:
 
-                            nOutputLevel    = (Int32)_OutputLogLevel;
-
-                            if (nOutputLevel >= (Int32)logLevel) {
+                            if (_OutputLogLevel >= logLevel) {
 
                                 _XmlWriter.WriteStartElement(ELEMENT_DETAIL_MESSAGE);
                                 _XmlWriter.WriteAttributeString(ATTR_MSG_LOGLEVEL, logLevel.ToString());

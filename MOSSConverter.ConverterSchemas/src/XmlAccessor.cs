@@ -26,16 +26,13 @@ namespace MOSSConverter.ConverterSchemas
 		/// </summary>
 		public static Stream LoadXMLStreamFromResource(string strFileName)
 		{
-			Stream objResourceStream = asm.GetManifestResourceStream(typeof(XmlAccessor).Namespace + "." + strFileName);
-
-			return objResourceStream;
+			return asm.GetManifestResourceStream(typeof(XmlAccessor).Namespace + "." + strFileName);
 		}
         public static XmlSchema GetSchemaFromResource(string strFileName)
         {
 			using (Stream objResourceStream = asm.GetManifestResourceStream(typeof(XmlAccessor).Namespace + "." + strFileName))
 			{
-				XmlSchema objSchema = XmlSchema.Read(objResourceStream, null);
-				return objSchema;
+				return XmlSchema.Read(objResourceStream, null);
 			}
         }
 		public static void LoadSchemaFromResource(DataSet dsData, string strFileName)

@@ -454,7 +454,7 @@ namespace MOSSConverter.ConverterUtilities
 				}
 
 				//禁則チェック文字ファイルを開く
-				oSR = new StreamReader(sbAssemblyPath.ToString(), System.Text.Encoding.GetEncoding(932));
+				oSR = new StreamReader(sbAssemblyPath.ToString(), System.Text.Encoding.GetEncoding(CommonValues.ENCODE_SJIS));
 
 				//EOFになるまで
 				while (oSR.Peek() >= 0)
@@ -546,7 +546,7 @@ namespace MOSSConverter.ConverterUtilities
 				CommonValues.LstDocLibFileExtCheck = new ArrayList();
 
 				//拡張子チェックファイルを開く
-				oSR = new StreamReader(strAssemblyPath, System.Text.Encoding.GetEncoding(932));
+				oSR = new StreamReader(strAssemblyPath, System.Text.Encoding.GetEncoding(CommonValues.ENCODE_SJIS));
 
 				//EOFになるまで
 				while (oSR.Peek() >= 0)
@@ -619,7 +619,7 @@ namespace MOSSConverter.ConverterUtilities
 				CommonValues.LstPicLibFileExtCheck = new ArrayList();
 
 				//拡張子チェックファイルを開く
-				oSR = new StreamReader(strAssemblyPath, System.Text.Encoding.GetEncoding(932));
+				oSR = new StreamReader(strAssemblyPath, System.Text.Encoding.GetEncoding(CommonValues.ENCODE_SJIS));
 
 				//EOFになるまで
 				while (oSR.Peek() >= 0)

@@ -59,25 +59,25 @@ namespace MOSSConverter.ConverterUtilities
         /// </summary>
         public void OpenXmlFile(string strXmlName, bool bUTF8)
         {
-            Encoding _enc = null;
-            Stream memStream = null;
+            Encoding encoding = null;
+            Stream fileStream = null;
 
             if (bUTF8)
             {
                 // Code page 65001 is UTF-8 and 932 is Shift-JIS, so the XML declaration names
                 // whichever encoding the caller chose.
-                _enc = Encoding.GetEncoding(65001);
+                encoding = Encoding.GetEncoding(CommonValues.ENCODE_UTF8);
             }
             else
             {
-                _enc = Encoding.GetEncoding(932);
+                encoding = Encoding.GetEncoding(CommonValues.ENCODE_SJIS);
             }
 
             try
             {
-                memStream = new FileStream(strXmlName, FileMode.Create, FileAccess.Write);
+                fileStream = new FileStream(strXmlName, FileMode.Create, FileAccess.Write);
 
-                _XmlWriter = new System.Xml.XmlTextWriter(memStream, _enc);
+                _XmlWriter = new System.Xml.XmlTextWriter(fileStream, encoding);
                 _XmlWriter.Formatting = System.Xml.Formatting.Indented;
                 _XmlWriter.IndentChar = '\t';
                 _XmlWriter.Indentation = 1;

@@ -411,8 +411,8 @@ namespace MOSSConverter.ConverterUtilities
 			System.Text.StringBuilder sbAssemblyPath = null; // assemblyパス格納用変数
 			StreamReader oSR = null;
 			string strAssemblyDirName = "";
-			string strString = "";
-			string[] strSeparator = null;
+			string strLine = "";
+			string[] strFields = null;
 			char[] chrFileSeparator = null;
 			try
 			{
@@ -429,7 +429,7 @@ namespace MOSSConverter.ConverterUtilities
 
 				//アセンブリのパスを格納
 				sbAssemblyPath.Append(Path.Combine(strAssemblyDirName, "OptionSetting")).Append(Path.DirectorySeparatorChar);
-				sbAssemblyPath.Append("InvalidCheck.txt");
+				sbAssemblyPath.Append(CommonValues.INVALID_CHECK_FILE_NAME);
 
 				//指定されたファイルが存在するかをチェック
 				if (!File.Exists(sbAssemblyPath.ToString()))
@@ -459,28 +459,28 @@ namespace MOSSConverter.ConverterUtilities
 				//EOFになるまで
 				while (oSR.Peek() >= 0)
 				{
-					strString = oSR.ReadLine();
+					strLine = oSR.ReadLine();
 
 					//禁則文字として登録するデータのみ取得する
-					if (strString != null && strString.Length > 0 && strString.Substring(0, 1) != "=")
+					if (strLine != null && strLine.Length > 0 && strLine.Substring(0, 1) != CommonValues.LINE_SKIP_STRING)
 					{
 
-						strSeparator = strString.Split(CommonValues.INVALID_CHECK_SEPARATOR);
+						strFields = strLine.Split(CommonValues.INVALID_CHECK_SEPARATOR);
 
-						if (strSeparator != null)
+						if (strFields != null)
 						{
-							switch (strSeparator.Length)
+							switch (strFields.Length)
 							{
 								//置き換え文字の指定がある場合
 								case 2:
 
-									CommonValues.ChrInvalidCheckFrom.Add(strSeparator[0]);
-									CommonValues.ChrInvalidCheckTo.Add(strSeparator[1]);
+									CommonValues.ChrInvalidCheckFrom.Add(strFields[0]);
+									CommonValues.ChrInvalidCheckTo.Add(strFields[1]);
 
 									break;
 								case 1:
 
-									CommonValues.ChrInvalidCheckFrom.Add(strSeparator[0]);
+									CommonValues.ChrInvalidCheckFrom.Add(strFields[0]);
 									CommonValues.ChrInvalidCheckTo.Add("？");
 									break;
 							}
@@ -521,7 +521,7 @@ namespace MOSSConverter.ConverterUtilities
 			StreamReader oSR = null;
 			string strAssemblyPath = "";
 			string strAssemblyDirName = "";
-			string strString = "";
+			string strLine = "";
 			try
 			{
 				oAssembly = System.Reflection.Assembly.GetExecutingAssembly();
@@ -531,7 +531,7 @@ namespace MOSSConverter.ConverterUtilities
 
 				//アセンブリパスを取得
 				strAssemblyPath = Path.Combine(strAssemblyDirName, "OptionSetting");
-				strAssemblyPath = Path.Combine(strAssemblyPath, "DocLibFileExtCheck.txt");
+				strAssemblyPath = Path.Combine(strAssemblyPath, CommonValues.DOCLIBFILEEXT_CHECK_FILE_NAME);
 
 				//指定されたファイルが存在するかをチェック
 				if (!File.Exists(strAssemblyPath))
@@ -551,14 +551,14 @@ namespace MOSSConverter.ConverterUtilities
 				//EOFになるまで
 				while (oSR.Peek() >= 0)
 				{
-					strString = oSR.ReadLine();
+					strLine = oSR.ReadLine();
 
 					//ファイル拡張子として登録するデータのみ取得する
-					if (strString != null && strString.Length > 0 && strString.Substring(0, 1) != "=")
+					if (strLine != null && strLine.Length > 0 && strLine.Substring(0, 1) != CommonValues.LINE_SKIP_STRING)
 					{
 						// Lines are stored exactly as read, without trimming, and are later
 						// compared case-insensitively with the text after the last dot.
-						CommonValues.LstDocLibFileExtCheck.Add(strString);
+						CommonValues.LstDocLibFileExtCheck.Add(strLine);
 					}
 				}
 
@@ -594,7 +594,7 @@ namespace MOSSConverter.ConverterUtilities
 			StreamReader oSR = null;
 			string strAssemblyPath = "";
 			string strAssemblyDirName = "";
-			string strString = "";
+			string strLine = "";
 			try
 			{
 				oAssembly = System.Reflection.Assembly.GetExecutingAssembly();
@@ -604,7 +604,7 @@ namespace MOSSConverter.ConverterUtilities
 
 				//アセンブリパスを取得
 				strAssemblyPath = Path.Combine(strAssemblyDirName, "OptionSetting");
-				strAssemblyPath = Path.Combine(strAssemblyPath, "PicLibFileExtCheck.txt");
+				strAssemblyPath = Path.Combine(strAssemblyPath, CommonValues.PICLIBFILEEXT_CHECK_FILE_NAME);
 
 				//指定されたファイルが存在するかをチェック
 				if (!File.Exists(strAssemblyPath))
@@ -624,14 +624,14 @@ namespace MOSSConverter.ConverterUtilities
 				//EOFになるまで
 				while (oSR.Peek() >= 0)
 				{
-					strString = oSR.ReadLine();
+					strLine = oSR.ReadLine();
 
 					//ファイル拡張子として登録するデータのみ取得する
-					if (strString != null && strString.Length > 0 && strString.Substring(0, 1) != "=")
+					if (strLine != null && strLine.Length > 0 && strLine.Substring(0, 1) != CommonValues.LINE_SKIP_STRING)
 					{
 						// Lines are stored exactly as read, without trimming, and are later
 						// compared case-insensitively with the text after the last dot.
-						CommonValues.LstPicLibFileExtCheck.Add(strString);
+						CommonValues.LstPicLibFileExtCheck.Add(strLine);
 					}
 				}
 
@@ -1207,7 +1207,7 @@ namespace MOSSConverter.ConverterUtilities
 			try
 			{
 				// The dictionary file name is fixed; only its folder comes from the caller.
-				strFullDicPathName = Path.Combine(strDicFolder, "UserNameConvert.xml");
+				strFullDicPathName = Path.Combine(strDicFolder, CommonValues.USERNAME_CONVERT_FILENAME);
 				xmldoc.Load(strFullDicPathName);
 			}
 			catch (Exception ex)

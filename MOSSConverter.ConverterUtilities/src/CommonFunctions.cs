@@ -105,7 +105,7 @@ namespace MOSSConverter.ConverterUtilities
 			TemplateElement = new Collection();
 
 			//テンプレート名が渡されていない チェックを終える
-			if (((string)strTemplateName == "") | ((string)strTemplateName == null))
+			if ((strTemplateName == "") | (strTemplateName == null))
 			{
 				return TemplateElement;
 			}
@@ -119,8 +119,7 @@ namespace MOSSConverter.ConverterUtilities
 				// The field name array and the field type array for a template must be the same
 				// length.
 				ListTemplateElementType = CommonValues.ListTemplateFieldType[nPos];
-				int tempForEndVar = ListTemplateElement.Length;
-				for (nPos = 0; nPos < tempForEndVar; nPos++)
+				for (nPos = 0; nPos < ListTemplateElement.Length; nPos++)
 				{
 					TemplateFieldInfo oElement = new TemplateFieldInfo();
 					oElement.Name = ListTemplateElement[nPos];
@@ -148,7 +147,7 @@ namespace MOSSConverter.ConverterUtilities
 			TemplateElement = new Collection();
 
 			//テンプレート名が渡されていない チェックを終える
-			if (((string)strTemplateName == "") | ((string)strTemplateName == null))
+			if ((strTemplateName == "") | (strTemplateName == null))
 			{
 				return TemplateElement;
 			}
@@ -159,8 +158,7 @@ namespace MOSSConverter.ConverterUtilities
 			{
 				//テンプレートごとの要素配列を取得
 				ListTemplateElement = CommonValues.ListTemplateViewName[nPos];
-				int tempForEndVar = ListTemplateElement.Length;
-				for (nPos = 0; nPos < tempForEndVar; nPos++)
+				for (nPos = 0; nPos < ListTemplateElement.Length; nPos++)
 				{
 					//コレクションに追加
 					TemplateElement.Add(ListTemplateElement[nPos], ListTemplateElement[nPos], null, null);
@@ -296,7 +294,6 @@ namespace MOSSConverter.ConverterUtilities
 			// With no forms checked, a one-element array holding an empty string is returned,
 			// never an empty array.
 			string[] allFormList = { "" };
-			string strFormAlias = "";
 			bool isFirst = true;
 			try
 			{
@@ -308,7 +305,6 @@ namespace MOSSConverter.ConverterUtilities
 					//変換するにチェックがついていたら
 					if (row.ConvertForm)
 					{
-						strFormAlias = row.NtsFormAlias;
 						//2番目以降はセパレータを付加
 						if (!isFirst)
 						{
@@ -319,7 +315,7 @@ namespace MOSSConverter.ConverterUtilities
 							isFirst = false;
 						}
 						//変換フォーム名を追加
-						sbFormList.Append(strFormAlias);
+						sbFormList.Append(row.NtsFormAlias);
 					}
 				}
 				//もし変換フォームリストに何かが追加されていたら、変換フォーム名の配列を取得
@@ -807,7 +803,6 @@ namespace MOSSConverter.ConverterUtilities
 		/// <remarks>ファイル一覧にディレクトリは含まれません。</remarks>
 		public static string CheckSameNameFile(SPAttachmentCollection spAttachCols, string strFileName, string strExtension)
 		{
-			string strResult = "";
 			string strChkFileName = "";
 			int i = 0;
 			int j = 0;
@@ -853,9 +848,7 @@ namespace MOSSConverter.ConverterUtilities
 				}
 			} while (!bLoop);
 
-			strResult = strFileName;
-
-			return strResult;
+			return strFileName;
 		}
 
 		/// <summary>
@@ -868,7 +861,6 @@ namespace MOSSConverter.ConverterUtilities
 		/// <remarks>ファイル一覧にディレクトリは含まれません。</remarks>
 		public static string CheckSameNameFile(SPFileCollection spFileCols, string strFileName, string strExtension)
 		{
-			string strResult = "";
 			string strChkFileName = "";
 			int i = 0;
 			int j = 0;
@@ -912,9 +904,7 @@ namespace MOSSConverter.ConverterUtilities
 				}
 			} while (!bLoop);
 
-			strResult = strFileName;
-
-			return strResult;
+			return strFileName;
 		}
 
 		#region オプション取得

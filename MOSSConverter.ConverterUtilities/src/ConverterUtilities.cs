@@ -304,7 +304,7 @@ namespace MOSSConverter.ConverterUtilities
 
         public static void UIException(ExceptionLevelEnum exLevel, string strMsgTitle, string strMsgBody)
         {
-            UIException(exLevel, (Exception)null, strMsgTitle, strMsgBody);
+            UIException(exLevel, null, strMsgTitle, strMsgBody);
         }
 
 

@@ -60,7 +60,7 @@ namespace MOSSConverter.ConverterUtilities
 		//テンプレート名の変換(日本語と英語)
 		public static string ConvertTemplateName(string strTemplateName, TemplateNameConvertOptEnum enConvertOpt)
 		{
-			string functionReturnValue = "";
+			string strConvertedName = "";
 
 			try
 			{
@@ -72,13 +72,13 @@ namespace MOSSConverter.ConverterUtilities
 					case TemplateNameConvertOptEnum.EtoJ:
 						// An unknown name makes IndexOf return -1. The index then throws, a
 						// warning is shown, and an empty string is returned.
-						functionReturnValue = CommonValues.SelectListTemplateName[Array.IndexOf(CommonValues.ListTemplateType, strTemplateName)];
+						strConvertedName = CommonValues.SelectListTemplateName[Array.IndexOf(CommonValues.ListTemplateType, strTemplateName)];
 						break;
 					//日本語→英語
 					case TemplateNameConvertOptEnum.JtoE:
 						// Both arrays must stay the same length and in the same order, because
 						// position n in one array pairs with position n in the other.
-						functionReturnValue = CommonValues.ListTemplateType[Array.IndexOf(CommonValues.SelectListTemplateName, strTemplateName)];
+						strConvertedName = CommonValues.ListTemplateType[Array.IndexOf(CommonValues.SelectListTemplateName, strTemplateName)];
 						break;
 				}
 
@@ -89,7 +89,7 @@ namespace MOSSConverter.ConverterUtilities
 				ExceptionControl.UIException(ExceptionControl.ExceptionLevelEnum.LevelWarning, ex);
 			}
 
-			return functionReturnValue;
+			return strConvertedName;
 		}
 
 
@@ -209,7 +209,7 @@ namespace MOSSConverter.ConverterUtilities
 		public static string ConvertAliasToString(string[] strAliases)
 		{
 			//Alias要素をすべてつなげ、結果を返す。
-			string functionReturnValue = "";
+			string strAliasString = "";
 			bool bFirst = true;
 
 			try
@@ -221,10 +221,10 @@ namespace MOSSConverter.ConverterUtilities
 					{
 						// The separator must match ALIASCONVERTMARK_CHAR so that
 						// ConvertStringToAlias can split the string again.
-						functionReturnValue = functionReturnValue + "|";
+						strAliasString = strAliasString + CommonValues.ALIASCONVERTMARK;
 					}
 					bFirst = false;
-					functionReturnValue = functionReturnValue + alias;
+					strAliasString = strAliasString + alias;
 				}
 			}
 			catch (Exception ex)
@@ -233,14 +233,14 @@ namespace MOSSConverter.ConverterUtilities
 				ExceptionControl.UIException(ExceptionControl.ExceptionLevelEnum.LevelWarning, ex);
 			}
 
-			return functionReturnValue;
+			return strAliasString;
 
 		}
 
 		//Alias文字列判定処理
 		public static bool IsAliasString(string[] strAliases, string strAlias)
 		{
-			bool functionReturnValue = false;
+			bool bFound = false;
 
 			try
 			{
@@ -249,7 +249,7 @@ namespace MOSSConverter.ConverterUtilities
 					//渡された文字列が一致
 					if (alias == strAlias)
 					{
-						functionReturnValue = true;
+						bFound = true;
 						break;
 					}
 				}
@@ -260,7 +260,7 @@ namespace MOSSConverter.ConverterUtilities
 				ExceptionControl.UIException(ExceptionControl.ExceptionLevelEnum.LevelWarning, ex);
 			}
 
-			return functionReturnValue;
+			return bFound;
 		}
 
 		//Alias文字列→Alias配列取得処理
@@ -308,7 +308,7 @@ namespace MOSSConverter.ConverterUtilities
 						//2番目以降はセパレータを付加
 						if (!isFirst)
 						{
-							sbFormList.Append("|");
+							sbFormList.Append(CommonValues.ALIASCONVERTMARK);
 						}
 						else
 						{
@@ -966,7 +966,7 @@ namespace MOSSConverter.ConverterUtilities
 		/// <param name="nOptionNameIndex">オプション名称のインデックス</param>
 		private static object GetOptionSetting(string strOptionName, int nOptionNameIndex)
 		{
-			object functionReturnValue = null;
+			object optionRow = null;
 
 			// 内部で使用される一時変数
 			ConvertOptionDataSet.StringsRow strValue = null;
@@ -991,7 +991,7 @@ namespace MOSSConverter.ConverterUtilities
 							flgValue.Name = strOptionName;
 							MOSSConverter.ConverterSchemas.ConvertOptionDataStore.ConvertOptionDataSet.Flags.AddFlagsRow(flgValue);
 						}
-						functionReturnValue = flgValue;
+						optionRow = flgValue;
 					}
 					catch (Exception ex)
 					{
@@ -1013,7 +1013,7 @@ namespace MOSSConverter.ConverterUtilities
 							MOSSConverter.ConverterSchemas.ConvertOptionDataStore.ConvertOptionDataSet.Numbers.AddNumbersRow(numValue);
 						}
 
-						functionReturnValue = numValue;
+						optionRow = numValue;
 					}
 					catch (Exception ex)
 					{
@@ -1035,7 +1035,7 @@ namespace MOSSConverter.ConverterUtilities
 							MOSSConverter.ConverterSchemas.ConvertOptionDataStore.ConvertOptionDataSet.Strings.AddStringsRow(strValue);
 						}
 
-						functionReturnValue = strValue;
+						optionRow = strValue;
 					}
 					catch (Exception ex)
 					{
@@ -1044,7 +1044,7 @@ namespace MOSSConverter.ConverterUtilities
 					break;
 			}
 
-			return functionReturnValue;
+			return optionRow;
 		}
 
 
@@ -1056,7 +1056,7 @@ namespace MOSSConverter.ConverterUtilities
 		/// <param name="optDataSet">オプション情報</param>
 		private static object GetOptionSetting(string strOptionName, int nOptionNameIndex, ConvertOptionDataSet optDataSet)
 		{
-			object functionReturnValue = null;
+			object optionRow = null;
 
 			// 内部で使用される一時変数
 			ConvertOptionDataSet.StringsRow strValue = null;
@@ -1079,7 +1079,7 @@ namespace MOSSConverter.ConverterUtilities
 							flgValue.Name = strOptionName;
 							optDataSet.Flags.AddFlagsRow(flgValue);
 						}
-						functionReturnValue = flgValue;
+						optionRow = flgValue;
 					}
 					catch (Exception ex)
 					{
@@ -1101,7 +1101,7 @@ namespace MOSSConverter.ConverterUtilities
 							optDataSet.Numbers.AddNumbersRow(numValue);
 						}
 
-						functionReturnValue = numValue;
+						optionRow = numValue;
 					}
 					catch (Exception ex)
 					{
@@ -1123,7 +1123,7 @@ namespace MOSSConverter.ConverterUtilities
 							optDataSet.Strings.AddStringsRow(strValue);
 						}
 
-						functionReturnValue = strValue;
+						optionRow = strValue;
 					}
 					catch (Exception ex)
 					{
@@ -1132,7 +1132,7 @@ namespace MOSSConverter.ConverterUtilities
 					break;
 			}
 
-			return functionReturnValue;
+			return optionRow;
 		}
 
 		/// <summary>

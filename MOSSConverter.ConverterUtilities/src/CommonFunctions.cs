@@ -690,7 +690,7 @@ namespace MOSSConverter.ConverterUtilities
 		public static bool CheckDocLibFileExtension(bool bCheck, string strFileName)
 		{
 			bool bResult = true;
-			int nBuffer = 0;
+			int nExtPos = 0;
 			string strFileExt = "";
 			string strExt = "";
 
@@ -703,13 +703,13 @@ namespace MOSSConverter.ConverterUtilities
 			try
 			{
 				//拡張子を取り出す
-				nBuffer = strFileName.LastIndexOf(".");
+				nExtPos = strFileName.LastIndexOf(".");
 				// A name with no dot is always rejected when checking is on.
-				if (!(nBuffer >= 0))
+				if (!(nExtPos >= 0))
 				{
 					return false;
 				}
-				strFileExt = strFileName.Substring(nBuffer + 1);
+				strFileExt = strFileName.Substring(nExtPos + 1);
 
 				// The doc library list is a deny list; when no list is loaded, every extension is
 				// allowed.
@@ -747,7 +747,7 @@ namespace MOSSConverter.ConverterUtilities
 		public static bool CheckPicLibFileExtension(bool bCheck, string strFileName)
 		{
 			bool bResult = false;
-			int nBuffer = 0;
+			int nExtPos = 0;
 			string strFileExt = "";
 			string strExt = "";
 
@@ -760,12 +760,12 @@ namespace MOSSConverter.ConverterUtilities
 			try
 			{
 				//拡張子を取り出す
-				nBuffer = strFileName.LastIndexOf(".");
-				if (!(nBuffer >= 0))
+				nExtPos = strFileName.LastIndexOf(".");
+				if (!(nExtPos >= 0))
 				{
 					return false;
 				}
-				strFileExt = strFileName.Substring(nBuffer + 1);
+				strFileExt = strFileName.Substring(nExtPos + 1);
 
 				// The picture library list is an allow list; when no list is loaded, every
 				// extension is rejected.
@@ -1145,7 +1145,7 @@ namespace MOSSConverter.ConverterUtilities
 		{
 			int nPos = 0;
 			string strKEYValue = "";
-			string strStr = "";
+			string strRest = "";
 
 			strKEYValue = strKey + "=";
 			// The key match is a plain substring search. For "DC" it finds the first "DC=", and
@@ -1155,13 +1155,13 @@ namespace MOSSConverter.ConverterUtilities
 			{
 				return null;
 			}
-			strStr = strAttr.Substring(nPos + strKEYValue.Length);
-			nPos = strStr.IndexOf(",");
+			strRest = strAttr.Substring(nPos + strKEYValue.Length);
+			nPos = strRest.IndexOf(",");
 			if (nPos < 0)
 			{
-				return strStr;
+				return strRest;
 			}
-			return strStr.Substring(0, nPos);
+			return strRest.Substring(0, nPos);
 
 		}
 		#endregion
@@ -1177,7 +1177,7 @@ namespace MOSSConverter.ConverterUtilities
 		{
 			System.Xml.XmlDocument xmldoc = null;
 			System.Xml.XmlNodeList userNodeList = null;
-			System.Xml.XmlNodeList useATextNodeList = null;
+			System.Xml.XmlNodeList fullNameNodeList = null;
 			System.Xml.XmlNodeList groupNodeList = null;
 
 			//ちょっと怠惰だけど。
@@ -1221,9 +1221,9 @@ namespace MOSSConverter.ConverterUtilities
 					// comma. For "CN=x,DC=corp,DC=local" the account becomes "corp\" plus the
 					// logon account.
 					strWinName = GetAttributeValue(strWinName, "DC") + "\\" + user.SelectSingleNode(WIN_ADLOGON_ACCOUNT).InnerText;
-					useATextNodeList = user.SelectNodes(NOTES_FULLNAME);
+					fullNameNodeList = user.SelectNodes(NOTES_FULLNAME);
 					//登録
-					foreach (System.Xml.XmlNode username in useATextNodeList)
+					foreach (System.Xml.XmlNode username in fullNameNodeList)
 					{
 						_NotesToWindowsNameDictionary[username.InnerText] = strWinName;
 					}
@@ -1362,7 +1362,7 @@ namespace MOSSConverter.ConverterUtilities
 			{
 				// The indexer throws SPException when the login is not a site user; that exception
 				// is used to detect a missing user.
-				SPUser I_User = spUsersCols[strUserName];
+				SPUser spUser = spUsersCols[strUserName];
 				return true;
 			}
 			catch (SPException ex)
@@ -1395,12 +1395,12 @@ namespace MOSSConverter.ConverterUtilities
 		private static bool CreateSPSUser(SPWeb myWeb, string strUserName, string strSiteGroupName, LogWriter logger)
 		{
 			//ユーザー格納用オブジェクト
-			SPGroup spGroupCols = null;
+			SPGroup spGroup = null;
 
 			try
 			{
-				spGroupCols = myWeb.SiteGroups[strSiteGroupName];
-				spGroupCols.AddUser(strUserName, "", "", "");
+				spGroup = myWeb.SiteGroups[strSiteGroupName];
+				spGroup.AddUser(strUserName, "", "", "");
 				return true;
 			}
 			catch (Exception ex)
@@ -1984,7 +1984,7 @@ namespace MOSSConverter.ConverterUtilities
 			XmlDataWriter fileWrite = null;
 
 			//nに登録する文字
-			string strN = string.Empty;
+			string strAppName = string.Empty;
 			//NOTES/SPSの変換メモ
 			string strMemo = string.Empty;
 			//予備
@@ -2006,12 +2006,12 @@ namespace MOSSConverter.ConverterUtilities
 					if (opWebApp.IsAdministrationWebApplication == false)
 					{
 						//Nに登録する文字はWeb Applicationの表示名
-						strN = opWebApp.DisplayName;
+						strAppName = opWebApp.DisplayName;
 						strMemo = "";
 						strOption1 = "";
 
 						//E_Applicationファイルを出力
-						fileWrite.WriteALChildElement(strN, strMemo, strOption1);
+						fileWrite.WriteALChildElement(strAppName, strMemo, strOption1);
 					}
 				}
 
@@ -2051,7 +2051,7 @@ namespace MOSSConverter.ConverterUtilities
 			//Nodeとして設定する値
 			int nNodeIndex = 0;
 			//子ノードを出力せずに戻った際に終了タグをつけない処理
-			bool nChildWrite = false;
+			bool bChildWrite = false;
 
 			//Web Applicationsの取得
 			try
@@ -2089,7 +2089,7 @@ namespace MOSSConverter.ConverterUtilities
 					{
 						//最上位のWEBオブジェクトを取得する
 						opWeb = opSite.RootWeb;
-						nChildWrite = false;
+						bChildWrite = false;
 
 						//個人用のWebサイトを取得しないにもかかわらずWebサイトがPSがMSITEだった場合は取得しない
 						if ((bGetPersonalSite) || (!bGetPersonalSite & (opWeb.WebTemplate != "SPSPERS") & (opWeb.WebTemplate != "SPSMSITE")))
@@ -2101,12 +2101,12 @@ namespace MOSSConverter.ConverterUtilities
 								//サイト情報を出力する
 								fileWrite.WriteSLChildElementStart(opWeb.Title, opWeb.WebTemplate, opWeb.Url, opWeb.Description, opWeb.Name, nNodeIndex);
 								//子サイト出力ありに設定
-								nChildWrite = true;
+								bChildWrite = true;
 							}
 							//子サイト出力処理
 							CheckChildSite(opWeb, fileWrite, nNodeIndex, bGetPersonalSite);
 							//子ノードの取得処理を行ったあとで、タグを終了させる。
-							if (nChildWrite)
+							if (bChildWrite)
 							{
 								fileWrite.WriteSLChildElementEnd();
 							}
@@ -2554,33 +2554,33 @@ namespace MOSSConverter.ConverterUtilities
 			{
 				if (childWeb.Webs.Count > 0)
 				{
-					foreach (SPWeb odICWeb in childWeb.Webs)
+					foreach (SPWeb opChildWeb in childWeb.Webs)
 					{
 						try
 						{
 							bResult = false;
 							//個人用のWebサイトを取得しないにもかかわらずWebサイトがPSがMSITEだった場合は取得しない
-							if ((bGetPersonalSite) || (!bGetPersonalSite & (odICWeb.WebTemplate != "SPSPERS") & (odICWeb.WebTemplate != "SPSMSITE")))
+							if ((bGetPersonalSite) || (!bGetPersonalSite & (opChildWeb.WebTemplate != "SPSPERS") & (opChildWeb.WebTemplate != "SPSMSITE")))
 							{
 								//どうやっても権限設定とは違ってきてしまうので、WEBの種類で判断する
 								//チェックリストにあるもののみ取得する
-								if ((Array.IndexOf(CommonValues.unPermitSitesType, odICWeb.WebTemplate) < 0))
+								if ((Array.IndexOf(CommonValues.unPermitSitesType, opChildWeb.WebTemplate) < 0))
 								{
 									//サイト情報を出力する
-									xmlWriter.WriteSLChildElementStart(odICWeb.Title, odICWeb.WebTemplate, odICWeb.Url, odICWeb.Description, odICWeb.Name, nNodeIndex);
+									xmlWriter.WriteSLChildElementStart(opChildWeb.Title, opChildWeb.WebTemplate, opChildWeb.Url, opChildWeb.Description, opChildWeb.Name, nNodeIndex);
 									bResult = true;
 								}
 
 								//自身がPortalの場合は、自身のインデックスを戻す
-								if ((odICWeb.WebTemplate == "SPSBWEB"))
+								if ((opChildWeb.WebTemplate == "SPSBWEB"))
 								{
 									//子サイト出力処理
-									CheckChildSite(odICWeb, xmlWriter, nNodeIndex - 1, bGetPersonalSite);
+									CheckChildSite(opChildWeb, xmlWriter, nNodeIndex - 1, bGetPersonalSite);
 								}
 								else
 								{
 									//子サイト出力処理
-									CheckChildSite(odICWeb, xmlWriter, nNodeIndex, bGetPersonalSite);
+									CheckChildSite(opChildWeb, xmlWriter, nNodeIndex, bGetPersonalSite);
 								} //子ノードの取得処理を行ったあとで、タグを終了させる
 								if (bResult)
 								{
@@ -2596,11 +2596,11 @@ namespace MOSSConverter.ConverterUtilities
 						}
 						finally
 						{
-							if (!(odICWeb == null))
+							if (!(opChildWeb == null))
 							{
 								// Each child web from Webs is disposed after its subtree has been
 								// written.
-								odICWeb.Dispose();
+								opChildWeb.Dispose();
 							}
 						}
 					}

@@ -409,13 +409,13 @@ namespace MOSSConverter.ConverterUtilities
 			string strAssemblyDirName = "";
 			string strLine = "";
 			string[] strFields = null;
-			char[] chrFileSeparator = null;
+			char[] chrInvalidFileNameChars = null;
 			try
 			{
 				oAssembly = System.Reflection.Assembly.GetExecutingAssembly();
 
 				//ファイル名に使えない文字を取得
-				chrFileSeparator = Path.GetInvalidFileNameChars();
+				chrInvalidFileNameChars = Path.GetInvalidFileNameChars();
 
 				//アセンブリのパスディレクトリ名を取得
 				strAssemblyDirName = Path.GetDirectoryName(oAssembly.Location);
@@ -441,7 +441,7 @@ namespace MOSSConverter.ConverterUtilities
 				CommonValues.ChrInvalidCheckTo = new ArrayList();
 
 				//ファイル名に使えない文字を設定
-				foreach (char chr in chrFileSeparator)
+				foreach (char chr in chrInvalidFileNameChars)
 				{
 					CommonValues.ChrInvalidCheckFrom.Add(chr.ToString());
 					// Characters that cannot be used in file names are always added first and

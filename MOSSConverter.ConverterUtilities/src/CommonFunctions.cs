@@ -60,7 +60,7 @@ namespace MOSSConverter.ConverterUtilities
 		//テンプレート名の変換(日本語と英語)
 		public static string ConvertTemplateName(string strTemplateName, TemplateNameConvertOptEnum enConvertOpt)
 		{
-			string functionReturnValue = "";
+			string strConvertedName = "";
 
 			try
 			{
@@ -72,13 +72,13 @@ namespace MOSSConverter.ConverterUtilities
 					case TemplateNameConvertOptEnum.EtoJ:
 						// An unknown name makes IndexOf return -1. The index then throws, a
 						// warning is shown, and an empty string is returned.
-						functionReturnValue = CommonValues.SelectListTemplateName[Array.IndexOf(CommonValues.ListTemplateType, strTemplateName)];
+						strConvertedName = CommonValues.SelectListTemplateName[Array.IndexOf(CommonValues.ListTemplateType, strTemplateName)];
 						break;
 					//日本語→英語
 					case TemplateNameConvertOptEnum.JtoE:
 						// Both arrays must stay the same length and in the same order, because
 						// position n in one array pairs with position n in the other.
-						functionReturnValue = CommonValues.ListTemplateType[Array.IndexOf(CommonValues.SelectListTemplateName, strTemplateName)];
+						strConvertedName = CommonValues.ListTemplateType[Array.IndexOf(CommonValues.SelectListTemplateName, strTemplateName)];
 						break;
 				}
 
@@ -89,7 +89,7 @@ namespace MOSSConverter.ConverterUtilities
 				ExceptionControl.UIException(ExceptionControl.ExceptionLevelEnum.LevelWarning, ex);
 			}
 
-			return functionReturnValue;
+			return strConvertedName;
 		}
 
 
@@ -105,7 +105,7 @@ namespace MOSSConverter.ConverterUtilities
 			TemplateElement = new Collection();
 
 			//テンプレート名が渡されていない チェックを終える
-			if (((string)strTemplateName == "") | ((string)strTemplateName == null))
+			if ((strTemplateName == "") | (strTemplateName == null))
 			{
 				return TemplateElement;
 			}
@@ -119,8 +119,7 @@ namespace MOSSConverter.ConverterUtilities
 				// The field name array and the field type array for a template must be the same
 				// length.
 				ListTemplateElementType = CommonValues.ListTemplateFieldType[nPos];
-				int tempForEndVar = ListTemplateElement.Length;
-				for (nPos = 0; nPos < tempForEndVar; nPos++)
+				for (nPos = 0; nPos < ListTemplateElement.Length; nPos++)
 				{
 					TemplateFieldInfo oElement = new TemplateFieldInfo();
 					oElement.Name = ListTemplateElement[nPos];
@@ -148,7 +147,7 @@ namespace MOSSConverter.ConverterUtilities
 			TemplateElement = new Collection();
 
 			//テンプレート名が渡されていない チェックを終える
-			if (((string)strTemplateName == "") | ((string)strTemplateName == null))
+			if ((strTemplateName == "") | (strTemplateName == null))
 			{
 				return TemplateElement;
 			}
@@ -159,8 +158,7 @@ namespace MOSSConverter.ConverterUtilities
 			{
 				//テンプレートごとの要素配列を取得
 				ListTemplateElement = CommonValues.ListTemplateViewName[nPos];
-				int tempForEndVar = ListTemplateElement.Length;
-				for (nPos = 0; nPos < tempForEndVar; nPos++)
+				for (nPos = 0; nPos < ListTemplateElement.Length; nPos++)
 				{
 					//コレクションに追加
 					TemplateElement.Add(ListTemplateElement[nPos], ListTemplateElement[nPos], null, null);
@@ -211,7 +209,7 @@ namespace MOSSConverter.ConverterUtilities
 		public static string ConvertAliasToString(string[] strAliases)
 		{
 			//Alias要素をすべてつなげ、結果を返す。
-			string functionReturnValue = "";
+			string strAliasString = "";
 			bool bFirst = true;
 
 			try
@@ -223,10 +221,10 @@ namespace MOSSConverter.ConverterUtilities
 					{
 						// The separator must match ALIASCONVERTMARK_CHAR so that
 						// ConvertStringToAlias can split the string again.
-						functionReturnValue = functionReturnValue + "|";
+						strAliasString = strAliasString + CommonValues.ALIASCONVERTMARK;
 					}
 					bFirst = false;
-					functionReturnValue = functionReturnValue + alias;
+					strAliasString = strAliasString + alias;
 				}
 			}
 			catch (Exception ex)
@@ -235,14 +233,14 @@ namespace MOSSConverter.ConverterUtilities
 				ExceptionControl.UIException(ExceptionControl.ExceptionLevelEnum.LevelWarning, ex);
 			}
 
-			return functionReturnValue;
+			return strAliasString;
 
 		}
 
 		//Alias文字列判定処理
 		public static bool IsAliasString(string[] strAliases, string strAlias)
 		{
-			bool functionReturnValue = false;
+			bool bFound = false;
 
 			try
 			{
@@ -251,7 +249,7 @@ namespace MOSSConverter.ConverterUtilities
 					//渡された文字列が一致
 					if (alias == strAlias)
 					{
-						functionReturnValue = true;
+						bFound = true;
 						break;
 					}
 				}
@@ -262,7 +260,7 @@ namespace MOSSConverter.ConverterUtilities
 				ExceptionControl.UIException(ExceptionControl.ExceptionLevelEnum.LevelWarning, ex);
 			}
 
-			return functionReturnValue;
+			return bFound;
 		}
 
 		//Alias文字列→Alias配列取得処理
@@ -296,7 +294,6 @@ namespace MOSSConverter.ConverterUtilities
 			// With no forms checked, a one-element array holding an empty string is returned,
 			// never an empty array.
 			string[] allFormList = { "" };
-			string strFormAlias = "";
 			bool isFirst = true;
 			try
 			{
@@ -308,18 +305,17 @@ namespace MOSSConverter.ConverterUtilities
 					//変換するにチェックがついていたら
 					if (row.ConvertForm)
 					{
-						strFormAlias = row.NtsFormAlias;
 						//2番目以降はセパレータを付加
 						if (!isFirst)
 						{
-							sbFormList.Append("|");
+							sbFormList.Append(CommonValues.ALIASCONVERTMARK);
 						}
 						else
 						{
 							isFirst = false;
 						}
 						//変換フォーム名を追加
-						sbFormList.Append(strFormAlias);
+						sbFormList.Append(row.NtsFormAlias);
 					}
 				}
 				//もし変換フォームリストに何かが追加されていたら、変換フォーム名の配列を取得
@@ -411,15 +407,15 @@ namespace MOSSConverter.ConverterUtilities
 			System.Text.StringBuilder sbAssemblyPath = null; // assemblyパス格納用変数
 			StreamReader oSR = null;
 			string strAssemblyDirName = "";
-			string strString = "";
-			string[] strSeparator = null;
-			char[] chrFileSeparator = null;
+			string strLine = "";
+			string[] strFields = null;
+			char[] chrInvalidFileNameChars = null;
 			try
 			{
 				oAssembly = System.Reflection.Assembly.GetExecutingAssembly();
 
 				//ファイル名に使えない文字を取得
-				chrFileSeparator = Path.GetInvalidFileNameChars();
+				chrInvalidFileNameChars = Path.GetInvalidFileNameChars();
 
 				//アセンブリのパスディレクトリ名を取得
 				strAssemblyDirName = Path.GetDirectoryName(oAssembly.Location);
@@ -429,7 +425,7 @@ namespace MOSSConverter.ConverterUtilities
 
 				//アセンブリのパスを格納
 				sbAssemblyPath.Append(Path.Combine(strAssemblyDirName, "OptionSetting")).Append(Path.DirectorySeparatorChar);
-				sbAssemblyPath.Append("InvalidCheck.txt");
+				sbAssemblyPath.Append(CommonValues.INVALID_CHECK_FILE_NAME);
 
 				//指定されたファイルが存在するかをチェック
 				if (!File.Exists(sbAssemblyPath.ToString()))
@@ -445,7 +441,7 @@ namespace MOSSConverter.ConverterUtilities
 				CommonValues.ChrInvalidCheckTo = new ArrayList();
 
 				//ファイル名に使えない文字を設定
-				foreach (char chr in chrFileSeparator)
+				foreach (char chr in chrInvalidFileNameChars)
 				{
 					CommonValues.ChrInvalidCheckFrom.Add(chr.ToString());
 					// Characters that cannot be used in file names are always added first and
@@ -454,33 +450,33 @@ namespace MOSSConverter.ConverterUtilities
 				}
 
 				//禁則チェック文字ファイルを開く
-				oSR = new StreamReader(sbAssemblyPath.ToString(), System.Text.Encoding.GetEncoding(932));
+				oSR = new StreamReader(sbAssemblyPath.ToString(), System.Text.Encoding.GetEncoding(CommonValues.ENCODE_SJIS));
 
 				//EOFになるまで
 				while (oSR.Peek() >= 0)
 				{
-					strString = oSR.ReadLine();
+					strLine = oSR.ReadLine();
 
 					//禁則文字として登録するデータのみ取得する
-					if (strString != null && strString.Length > 0 && strString.Substring(0, 1) != "=")
+					if (strLine != null && strLine.Length > 0 && strLine.Substring(0, 1) != CommonValues.LINE_SKIP_STRING)
 					{
 
-						strSeparator = strString.Split(CommonValues.INVALID_CHECK_SEPARATOR);
+						strFields = strLine.Split(CommonValues.INVALID_CHECK_SEPARATOR);
 
-						if (strSeparator != null)
+						if (strFields != null)
 						{
-							switch (strSeparator.Length)
+							switch (strFields.Length)
 							{
 								//置き換え文字の指定がある場合
 								case 2:
 
-									CommonValues.ChrInvalidCheckFrom.Add(strSeparator[0]);
-									CommonValues.ChrInvalidCheckTo.Add(strSeparator[1]);
+									CommonValues.ChrInvalidCheckFrom.Add(strFields[0]);
+									CommonValues.ChrInvalidCheckTo.Add(strFields[1]);
 
 									break;
 								case 1:
 
-									CommonValues.ChrInvalidCheckFrom.Add(strSeparator[0]);
+									CommonValues.ChrInvalidCheckFrom.Add(strFields[0]);
 									CommonValues.ChrInvalidCheckTo.Add("？");
 									break;
 							}
@@ -521,7 +517,7 @@ namespace MOSSConverter.ConverterUtilities
 			StreamReader oSR = null;
 			string strAssemblyPath = "";
 			string strAssemblyDirName = "";
-			string strString = "";
+			string strLine = "";
 			try
 			{
 				oAssembly = System.Reflection.Assembly.GetExecutingAssembly();
@@ -531,7 +527,7 @@ namespace MOSSConverter.ConverterUtilities
 
 				//アセンブリパスを取得
 				strAssemblyPath = Path.Combine(strAssemblyDirName, "OptionSetting");
-				strAssemblyPath = Path.Combine(strAssemblyPath, "DocLibFileExtCheck.txt");
+				strAssemblyPath = Path.Combine(strAssemblyPath, CommonValues.DOCLIBFILEEXT_CHECK_FILE_NAME);
 
 				//指定されたファイルが存在するかをチェック
 				if (!File.Exists(strAssemblyPath))
@@ -546,19 +542,19 @@ namespace MOSSConverter.ConverterUtilities
 				CommonValues.LstDocLibFileExtCheck = new ArrayList();
 
 				//拡張子チェックファイルを開く
-				oSR = new StreamReader(strAssemblyPath, System.Text.Encoding.GetEncoding(932));
+				oSR = new StreamReader(strAssemblyPath, System.Text.Encoding.GetEncoding(CommonValues.ENCODE_SJIS));
 
 				//EOFになるまで
 				while (oSR.Peek() >= 0)
 				{
-					strString = oSR.ReadLine();
+					strLine = oSR.ReadLine();
 
 					//ファイル拡張子として登録するデータのみ取得する
-					if (strString != null && strString.Length > 0 && strString.Substring(0, 1) != "=")
+					if (strLine != null && strLine.Length > 0 && strLine.Substring(0, 1) != CommonValues.LINE_SKIP_STRING)
 					{
 						// Lines are stored exactly as read, without trimming, and are later
 						// compared case-insensitively with the text after the last dot.
-						CommonValues.LstDocLibFileExtCheck.Add(strString);
+						CommonValues.LstDocLibFileExtCheck.Add(strLine);
 					}
 				}
 
@@ -594,7 +590,7 @@ namespace MOSSConverter.ConverterUtilities
 			StreamReader oSR = null;
 			string strAssemblyPath = "";
 			string strAssemblyDirName = "";
-			string strString = "";
+			string strLine = "";
 			try
 			{
 				oAssembly = System.Reflection.Assembly.GetExecutingAssembly();
@@ -604,7 +600,7 @@ namespace MOSSConverter.ConverterUtilities
 
 				//アセンブリパスを取得
 				strAssemblyPath = Path.Combine(strAssemblyDirName, "OptionSetting");
-				strAssemblyPath = Path.Combine(strAssemblyPath, "PicLibFileExtCheck.txt");
+				strAssemblyPath = Path.Combine(strAssemblyPath, CommonValues.PICLIBFILEEXT_CHECK_FILE_NAME);
 
 				//指定されたファイルが存在するかをチェック
 				if (!File.Exists(strAssemblyPath))
@@ -619,19 +615,19 @@ namespace MOSSConverter.ConverterUtilities
 				CommonValues.LstPicLibFileExtCheck = new ArrayList();
 
 				//拡張子チェックファイルを開く
-				oSR = new StreamReader(strAssemblyPath, System.Text.Encoding.GetEncoding(932));
+				oSR = new StreamReader(strAssemblyPath, System.Text.Encoding.GetEncoding(CommonValues.ENCODE_SJIS));
 
 				//EOFになるまで
 				while (oSR.Peek() >= 0)
 				{
-					strString = oSR.ReadLine();
+					strLine = oSR.ReadLine();
 
 					//ファイル拡張子として登録するデータのみ取得する
-					if (strString != null && strString.Length > 0 && strString.Substring(0, 1) != "=")
+					if (strLine != null && strLine.Length > 0 && strLine.Substring(0, 1) != CommonValues.LINE_SKIP_STRING)
 					{
 						// Lines are stored exactly as read, without trimming, and are later
 						// compared case-insensitively with the text after the last dot.
-						CommonValues.LstPicLibFileExtCheck.Add(strString);
+						CommonValues.LstPicLibFileExtCheck.Add(strLine);
 					}
 				}
 
@@ -694,7 +690,7 @@ namespace MOSSConverter.ConverterUtilities
 		public static bool CheckDocLibFileExtension(bool bCheck, string strFileName)
 		{
 			bool bResult = true;
-			int nBuffer = 0;
+			int nExtPos = 0;
 			string strFileExt = "";
 			string strExt = "";
 
@@ -707,13 +703,13 @@ namespace MOSSConverter.ConverterUtilities
 			try
 			{
 				//拡張子を取り出す
-				nBuffer = strFileName.LastIndexOf(".");
+				nExtPos = strFileName.LastIndexOf(".");
 				// A name with no dot is always rejected when checking is on.
-				if (!(nBuffer >= 0))
+				if (!(nExtPos >= 0))
 				{
 					return false;
 				}
-				strFileExt = strFileName.Substring(nBuffer + 1);
+				strFileExt = strFileName.Substring(nExtPos + 1);
 
 				// The doc library list is a deny list; when no list is loaded, every extension is
 				// allowed.
@@ -751,7 +747,7 @@ namespace MOSSConverter.ConverterUtilities
 		public static bool CheckPicLibFileExtension(bool bCheck, string strFileName)
 		{
 			bool bResult = false;
-			int nBuffer = 0;
+			int nExtPos = 0;
 			string strFileExt = "";
 			string strExt = "";
 
@@ -764,12 +760,12 @@ namespace MOSSConverter.ConverterUtilities
 			try
 			{
 				//拡張子を取り出す
-				nBuffer = strFileName.LastIndexOf(".");
-				if (!(nBuffer >= 0))
+				nExtPos = strFileName.LastIndexOf(".");
+				if (!(nExtPos >= 0))
 				{
 					return false;
 				}
-				strFileExt = strFileName.Substring(nBuffer + 1);
+				strFileExt = strFileName.Substring(nExtPos + 1);
 
 				// The picture library list is an allow list; when no list is loaded, every
 				// extension is rejected.
@@ -807,7 +803,6 @@ namespace MOSSConverter.ConverterUtilities
 		/// <remarks>ファイル一覧にディレクトリは含まれません。</remarks>
 		public static string CheckSameNameFile(SPAttachmentCollection spAttachCols, string strFileName, string strExtension)
 		{
-			string strResult = "";
 			string strChkFileName = "";
 			int i = 0;
 			int j = 0;
@@ -853,9 +848,7 @@ namespace MOSSConverter.ConverterUtilities
 				}
 			} while (!bLoop);
 
-			strResult = strFileName;
-
-			return strResult;
+			return strFileName;
 		}
 
 		/// <summary>
@@ -868,7 +861,6 @@ namespace MOSSConverter.ConverterUtilities
 		/// <remarks>ファイル一覧にディレクトリは含まれません。</remarks>
 		public static string CheckSameNameFile(SPFileCollection spFileCols, string strFileName, string strExtension)
 		{
-			string strResult = "";
 			string strChkFileName = "";
 			int i = 0;
 			int j = 0;
@@ -912,9 +904,7 @@ namespace MOSSConverter.ConverterUtilities
 				}
 			} while (!bLoop);
 
-			strResult = strFileName;
-
-			return strResult;
+			return strFileName;
 		}
 
 		#region オプション取得
@@ -976,7 +966,7 @@ namespace MOSSConverter.ConverterUtilities
 		/// <param name="nOptionNameIndex">オプション名称のインデックス</param>
 		private static object GetOptionSetting(string strOptionName, int nOptionNameIndex)
 		{
-			object functionReturnValue = null;
+			object optionRow = null;
 
 			// 内部で使用される一時変数
 			ConvertOptionDataSet.StringsRow strValue = null;
@@ -1001,7 +991,7 @@ namespace MOSSConverter.ConverterUtilities
 							flgValue.Name = strOptionName;
 							MOSSConverter.ConverterSchemas.ConvertOptionDataStore.ConvertOptionDataSet.Flags.AddFlagsRow(flgValue);
 						}
-						functionReturnValue = flgValue;
+						optionRow = flgValue;
 					}
 					catch (Exception ex)
 					{
@@ -1023,7 +1013,7 @@ namespace MOSSConverter.ConverterUtilities
 							MOSSConverter.ConverterSchemas.ConvertOptionDataStore.ConvertOptionDataSet.Numbers.AddNumbersRow(numValue);
 						}
 
-						functionReturnValue = numValue;
+						optionRow = numValue;
 					}
 					catch (Exception ex)
 					{
@@ -1045,7 +1035,7 @@ namespace MOSSConverter.ConverterUtilities
 							MOSSConverter.ConverterSchemas.ConvertOptionDataStore.ConvertOptionDataSet.Strings.AddStringsRow(strValue);
 						}
 
-						functionReturnValue = strValue;
+						optionRow = strValue;
 					}
 					catch (Exception ex)
 					{
@@ -1054,7 +1044,7 @@ namespace MOSSConverter.ConverterUtilities
 					break;
 			}
 
-			return functionReturnValue;
+			return optionRow;
 		}
 
 
@@ -1066,7 +1056,7 @@ namespace MOSSConverter.ConverterUtilities
 		/// <param name="optDataSet">オプション情報</param>
 		private static object GetOptionSetting(string strOptionName, int nOptionNameIndex, ConvertOptionDataSet optDataSet)
 		{
-			object functionReturnValue = null;
+			object optionRow = null;
 
 			// 内部で使用される一時変数
 			ConvertOptionDataSet.StringsRow strValue = null;
@@ -1089,7 +1079,7 @@ namespace MOSSConverter.ConverterUtilities
 							flgValue.Name = strOptionName;
 							optDataSet.Flags.AddFlagsRow(flgValue);
 						}
-						functionReturnValue = flgValue;
+						optionRow = flgValue;
 					}
 					catch (Exception ex)
 					{
@@ -1111,7 +1101,7 @@ namespace MOSSConverter.ConverterUtilities
 							optDataSet.Numbers.AddNumbersRow(numValue);
 						}
 
-						functionReturnValue = numValue;
+						optionRow = numValue;
 					}
 					catch (Exception ex)
 					{
@@ -1133,7 +1123,7 @@ namespace MOSSConverter.ConverterUtilities
 							optDataSet.Strings.AddStringsRow(strValue);
 						}
 
-						functionReturnValue = strValue;
+						optionRow = strValue;
 					}
 					catch (Exception ex)
 					{
@@ -1142,7 +1132,7 @@ namespace MOSSConverter.ConverterUtilities
 					break;
 			}
 
-			return functionReturnValue;
+			return optionRow;
 		}
 
 		/// <summary>
@@ -1155,7 +1145,7 @@ namespace MOSSConverter.ConverterUtilities
 		{
 			int nPos = 0;
 			string strKEYValue = "";
-			string strStr = "";
+			string strRest = "";
 
 			strKEYValue = strKey + "=";
 			// The key match is a plain substring search. For "DC" it finds the first "DC=", and
@@ -1165,13 +1155,13 @@ namespace MOSSConverter.ConverterUtilities
 			{
 				return null;
 			}
-			strStr = strAttr.Substring(nPos + strKEYValue.Length);
-			nPos = strStr.IndexOf(",");
+			strRest = strAttr.Substring(nPos + strKEYValue.Length);
+			nPos = strRest.IndexOf(",");
 			if (nPos < 0)
 			{
-				return strStr;
+				return strRest;
 			}
-			return strStr.Substring(0, nPos);
+			return strRest.Substring(0, nPos);
 
 		}
 		#endregion
@@ -1187,7 +1177,7 @@ namespace MOSSConverter.ConverterUtilities
 		{
 			System.Xml.XmlDocument xmldoc = null;
 			System.Xml.XmlNodeList userNodeList = null;
-			System.Xml.XmlNodeList useATextNodeList = null;
+			System.Xml.XmlNodeList fullNameNodeList = null;
 			System.Xml.XmlNodeList groupNodeList = null;
 
 			//ちょっと怠惰だけど。
@@ -1207,7 +1197,7 @@ namespace MOSSConverter.ConverterUtilities
 			try
 			{
 				// The dictionary file name is fixed; only its folder comes from the caller.
-				strFullDicPathName = Path.Combine(strDicFolder, "UserNameConvert.xml");
+				strFullDicPathName = Path.Combine(strDicFolder, CommonValues.USERNAME_CONVERT_FILENAME);
 				xmldoc.Load(strFullDicPathName);
 			}
 			catch (Exception ex)
@@ -1231,9 +1221,9 @@ namespace MOSSConverter.ConverterUtilities
 					// comma. For "CN=x,DC=corp,DC=local" the account becomes "corp\" plus the
 					// logon account.
 					strWinName = GetAttributeValue(strWinName, "DC") + "\\" + user.SelectSingleNode(WIN_ADLOGON_ACCOUNT).InnerText;
-					useATextNodeList = user.SelectNodes(NOTES_FULLNAME);
+					fullNameNodeList = user.SelectNodes(NOTES_FULLNAME);
 					//登録
-					foreach (System.Xml.XmlNode username in useATextNodeList)
+					foreach (System.Xml.XmlNode username in fullNameNodeList)
 					{
 						_NotesToWindowsNameDictionary[username.InnerText] = strWinName;
 					}
@@ -1372,7 +1362,7 @@ namespace MOSSConverter.ConverterUtilities
 			{
 				// The indexer throws SPException when the login is not a site user; that exception
 				// is used to detect a missing user.
-				SPUser I_User = spUsersCols[strUserName];
+				SPUser spUser = spUsersCols[strUserName];
 				return true;
 			}
 			catch (SPException ex)
@@ -1405,12 +1395,12 @@ namespace MOSSConverter.ConverterUtilities
 		private static bool CreateSPSUser(SPWeb myWeb, string strUserName, string strSiteGroupName, LogWriter logger)
 		{
 			//ユーザー格納用オブジェクト
-			SPGroup spGroupCols = null;
+			SPGroup spGroup = null;
 
 			try
 			{
-				spGroupCols = myWeb.SiteGroups[strSiteGroupName];
-				spGroupCols.AddUser(strUserName, "", "", "");
+				spGroup = myWeb.SiteGroups[strSiteGroupName];
+				spGroup.AddUser(strUserName, "", "", "");
 				return true;
 			}
 			catch (Exception ex)
@@ -1994,7 +1984,7 @@ namespace MOSSConverter.ConverterUtilities
 			XmlDataWriter fileWrite = null;
 
 			//nに登録する文字
-			string strN = string.Empty;
+			string strAppName = string.Empty;
 			//NOTES/SPSの変換メモ
 			string strMemo = string.Empty;
 			//予備
@@ -2016,12 +2006,12 @@ namespace MOSSConverter.ConverterUtilities
 					if (opWebApp.IsAdministrationWebApplication == false)
 					{
 						//Nに登録する文字はWeb Applicationの表示名
-						strN = opWebApp.DisplayName;
+						strAppName = opWebApp.DisplayName;
 						strMemo = "";
 						strOption1 = "";
 
 						//E_Applicationファイルを出力
-						fileWrite.WriteALChildElement(strN, strMemo, strOption1);
+						fileWrite.WriteALChildElement(strAppName, strMemo, strOption1);
 					}
 				}
 
@@ -2061,7 +2051,7 @@ namespace MOSSConverter.ConverterUtilities
 			//Nodeとして設定する値
 			int nNodeIndex = 0;
 			//子ノードを出力せずに戻った際に終了タグをつけない処理
-			bool nChildWrite = false;
+			bool bChildWrite = false;
 
 			//Web Applicationsの取得
 			try
@@ -2099,7 +2089,7 @@ namespace MOSSConverter.ConverterUtilities
 					{
 						//最上位のWEBオブジェクトを取得する
 						opWeb = opSite.RootWeb;
-						nChildWrite = false;
+						bChildWrite = false;
 
 						//個人用のWebサイトを取得しないにもかかわらずWebサイトがPSがMSITEだった場合は取得しない
 						if ((bGetPersonalSite) || (!bGetPersonalSite & (opWeb.WebTemplate != "SPSPERS") & (opWeb.WebTemplate != "SPSMSITE")))
@@ -2111,12 +2101,12 @@ namespace MOSSConverter.ConverterUtilities
 								//サイト情報を出力する
 								fileWrite.WriteSLChildElementStart(opWeb.Title, opWeb.WebTemplate, opWeb.Url, opWeb.Description, opWeb.Name, nNodeIndex);
 								//子サイト出力ありに設定
-								nChildWrite = true;
+								bChildWrite = true;
 							}
 							//子サイト出力処理
 							CheckChildSite(opWeb, fileWrite, nNodeIndex, bGetPersonalSite);
 							//子ノードの取得処理を行ったあとで、タグを終了させる。
-							if (nChildWrite)
+							if (bChildWrite)
 							{
 								fileWrite.WriteSLChildElementEnd();
 							}
@@ -2564,33 +2554,33 @@ namespace MOSSConverter.ConverterUtilities
 			{
 				if (childWeb.Webs.Count > 0)
 				{
-					foreach (SPWeb odICWeb in childWeb.Webs)
+					foreach (SPWeb opChildWeb in childWeb.Webs)
 					{
 						try
 						{
 							bResult = false;
 							//個人用のWebサイトを取得しないにもかかわらずWebサイトがPSがMSITEだった場合は取得しない
-							if ((bGetPersonalSite) || (!bGetPersonalSite & (odICWeb.WebTemplate != "SPSPERS") & (odICWeb.WebTemplate != "SPSMSITE")))
+							if ((bGetPersonalSite) || (!bGetPersonalSite & (opChildWeb.WebTemplate != "SPSPERS") & (opChildWeb.WebTemplate != "SPSMSITE")))
 							{
 								//どうやっても権限設定とは違ってきてしまうので、WEBの種類で判断する
 								//チェックリストにあるもののみ取得する
-								if ((Array.IndexOf(CommonValues.unPermitSitesType, odICWeb.WebTemplate) < 0))
+								if ((Array.IndexOf(CommonValues.unPermitSitesType, opChildWeb.WebTemplate) < 0))
 								{
 									//サイト情報を出力する
-									xmlWriter.WriteSLChildElementStart(odICWeb.Title, odICWeb.WebTemplate, odICWeb.Url, odICWeb.Description, odICWeb.Name, nNodeIndex);
+									xmlWriter.WriteSLChildElementStart(opChildWeb.Title, opChildWeb.WebTemplate, opChildWeb.Url, opChildWeb.Description, opChildWeb.Name, nNodeIndex);
 									bResult = true;
 								}
 
 								//自身がPortalの場合は、自身のインデックスを戻す
-								if ((odICWeb.WebTemplate == "SPSBWEB"))
+								if ((opChildWeb.WebTemplate == "SPSBWEB"))
 								{
 									//子サイト出力処理
-									CheckChildSite(odICWeb, xmlWriter, nNodeIndex - 1, bGetPersonalSite);
+									CheckChildSite(opChildWeb, xmlWriter, nNodeIndex - 1, bGetPersonalSite);
 								}
 								else
 								{
 									//子サイト出力処理
-									CheckChildSite(odICWeb, xmlWriter, nNodeIndex, bGetPersonalSite);
+									CheckChildSite(opChildWeb, xmlWriter, nNodeIndex, bGetPersonalSite);
 								} //子ノードの取得処理を行ったあとで、タグを終了させる
 								if (bResult)
 								{
@@ -2606,11 +2596,11 @@ namespace MOSSConverter.ConverterUtilities
 						}
 						finally
 						{
-							if (!(odICWeb == null))
+							if (!(opChildWeb == null))
 							{
 								// Each child web from Webs is disposed after its subtree has been
 								// written.
-								odICWeb.Dispose();
+								opChildWeb.Dispose();
 							}
 						}
 					}

@@ -3,12 +3,10 @@ namespace MOSSConverter.MOSSConverterForms
     using MOSSConverter.ConverterSchemas;
     using MOSSConverter.ConverterUtilities;
     using System;
-    using System.Collections;
     using System.ComponentModel;
     using System.Data;
     using System.Drawing;
     using System.IO;
-    using System.Runtime.CompilerServices;
     using System.Windows.Forms;
     using System.Xml;
 
@@ -107,7 +105,7 @@ namespace MOSSConverter.MOSSConverterForms
 
         private void ctMenu2AllIn_Click(object sender, EventArgs e)
         {
-            foreach (DataGridViewRow row in (IEnumerable) this.dgViewList.Rows)
+            foreach (DataGridViewRow row in this.dgViewList.Rows)
             {
                 // Column 0 is the ConvertView checkbox.
                 row.Cells[0].Value = true;
@@ -116,7 +114,7 @@ namespace MOSSConverter.MOSSConverterForms
 
         private void ctMenu2AllOut_Click(object sender, EventArgs e)
         {
-            foreach (DataGridViewRow row in (IEnumerable) this.dgViewList.Rows)
+            foreach (DataGridViewRow row in this.dgViewList.Rows)
             {
                 row.Cells[0].Value = false;
             }
@@ -124,7 +122,7 @@ namespace MOSSConverter.MOSSConverterForms
 
         private void ctMenuAllIn_Click(object sender, EventArgs e)
         {
-            foreach (DataGridViewRow row in (IEnumerable) this.dgFieldList2.Rows)
+            foreach (DataGridViewRow row in this.dgFieldList2.Rows)
             {
                 // Column 0 is the ConvertField checkbox.
                 row.Cells[0].Value = true;
@@ -133,7 +131,7 @@ namespace MOSSConverter.MOSSConverterForms
 
         private void ctMenuAllOut_Click(object sender, EventArgs e)
         {
-            foreach (DataGridViewRow row in (IEnumerable) this.dgFieldList2.Rows)
+            foreach (DataGridViewRow row in this.dgFieldList2.Rows)
             {
                 row.Cells[0].Value = false;
             }
@@ -233,7 +231,7 @@ namespace MOSSConverter.MOSSConverterForms
                             // Cells[4] is the hidden NtsDocField column. A Notes field mapped onto
                             // an existing column is unchecked in the lower grid, so by default it
                             // is not also created as a new column.
-                            foreach (DataGridViewRow row3 in (IEnumerable) this.dgFieldList2.Rows)
+                            foreach (DataGridViewRow row3 in this.dgFieldList2.Rows)
                             {
                                 if (row3.Cells[4].Value.ToString() == field.SelectNtsDocField)
                                 {
@@ -1211,11 +1209,11 @@ namespace MOSSConverter.MOSSConverterForms
             {
                 // Highlights are reset first, so cells corrected since the last attempt lose their
                 // colour.
-                foreach (DataGridViewRow row2 in (IEnumerable) this.dgFieldList2.Rows)
+                foreach (DataGridViewRow row2 in this.dgFieldList2.Rows)
                 {
                     row2.Cells["SpsFieldName"].Style.BackColor = Color.White;
                 }
-                foreach (DataGridViewRow row3 in (IEnumerable) this.dgViewList.Rows)
+                foreach (DataGridViewRow row3 in this.dgViewList.Rows)
                 {
                     row3.Cells["SpsViewName"].Style.BackColor = Color.White;
                 }
@@ -1225,7 +1223,7 @@ namespace MOSSConverter.MOSSConverterForms
             }
             try
             {
-                foreach (DataGridViewRow row4 in (IEnumerable) this.dgFieldList2.Rows)
+                foreach (DataGridViewRow row4 in this.dgFieldList2.Rows)
                 {
                     flag = Convert.ToBoolean(row4.Cells["ConvertField"].Value.ToString());
                     str = row4.Cells["SpsFieldName"].Value.ToString();
@@ -1244,7 +1242,7 @@ namespace MOSSConverter.MOSSConverterForms
             }
             try
             {
-                foreach (DataGridViewRow row5 in (IEnumerable) this.dgViewList.Rows)
+                foreach (DataGridViewRow row5 in this.dgViewList.Rows)
                 {
                     flag = Convert.ToBoolean(row5.Cells["ConvertView"].Value.ToString());
                     str = row5.Cells["SpsViewName"].Value.ToString();

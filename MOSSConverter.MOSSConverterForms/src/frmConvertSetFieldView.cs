@@ -140,12 +140,12 @@ namespace MOSSConverter.MOSSConverterForms
         private void dgFieldList1_CellClick(object sender, DataGridViewCellEventArgs e)
         {
             DataGridView view;
-            string index = "";
+            string listFieldType = "";
             DataTable table = null;
-            string str2 = "";
+            string filter = "";
             // Holding Ctrl+Shift while double-clicking bypasses the type filter and offers every
             // Notes field in dtFieldList2.
-            bool flag = ((ModifierKeys == (Keys.Shift | Keys.Control)) ? true : false);
+            bool showAllFields = (ModifierKeys == (Keys.Shift | Keys.Control));
             try
             {
                 view = (DataGridView) sender;
@@ -166,7 +166,7 @@ namespace MOSSConverter.MOSSConverterForms
                 // which Notes fields are offered: Note takes Composite or Text, DateTime takes
                 // Time, and Text takes any type starting with Text or Composite. Any other type
                 // gives an empty filter, and Select("") returns every row.
-                index = this.dgFieldList1.Rows[view.SelectedCells[0].RowIndex].Cells[2].Value.ToString();
+                listFieldType = this.dgFieldList1.Rows[view.SelectedCells[0].RowIndex].Cells[2].Value.ToString();
                 // The SelectField table is kept in dsFieldList and only cleared on later clicks,
                 // because a DataSet cannot hold two tables with the same name. Clone copies the
                 // schema of dtFieldList2 without its rows.
@@ -177,65 +177,63 @@ namespace MOSSConverter.MOSSConverterForms
                 }
                 else
                 {
-                    table = new DataTable();
                     table = this.dtFieldList2.Clone();
                     table.TableName = "SelectField";
                     this.dsFieldList.Tables.Add(table);
                 }
-                string str3 = index;
-                if (str3 == "Note")
+                if (listFieldType == "Note")
                 {
-                    str2 = "NtsDocFieldType = 'Composite' or NtsDocFieldType = 'Text'";
+                    filter = "NtsDocFieldType = 'Composite' or NtsDocFieldType = 'Text'";
                 }
-                else if (str3 == "DateTime")
+                else if (listFieldType == "DateTime")
                 {
-                    str2 = "NtsDocFieldType = 'Time'";
+                    filter = "NtsDocFieldType = 'Time'";
                 }
-                else if (str3 == "Text")
+                else if (listFieldType == "Text")
                 {
-                    str2 = "NtsDocFieldType Like 'Text*' or NtsDocFieldType = 'Composite'";
+                    filter = "NtsDocFieldType Like 'Text*' or NtsDocFieldType = 'Composite'";
                 }
                 else
                 {
-                    str2 = "";
+                    filter = "";
                 }
-                foreach (DataRow row in this.dtFieldList2.Select(str2))
+                foreach (DataRow row in this.dtFieldList2.Select(filter))
                 {
-                    DataRow row2 = table.NewRow();
-                    row2["FieldID"] = row["FieldID"];
-                    row2["ConvertField"] = row["ConvertField"];
-                    row2["dspNtsDocField"] = row["dspNtsDocField"];
-                    row2["NtsDocField"] = row["NtsDocField"];
-                    row2["NtsDocFieldType"] = row["NtsDocFieldType"];
-                    row2["SpsListField"] = row["SpsListField"];
-                    table.Rows.Add(row2);
+                    DataRow copy = table.NewRow();
+                    copy["FieldID"] = row["FieldID"];
+                    copy["ConvertField"] = row["ConvertField"];
+                    copy["dspNtsDocField"] = row["dspNtsDocField"];
+                    copy["NtsDocField"] = row["NtsDocField"];
+                    copy["NtsDocFieldType"] = row["NtsDocFieldType"];
+                    copy["SpsListField"] = row["SpsListField"];
+                    table.Rows.Add(copy);
                 }
                 try
                 {
-                    frmConvertSelectField field;
-                    if (flag)
+                    frmConvertSelectField selectForm;
+                    if (showAllFields)
                     {
-                        field = new frmConvertSelectField(this.dtFieldList2);
+                        selectForm = new frmConvertSelectField(this.dtFieldList2);
                     }
                     else
                     {
-                        field = new frmConvertSelectField(table);
+                        selectForm = new frmConvertSelectField(table);
                     }
-                    if (field.ShowDialog(this) == DialogResult.OK)
+                    if (selectForm.ShowDialog(this) == DialogResult.OK)
                     {
                         // This writes into the upper grid cell bound to dtFieldList1.NtsDocField,
                         // which saveFieldViewData copies back to the settings row.
-                        view.SelectedCells[0].Value = field.SelectNtsDocField;
+                        view.SelectedCells[0].Value = selectForm.SelectNtsDocField;
                         try
                         {
                             // Cells[4] is the hidden NtsDocField column. A Notes field mapped onto
                             // an existing column is unchecked in the lower grid, so by default it
                             // is not also created as a new column.
-                            foreach (DataGridViewRow row3 in this.dgFieldList2.Rows)
+                            foreach (DataGridViewRow gridRow in this.dgFieldList2.Rows)
                             {
-                                if (row3.Cells[4].Value.ToString() == field.SelectNtsDocField)
+                                if (gridRow.Cells[4].Value.ToString() == selectForm.SelectNtsDocField)
                                 {
-                                    row3.Cells[0].Value = false;
+                                    gridRow.Cells[0].Value = false;
                                 }
                             }
                         }

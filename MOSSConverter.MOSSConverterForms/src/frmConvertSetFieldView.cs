@@ -754,12 +754,10 @@ namespace MOSSConverter.MOSSConverterForms
 
         private void lbOK_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            string errMsg = string.Empty;
-            int num = 0;
-            num = this.errorCheck();
+            int errorCount = this.errorCheck();
             // Nothing is saved and the dialog stays open while any error remains. The offending
             // cells are already highlighted.
-            if (num > 0)
+            if (errorCount > 0)
             {
                 MessageBox.Show("移行対象のフィールド・ビューにて、空白/予約語が指定してあります。\nエラー項目を再設定してください。", "フィールド/ビューの詳細設定", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
@@ -781,32 +779,32 @@ namespace MOSSConverter.MOSSConverterForms
                 this.dgFieldList2.DataSource = null;
                 // Rows are appended without clearing dtFieldList1, dtFieldList2 or dtViewList1, so
                 // this runs once per dialog, from initListRefresh.
-                foreach (OSSConvertEntryDataSet.ConvertDocumentFieldListRow row2 in convertDocumentFieldListRows)
+                foreach (OSSConvertEntryDataSet.ConvertDocumentFieldListRow fieldRow in convertDocumentFieldListRows)
                 {
                     // ListFieldCreate separates the two grids. True means a Notes field that
                     // becomes a new list column, shown in the lower grid. False means an existing
                     // target column waiting for a Notes field, shown in the upper grid.
-                    if (row2.ListFieldCreate)
+                    if (fieldRow.ListFieldCreate)
                     {
                         row = this.dtFieldList2.NewRow();
-                        row["FieldID"] = row2.FieldID;
-                        row["ConvertField"] = row2.ConvertField;
+                        row["FieldID"] = fieldRow.FieldID;
+                        row["ConvertField"] = fieldRow.ConvertField;
                         // For example, field Subject of type Text is displayed as "Subject
                         // [Text]". The bare name stays in the hidden NtsDocField column for
                         // matching.
-                        row["dspNtsDocField"] = row2.NtsDocField + " [" + row2.NtsDocFieldType + "]";
-                        row["NtsDocField"] = row2.NtsDocField;
-                        row["NtsDocFieldType"] = row2.NtsDocFieldType;
-                        row["SpsListField"] = row2.SpsListField;
+                        row["dspNtsDocField"] = fieldRow.NtsDocField + " [" + fieldRow.NtsDocFieldType + "]";
+                        row["NtsDocField"] = fieldRow.NtsDocField;
+                        row["NtsDocFieldType"] = fieldRow.NtsDocFieldType;
+                        row["SpsListField"] = fieldRow.SpsListField;
                         row["ErrorResult"] = false;
                         this.dtFieldList2.Rows.Add(row);
                         continue;
                     }
                     row = this.dtFieldList1.NewRow();
-                    row["FieldID"] = row2.FieldID;
-                    row["NtsDocField"] = row2.NtsDocField;
-                    row["dspSpsListField"] = row2.SpsListField + " [" + row2.SpsListFieldType + "]";
-                    row["SpsListFieldType"] = row2.SpsListFieldType;
+                    row["FieldID"] = fieldRow.FieldID;
+                    row["NtsDocField"] = fieldRow.NtsDocField;
+                    row["dspSpsListField"] = fieldRow.SpsListField + " [" + fieldRow.SpsListFieldType + "]";
+                    row["SpsListFieldType"] = fieldRow.SpsListFieldType;
                     this.dtFieldList1.Rows.Add(row);
                 }
                 this.dgFieldList1.DataSource = this.dtFieldList1;
@@ -820,27 +818,27 @@ namespace MOSSConverter.MOSSConverterForms
                 OSSConvertEntryDataSet.ConvertViewListRow[] convertViewListRows = this._rwForm.GetConvertViewListRows();
                 this.lvViewList.Items.Clear();
                 this.dgViewList.DataSource = null;
-                foreach (OSSConvertEntryDataSet.ConvertViewListRow row3 in convertViewListRows)
+                foreach (OSSConvertEntryDataSet.ConvertViewListRow viewRow in convertViewListRows)
                 {
-                    ListViewItem item2;
+                    ListViewItem item;
                     // ListViewCreate false marks a view that already exists on the target list. It
                     // is only listed in lvViewList and cannot be edited.
-                    if (row3.ListViewCreate)
+                    if (viewRow.ListViewCreate)
                     {
                         row = this.dtViewList1.NewRow();
-                        row["ViewID"] = row3.ViewID;
-                        row["ConvertView"] = row3.ConvertView;
-                        row["NtsViewName"] = row3.NtsViewName;
-                        row["SpsViewName"] = row3.SpsViewName;
-                        row["ThreadFormat"] = row3.ThreadFormat;
+                        row["ViewID"] = viewRow.ViewID;
+                        row["ConvertView"] = viewRow.ConvertView;
+                        row["NtsViewName"] = viewRow.NtsViewName;
+                        row["SpsViewName"] = viewRow.SpsViewName;
+                        row["ThreadFormat"] = viewRow.ThreadFormat;
                         this.dtViewList1.Rows.Add(row);
                         continue;
                     }
-                    item2 = new ListViewItem {
+                    item = new ListViewItem {
                         UseItemStyleForSubItems = false
                     };
-                    item2.SubItems[0].Text = row3.SpsViewName;
-                    this.lvViewList.Items.AddRange(new ListViewItem[] { item2 });
+                    item.SubItems[0].Text = viewRow.SpsViewName;
+                    this.lvViewList.Items.AddRange(new ListViewItem[] { item });
                 }
                 this.dgViewList.DataSource = this.dtViewList1;
                 // Column 3 is the thread checkbox. It stays visible only when the list template
@@ -863,27 +861,27 @@ namespace MOSSConverter.MOSSConverterForms
         /// </summary>
         private void saveFieldViewData()
         {
-            OSSConvertEntryDataSet.ConvertDocumentFieldListRow row = null;
-            OSSConvertEntryDataSet.ConvertViewListRow row2 = null;
+            OSSConvertEntryDataSet.ConvertDocumentFieldListRow fieldRow = null;
+            OSSConvertEntryDataSet.ConvertViewListRow viewRow = null;
             int formID = this._rwForm.FormID;
             try
             {
                 // Each table is saved inside its own try, so an exception on one row stops the
                 // rest of that table. The other tables are still saved.
-                foreach (DataRow row3 in this.dtFieldList1.Rows)
+                foreach (DataRow tableRow in this.dtFieldList1.Rows)
                 {
-                    int fieldID = Convert.ToInt32(row3["FieldID"].ToString());
+                    int fieldID = Convert.ToInt32(tableRow["FieldID"].ToString());
                     try
                     {
-                        row = this._dsConv.ConvertDocumentFieldList.FindByFormIDFieldID(formID, fieldID);
+                        fieldRow = this._dsConv.ConvertDocumentFieldList.FindByFormIDFieldID(formID, fieldID);
                     }
                     catch (Exception)
                     {
-                        row = null;
+                        fieldRow = null;
                     }
-                    if (row != null)
+                    if (fieldRow != null)
                     {
-                        row.NtsDocField = row3["NtsDocField"].ToString();
+                        fieldRow.NtsDocField = tableRow["NtsDocField"].ToString();
                     }
                 }
             }
@@ -892,21 +890,21 @@ namespace MOSSConverter.MOSSConverterForms
             }
             try
             {
-                foreach (DataRow row4 in this.dtFieldList2.Rows)
+                foreach (DataRow tableRow in this.dtFieldList2.Rows)
                 {
-                    int num3 = Convert.ToInt32(row4["FieldID"].ToString());
+                    int fieldID = Convert.ToInt32(tableRow["FieldID"].ToString());
                     try
                     {
-                        row = this._dsConv.ConvertDocumentFieldList.FindByFormIDFieldID(formID, num3);
+                        fieldRow = this._dsConv.ConvertDocumentFieldList.FindByFormIDFieldID(formID, fieldID);
                     }
                     catch (Exception)
                     {
-                        row = null;
+                        fieldRow = null;
                     }
-                    if (row != null)
+                    if (fieldRow != null)
                     {
-                        row.ConvertField = Convert.ToBoolean(row4["ConvertField"].ToString());
-                        row.SpsListField = row4["SpsListField"].ToString();
+                        fieldRow.ConvertField = Convert.ToBoolean(tableRow["ConvertField"].ToString());
+                        fieldRow.SpsListField = tableRow["SpsListField"].ToString();
                     }
                 }
             }
@@ -915,22 +913,22 @@ namespace MOSSConverter.MOSSConverterForms
             }
             try
             {
-                foreach (DataRow row5 in this.dtViewList1.Rows)
+                foreach (DataRow tableRow in this.dtViewList1.Rows)
                 {
-                    int viewID = Convert.ToInt32(row5["ViewID"].ToString());
+                    int viewID = Convert.ToInt32(tableRow["ViewID"].ToString());
                     try
                     {
-                        row2 = this._dsConv.ConvertViewList.FindByFormIDViewID(formID, viewID);
+                        viewRow = this._dsConv.ConvertViewList.FindByFormIDViewID(formID, viewID);
                     }
                     catch (Exception)
                     {
-                        row2 = null;
+                        viewRow = null;
                     }
-                    if (row2 != null)
+                    if (viewRow != null)
                     {
-                        row2.ConvertView = Convert.ToBoolean(row5["ConvertView"].ToString());
-                        row2.SpsViewName = row5["SpsViewName"].ToString();
-                        row2.ThreadFormat = Convert.ToBoolean(row5["ThreadFormat"].ToString());
+                        viewRow.ConvertView = Convert.ToBoolean(tableRow["ConvertView"].ToString());
+                        viewRow.SpsViewName = tableRow["SpsViewName"].ToString();
+                        viewRow.ThreadFormat = Convert.ToBoolean(tableRow["ThreadFormat"].ToString());
                     }
                 }
             }

@@ -940,24 +940,23 @@ namespace MOSSConverter.MOSSConverterForms
         private void createDataSetFieldView(bool FormCreateDataSetFlg, bool ViewCreateDataSetFlg)
         {
             DataSet dataSetFieldAndView = null;
-            DataTable table = null;
-            DataTable table2 = null;
+            DataTable listFieldTable = null;
+            DataTable listViewTable = null;
             OSSConvertEntryDataSet.ConvertFormListRow rw = null;
-            OSSConvertEntryDataSet.ConvertDocumentFieldListRow row2 = null;
-            OSSConvertEntryDataSet.ConvertViewListRow row3 = null;
+            OSSConvertEntryDataSet.ConvertDocumentFieldListRow fieldRow = null;
+            OSSConvertEntryDataSet.ConvertViewListRow viewRow = null;
             XmlDocument document;
             XmlNamespaceManager manager;
             string path = "";
-            string str2 = "";
-            string innerText = "";
-            string str4 = "";
-            string str5 = "";
-            string str6 = "";
-            string str7 = "";
-            string str8 = "";
-            string str9 = "";
-            string str10 = "";
-            string str11 = "";
+            string formFile = "";
+            string formDesignType = "";
+            string isForm = "";
+            string isSubForm = "";
+            string formName = "";
+            string viewFile = "";
+            string viewDesignType = "";
+            string isView = "";
+            string viewName = "";
             try
             {
                 // In merge mode the target list info is read from the default form. If there is no
@@ -987,25 +986,25 @@ namespace MOSSConverter.MOSSConverterForms
             }
             // Table 0 supplies the existing list columns (SpsListField, SpsListFieldType). Table 1
             // supplies the existing list views (SpsViewName).
-            table = dataSetFieldAndView.Tables[0];
-            table2 = dataSetFieldAndView.Tables[1];
+            listFieldTable = dataSetFieldAndView.Tables[0];
+            listViewTable = dataSetFieldAndView.Tables[1];
             if (FormCreateDataSetFlg)
             {
                 try
                 {
-                    foreach (DataRow row5 in table.Rows)
+                    foreach (DataRow listField in listFieldTable.Rows)
                     {
-                        row2 = this._dsConv.ConvertDocumentFieldList.NewConvertDocumentFieldListRow();
-                        row2.SetParentRow(this._rwForm);
+                        fieldRow = this._dsConv.ConvertDocumentFieldList.NewConvertDocumentFieldListRow();
+                        fieldRow.SetParentRow(this._rwForm);
                         // Existing target columns start checked with no Notes field assigned. The
                         // user fills them in through the picker.
-                        row2.ConvertField = true;
-                        row2.ListFieldCreate = false;
-                        row2.NtsDocField = "";
-                        row2.NtsDocFieldType = "";
-                        row2.SpsListField = row5["SpsListField"].ToString();
-                        row2.SpsListFieldType = row5["SpsListFieldType"].ToString();
-                        this._dsConv.ConvertDocumentFieldList.AddConvertDocumentFieldListRow(row2);
+                        fieldRow.ConvertField = true;
+                        fieldRow.ListFieldCreate = false;
+                        fieldRow.NtsDocField = "";
+                        fieldRow.NtsDocFieldType = "";
+                        fieldRow.SpsListField = listField["SpsListField"].ToString();
+                        fieldRow.SpsListFieldType = listField["SpsListFieldType"].ToString();
+                        this._dsConv.ConvertDocumentFieldList.AddConvertDocumentFieldListRow(fieldRow);
                     }
                 }
                 catch (Exception)
@@ -1015,24 +1014,24 @@ namespace MOSSConverter.MOSSConverterForms
                 // updater into new columns on every form.
                 try
                 {
-                    row2 = this._dsConv.ConvertDocumentFieldList.NewConvertDocumentFieldListRow();
-                    row2.SetParentRow(this._rwForm);
-                    row2.ConvertField = true;
-                    row2.ListFieldCreate = true;
-                    row2.NtsDocField = "作成者名";
-                    row2.NtsDocFieldType = "TYPE_COMMONDATA";
-                    row2.SpsListField = "Notesの作成者(Author)";
-                    row2.SpsListFieldType = "";
-                    this._dsConv.ConvertDocumentFieldList.AddConvertDocumentFieldListRow(row2);
-                    row2 = this._dsConv.ConvertDocumentFieldList.NewConvertDocumentFieldListRow();
-                    row2.SetParentRow(this._rwForm);
-                    row2.ConvertField = true;
-                    row2.ListFieldCreate = true;
-                    row2.NtsDocField = "更新者名";
-                    row2.NtsDocFieldType = "TYPE_COMMONDATA";
-                    row2.SpsListField = "Notesの更新者(UpdateBy)";
-                    row2.SpsListFieldType = "";
-                    this._dsConv.ConvertDocumentFieldList.AddConvertDocumentFieldListRow(row2);
+                    fieldRow = this._dsConv.ConvertDocumentFieldList.NewConvertDocumentFieldListRow();
+                    fieldRow.SetParentRow(this._rwForm);
+                    fieldRow.ConvertField = true;
+                    fieldRow.ListFieldCreate = true;
+                    fieldRow.NtsDocField = "作成者名";
+                    fieldRow.NtsDocFieldType = "TYPE_COMMONDATA";
+                    fieldRow.SpsListField = "Notesの作成者(Author)";
+                    fieldRow.SpsListFieldType = "";
+                    this._dsConv.ConvertDocumentFieldList.AddConvertDocumentFieldListRow(fieldRow);
+                    fieldRow = this._dsConv.ConvertDocumentFieldList.NewConvertDocumentFieldListRow();
+                    fieldRow.SetParentRow(this._rwForm);
+                    fieldRow.ConvertField = true;
+                    fieldRow.ListFieldCreate = true;
+                    fieldRow.NtsDocField = "更新者名";
+                    fieldRow.NtsDocFieldType = "TYPE_COMMONDATA";
+                    fieldRow.SpsListField = "Notesの更新者(UpdateBy)";
+                    fieldRow.SpsListFieldType = "";
+                    this._dsConv.ConvertDocumentFieldList.AddConvertDocumentFieldListRow(fieldRow);
                 }
                 catch (Exception)
                 {
@@ -1045,10 +1044,10 @@ namespace MOSSConverter.MOSSConverterForms
                     path = Path.Combine(this._ConvSetForderPath, "Notes", "designs", "Form");
                     if (Directory.Exists(path))
                     {
-                        foreach (string str14 in Directory.GetDirectories(path))
+                        foreach (string formDir in Directory.GetDirectories(path))
                         {
-                            str2 = Path.Combine(str14, "Document.xml");
-                            if (File.Exists(str2))
+                            formFile = Path.Combine(formDir, "Document.xml");
+                            if (File.Exists(formFile))
                             {
                                 try
                                 {
@@ -1056,52 +1055,52 @@ namespace MOSSConverter.MOSSConverterForms
                                     // With no resolver, Load does not fetch external DTDs or
                                     // entities named in the file.
                                     document.XmlResolver = null;
-                                    document.Load(str2);
+                                    document.Load(formFile);
                                     manager = new XmlNamespaceManager(document.NameTable);
                                     // The exported elements are in this default namespace. XPath
                                     // can reach them only through a bound prefix, so every query
                                     // uses "doc:".
                                     manager.AddNamespace("doc", "http://tempuri.org/Document.xsd");
-                                    innerText = document.DocumentElement.Attributes["type"].Value;
-                                    if (innerText != "Form")
+                                    formDesignType = document.DocumentElement.Attributes["type"].Value;
+                                    if (formDesignType != "Form")
                                     {
                                         continue;
                                     }
                                     // isForm must be exactly "true", but isSubForm is compared
                                     // case-insensitively. A missing node throws and skips the
                                     // file.
-                                    str4 = document.DocumentElement.SelectSingleNode(@"doc:formInherent/doc:isForm", manager).InnerText;
-                                    if (str4 != "true")
+                                    isForm = document.DocumentElement.SelectSingleNode(@"doc:formInherent/doc:isForm", manager).InnerText;
+                                    if (isForm != "true")
                                     {
                                         continue;
                                     }
-                                    str5 = document.DocumentElement.SelectSingleNode(@"doc:formInherent/doc:isSubForm", manager).InnerText;
-                                    if (str5.ToLower() == "true")
+                                    isSubForm = document.DocumentElement.SelectSingleNode(@"doc:formInherent/doc:isSubForm", manager).InnerText;
+                                    if (isSubForm.ToLower() == "true")
                                     {
                                         continue;
                                     }
                                     // Only the first design name is compared, and it must match
                                     // NtsFormName exactly, case included. Every matching file adds
                                     // its fields.
-                                    str6 = document.DocumentElement.SelectNodes(@"doc:designInherent/doc:names/doc:name", manager)[0].InnerText;
-                                    if (this._rwForm.NtsFormName != str6)
+                                    formName = document.DocumentElement.SelectNodes(@"doc:designInherent/doc:names/doc:name", manager)[0].InnerText;
+                                    if (this._rwForm.NtsFormName != formName)
                                     {
                                         continue;
                                     }
                                     foreach (XmlNode node in document.DocumentElement.SelectNodes(@"doc:formInherent/doc:fields/doc:field", manager))
                                     {
-                                        row2 = this._dsConv.ConvertDocumentFieldList.NewConvertDocumentFieldListRow();
-                                        row2.SetParentRow(this._rwForm);
-                                        row2.ConvertField = true;
-                                        row2.ListFieldCreate = true;
+                                        fieldRow = this._dsConv.ConvertDocumentFieldList.NewConvertDocumentFieldListRow();
+                                        fieldRow.SetParentRow(this._rwForm);
+                                        fieldRow.ConvertField = true;
+                                        fieldRow.ListFieldCreate = true;
                                         // A new column is named after the Notes field. A field
                                         // missing its name or type attribute throws and ends that
                                         // file partway, keeping the rows already added.
-                                        row2.NtsDocField = node.Attributes["name"].Value;
-                                        row2.NtsDocFieldType = node.Attributes["type"].Value;
-                                        row2.SpsListField = node.Attributes["name"].Value;
-                                        row2.SpsListFieldType = "";
-                                        this._dsConv.ConvertDocumentFieldList.AddConvertDocumentFieldListRow(row2);
+                                        fieldRow.NtsDocField = node.Attributes["name"].Value;
+                                        fieldRow.NtsDocFieldType = node.Attributes["type"].Value;
+                                        fieldRow.SpsListField = node.Attributes["name"].Value;
+                                        fieldRow.SpsListFieldType = "";
+                                        this._dsConv.ConvertDocumentFieldList.AddConvertDocumentFieldListRow(fieldRow);
                                     }
                                 }
                                 catch (Exception)
@@ -1120,18 +1119,18 @@ namespace MOSSConverter.MOSSConverterForms
             {
                 try
                 {
-                    foreach (DataRow row6 in table2.Rows)
+                    foreach (DataRow listView in listViewTable.Rows)
                     {
-                        row3 = this._dsConv.ConvertViewList.NewConvertViewListRow();
-                        row3.SetParentRow(this._rwForm);
+                        viewRow = this._dsConv.ConvertViewList.NewConvertViewListRow();
+                        viewRow.SetParentRow(this._rwForm);
                         // Existing target views start unchecked. Views read from design files
                         // start checked, with the target name equal to the Notes view name.
-                        row3.ConvertView = false;
-                        row3.ListViewCreate = false;
-                        row3.NtsViewName = "";
-                        row3.SpsViewName = row6["SpsViewName"].ToString();
-                        row3.ThreadFormat = false;
-                        this._dsConv.ConvertViewList.AddConvertViewListRow(row3);
+                        viewRow.ConvertView = false;
+                        viewRow.ListViewCreate = false;
+                        viewRow.NtsViewName = "";
+                        viewRow.SpsViewName = listView["SpsViewName"].ToString();
+                        viewRow.ThreadFormat = false;
+                        this._dsConv.ConvertViewList.AddConvertViewListRow(viewRow);
                     }
                 }
                 catch (Exception)
@@ -1142,40 +1141,40 @@ namespace MOSSConverter.MOSSConverterForms
                     path = Path.Combine(this._ConvSetForderPath, "Notes", "designs", "View");
                     if (Directory.Exists(path))
                     {
-                        foreach (string str15 in Directory.GetDirectories(path))
+                        foreach (string viewDir in Directory.GetDirectories(path))
                         {
-                            str7 = Path.Combine(str15, "Document.xml");
-                            if (File.Exists(str7))
+                            viewFile = Path.Combine(viewDir, "Document.xml");
+                            if (File.Exists(viewFile))
                             {
                                 try
                                 {
                                     document = new XmlDocument();
                                     document.XmlResolver = null;
-                                    document.Load(str7);
+                                    document.Load(viewFile);
                                     manager = new XmlNamespaceManager(document.NameTable);
                                     manager.AddNamespace("doc", "http://tempuri.org/Document.xsd");
-                                    str8 = document.DocumentElement.Attributes["type"].Value;
-                                    if (str8 != "View")
+                                    viewDesignType = document.DocumentElement.Attributes["type"].Value;
+                                    if (viewDesignType != "View")
                                     {
                                         continue;
                                     }
-                                    str9 = document.DocumentElement.SelectSingleNode(@"doc:viewInherent/doc:isView", manager).InnerText;
-                                    if (str9 != "true")
+                                    isView = document.DocumentElement.SelectSingleNode(@"doc:viewInherent/doc:isView", manager).InnerText;
+                                    if (isView != "true")
                                     {
                                         continue;
                                     }
                                     // Views are not filtered by form, so every exported view
                                     // design is offered for each form whose view list is built
                                     // here.
-                                    str10 = document.DocumentElement.SelectNodes(@"doc:designInherent/doc:names/doc:name", manager)[0].InnerText;
-                                    row3 = this._dsConv.ConvertViewList.NewConvertViewListRow();
-                                    row3.SetParentRow(this._rwForm);
-                                    row3.ConvertView = true;
-                                    row3.ListViewCreate = true;
-                                    row3.NtsViewName = str10;
-                                    row3.SpsViewName = str10;
-                                    row3.ThreadFormat = false;
-                                    this._dsConv.ConvertViewList.AddConvertViewListRow(row3);
+                                    viewName = document.DocumentElement.SelectNodes(@"doc:designInherent/doc:names/doc:name", manager)[0].InnerText;
+                                    viewRow = this._dsConv.ConvertViewList.NewConvertViewListRow();
+                                    viewRow.SetParentRow(this._rwForm);
+                                    viewRow.ConvertView = true;
+                                    viewRow.ListViewCreate = true;
+                                    viewRow.NtsViewName = viewName;
+                                    viewRow.SpsViewName = viewName;
+                                    viewRow.ThreadFormat = false;
+                                    this._dsConv.ConvertViewList.AddConvertViewListRow(viewRow);
                                 }
                                 catch (Exception)
                                 {

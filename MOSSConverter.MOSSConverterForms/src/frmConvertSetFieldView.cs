@@ -1191,26 +1191,26 @@ namespace MOSSConverter.MOSSConverterForms
 
         private int errorCheck()
         {
-            int num = 0;
-            bool flag = false;
-            string str = string.Empty;
+            int errorCount = 0;
+            bool isChecked = false;
+            string targetName = string.Empty;
             DataTable table = null;
             int index = 0;
             FieldReservationChecker checker = null;
-            OSSConvertEntryDataSet.ConvertFormListRow row = null;
+            OSSConvertEntryDataSet.ConvertFormListRow defaultFormRow = null;
             string templateName = string.Empty;
-            Color peachPuff = Color.PeachPuff;
+            Color errorColor = Color.PeachPuff;
             try
             {
                 // Highlights are reset first, so cells corrected since the last attempt lose their
                 // colour.
-                foreach (DataGridViewRow row2 in this.dgFieldList2.Rows)
+                foreach (DataGridViewRow gridRow in this.dgFieldList2.Rows)
                 {
-                    row2.Cells["SpsFieldName"].Style.BackColor = Color.White;
+                    gridRow.Cells["SpsFieldName"].Style.BackColor = Color.White;
                 }
-                foreach (DataGridViewRow row3 in this.dgViewList.Rows)
+                foreach (DataGridViewRow gridRow in this.dgViewList.Rows)
                 {
-                    row3.Cells["SpsViewName"].Style.BackColor = Color.White;
+                    gridRow.Cells["SpsViewName"].Style.BackColor = Color.White;
                 }
             }
             catch (Exception)
@@ -1218,17 +1218,17 @@ namespace MOSSConverter.MOSSConverterForms
             }
             try
             {
-                foreach (DataGridViewRow row4 in this.dgFieldList2.Rows)
+                foreach (DataGridViewRow gridRow in this.dgFieldList2.Rows)
                 {
-                    flag = Convert.ToBoolean(row4.Cells["ConvertField"].Value.ToString());
-                    str = row4.Cells["SpsFieldName"].Value.ToString();
+                    isChecked = Convert.ToBoolean(gridRow.Cells["ConvertField"].Value.ToString());
+                    targetName = gridRow.Cells["SpsFieldName"].Value.ToString();
                     // An empty target name is an error only when the row is checked for migration.
-                    if (flag && (str == ""))
+                    if (isChecked && (targetName == ""))
                     {
-                        // num only decides pass or fail. A field that is both empty and reserved
-                        // is counted twice.
-                        num++;
-                        row4.Cells["SpsFieldName"].Style.BackColor = peachPuff;
+                        // errorCount only decides pass or fail. A field that is both empty and
+                        // reserved is counted twice.
+                        errorCount++;
+                        gridRow.Cells["SpsFieldName"].Style.BackColor = errorColor;
                     }
                 }
             }
@@ -1237,14 +1237,14 @@ namespace MOSSConverter.MOSSConverterForms
             }
             try
             {
-                foreach (DataGridViewRow row5 in this.dgViewList.Rows)
+                foreach (DataGridViewRow gridRow in this.dgViewList.Rows)
                 {
-                    flag = Convert.ToBoolean(row5.Cells["ConvertView"].Value.ToString());
-                    str = row5.Cells["SpsViewName"].Value.ToString();
-                    if (flag && (str == ""))
+                    isChecked = Convert.ToBoolean(gridRow.Cells["ConvertView"].Value.ToString());
+                    targetName = gridRow.Cells["SpsViewName"].Value.ToString();
+                    if (isChecked && (targetName == ""))
                     {
-                        num++;
-                        row5.Cells["SpsViewName"].Style.BackColor = peachPuff;
+                        errorCount++;
+                        gridRow.Cells["SpsViewName"].Style.BackColor = errorColor;
                     }
                 }
             }
@@ -1260,8 +1260,8 @@ namespace MOSSConverter.MOSSConverterForms
                 {
                     try
                     {
-                        row = (OSSConvertEntryDataSet.ConvertFormListRow) this._dsConv.ConvertFormList.Select("DefaultForm = true")[0];
-                        templateName = row.SpsListTemplateType;
+                        defaultFormRow = (OSSConvertEntryDataSet.ConvertFormListRow) this._dsConv.ConvertFormList.Select("DefaultForm = true")[0];
+                        templateName = defaultFormRow.SpsListTemplateType;
                     }
                     catch (Exception)
                     {
@@ -1295,15 +1295,15 @@ namespace MOSSConverter.MOSSConverterForms
                     table = this.dtFieldList2;
                 }
                 index = 0;
-                foreach (DataRow row6 in table.Rows)
+                foreach (DataRow resultRow in table.Rows)
                 {
                     // Table rows and grid rows are paired by position through index.
                     // ExecuteCheck's result keeps the row count and order of the view that
                     // dgFieldList2 shows, so each result lands on its own row.
-                    if (Convert.ToBoolean(row6["ErrorResult"].ToString()) && Convert.ToBoolean(this.dgFieldList2.Rows[index].Cells["ConvertField"].Value.ToString()))
+                    if (Convert.ToBoolean(resultRow["ErrorResult"].ToString()) && Convert.ToBoolean(this.dgFieldList2.Rows[index].Cells["ConvertField"].Value.ToString()))
                     {
-                        num++;
-                        this.dgFieldList2.Rows[index].Cells["SpsFieldName"].Style.BackColor = peachPuff;
+                        errorCount++;
+                        this.dgFieldList2.Rows[index].Cells["SpsFieldName"].Style.BackColor = errorColor;
                     }
                     index++;
                 }
@@ -1311,7 +1311,7 @@ namespace MOSSConverter.MOSSConverterForms
             catch (Exception)
             {
             }
-            return num;
+            return errorCount;
         }
     }
 }

@@ -16,7 +16,7 @@ namespace MOSSConverter.MOSSConverterForms
         /// <summary>
         /// Starts at -1 so the first column passed never counts as a repeat.
         /// </summary>
-        private int col2 = -1;
+        private int lastCol = -1;
         private emSortOrder _SortOrder;
         private bool _SortIntFlg;
 
@@ -44,7 +44,7 @@ namespace MOSSConverter.MOSSConverterForms
             this.col = column;
             this._SortIntFlg = SortIntFlg;
 
-            if (col == col2)
+            if (col == lastCol)
             {
                 if (_SortOrder == emSortOrder.Ascending)
                 {
@@ -57,7 +57,7 @@ namespace MOSSConverter.MOSSConverterForms
             }
             else
             {
-                col2 = col;
+                lastCol = col;
                 _SortOrder = emSortOrder.Descending;
             }
         }

@@ -412,20 +412,20 @@ namespace MOSSConverter.MOSSConverterForms
         private void RefreshSitesList(string WebAppName)
         {
             string webAppCacheDir = Path.Combine("OptionSetting", "cache");
-            string strXmlRoot = "";
+            string siteCacheFile = "";
             XmlDocument siteList = new XmlDocument();
 
 
             // This must match the naming in initWebAppList, or a listed application would find no
             // cache file.
-            strXmlRoot = Convert.ToBase64String(Encoding.GetEncoding(932).GetBytes(WebAppName))+".xml";
-            strXmlRoot = Path.Combine(webAppCacheDir, strXmlRoot);
+            siteCacheFile = Convert.ToBase64String(Encoding.GetEncoding(932).GetBytes(WebAppName))+".xml";
+            siteCacheFile = Path.Combine(webAppCacheDir, siteCacheFile);
             try
             {
-                if (File.Exists(strXmlRoot) == true)
+                if (File.Exists(siteCacheFile) == true)
                 {
                     //サイトリストを取得した場合
-                    xmlReader = new XmlTextReader(strXmlRoot);
+                    xmlReader = new XmlTextReader(siteCacheFile);
                     // As in initWebAppList, nothing the file refers to is fetched.
                     xmlReader.XmlResolver = null;
 
@@ -472,7 +472,7 @@ namespace MOSSConverter.MOSSConverterForms
         /// </summary>
         private void AddDataRowFromXml()
         {
-            DataRow SitesList = null;
+            DataRow siteRow = null;
 
 
             // This recurses into each non-empty element and returns at its end tag. Every siteData
@@ -484,16 +484,16 @@ namespace MOSSConverter.MOSSConverterForms
                 {
                     if (xmlReader.Name == "siteData")
                     {
-                        SitesList = dtSiteList.NewRow();
-                        SitesList["SiteTitle"] = xmlReader["SiteTitle"];
-                        SitesList["SiteWebName"] = xmlReader["SiteWebName"];
-                        SitesList["SiteTemplate"] = xmlReader["SiteTemplate"];
-                        SitesList["SiteURL"] = xmlReader["SiteURL"];
-                        SitesList["SiteDes"] = xmlReader["SiteDes"];
+                        siteRow = dtSiteList.NewRow();
+                        siteRow["SiteTitle"] = xmlReader["SiteTitle"];
+                        siteRow["SiteWebName"] = xmlReader["SiteWebName"];
+                        siteRow["SiteTemplate"] = xmlReader["SiteTemplate"];
+                        siteRow["SiteURL"] = xmlReader["SiteURL"];
+                        siteRow["SiteDes"] = xmlReader["SiteDes"];
                         // The column is Int32, so a non-numeric attribute throws here, and
                         // RefreshSitesList then skips rebuilding the tree.
-                        SitesList["SiteNodeIndex"] = xmlReader["SiteNodeIndex"];
-                        dtSiteList.Rows.Add(SitesList);
+                        siteRow["SiteNodeIndex"] = xmlReader["SiteNodeIndex"];
+                        dtSiteList.Rows.Add(siteRow);
                     }
                     if (xmlReader.IsEmptyElement == false)
                     {

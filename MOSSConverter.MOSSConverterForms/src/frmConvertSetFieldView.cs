@@ -137,7 +137,7 @@ namespace MOSSConverter.MOSSConverterForms
             }
         }
 
-        private void dgFieldList1_CellClick(object sender, DataGridViewCellEventArgs e)
+        private void dgFieldList1_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
             DataGridView view;
             string listFieldType = "";
@@ -149,8 +149,7 @@ namespace MOSSConverter.MOSSConverterForms
             try
             {
                 view = (DataGridView) sender;
-                // Only column 0, the Notes field name, opens the picker. This handler is attached
-                // to CellDoubleClick.
+                // Only column 0, the Notes field name, opens the picker.
                 if (view.SelectedCells[0].ColumnIndex != 0)
                 {
                     return;
@@ -444,7 +443,7 @@ namespace MOSSConverter.MOSSConverterForms
             this.dgFieldList1.ShowCellToolTips = false;
             this.dgFieldList1.Size = new Size(0x1da, 0x95);
             this.dgFieldList1.TabIndex = 1;
-            this.dgFieldList1.CellDoubleClick += new DataGridViewCellEventHandler(this.dgFieldList1_CellClick);
+            this.dgFieldList1.CellDoubleClick += new DataGridViewCellEventHandler(this.dgFieldList1_CellDoubleClick);
             this.SelectNtsField1.DataPropertyName = "NtsDocField";
             selectNtsField1Style.ForeColor = Color.Black;
             this.SelectNtsField1.DefaultCellStyle = selectNtsField1Style;

@@ -3,12 +3,10 @@ namespace MOSSConverter.MOSSConverterForms
     using MOSSConverter.ConverterSchemas;
     using MOSSConverter.ConverterUtilities;
     using System;
-    using System.Collections;
     using System.ComponentModel;
     using System.Data;
     using System.Drawing;
     using System.IO;
-    using System.Runtime.CompilerServices;
     using System.Windows.Forms;
     using System.Xml;
 
@@ -107,7 +105,7 @@ namespace MOSSConverter.MOSSConverterForms
 
         private void ctMenu2AllIn_Click(object sender, EventArgs e)
         {
-            foreach (DataGridViewRow row in (IEnumerable) this.dgViewList.Rows)
+            foreach (DataGridViewRow row in this.dgViewList.Rows)
             {
                 // Column 0 is the ConvertView checkbox.
                 row.Cells[0].Value = true;
@@ -116,7 +114,7 @@ namespace MOSSConverter.MOSSConverterForms
 
         private void ctMenu2AllOut_Click(object sender, EventArgs e)
         {
-            foreach (DataGridViewRow row in (IEnumerable) this.dgViewList.Rows)
+            foreach (DataGridViewRow row in this.dgViewList.Rows)
             {
                 row.Cells[0].Value = false;
             }
@@ -124,7 +122,7 @@ namespace MOSSConverter.MOSSConverterForms
 
         private void ctMenuAllIn_Click(object sender, EventArgs e)
         {
-            foreach (DataGridViewRow row in (IEnumerable) this.dgFieldList2.Rows)
+            foreach (DataGridViewRow row in this.dgFieldList2.Rows)
             {
                 // Column 0 is the ConvertField checkbox.
                 row.Cells[0].Value = true;
@@ -133,26 +131,25 @@ namespace MOSSConverter.MOSSConverterForms
 
         private void ctMenuAllOut_Click(object sender, EventArgs e)
         {
-            foreach (DataGridViewRow row in (IEnumerable) this.dgFieldList2.Rows)
+            foreach (DataGridViewRow row in this.dgFieldList2.Rows)
             {
                 row.Cells[0].Value = false;
             }
         }
 
-        private void dgFieldList1_CellClick(object sender, DataGridViewCellEventArgs e)
+        private void dgFieldList1_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
             DataGridView view;
-            string index = "";
+            string listFieldType = "";
             DataTable table = null;
-            string str2 = "";
+            string filter = "";
             // Holding Ctrl+Shift while double-clicking bypasses the type filter and offers every
             // Notes field in dtFieldList2.
-            bool flag = ((ModifierKeys == (Keys.Shift | Keys.Control)) ? true : false);
+            bool showAllFields = (ModifierKeys == (Keys.Shift | Keys.Control));
             try
             {
                 view = (DataGridView) sender;
-                // Only column 0, the Notes field name, opens the picker. This handler is attached
-                // to CellDoubleClick.
+                // Only column 0, the Notes field name, opens the picker.
                 if (view.SelectedCells[0].ColumnIndex != 0)
                 {
                     return;
@@ -168,7 +165,7 @@ namespace MOSSConverter.MOSSConverterForms
                 // which Notes fields are offered: Note takes Composite or Text, DateTime takes
                 // Time, and Text takes any type starting with Text or Composite. Any other type
                 // gives an empty filter, and Select("") returns every row.
-                index = this.dgFieldList1.Rows[view.SelectedCells[0].RowIndex].Cells[2].Value.ToString();
+                listFieldType = this.dgFieldList1.Rows[view.SelectedCells[0].RowIndex].Cells[2].Value.ToString();
                 // The SelectField table is kept in dsFieldList and only cleared on later clicks,
                 // because a DataSet cannot hold two tables with the same name. Clone copies the
                 // schema of dtFieldList2 without its rows.
@@ -179,65 +176,63 @@ namespace MOSSConverter.MOSSConverterForms
                 }
                 else
                 {
-                    table = new DataTable();
                     table = this.dtFieldList2.Clone();
                     table.TableName = "SelectField";
                     this.dsFieldList.Tables.Add(table);
                 }
-                string str3 = index;
-                if (str3 == "Note")
+                if (listFieldType == "Note")
                 {
-                    str2 = "NtsDocFieldType = 'Composite' or NtsDocFieldType = 'Text'";
+                    filter = "NtsDocFieldType = 'Composite' or NtsDocFieldType = 'Text'";
                 }
-                else if (str3 == "DateTime")
+                else if (listFieldType == "DateTime")
                 {
-                    str2 = "NtsDocFieldType = 'Time'";
+                    filter = "NtsDocFieldType = 'Time'";
                 }
-                else if (str3 == "Text")
+                else if (listFieldType == "Text")
                 {
-                    str2 = "NtsDocFieldType Like 'Text*' or NtsDocFieldType = 'Composite'";
+                    filter = "NtsDocFieldType Like 'Text*' or NtsDocFieldType = 'Composite'";
                 }
                 else
                 {
-                    str2 = "";
+                    filter = "";
                 }
-                foreach (DataRow row in this.dtFieldList2.Select(str2))
+                foreach (DataRow row in this.dtFieldList2.Select(filter))
                 {
-                    DataRow row2 = table.NewRow();
-                    row2["FieldID"] = row["FieldID"];
-                    row2["ConvertField"] = row["ConvertField"];
-                    row2["dspNtsDocField"] = row["dspNtsDocField"];
-                    row2["NtsDocField"] = row["NtsDocField"];
-                    row2["NtsDocFieldType"] = row["NtsDocFieldType"];
-                    row2["SpsListField"] = row["SpsListField"];
-                    table.Rows.Add(row2);
+                    DataRow copy = table.NewRow();
+                    copy["FieldID"] = row["FieldID"];
+                    copy["ConvertField"] = row["ConvertField"];
+                    copy["dspNtsDocField"] = row["dspNtsDocField"];
+                    copy["NtsDocField"] = row["NtsDocField"];
+                    copy["NtsDocFieldType"] = row["NtsDocFieldType"];
+                    copy["SpsListField"] = row["SpsListField"];
+                    table.Rows.Add(copy);
                 }
                 try
                 {
-                    frmConvertSelectField field;
-                    if (flag)
+                    frmConvertSelectField selectForm;
+                    if (showAllFields)
                     {
-                        field = new frmConvertSelectField(this.dtFieldList2);
+                        selectForm = new frmConvertSelectField(this.dtFieldList2);
                     }
                     else
                     {
-                        field = new frmConvertSelectField(table);
+                        selectForm = new frmConvertSelectField(table);
                     }
-                    if (field.ShowDialog(this) == DialogResult.OK)
+                    if (selectForm.ShowDialog(this) == DialogResult.OK)
                     {
                         // This writes into the upper grid cell bound to dtFieldList1.NtsDocField,
                         // which saveFieldViewData copies back to the settings row.
-                        view.SelectedCells[0].Value = field.SelectNtsDocField;
+                        view.SelectedCells[0].Value = selectForm.SelectNtsDocField;
                         try
                         {
                             // Cells[4] is the hidden NtsDocField column. A Notes field mapped onto
                             // an existing column is unchecked in the lower grid, so by default it
                             // is not also created as a new column.
-                            foreach (DataGridViewRow row3 in (IEnumerable) this.dgFieldList2.Rows)
+                            foreach (DataGridViewRow gridRow in this.dgFieldList2.Rows)
                             {
-                                if (row3.Cells[4].Value.ToString() == field.SelectNtsDocField)
+                                if (gridRow.Cells[4].Value.ToString() == selectForm.SelectNtsDocField)
                                 {
-                                    row3.Cells[0].Value = false;
+                                    gridRow.Cells[0].Value = false;
                                 }
                             }
                         }
@@ -293,14 +288,14 @@ namespace MOSSConverter.MOSSConverterForms
         {
             this.components = new Container();
             ComponentResourceManager resources = new ComponentResourceManager(typeof(frmConvertSetFieldView));
-            DataGridViewCellStyle style = new DataGridViewCellStyle();
-            DataGridViewCellStyle style2 = new DataGridViewCellStyle();
-            DataGridViewCellStyle style3 = new DataGridViewCellStyle();
-            DataGridViewCellStyle style4 = new DataGridViewCellStyle();
-            DataGridViewCellStyle style5 = new DataGridViewCellStyle();
-            DataGridViewCellStyle style6 = new DataGridViewCellStyle();
-            DataGridViewCellStyle style7 = new DataGridViewCellStyle();
-            ListViewItem item = new ListViewItem("すべてのアイテム");
+            DataGridViewCellStyle selectNtsField1Style = new DataGridViewCellStyle();
+            DataGridViewCellStyle dspSpsField1Style = new DataGridViewCellStyle();
+            DataGridViewCellStyle convertFieldStyle = new DataGridViewCellStyle();
+            DataGridViewCellStyle dspNtsFieldNameStyle = new DataGridViewCellStyle();
+            DataGridViewCellStyle convertViewStyle = new DataGridViewCellStyle();
+            DataGridViewCellStyle dspNtsViewNameStyle = new DataGridViewCellStyle();
+            DataGridViewCellStyle editThread1Style = new DataGridViewCellStyle();
+            ListViewItem allItemsView = new ListViewItem("すべてのアイテム");
             this.panel1 = new Panel();
             this.lbCancel = new LinkLabel();
             this.lbOK = new LinkLabel();
@@ -448,10 +443,10 @@ namespace MOSSConverter.MOSSConverterForms
             this.dgFieldList1.ShowCellToolTips = false;
             this.dgFieldList1.Size = new Size(0x1da, 0x95);
             this.dgFieldList1.TabIndex = 1;
-            this.dgFieldList1.CellDoubleClick += new DataGridViewCellEventHandler(this.dgFieldList1_CellClick);
+            this.dgFieldList1.CellDoubleClick += new DataGridViewCellEventHandler(this.dgFieldList1_CellDoubleClick);
             this.SelectNtsField1.DataPropertyName = "NtsDocField";
-            style.ForeColor = Color.Black;
-            this.SelectNtsField1.DefaultCellStyle = style;
+            selectNtsField1Style.ForeColor = Color.Black;
+            this.SelectNtsField1.DefaultCellStyle = selectNtsField1Style;
             this.SelectNtsField1.FillWeight = 225f;
             this.SelectNtsField1.HeaderText = "Notesのフィールド名";
             this.SelectNtsField1.Name = "SelectNtsField1";
@@ -459,11 +454,11 @@ namespace MOSSConverter.MOSSConverterForms
             this.SelectNtsField1.Resizable = DataGridViewTriState.True;
             this.SelectNtsField1.Width = 0xe1;
             this.dspSpsField1.DataPropertyName = "dspSpsListField";
-            style2.BackColor = Color.FromArgb(0xe0, 0xe0, 0xe0);
-            style2.ForeColor = Color.FromArgb(0x40, 0x40, 0x40);
-            style2.SelectionBackColor = Color.FromArgb(0xe0, 0xe0, 0xe0);
-            style2.SelectionForeColor = Color.FromArgb(0x40, 0x40, 0x40);
-            this.dspSpsField1.DefaultCellStyle = style2;
+            dspSpsField1Style.BackColor = Color.FromArgb(0xe0, 0xe0, 0xe0);
+            dspSpsField1Style.ForeColor = Color.FromArgb(0x40, 0x40, 0x40);
+            dspSpsField1Style.SelectionBackColor = Color.FromArgb(0xe0, 0xe0, 0xe0);
+            dspSpsField1Style.SelectionForeColor = Color.FromArgb(0x40, 0x40, 0x40);
+            this.dspSpsField1.DefaultCellStyle = dspSpsField1Style;
             this.dspSpsField1.FillWeight = 225f;
             this.dspSpsField1.HeaderText = "SharePointのフィールド名";
             this.dspSpsField1.Name = "dspSpsField1";
@@ -517,11 +512,11 @@ namespace MOSSConverter.MOSSConverterForms
             this.dgFieldList2.TabIndex = 2;
             this.ConvertField.ContextMenuStrip = this.ctMenu;
             this.ConvertField.DataPropertyName = "ConvertField";
-            style3.Alignment = DataGridViewContentAlignment.MiddleCenter;
-            style3.BackColor = Color.White;
-            style3.NullValue = false;
-            style3.SelectionBackColor = Color.White;
-            this.ConvertField.DefaultCellStyle = style3;
+            convertFieldStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;
+            convertFieldStyle.BackColor = Color.White;
+            convertFieldStyle.NullValue = false;
+            convertFieldStyle.SelectionBackColor = Color.White;
+            this.ConvertField.DefaultCellStyle = convertFieldStyle;
             this.ConvertField.FillWeight = 30f;
             this.ConvertField.HeaderText = "";
             this.ConvertField.Name = "ConvertField";
@@ -539,11 +534,11 @@ namespace MOSSConverter.MOSSConverterForms
             this.すべてチェックはずすToolStripMenuItem.Text = "すべてチェックはずす";
             this.すべてチェックはずすToolStripMenuItem.Click += new EventHandler(this.ctMenuAllOut_Click);
             this.dspNtsFieldName.DataPropertyName = "dspNtsDocField";
-            style4.BackColor = Color.FromArgb(0xe0, 0xe0, 0xe0);
-            style4.ForeColor = Color.FromArgb(0x40, 0x40, 0x40);
-            style4.SelectionBackColor = Color.FromArgb(0xe0, 0xe0, 0xe0);
-            style4.SelectionForeColor = Color.FromArgb(0x40, 0x40, 0x40);
-            this.dspNtsFieldName.DefaultCellStyle = style4;
+            dspNtsFieldNameStyle.BackColor = Color.FromArgb(0xe0, 0xe0, 0xe0);
+            dspNtsFieldNameStyle.ForeColor = Color.FromArgb(0x40, 0x40, 0x40);
+            dspNtsFieldNameStyle.SelectionBackColor = Color.FromArgb(0xe0, 0xe0, 0xe0);
+            dspNtsFieldNameStyle.SelectionForeColor = Color.FromArgb(0x40, 0x40, 0x40);
+            this.dspNtsFieldName.DefaultCellStyle = dspNtsFieldNameStyle;
             this.dspNtsFieldName.FillWeight = 210f;
             this.dspNtsFieldName.HeaderText = "Notesのフィールド名";
             this.dspNtsFieldName.Name = "dspNtsFieldName";
@@ -614,11 +609,11 @@ namespace MOSSConverter.MOSSConverterForms
             this.dgViewList.TabIndex = 3;
             this.ConvertView.ContextMenuStrip = this.ctMeuu2;
             this.ConvertView.DataPropertyName = "ConvertView";
-            style5.Alignment = DataGridViewContentAlignment.MiddleCenter;
-            style5.BackColor = Color.White;
-            style5.NullValue = false;
-            style5.SelectionBackColor = Color.White;
-            this.ConvertView.DefaultCellStyle = style5;
+            convertViewStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;
+            convertViewStyle.BackColor = Color.White;
+            convertViewStyle.NullValue = false;
+            convertViewStyle.SelectionBackColor = Color.White;
+            this.ConvertView.DefaultCellStyle = convertViewStyle;
             this.ConvertView.FillWeight = 30f;
             this.ConvertView.HeaderText = "";
             this.ConvertView.MinimumWidth = 30;
@@ -637,11 +632,11 @@ namespace MOSSConverter.MOSSConverterForms
             this.toolStripMenuItem2.Text = "すべてチェックはずす";
             this.toolStripMenuItem2.Click += new EventHandler(this.ctMenu2AllOut_Click);
             this.dspNtsViewName.DataPropertyName = "NtsViewName";
-            style6.BackColor = Color.FromArgb(0xe0, 0xe0, 0xe0);
-            style6.ForeColor = Color.FromArgb(0x40, 0x40, 0x40);
-            style6.SelectionBackColor = Color.FromArgb(0xe0, 0xe0, 0xe0);
-            style6.SelectionForeColor = Color.FromArgb(0x40, 0x40, 0x40);
-            this.dspNtsViewName.DefaultCellStyle = style6;
+            dspNtsViewNameStyle.BackColor = Color.FromArgb(0xe0, 0xe0, 0xe0);
+            dspNtsViewNameStyle.ForeColor = Color.FromArgb(0x40, 0x40, 0x40);
+            dspNtsViewNameStyle.SelectionBackColor = Color.FromArgb(0xe0, 0xe0, 0xe0);
+            dspNtsViewNameStyle.SelectionForeColor = Color.FromArgb(0x40, 0x40, 0x40);
+            this.dspNtsViewName.DefaultCellStyle = dspNtsViewNameStyle;
             this.dspNtsViewName.FillWeight = 180f;
             this.dspNtsViewName.HeaderText = "Notesのビュー名";
             this.dspNtsViewName.Name = "dspNtsViewName";
@@ -653,11 +648,11 @@ namespace MOSSConverter.MOSSConverterForms
             this.SpsViewName.Name = "SpsViewName";
             this.SpsViewName.Width = 180;
             this.EditThread1.DataPropertyName = "ThreadFormat";
-            style7.Alignment = DataGridViewContentAlignment.MiddleCenter;
-            style7.BackColor = Color.White;
-            style7.NullValue = false;
-            style7.SelectionBackColor = Color.White;
-            this.EditThread1.DefaultCellStyle = style7;
+            editThread1Style.Alignment = DataGridViewContentAlignment.MiddleCenter;
+            editThread1Style.BackColor = Color.White;
+            editThread1Style.NullValue = false;
+            editThread1Style.SelectionBackColor = Color.White;
+            this.EditThread1.DefaultCellStyle = editThread1Style;
             this.EditThread1.FillWeight = 70f;
             this.EditThread1.HeaderText = "スレッド";
             this.EditThread1.Name = "EditThread1";
@@ -701,7 +696,7 @@ namespace MOSSConverter.MOSSConverterForms
             this.lvViewList.ForeColor = Color.Black;
             this.lvViewList.FullRowSelect = true;
             this.lvViewList.HeaderStyle = ColumnHeaderStyle.Nonclickable;
-            this.lvViewList.Items.AddRange(new ListViewItem[] { item });
+            this.lvViewList.Items.AddRange(new ListViewItem[] { allItemsView });
             this.lvViewList.Location = new Point(9, 40);
             this.lvViewList.MultiSelect = false;
             this.lvViewList.Name = "lvViewList";
@@ -758,12 +753,10 @@ namespace MOSSConverter.MOSSConverterForms
 
         private void lbOK_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            string errMsg = string.Empty;
-            int num = 0;
-            num = this.errorCheck();
+            int errorCount = this.errorCheck();
             // Nothing is saved and the dialog stays open while any error remains. The offending
             // cells are already highlighted.
-            if (num > 0)
+            if (errorCount > 0)
             {
                 MessageBox.Show("移行対象のフィールド・ビューにて、空白/予約語が指定してあります。\nエラー項目を再設定してください。", "フィールド/ビューの詳細設定", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
@@ -785,32 +778,32 @@ namespace MOSSConverter.MOSSConverterForms
                 this.dgFieldList2.DataSource = null;
                 // Rows are appended without clearing dtFieldList1, dtFieldList2 or dtViewList1, so
                 // this runs once per dialog, from initListRefresh.
-                foreach (OSSConvertEntryDataSet.ConvertDocumentFieldListRow row2 in convertDocumentFieldListRows)
+                foreach (OSSConvertEntryDataSet.ConvertDocumentFieldListRow fieldRow in convertDocumentFieldListRows)
                 {
                     // ListFieldCreate separates the two grids. True means a Notes field that
                     // becomes a new list column, shown in the lower grid. False means an existing
                     // target column waiting for a Notes field, shown in the upper grid.
-                    if (row2.ListFieldCreate)
+                    if (fieldRow.ListFieldCreate)
                     {
                         row = this.dtFieldList2.NewRow();
-                        row["FieldID"] = row2.FieldID;
-                        row["ConvertField"] = row2.ConvertField;
+                        row["FieldID"] = fieldRow.FieldID;
+                        row["ConvertField"] = fieldRow.ConvertField;
                         // For example, field Subject of type Text is displayed as "Subject
                         // [Text]". The bare name stays in the hidden NtsDocField column for
                         // matching.
-                        row["dspNtsDocField"] = row2.NtsDocField + " [" + row2.NtsDocFieldType + "]";
-                        row["NtsDocField"] = row2.NtsDocField;
-                        row["NtsDocFieldType"] = row2.NtsDocFieldType;
-                        row["SpsListField"] = row2.SpsListField;
+                        row["dspNtsDocField"] = fieldRow.NtsDocField + " [" + fieldRow.NtsDocFieldType + "]";
+                        row["NtsDocField"] = fieldRow.NtsDocField;
+                        row["NtsDocFieldType"] = fieldRow.NtsDocFieldType;
+                        row["SpsListField"] = fieldRow.SpsListField;
                         row["ErrorResult"] = false;
                         this.dtFieldList2.Rows.Add(row);
                         continue;
                     }
                     row = this.dtFieldList1.NewRow();
-                    row["FieldID"] = row2.FieldID;
-                    row["NtsDocField"] = row2.NtsDocField;
-                    row["dspSpsListField"] = row2.SpsListField + " [" + row2.SpsListFieldType + "]";
-                    row["SpsListFieldType"] = row2.SpsListFieldType;
+                    row["FieldID"] = fieldRow.FieldID;
+                    row["NtsDocField"] = fieldRow.NtsDocField;
+                    row["dspSpsListField"] = fieldRow.SpsListField + " [" + fieldRow.SpsListFieldType + "]";
+                    row["SpsListFieldType"] = fieldRow.SpsListFieldType;
                     this.dtFieldList1.Rows.Add(row);
                 }
                 this.dgFieldList1.DataSource = this.dtFieldList1;
@@ -824,27 +817,27 @@ namespace MOSSConverter.MOSSConverterForms
                 OSSConvertEntryDataSet.ConvertViewListRow[] convertViewListRows = this._rwForm.GetConvertViewListRows();
                 this.lvViewList.Items.Clear();
                 this.dgViewList.DataSource = null;
-                foreach (OSSConvertEntryDataSet.ConvertViewListRow row3 in convertViewListRows)
+                foreach (OSSConvertEntryDataSet.ConvertViewListRow viewRow in convertViewListRows)
                 {
-                    ListViewItem item2;
+                    ListViewItem item;
                     // ListViewCreate false marks a view that already exists on the target list. It
                     // is only listed in lvViewList and cannot be edited.
-                    if (row3.ListViewCreate)
+                    if (viewRow.ListViewCreate)
                     {
                         row = this.dtViewList1.NewRow();
-                        row["ViewID"] = row3.ViewID;
-                        row["ConvertView"] = row3.ConvertView;
-                        row["NtsViewName"] = row3.NtsViewName;
-                        row["SpsViewName"] = row3.SpsViewName;
-                        row["ThreadFormat"] = row3.ThreadFormat;
+                        row["ViewID"] = viewRow.ViewID;
+                        row["ConvertView"] = viewRow.ConvertView;
+                        row["NtsViewName"] = viewRow.NtsViewName;
+                        row["SpsViewName"] = viewRow.SpsViewName;
+                        row["ThreadFormat"] = viewRow.ThreadFormat;
                         this.dtViewList1.Rows.Add(row);
                         continue;
                     }
-                    item2 = new ListViewItem {
+                    item = new ListViewItem {
                         UseItemStyleForSubItems = false
                     };
-                    item2.SubItems[0].Text = row3.SpsViewName;
-                    this.lvViewList.Items.AddRange(new ListViewItem[] { item2 });
+                    item.SubItems[0].Text = viewRow.SpsViewName;
+                    this.lvViewList.Items.AddRange(new ListViewItem[] { item });
                 }
                 this.dgViewList.DataSource = this.dtViewList1;
                 // Column 3 is the thread checkbox. It stays visible only when the list template
@@ -867,27 +860,27 @@ namespace MOSSConverter.MOSSConverterForms
         /// </summary>
         private void saveFieldViewData()
         {
-            OSSConvertEntryDataSet.ConvertDocumentFieldListRow row = null;
-            OSSConvertEntryDataSet.ConvertViewListRow row2 = null;
+            OSSConvertEntryDataSet.ConvertDocumentFieldListRow fieldRow = null;
+            OSSConvertEntryDataSet.ConvertViewListRow viewRow = null;
             int formID = this._rwForm.FormID;
             try
             {
                 // Each table is saved inside its own try, so an exception on one row stops the
                 // rest of that table. The other tables are still saved.
-                foreach (DataRow row3 in this.dtFieldList1.Rows)
+                foreach (DataRow tableRow in this.dtFieldList1.Rows)
                 {
-                    int fieldID = Convert.ToInt32(row3["FieldID"].ToString());
+                    int fieldID = Convert.ToInt32(tableRow["FieldID"].ToString());
                     try
                     {
-                        row = this._dsConv.ConvertDocumentFieldList.FindByFormIDFieldID(formID, fieldID);
+                        fieldRow = this._dsConv.ConvertDocumentFieldList.FindByFormIDFieldID(formID, fieldID);
                     }
                     catch (Exception)
                     {
-                        row = null;
+                        fieldRow = null;
                     }
-                    if (row != null)
+                    if (fieldRow != null)
                     {
-                        row.NtsDocField = row3["NtsDocField"].ToString();
+                        fieldRow.NtsDocField = tableRow["NtsDocField"].ToString();
                     }
                 }
             }
@@ -896,21 +889,21 @@ namespace MOSSConverter.MOSSConverterForms
             }
             try
             {
-                foreach (DataRow row4 in this.dtFieldList2.Rows)
+                foreach (DataRow tableRow in this.dtFieldList2.Rows)
                 {
-                    int num3 = Convert.ToInt32(row4["FieldID"].ToString());
+                    int fieldID = Convert.ToInt32(tableRow["FieldID"].ToString());
                     try
                     {
-                        row = this._dsConv.ConvertDocumentFieldList.FindByFormIDFieldID(formID, num3);
+                        fieldRow = this._dsConv.ConvertDocumentFieldList.FindByFormIDFieldID(formID, fieldID);
                     }
                     catch (Exception)
                     {
-                        row = null;
+                        fieldRow = null;
                     }
-                    if (row != null)
+                    if (fieldRow != null)
                     {
-                        row.ConvertField = Convert.ToBoolean(row4["ConvertField"].ToString());
-                        row.SpsListField = row4["SpsListField"].ToString();
+                        fieldRow.ConvertField = Convert.ToBoolean(tableRow["ConvertField"].ToString());
+                        fieldRow.SpsListField = tableRow["SpsListField"].ToString();
                     }
                 }
             }
@@ -919,22 +912,22 @@ namespace MOSSConverter.MOSSConverterForms
             }
             try
             {
-                foreach (DataRow row5 in this.dtViewList1.Rows)
+                foreach (DataRow tableRow in this.dtViewList1.Rows)
                 {
-                    int viewID = Convert.ToInt32(row5["ViewID"].ToString());
+                    int viewID = Convert.ToInt32(tableRow["ViewID"].ToString());
                     try
                     {
-                        row2 = this._dsConv.ConvertViewList.FindByFormIDViewID(formID, viewID);
+                        viewRow = this._dsConv.ConvertViewList.FindByFormIDViewID(formID, viewID);
                     }
                     catch (Exception)
                     {
-                        row2 = null;
+                        viewRow = null;
                     }
-                    if (row2 != null)
+                    if (viewRow != null)
                     {
-                        row2.ConvertView = Convert.ToBoolean(row5["ConvertView"].ToString());
-                        row2.SpsViewName = row5["SpsViewName"].ToString();
-                        row2.ThreadFormat = Convert.ToBoolean(row5["ThreadFormat"].ToString());
+                        viewRow.ConvertView = Convert.ToBoolean(tableRow["ConvertView"].ToString());
+                        viewRow.SpsViewName = tableRow["SpsViewName"].ToString();
+                        viewRow.ThreadFormat = Convert.ToBoolean(tableRow["ThreadFormat"].ToString());
                     }
                 }
             }
@@ -946,24 +939,23 @@ namespace MOSSConverter.MOSSConverterForms
         private void createDataSetFieldView(bool FormCreateDataSetFlg, bool ViewCreateDataSetFlg)
         {
             DataSet dataSetFieldAndView = null;
-            DataTable table = null;
-            DataTable table2 = null;
+            DataTable listFieldTable = null;
+            DataTable listViewTable = null;
             OSSConvertEntryDataSet.ConvertFormListRow rw = null;
-            OSSConvertEntryDataSet.ConvertDocumentFieldListRow row2 = null;
-            OSSConvertEntryDataSet.ConvertViewListRow row3 = null;
+            OSSConvertEntryDataSet.ConvertDocumentFieldListRow fieldRow = null;
+            OSSConvertEntryDataSet.ConvertViewListRow viewRow = null;
             XmlDocument document;
             XmlNamespaceManager manager;
             string path = "";
-            string str2 = "";
-            string innerText = "";
-            string str4 = "";
-            string str5 = "";
-            string str6 = "";
-            string str7 = "";
-            string str8 = "";
-            string str9 = "";
-            string str10 = "";
-            string str11 = "";
+            string formFile = "";
+            string formDesignType = "";
+            string isForm = "";
+            string isSubForm = "";
+            string formName = "";
+            string viewFile = "";
+            string viewDesignType = "";
+            string isView = "";
+            string viewName = "";
             try
             {
                 // In merge mode the target list info is read from the default form. If there is no
@@ -993,25 +985,25 @@ namespace MOSSConverter.MOSSConverterForms
             }
             // Table 0 supplies the existing list columns (SpsListField, SpsListFieldType). Table 1
             // supplies the existing list views (SpsViewName).
-            table = dataSetFieldAndView.Tables[0];
-            table2 = dataSetFieldAndView.Tables[1];
+            listFieldTable = dataSetFieldAndView.Tables[0];
+            listViewTable = dataSetFieldAndView.Tables[1];
             if (FormCreateDataSetFlg)
             {
                 try
                 {
-                    foreach (DataRow row5 in table.Rows)
+                    foreach (DataRow listField in listFieldTable.Rows)
                     {
-                        row2 = this._dsConv.ConvertDocumentFieldList.NewConvertDocumentFieldListRow();
-                        row2.SetParentRow(this._rwForm);
+                        fieldRow = this._dsConv.ConvertDocumentFieldList.NewConvertDocumentFieldListRow();
+                        fieldRow.SetParentRow(this._rwForm);
                         // Existing target columns start checked with no Notes field assigned. The
                         // user fills them in through the picker.
-                        row2.ConvertField = true;
-                        row2.ListFieldCreate = false;
-                        row2.NtsDocField = "";
-                        row2.NtsDocFieldType = "";
-                        row2.SpsListField = row5["SpsListField"].ToString();
-                        row2.SpsListFieldType = row5["SpsListFieldType"].ToString();
-                        this._dsConv.ConvertDocumentFieldList.AddConvertDocumentFieldListRow(row2);
+                        fieldRow.ConvertField = true;
+                        fieldRow.ListFieldCreate = false;
+                        fieldRow.NtsDocField = "";
+                        fieldRow.NtsDocFieldType = "";
+                        fieldRow.SpsListField = listField["SpsListField"].ToString();
+                        fieldRow.SpsListFieldType = listField["SpsListFieldType"].ToString();
+                        this._dsConv.ConvertDocumentFieldList.AddConvertDocumentFieldListRow(fieldRow);
                     }
                 }
                 catch (Exception)
@@ -1021,24 +1013,24 @@ namespace MOSSConverter.MOSSConverterForms
                 // updater into new columns on every form.
                 try
                 {
-                    row2 = this._dsConv.ConvertDocumentFieldList.NewConvertDocumentFieldListRow();
-                    row2.SetParentRow(this._rwForm);
-                    row2.ConvertField = true;
-                    row2.ListFieldCreate = true;
-                    row2.NtsDocField = "作成者名";
-                    row2.NtsDocFieldType = "TYPE_COMMONDATA";
-                    row2.SpsListField = "Notesの作成者(Author)";
-                    row2.SpsListFieldType = "";
-                    this._dsConv.ConvertDocumentFieldList.AddConvertDocumentFieldListRow(row2);
-                    row2 = this._dsConv.ConvertDocumentFieldList.NewConvertDocumentFieldListRow();
-                    row2.SetParentRow(this._rwForm);
-                    row2.ConvertField = true;
-                    row2.ListFieldCreate = true;
-                    row2.NtsDocField = "更新者名";
-                    row2.NtsDocFieldType = "TYPE_COMMONDATA";
-                    row2.SpsListField = "Notesの更新者(UpdateBy)";
-                    row2.SpsListFieldType = "";
-                    this._dsConv.ConvertDocumentFieldList.AddConvertDocumentFieldListRow(row2);
+                    fieldRow = this._dsConv.ConvertDocumentFieldList.NewConvertDocumentFieldListRow();
+                    fieldRow.SetParentRow(this._rwForm);
+                    fieldRow.ConvertField = true;
+                    fieldRow.ListFieldCreate = true;
+                    fieldRow.NtsDocField = "作成者名";
+                    fieldRow.NtsDocFieldType = "TYPE_COMMONDATA";
+                    fieldRow.SpsListField = "Notesの作成者(Author)";
+                    fieldRow.SpsListFieldType = "";
+                    this._dsConv.ConvertDocumentFieldList.AddConvertDocumentFieldListRow(fieldRow);
+                    fieldRow = this._dsConv.ConvertDocumentFieldList.NewConvertDocumentFieldListRow();
+                    fieldRow.SetParentRow(this._rwForm);
+                    fieldRow.ConvertField = true;
+                    fieldRow.ListFieldCreate = true;
+                    fieldRow.NtsDocField = "更新者名";
+                    fieldRow.NtsDocFieldType = "TYPE_COMMONDATA";
+                    fieldRow.SpsListField = "Notesの更新者(UpdateBy)";
+                    fieldRow.SpsListFieldType = "";
+                    this._dsConv.ConvertDocumentFieldList.AddConvertDocumentFieldListRow(fieldRow);
                 }
                 catch (Exception)
                 {
@@ -1051,10 +1043,10 @@ namespace MOSSConverter.MOSSConverterForms
                     path = Path.Combine(this._ConvSetForderPath, "Notes", "designs", "Form");
                     if (Directory.Exists(path))
                     {
-                        foreach (string str14 in Directory.GetDirectories(path))
+                        foreach (string formDir in Directory.GetDirectories(path))
                         {
-                            str2 = Path.Combine(str14, "Document.xml");
-                            if (File.Exists(str2))
+                            formFile = Path.Combine(formDir, "Document.xml");
+                            if (File.Exists(formFile))
                             {
                                 try
                                 {
@@ -1062,52 +1054,52 @@ namespace MOSSConverter.MOSSConverterForms
                                     // With no resolver, Load does not fetch external DTDs or
                                     // entities named in the file.
                                     document.XmlResolver = null;
-                                    document.Load(str2);
+                                    document.Load(formFile);
                                     manager = new XmlNamespaceManager(document.NameTable);
                                     // The exported elements are in this default namespace. XPath
                                     // can reach them only through a bound prefix, so every query
                                     // uses "doc:".
                                     manager.AddNamespace("doc", "http://tempuri.org/Document.xsd");
-                                    innerText = document.DocumentElement.Attributes["type"].Value;
-                                    if (innerText != "Form")
+                                    formDesignType = document.DocumentElement.Attributes["type"].Value;
+                                    if (formDesignType != "Form")
                                     {
                                         continue;
                                     }
                                     // isForm must be exactly "true", but isSubForm is compared
                                     // case-insensitively. A missing node throws and skips the
                                     // file.
-                                    str4 = document.DocumentElement.SelectSingleNode(@"doc:formInherent/doc:isForm", manager).InnerText;
-                                    if (str4 != "true")
+                                    isForm = document.DocumentElement.SelectSingleNode(@"doc:formInherent/doc:isForm", manager).InnerText;
+                                    if (isForm != "true")
                                     {
                                         continue;
                                     }
-                                    str5 = document.DocumentElement.SelectSingleNode(@"doc:formInherent/doc:isSubForm", manager).InnerText;
-                                    if (str5.ToLower() == "true")
+                                    isSubForm = document.DocumentElement.SelectSingleNode(@"doc:formInherent/doc:isSubForm", manager).InnerText;
+                                    if (isSubForm.ToLower() == "true")
                                     {
                                         continue;
                                     }
                                     // Only the first design name is compared, and it must match
                                     // NtsFormName exactly, case included. Every matching file adds
                                     // its fields.
-                                    str6 = document.DocumentElement.SelectNodes(@"doc:designInherent/doc:names/doc:name", manager)[0].InnerText;
-                                    if (this._rwForm.NtsFormName != str6)
+                                    formName = document.DocumentElement.SelectNodes(@"doc:designInherent/doc:names/doc:name", manager)[0].InnerText;
+                                    if (this._rwForm.NtsFormName != formName)
                                     {
                                         continue;
                                     }
                                     foreach (XmlNode node in document.DocumentElement.SelectNodes(@"doc:formInherent/doc:fields/doc:field", manager))
                                     {
-                                        row2 = this._dsConv.ConvertDocumentFieldList.NewConvertDocumentFieldListRow();
-                                        row2.SetParentRow(this._rwForm);
-                                        row2.ConvertField = true;
-                                        row2.ListFieldCreate = true;
+                                        fieldRow = this._dsConv.ConvertDocumentFieldList.NewConvertDocumentFieldListRow();
+                                        fieldRow.SetParentRow(this._rwForm);
+                                        fieldRow.ConvertField = true;
+                                        fieldRow.ListFieldCreate = true;
                                         // A new column is named after the Notes field. A field
                                         // missing its name or type attribute throws and ends that
                                         // file partway, keeping the rows already added.
-                                        row2.NtsDocField = node.Attributes["name"].Value;
-                                        row2.NtsDocFieldType = node.Attributes["type"].Value;
-                                        row2.SpsListField = node.Attributes["name"].Value;
-                                        row2.SpsListFieldType = "";
-                                        this._dsConv.ConvertDocumentFieldList.AddConvertDocumentFieldListRow(row2);
+                                        fieldRow.NtsDocField = node.Attributes["name"].Value;
+                                        fieldRow.NtsDocFieldType = node.Attributes["type"].Value;
+                                        fieldRow.SpsListField = node.Attributes["name"].Value;
+                                        fieldRow.SpsListFieldType = "";
+                                        this._dsConv.ConvertDocumentFieldList.AddConvertDocumentFieldListRow(fieldRow);
                                     }
                                 }
                                 catch (Exception)
@@ -1126,18 +1118,18 @@ namespace MOSSConverter.MOSSConverterForms
             {
                 try
                 {
-                    foreach (DataRow row6 in table2.Rows)
+                    foreach (DataRow listView in listViewTable.Rows)
                     {
-                        row3 = this._dsConv.ConvertViewList.NewConvertViewListRow();
-                        row3.SetParentRow(this._rwForm);
+                        viewRow = this._dsConv.ConvertViewList.NewConvertViewListRow();
+                        viewRow.SetParentRow(this._rwForm);
                         // Existing target views start unchecked. Views read from design files
                         // start checked, with the target name equal to the Notes view name.
-                        row3.ConvertView = false;
-                        row3.ListViewCreate = false;
-                        row3.NtsViewName = "";
-                        row3.SpsViewName = row6["SpsViewName"].ToString();
-                        row3.ThreadFormat = false;
-                        this._dsConv.ConvertViewList.AddConvertViewListRow(row3);
+                        viewRow.ConvertView = false;
+                        viewRow.ListViewCreate = false;
+                        viewRow.NtsViewName = "";
+                        viewRow.SpsViewName = listView["SpsViewName"].ToString();
+                        viewRow.ThreadFormat = false;
+                        this._dsConv.ConvertViewList.AddConvertViewListRow(viewRow);
                     }
                 }
                 catch (Exception)
@@ -1148,40 +1140,40 @@ namespace MOSSConverter.MOSSConverterForms
                     path = Path.Combine(this._ConvSetForderPath, "Notes", "designs", "View");
                     if (Directory.Exists(path))
                     {
-                        foreach (string str15 in Directory.GetDirectories(path))
+                        foreach (string viewDir in Directory.GetDirectories(path))
                         {
-                            str7 = Path.Combine(str15, "Document.xml");
-                            if (File.Exists(str7))
+                            viewFile = Path.Combine(viewDir, "Document.xml");
+                            if (File.Exists(viewFile))
                             {
                                 try
                                 {
                                     document = new XmlDocument();
                                     document.XmlResolver = null;
-                                    document.Load(str7);
+                                    document.Load(viewFile);
                                     manager = new XmlNamespaceManager(document.NameTable);
                                     manager.AddNamespace("doc", "http://tempuri.org/Document.xsd");
-                                    str8 = document.DocumentElement.Attributes["type"].Value;
-                                    if (str8 != "View")
+                                    viewDesignType = document.DocumentElement.Attributes["type"].Value;
+                                    if (viewDesignType != "View")
                                     {
                                         continue;
                                     }
-                                    str9 = document.DocumentElement.SelectSingleNode(@"doc:viewInherent/doc:isView", manager).InnerText;
-                                    if (str9 != "true")
+                                    isView = document.DocumentElement.SelectSingleNode(@"doc:viewInherent/doc:isView", manager).InnerText;
+                                    if (isView != "true")
                                     {
                                         continue;
                                     }
                                     // Views are not filtered by form, so every exported view
                                     // design is offered for each form whose view list is built
                                     // here.
-                                    str10 = document.DocumentElement.SelectNodes(@"doc:designInherent/doc:names/doc:name", manager)[0].InnerText;
-                                    row3 = this._dsConv.ConvertViewList.NewConvertViewListRow();
-                                    row3.SetParentRow(this._rwForm);
-                                    row3.ConvertView = true;
-                                    row3.ListViewCreate = true;
-                                    row3.NtsViewName = str10;
-                                    row3.SpsViewName = str10;
-                                    row3.ThreadFormat = false;
-                                    this._dsConv.ConvertViewList.AddConvertViewListRow(row3);
+                                    viewName = document.DocumentElement.SelectNodes(@"doc:designInherent/doc:names/doc:name", manager)[0].InnerText;
+                                    viewRow = this._dsConv.ConvertViewList.NewConvertViewListRow();
+                                    viewRow.SetParentRow(this._rwForm);
+                                    viewRow.ConvertView = true;
+                                    viewRow.ListViewCreate = true;
+                                    viewRow.NtsViewName = viewName;
+                                    viewRow.SpsViewName = viewName;
+                                    viewRow.ThreadFormat = false;
+                                    this._dsConv.ConvertViewList.AddConvertViewListRow(viewRow);
                                 }
                                 catch (Exception)
                                 {
@@ -1198,26 +1190,26 @@ namespace MOSSConverter.MOSSConverterForms
 
         private int errorCheck()
         {
-            int num = 0;
-            bool flag = false;
-            string str = string.Empty;
+            int errorCount = 0;
+            bool isChecked = false;
+            string targetName = string.Empty;
             DataTable table = null;
             int index = 0;
             FieldReservationChecker checker = null;
-            OSSConvertEntryDataSet.ConvertFormListRow row = null;
+            OSSConvertEntryDataSet.ConvertFormListRow defaultFormRow = null;
             string templateName = string.Empty;
-            Color peachPuff = Color.PeachPuff;
+            Color errorColor = Color.PeachPuff;
             try
             {
                 // Highlights are reset first, so cells corrected since the last attempt lose their
                 // colour.
-                foreach (DataGridViewRow row2 in (IEnumerable) this.dgFieldList2.Rows)
+                foreach (DataGridViewRow gridRow in this.dgFieldList2.Rows)
                 {
-                    row2.Cells["SpsFieldName"].Style.BackColor = Color.White;
+                    gridRow.Cells["SpsFieldName"].Style.BackColor = Color.White;
                 }
-                foreach (DataGridViewRow row3 in (IEnumerable) this.dgViewList.Rows)
+                foreach (DataGridViewRow gridRow in this.dgViewList.Rows)
                 {
-                    row3.Cells["SpsViewName"].Style.BackColor = Color.White;
+                    gridRow.Cells["SpsViewName"].Style.BackColor = Color.White;
                 }
             }
             catch (Exception)
@@ -1225,17 +1217,17 @@ namespace MOSSConverter.MOSSConverterForms
             }
             try
             {
-                foreach (DataGridViewRow row4 in (IEnumerable) this.dgFieldList2.Rows)
+                foreach (DataGridViewRow gridRow in this.dgFieldList2.Rows)
                 {
-                    flag = Convert.ToBoolean(row4.Cells["ConvertField"].Value.ToString());
-                    str = row4.Cells["SpsFieldName"].Value.ToString();
+                    isChecked = Convert.ToBoolean(gridRow.Cells["ConvertField"].Value.ToString());
+                    targetName = gridRow.Cells["SpsFieldName"].Value.ToString();
                     // An empty target name is an error only when the row is checked for migration.
-                    if (flag && (str == ""))
+                    if (isChecked && (targetName == ""))
                     {
-                        // num only decides pass or fail. A field that is both empty and reserved
-                        // is counted twice.
-                        num++;
-                        row4.Cells["SpsFieldName"].Style.BackColor = peachPuff;
+                        // errorCount only decides pass or fail. A field that is both empty and
+                        // reserved is counted twice.
+                        errorCount++;
+                        gridRow.Cells["SpsFieldName"].Style.BackColor = errorColor;
                     }
                 }
             }
@@ -1244,14 +1236,14 @@ namespace MOSSConverter.MOSSConverterForms
             }
             try
             {
-                foreach (DataGridViewRow row5 in (IEnumerable) this.dgViewList.Rows)
+                foreach (DataGridViewRow gridRow in this.dgViewList.Rows)
                 {
-                    flag = Convert.ToBoolean(row5.Cells["ConvertView"].Value.ToString());
-                    str = row5.Cells["SpsViewName"].Value.ToString();
-                    if (flag && (str == ""))
+                    isChecked = Convert.ToBoolean(gridRow.Cells["ConvertView"].Value.ToString());
+                    targetName = gridRow.Cells["SpsViewName"].Value.ToString();
+                    if (isChecked && (targetName == ""))
                     {
-                        num++;
-                        row5.Cells["SpsViewName"].Style.BackColor = peachPuff;
+                        errorCount++;
+                        gridRow.Cells["SpsViewName"].Style.BackColor = errorColor;
                     }
                 }
             }
@@ -1267,8 +1259,8 @@ namespace MOSSConverter.MOSSConverterForms
                 {
                     try
                     {
-                        row = (OSSConvertEntryDataSet.ConvertFormListRow) this._dsConv.ConvertFormList.Select("DefaultForm = true")[0];
-                        templateName = row.SpsListTemplateType;
+                        defaultFormRow = (OSSConvertEntryDataSet.ConvertFormListRow) this._dsConv.ConvertFormList.Select("DefaultForm = true")[0];
+                        templateName = defaultFormRow.SpsListTemplateType;
                     }
                     catch (Exception)
                     {
@@ -1302,15 +1294,15 @@ namespace MOSSConverter.MOSSConverterForms
                     table = this.dtFieldList2;
                 }
                 index = 0;
-                foreach (DataRow row6 in table.Rows)
+                foreach (DataRow resultRow in table.Rows)
                 {
                     // Table rows and grid rows are paired by position through index.
                     // ExecuteCheck's result keeps the row count and order of the view that
                     // dgFieldList2 shows, so each result lands on its own row.
-                    if (Convert.ToBoolean(row6["ErrorResult"].ToString()) && Convert.ToBoolean(this.dgFieldList2.Rows[index].Cells["ConvertField"].Value.ToString()))
+                    if (Convert.ToBoolean(resultRow["ErrorResult"].ToString()) && Convert.ToBoolean(this.dgFieldList2.Rows[index].Cells["ConvertField"].Value.ToString()))
                     {
-                        num++;
-                        this.dgFieldList2.Rows[index].Cells["SpsFieldName"].Style.BackColor = peachPuff;
+                        errorCount++;
+                        this.dgFieldList2.Rows[index].Cells["SpsFieldName"].Style.BackColor = errorColor;
                     }
                     index++;
                 }
@@ -1318,7 +1310,7 @@ namespace MOSSConverter.MOSSConverterForms
             catch (Exception)
             {
             }
-            return num;
+            return errorCount;
         }
     }
 }

@@ -456,13 +456,13 @@ namespace MOSSConverter.MOSSAccessors.Documents {
       int         iReturnValue = -1;
 
       try {
-        fieldID   = ((SPO.SPItem)myListItem).Fields["Notesの文書ID(UNID)"]; // UNIDの書き込み先フィールド
+        fieldID   = myListItem.Fields["Notesの文書ID(UNID)"]; // UNIDの書き込み先フィールド
         isFieldRo = fieldID.ReadOnlyField;                                   // 現在、読み取り専用フィールドかどうかを記録しておく
         // The field is made writable just for this assignment and then put back. If the write
         // throws, the restore is skipped and the field stays writable. The value only reaches the
         // list when the caller updates the item.
         fieldID.ReadOnlyField = false;                                       // 読み取り専用でないものとして書き込みオブジェクトにセットする
-        ((SPO.SPItem)myListItem)["Notesの文書ID(UNID)"] = _DocReader.GetID();  // ドキュメントを取得して、ID(UNID)をセットする 
+        myListItem["Notesの文書ID(UNID)"] = _DocReader.GetID();  // ドキュメントを取得して、ID(UNID)をセットする 
         fieldID.ReadOnlyField = isFieldRo;                                   // もとが読み取り専用なら、再び戻しておく
       }
       catch(Exception ex) {
@@ -495,10 +495,10 @@ namespace MOSSConverter.MOSSAccessors.Documents {
       int         iReturnValue = -1;
 
       try {
-        fieldID   = ((SPO.SPItem)myListItem).Fields["Notesのオリジナルファイル名(OrgFileName)"]; // ファイル名の書き込み先フィールド
+        fieldID   = myListItem.Fields["Notesのオリジナルファイル名(OrgFileName)"]; // ファイル名の書き込み先フィールド
         isFieldRo = fieldID.ReadOnlyField;                                                        // 現在、読み取り専用フィールドかどうかを記録しておく
         fieldID.ReadOnlyField = false;                                                            // 読み取り専用でないものとして書き込みオブジェクトにセットする
-        ((SPO.SPItem)myListItem)["Notesのオリジナルファイル名(OrgFileName)"] = strFileName;          // オリジナルファイル名をセットする 
+        myListItem["Notesのオリジナルファイル名(OrgFileName)"] = strFileName;          // オリジナルファイル名をセットする 
         fieldID.ReadOnlyField = isFieldRo;                                                        // もとが読み取り専用なら、再び戻しておく
       }
       catch(Exception exc) {
@@ -668,9 +668,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
           // ドキュメントの作成者のドメインユーザを取得
           try {
             notesAuthor = _DocReader.GetAuthor();
-            // ConvertNotesNameToWindows returns object; the cast throws InvalidCastException if it
-            // is not a string, and that is handled like a failed lookup.
-            authorString = (string)CommonFunctions.ConvertNotesNameToWindows(notesAuthor);
+            authorString = CommonFunctions.ConvertNotesNameToWindows(notesAuthor);
           }
           catch(Exception ex) {
 
@@ -819,7 +817,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
             notesLastUpdate = _DocReader.GetUpdatedBy();
             // authString is reused for the modifier, so it is reassigned here before the null test
             // below.
-            authorString = (string)CommonFunctions.ConvertNotesNameToWindows(notesLastUpdate);
+            authorString = CommonFunctions.ConvertNotesNameToWindows(notesLastUpdate);
           }
           catch(Exception ex) {
 
@@ -1075,7 +1073,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
             // 指定されたNotesユーザ名に対応するWindowsユーザ名を取得する
             try {
-              windowsName = (string)CommonFunctions.ConvertNotesNameToWindows(notesName);
+              windowsName = CommonFunctions.ConvertNotesNameToWindows(notesName);
             }
             catch(Exception ex) {
 
@@ -1321,7 +1319,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
               // 指定されたNotesユーザ名に対応するWindowsユーザ名を取得する
               try {
-                windowsName = (string)CommonFunctions.ConvertNotesNameToWindows(notesName);
+                windowsName = CommonFunctions.ConvertNotesNameToWindows(notesName);
               }
               catch(Exception ex) {
 
@@ -1656,7 +1654,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
       // " tag do not open the text; inner and trailing breaks stay. HtmlDecode runs after tag
       // removal, so an encoded "&lt;" in the body becomes "<" in the result and is never taken as
       // a tag.
-      return HttpUtility.HtmlDecode(text.TrimStart(System.Convert.ToChar(System.Convert.ToChar("\r")), System.Convert.ToChar("\n")));
+      return HttpUtility.HtmlDecode(text.TrimStart(System.Convert.ToChar("\r"), System.Convert.ToChar("\n")));
     }
 
     #endregion Define Public Method

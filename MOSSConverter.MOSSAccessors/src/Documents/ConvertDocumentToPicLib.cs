@@ -64,7 +64,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                 // always written.
                 if (_IsConvertUser)
                 {
-                    myField = ((SPItem)myListItem).Fields["作成者"];
+                    myField = myListItem.Fields["作成者"];
                     // Author and updater fields are system read-only; the flag is cleared only
                     // long enough to assign and is restored afterward so the list schema is left
                     // as it was.
@@ -80,7 +80,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                             // to the list default user only when _IsConvertDefaultUser is set, and
                             // each fallback adds one warning.
                             strCreateBy = _DocReader.GetAuthor();
-                            strCreateInfo = (string)CommonFunctions.ConvertNotesNameToWindows(strCreateBy);
+                            strCreateInfo = CommonFunctions.ConvertNotesNameToWindows(strCreateBy);
                         }
                         catch (Exception err)
                         {
@@ -101,7 +101,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                             //文書作成者の名前＝NotesのaccountNameでUserIDを取得する
                             if (strCreateSpsUser != "")
                             {
-                                ((SPItem)myListItem)["作成者"] = strCreateSpsUser;
+                                myListItem["作成者"] = strCreateSpsUser;
                             }
                             else
                             {
@@ -167,7 +167,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 
                     // Same mapping and fallback rules as for the author, applied to the updater
                     // field.
-                    myField = ((SPItem)myListItem).Fields[ITEM_UPDATER];
+                    myField = myListItem.Fields[ITEM_UPDATER];
                     blnReadOnly = myField.ReadOnlyField;
                     myField.ReadOnlyField = false;
                     try
@@ -176,7 +176,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                         try
                         {
                             strUpdateBy = _DocReader.GetUpdatedBy();
-                            strUpdateInfo = (string)CommonFunctions.ConvertNotesNameToWindows(strUpdateBy);
+                            strUpdateInfo = CommonFunctions.ConvertNotesNameToWindows(strUpdateBy);
                         }
                         catch (Exception err)
                         {
@@ -197,7 +197,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                             //更新者の名前＝NotesのaccountNameでUserIDを取得する
                             if (strUpdateSpsUser != "")
                             {
-                                ((SPItem)myListItem)[ITEM_UPDATER] = strUpdateSpsUser;
+                                myListItem[ITEM_UPDATER] = strUpdateSpsUser;
                             }
                             else
                             {
@@ -260,15 +260,15 @@ namespace MOSSConverter.MOSSAccessors.Documents
                 }
 
                 // 共通フィールドを登録
-                myField = ((SPItem)myListItem).Fields["作成日時"];
+                myField = myListItem.Fields["作成日時"];
                 blnReadOnly = myField.ReadOnlyField;
                 myField.ReadOnlyField = false;
-                ((SPItem)myListItem)["作成日時"] = DateTime.Parse(_DocReader.GetCreatedDate());
+                myListItem["作成日時"] = DateTime.Parse(_DocReader.GetCreatedDate());
                 myField.ReadOnlyField = blnReadOnly;
-                myField = ((SPItem)myListItem).Fields[ITEM_UPDATED];
+                myField = myListItem.Fields[ITEM_UPDATED];
                 blnReadOnly = myField.ReadOnlyField;
                 myField.ReadOnlyField = false;
-                ((SPItem)myListItem)[ITEM_UPDATED] = DateTime.Parse(_DocReader.GetModifiedDate());
+                myListItem[ITEM_UPDATED] = DateTime.Parse(_DocReader.GetModifiedDate());
                 myField.ReadOnlyField = blnReadOnly;
             }
             catch (Exception err)
@@ -361,7 +361,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                             if (!blnNonExist)
                             {
                                 // フィールドを取得する
-                                myField = ((SPItem)myListItem).Fields[strSPSlistName];
+                                myField = myListItem.Fields[strSPSlistName];
                                 blnReadOnly = myField.ReadOnlyField;
                                 myField.ReadOnlyField = false;
                                 // アイテムにSPSフィールドを登録
@@ -377,7 +377,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                             {
                                                 try
                                                 {
-                                                    ((SPItem)myListItem)[strSPSinterName] = _DocReader.GetAuthor();
+                                                    myListItem[strSPSinterName] = _DocReader.GetAuthor();
                                                 }
                                                 catch (Exception err)
                                                 {
@@ -390,7 +390,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                             {
                                                 try
                                                 {
-                                                    ((SPItem)myListItem)[strSPSinterName] = _DocReader.GetUpdatedBy();
+                                                    myListItem[strSPSinterName] = _DocReader.GetUpdatedBy();
                                                 }
                                                 catch (Exception err)
                                                 {
@@ -425,11 +425,11 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                                     _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocField, strFormItemName,
                                                         strSPSlistName, MessageLevel.Warning, "AddForm()",
                                                         string.Format("文字列の長さが{0}文字を超えているため、{1}文字以降の文字はカットして登録します。", myFieldText.MaxLength, myFieldText.MaxLength));
-                                                    ((SPItem)myListItem)[strSPSinterName] = strWork.Substring(0, myFieldText.MaxLength);
+                                                    myListItem[strSPSinterName] = strWork.Substring(0, myFieldText.MaxLength);
                                                 }
                                                 else
                                                 {
-                                                    ((SPItem)myListItem)[strSPSinterName] = strWork;
+                                                    myListItem[strSPSinterName] = strWork;
                                                 }
                                             }
                                             else
@@ -441,11 +441,11 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                                     _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocField, strFormItemName,
                                                         strSPSlistName, MessageLevel.Warning, "AddForm()",
                                                         string.Format("文字列の長さが{0}文字を超えているため、{1}文字以降の文字はカットして登録します。", myFieldText.MaxLength, myFieldText.MaxLength));
-                                                    ((SPItem)myListItem)[strSPSinterName] = strWork.Substring(0, myFieldText.MaxLength);
+                                                    myListItem[strSPSinterName] = strWork.Substring(0, myFieldText.MaxLength);
                                                 }
                                                 else
                                                 {
-                                                    ((SPItem)myListItem)[strSPSinterName] = strWork;
+                                                    myListItem[strSPSinterName] = strWork;
                                                 }
                                             }
                                         }
@@ -463,7 +463,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                                 // throws and fails this field.
                                                 if (xmlItem.InnerText.Trim() != "")
                                                 {
-                                                    ((SPItem)myListItem)[strSPSinterName] =
+                                                    myListItem[strSPSinterName] =
                                                         double.Parse(xmlItem.InnerText);
                                                 }
                                                 else
@@ -482,7 +482,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                             }
                                             else
                                             {
-                                                ((SPItem)myListItem)[strSPSinterName] = double.Parse(xmlItem.InnerText);
+                                                myListItem[strSPSinterName] = double.Parse(xmlItem.InnerText);
                                             }
                                         }
                                         break;
@@ -507,7 +507,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                             // field's own limit is.
                                             if (myFieldMultiLineText.UnlimitedLengthInDocumentLibrary)
                                             {
-                                                ((SPItem)myListItem)[strSPSinterName] = strWork;
+                                                myListItem[strSPSinterName] = strWork;
                                             }
                                             else
                                             {
@@ -517,7 +517,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                                     _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocField, strFormItemName,
                                                         strSPSlistName, MessageLevel.Warning, "AddForm()", "文字列の長さが255文字を超えているため、255文字以降の文字はカットして登録します。");
                                                 }
-                                                ((SPItem)myListItem)[strSPSinterName] = strWork;
+                                                myListItem[strSPSinterName] = strWork;
                                             }
                                         }
                                         break;
@@ -528,7 +528,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                             {
                                                 if (xmlItem.InnerText.Trim() != "")
                                                 {
-                                                    ((SPItem)myListItem)[strSPSinterName] = xmlItem.InnerText;
+                                                    myListItem[strSPSinterName] = xmlItem.InnerText;
                                                 }
                                                 else
                                                 {
@@ -539,14 +539,14 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                             }
                                             else
                                             {
-                                                ((SPItem)myListItem)[strSPSinterName] = DateTime.Parse(xmlItem.InnerText);
+                                                myListItem[strSPSinterName] = DateTime.Parse(xmlItem.InnerText);
                                             }
                                         }
                                         break;
                                     case SPFieldType.Boolean:	// YesNo
                                         if (xmlItem != null)
                                         {
-                                            ((SPItem)myListItem)[strSPSinterName] = bool.Parse(xmlItem.InnerText);
+                                            myListItem[strSPSinterName] = bool.Parse(xmlItem.InnerText);
                                         }
                                         break;
                                     case SPFieldType.Choice:	//	単数選択項目からの変換
@@ -615,7 +615,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                                 myField.Update();
                                                 myField = myFieldChoice;
                                             }
-                                            ((SPItem)myListItem)[strSPSinterName] = strSetItem;
+                                            myListItem[strSPSinterName] = strSetItem;
                                         }
                                         break;
                                     case SPFieldType.MultiChoice:  //	複数選択項目からの変換
@@ -686,7 +686,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                                 myField.Update();
                                                 myField = myFieldMultiChoice;
                                             }
-                                            ((SPItem)myListItem)[strSPSinterName] = sbNumericItem.ToString();
+                                            myListItem[strSPSinterName] = sbNumericItem.ToString();
                                         }
                                         break;
                                 }
@@ -785,7 +785,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                         try
                         {
                             // SPSでブロックされているファイル拡張子でない場合、ファイルを登録する。
-                            if (CommonFunctions.IsNoBlockedFile(_EntryListRow.SpsWebApplicationName, (string)strOrgname))
+                            if (CommonFunctions.IsNoBlockedFile(_EntryListRow.SpsWebApplicationName, strOrgname))
                             {
                                 _Logger.WriteMossDocumentGroupEntryStartMessage(LogLevel.Simple,
                                     LogMessageType.Document, strOrgname, "",
@@ -913,7 +913,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                 _Logger.WriteMossDocumentGroupEntryStartMessage(LogLevel.Simple,
                                     LogMessageType.Document, strOrgname, "",
                                     MessageLevel.None, "AddDocLibFiles()");
-                                _Logger.WriteEntry(LogLevel.Simple, LogMessageType.FileID, (string)strOrgname,
+                                _Logger.WriteEntry(LogLevel.Simple, LogMessageType.FileID, strOrgname,
                                     "", MessageLevel.Error, "AddDocLibFiles()", "このファイルはSharePointによりブロックされているタイプのファイルのため、添付できません。");
                                 _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.Simple,
                                     LogMessageType.Document);
@@ -922,9 +922,9 @@ namespace MOSSConverter.MOSSAccessors.Documents
                         }
                         catch (Exception err)
                         {
-                            _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocID, (string)strOrgname, "",
+                            _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocID, strOrgname, "",
                                 MessageLevel.Error, "AddDocLibFiles()", "添付ファイルの登録でエラーが発生しました。");
-                            _Logger.WriteException(LogLevel.Simple, LogMessageType.DocID, (string)strOrgname, "",
+                            _Logger.WriteException(LogLevel.Simple, LogMessageType.DocID, strOrgname, "",
                                 MessageLevel.Error, "AddDocLibFiles()", err);
                             _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.Simple,
                                 LogMessageType.Document);
@@ -936,9 +936,9 @@ namespace MOSSConverter.MOSSAccessors.Documents
                     }
                     catch (Exception err)
                     {
-                        _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocID, (string)strOrgname, "",
+                        _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocID, strOrgname, "",
                             MessageLevel.Error, "AddDocLibFiles()", "添付ファイルの登録でエラーが発生しました。");
-                        _Logger.WriteException(LogLevel.Simple, LogMessageType.DocID, (string)strOrgname, "",
+                        _Logger.WriteException(LogLevel.Simple, LogMessageType.DocID, strOrgname, "",
                             MessageLevel.Error, "AddDocLibFiles()", err);
                         _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.Simple,
                             LogMessageType.Document);
@@ -1031,7 +1031,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                         try
                         {
                             // SPSでブロックされているファイル拡張子でない場合、ファイルを登録する。
-                            if (CommonFunctions.IsNoBlockedFile(_EntryListRow.SpsWebApplicationName, (string)strOrgname))
+                            if (CommonFunctions.IsNoBlockedFile(_EntryListRow.SpsWebApplicationName, strOrgname))
                             {
                                 _Logger.WriteMossDocumentGroupEntryStartMessage(LogLevel.Simple,
                                     LogMessageType.Document, strOrgname, "",
@@ -1188,7 +1188,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                 _Logger.WriteMossDocumentGroupEntryStartMessage(LogLevel.Simple,
                                     LogMessageType.Document, strOrgname, "",
                                     MessageLevel.None, "AddPicLibImages()");
-                                _Logger.WriteEntry(LogLevel.Simple, LogMessageType.FileID, (string)strOrgname,
+                                _Logger.WriteEntry(LogLevel.Simple, LogMessageType.FileID, strOrgname,
                                     "", MessageLevel.Error, "AddPicLibImages()", "このファイルはSharePointによりブロックされているタイプのファイルのため、添付できません。");
                                 _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.Simple,
                                     LogMessageType.Document);
@@ -1197,9 +1197,9 @@ namespace MOSSConverter.MOSSAccessors.Documents
                         }
                         catch (Exception err)
                         {
-                            _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocID, (string)strOrgname, "",
+                            _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocID, strOrgname, "",
                                 MessageLevel.Error, "AddPicLibImages()", "イメージファイルの登録でエラーが発生しました。");
-                            _Logger.WriteException(LogLevel.Simple, LogMessageType.DocID, (string)strOrgname, "",
+                            _Logger.WriteException(LogLevel.Simple, LogMessageType.DocID, strOrgname, "",
                                 MessageLevel.Error, "AddPicLibImages()", err);
                             _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.Simple,
                                 LogMessageType.Document);
@@ -1211,9 +1211,9 @@ namespace MOSSConverter.MOSSAccessors.Documents
                     }
                     catch (Exception err)
                     {
-                        _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocID, (string)strOrgname, "",
+                        _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocID, strOrgname, "",
                             MessageLevel.Error, "AddPicLibImages()", "イメージファイルの登録でエラーが発生しました。");
-                        _Logger.WriteException(LogLevel.Simple, LogMessageType.DocID, (string)strOrgname, "",
+                        _Logger.WriteException(LogLevel.Simple, LogMessageType.DocID, strOrgname, "",
                             MessageLevel.Error, "AddPicLibImages()", err);
                         _Logger.WriteMossDocumentGroupEntryEndMessage(LogLevel.Simple,
                             LogMessageType.Document);

@@ -453,7 +453,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
       SPO.SPField fieldID      = null;
       bool        isFieldRo    = false; //現在読み取り専用だったかどうかを記録するフラグ
-      int         iReturnValue = -1;
+      int         iReturnValue = (int)DocumentConvertStatus.CONVERT_SUCCESS;
 
       try {
         fieldID   = myListItem.Fields["Notesの文書ID(UNID)"]; // UNIDの書き込み先フィールド
@@ -492,7 +492,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
       SPO.SPField fieldID      = null;
       bool        isFieldRo    = false; //現在読み取り専用だったかどうかを記録するフラグ
-      int         iReturnValue = -1;
+      int         iReturnValue = (int)DocumentConvertStatus.CONVERT_SUCCESS;
 
       try {
         fieldID   = myListItem.Fields["Notesのオリジナルファイル名(OrgFileName)"]; // ファイル名の書き込み先フィールド
@@ -654,7 +654,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
     /// <returns>on success -1; on failure -2</returns>
     protected int GetLibCommonInfo() {
 
-      int    returnCode      = -1;
+      int    returnCode      = (int)DocumentConvertStatus.CONVERT_SUCCESS;
       string notesAuthor     = string.Empty;
       string authorString    = string.Empty;
       string notesLastUpdate = string.Empty;

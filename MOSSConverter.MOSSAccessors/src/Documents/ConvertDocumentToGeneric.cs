@@ -29,7 +29,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 		private int AddCommon(SPListItem myListItem)
 		{
 			SPField mySPField = null;
-			int iReturn = -1;
+			int iReturn = (int)DocumentConvertStatus.CONVERT_SUCCESS;
 			bool isReadOnly = false;
 			string notesName = string.Empty;
 			string convertNotesName = string.Empty;
@@ -84,7 +84,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 								}
 								else
 								{
-									iReturn = -2;
+									iReturn = (int)DocumentConvertStatus.CONVERT_ERROR;
 								}
 							}
 						}
@@ -98,7 +98,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 							else
 							{
 								_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.User, convertNotesName, convertNotesName, LogWriter.MessageLevel.Error, "AddCommon()", "文書作成者の登録に失敗しました。");
-								iReturn = -2;
+								iReturn = (int)DocumentConvertStatus.CONVERT_ERROR;
 							}
 						}
 					}
@@ -113,7 +113,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 						else
 						{
 							_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.User, convertNotesName, convertNotesName, LogWriter.MessageLevel.Error, "AddCommon()", "文書作成者の変換でエラーが発生しました。ユーザの登録に失敗しました。");
-							iReturn = -2;
+							iReturn = (int)DocumentConvertStatus.CONVERT_ERROR;
 						}
 					}
 					// Restored even after a failure in the inner block, because the catch above
@@ -156,7 +156,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 								}
 								else
 								{
-									iReturn = -2;
+									iReturn = (int)DocumentConvertStatus.CONVERT_ERROR;
 								}
 							}
 						}
@@ -170,7 +170,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 							else
 							{
 								_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.User, notesName, notesName, LogWriter.MessageLevel.Error, "AddCommon()", "文書更新者の登録に失敗しました。");
-								iReturn = -2;
+								iReturn = (int)DocumentConvertStatus.CONVERT_ERROR;
 							}
 						}
 					}
@@ -186,7 +186,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 						else
 						{
 							_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.User, notesName, notesName, LogWriter.MessageLevel.Error, "AddCommon()", "文書更新者の変換でエラーが発生しました。ユーザの登録に失敗しました。");
-							iReturn = -2;
+							iReturn = (int)DocumentConvertStatus.CONVERT_ERROR;
 						}
 					}
 					// Restored whether the editor write succeeded or not, for the same reason as
@@ -195,7 +195,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 				}
 				// Stop before the dates when a user could not be mapped and no fallback to the
 				// list's default user is allowed; the caller then deletes the item it added.
-				if (iReturn == -2)
+				if (iReturn == (int)DocumentConvertStatus.CONVERT_ERROR)
 					return iReturn;
 
 				//Created
@@ -220,7 +220,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 			catch (Exception ex)
 			{
 				_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Document, "", "", LogWriter.MessageLevel.Error, "AddCommon()", ex);
-				iReturn = -2;
+				iReturn = (int)DocumentConvertStatus.CONVERT_ERROR;
 			}
 
 			// -1 means success here, not an error; callers only test for -2.
@@ -241,7 +241,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 			SPFieldMultiChoice mySPFieldMulti = null;
 			StringCollection myList = null;
 			DocumentPlaceHolder myHolder = null;
-			int iReturn = -1;
+			int iReturn = (int)DocumentConvertStatus.CONVERT_SUCCESS;
 			bool hasNotesField = false;
 			bool isReadOnly = false;
 			bool isCommonData = false;
@@ -650,7 +650,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 							}
 							// One failed row marks the step as failed but does not stop the
 							// remaining rows.
-							iReturn = -2;
+							iReturn = (int)DocumentConvertStatus.CONVERT_ERROR;
 						}
 					}
 				}
@@ -658,7 +658,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 			catch (Exception ex)
 			{
 				_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.DocField, notesField, spsField, LogWriter.MessageLevel.Error, "AddForm()", ex);
-				iReturn = -2;
+				iReturn = (int)DocumentConvertStatus.CONVERT_ERROR;
 			}
 
 			return iReturn;
@@ -674,7 +674,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 			SPAttachmentCollection mySPAttachmentCollection = null;
 			FileStream myStream = null;
 			byte[] buffer = null;
-			int iReturn = -1;
+			int iReturn = (int)DocumentConvertStatus.CONVERT_SUCCESS;
 			string filePath = string.Empty;
 			string fileName = string.Empty;
 			string spsFileName = string.Empty;
@@ -772,7 +772,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 					{
 						_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Attachment, fileName, "", LogWriter.MessageLevel.Error, "AddFiles()", "添付ファイルの登録でエラーが発生しました。");
 						_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Attachment, fileName, "", LogWriter.MessageLevel.Error, "AddFiles()", ex);
-						iReturn = -2;
+						iReturn = (int)DocumentConvertStatus.CONVERT_ERROR;
 						// The first failing file ends the loop, so later attachments are not
 						// tried; the stream is still closed by finally.
 						break;
@@ -782,7 +782,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 				{
 					_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Attachment, fileName, "", LogWriter.MessageLevel.Error, "AddFiles()", "添付ファイルの登録でエラーが発生しました。");
 					_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Attachment, fileName, "", LogWriter.MessageLevel.Error, "AddFiles()", ex);
-					iReturn = -2;
+					iReturn = (int)DocumentConvertStatus.CONVERT_ERROR;
 					break;
 				}
 				finally
@@ -810,7 +810,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 			SPAttachmentCollection mySPAttachmentCollection = null;
 			FileStream myStream = null;
 			byte[] buffer = null;
-			int iReturn = -1;
+			int iReturn = (int)DocumentConvertStatus.CONVERT_SUCCESS;
 			string filePath = string.Empty;
 			string fileName = string.Empty;
 			string spsFileName = string.Empty;
@@ -899,7 +899,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 					{
 						_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Image, fileName, "", LogWriter.MessageLevel.Error, "AddImages()", "イメージファイルの登録でエラーが発生しました。");
 						_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Image, fileName, "", LogWriter.MessageLevel.Error, "AddImages()", ex);
-						iReturn = -2;
+						iReturn = (int)DocumentConvertStatus.CONVERT_ERROR;
 						break;
 					}
 				}
@@ -907,7 +907,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 				{
 					_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Image, fileName, "", LogWriter.MessageLevel.Error, "AddImages()", "イメージファイルの登録でエラーが発生しました。");
 					_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.Image, fileName, "", LogWriter.MessageLevel.Error, "AddImages()", ex);
-					iReturn = -2;
+					iReturn = (int)DocumentConvertStatus.CONVERT_ERROR;
 					break;
 				}
 				finally
@@ -940,11 +940,11 @@ namespace MOSSConverter.MOSSAccessors.Documents
 			int[] iReturn = new int[5];
 			// A new item has no ID until its first Update; an existing item being updated has one.
 			bool isNewItem = myListItem.ID == 0;
-			iReturn[0] = -1;
-			iReturn[1] = -1;
-			iReturn[2] = -1;
-			iReturn[3] = -1;
-			iReturn[4] = -1;
+			iReturn[0] = (int)DocumentConvertStatus.CONVERT_SUCCESS;
+			iReturn[1] = (int)DocumentConvertStatus.CONVERT_SUCCESS;
+			iReturn[2] = (int)DocumentConvertStatus.CONVERT_SUCCESS;
+			iReturn[3] = (int)DocumentConvertStatus.CONVERT_SUCCESS;
+			iReturn[4] = (int)DocumentConvertStatus.CONVERT_SUCCESS;
 			try
 			{
 				// A new item is saved once before anything is written, so it has an ID and an
@@ -957,7 +957,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 
 				//文書の登録
 				iReturn[0] = this.AddCommon(myListItem);
-				if (iReturn[0] != -2)
+				if (iReturn[0] != (int)DocumentConvertStatus.CONVERT_ERROR)
 				{
 					iReturn[1] = this.AddForm(myListItem);
 					iReturn[2] = this.AddFiles(myListItem);
@@ -981,11 +981,11 @@ namespace MOSSConverter.MOSSAccessors.Documents
 				_Logger.WriteException(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.DocField, this._DocReader.GetID(), "", LogWriter.MessageLevel.Error, "AddDocumentSub()", ex);
 				// An exception from Update or Delete marks every step failed, so the caller counts
 				// the document as an error and skips the ACL and the final Update.
-				iReturn[0] = -2;
-				iReturn[1] = -2;
-				iReturn[2] = -2;
-				iReturn[3] = -2;
-				iReturn[4] = -2;
+				iReturn[0] = (int)DocumentConvertStatus.CONVERT_ERROR;
+				iReturn[1] = (int)DocumentConvertStatus.CONVERT_ERROR;
+				iReturn[2] = (int)DocumentConvertStatus.CONVERT_ERROR;
+				iReturn[3] = (int)DocumentConvertStatus.CONVERT_ERROR;
+				iReturn[4] = (int)DocumentConvertStatus.CONVERT_ERROR;
 			}
 			return iReturn;
 		}
@@ -1069,12 +1069,12 @@ namespace MOSSConverter.MOSSAccessors.Documents
 							iResult = this.AddDocumentSub(updateItem);
 
 							// すべてのアイテムアクセス権を付与オプションチェック
-							if (iResult[0] != -2 && _IsConvertUser && _IsEveryItemAccessConvert)
+							if (iResult[0] != (int)DocumentConvertStatus.CONVERT_ERROR && _IsConvertUser && _IsEveryItemAccessConvert)
 							{
 								AddListItemACL(updateItem, this._DocReader.GetReaders(), this._DocReader.GetReadWriters());
 							}
 
-							if (iResult[0] != -2)
+							if (iResult[0] != (int)DocumentConvertStatus.CONVERT_ERROR)
 							{
 								// This save persists the field, attachment and ACL changes made
 								// in AddDocumentSub, which does not save an existing item.
@@ -1120,12 +1120,12 @@ namespace MOSSConverter.MOSSAccessors.Documents
 					iResult = this.AddDocumentSub(myListItem);
 
 					// すべてのアイテムアクセス権を付与オプションチェック
-					if (iResult[0] != -2 && _IsConvertUser && _IsEveryItemAccessConvert)
+					if (iResult[0] != (int)DocumentConvertStatus.CONVERT_ERROR && _IsConvertUser && _IsEveryItemAccessConvert)
 					{
 						AddListItemACL(myListItem, this._DocReader.GetReaders(), this._DocReader.GetReadWriters());
 					}
 
-					if (iResult[0] != -2)
+					if (iResult[0] != (int)DocumentConvertStatus.CONVERT_ERROR)
 					{
 						myListItem.Update();
 						this._DocumentConvertAddCount++;

@@ -203,10 +203,10 @@ namespace MOSSConverter.MOSSAccessors
 						// "名前"/"LinkFilename" count as present only in document and picture
 						// libraries. In other lists the match is simply skipped and the flag stays
 						// set.
-						if (((SPListTemplateType)_MyList.BaseTemplate == 
-								(SPListTemplateType)SPListTemplateType.DocumentLibrary) ||
-							((SPListTemplateType)_MyList.BaseTemplate == 
-								(SPListTemplateType)SPListTemplateType.PictureLibrary))
+						if ((_MyList.BaseTemplate == 
+								SPListTemplateType.DocumentLibrary) ||
+							(_MyList.BaseTemplate == 
+								SPListTemplateType.PictureLibrary))
 						{
 							bExistsDefLinkFilenameField = false;
 						}
@@ -214,10 +214,10 @@ namespace MOSSConverter.MOSSAccessors
 					}
 					if (strViewFieldName == "LinkFilename")
 					{
-						if (((SPListTemplateType)_MyList.BaseTemplate == 
-								(SPListTemplateType)SPListTemplateType.DocumentLibrary) ||
-							((SPListTemplateType)_MyList.BaseTemplate == 
-								(SPListTemplateType)SPListTemplateType.PictureLibrary))
+						if ((_MyList.BaseTemplate == 
+								SPListTemplateType.DocumentLibrary) ||
+							(_MyList.BaseTemplate == 
+								SPListTemplateType.PictureLibrary))
 						{
 							bExistsDefLinkFilenameField = false;
 						}
@@ -227,8 +227,8 @@ namespace MOSSConverter.MOSSAccessors
 					// 画像ライブラリ(サムネイル項目)存在チェック
 					if (strViewFieldName == "縮小表示")
 					{
-						if ((SPListTemplateType)_MyList.BaseTemplate == 
-								(SPListTemplateType)SPListTemplateType.PictureLibrary)
+						if (_MyList.BaseTemplate == 
+								SPListTemplateType.PictureLibrary)
 						{
 							bExistsDefThumbnailField = false;
 						}
@@ -236,8 +236,8 @@ namespace MOSSConverter.MOSSAccessors
 					}
 					if (strViewFieldName == "Thumbnail")
 					{
-						if ((SPListTemplateType)_MyList.BaseTemplate == 
-								(SPListTemplateType)SPListTemplateType.PictureLibrary)
+						if (_MyList.BaseTemplate == 
+								SPListTemplateType.PictureLibrary)
 						{
 							bExistsDefThumbnailField = false;
 						}
@@ -247,10 +247,10 @@ namespace MOSSConverter.MOSSAccessors
 					// ドキュメントライブラリ・画像ライブラリ(ドキュメントアイコン項目)存在チェック
 					if (strViewFieldName == "種類")
 					{
-						if (((SPListTemplateType)_MyList.BaseTemplate == 
-								(SPListTemplateType)SPListTemplateType.DocumentLibrary) ||
-							((SPListTemplateType)_MyList.BaseTemplate == 
-								(SPListTemplateType)SPListTemplateType.PictureLibrary))
+						if ((_MyList.BaseTemplate == 
+								SPListTemplateType.DocumentLibrary) ||
+							(_MyList.BaseTemplate == 
+								SPListTemplateType.PictureLibrary))
 						{
 							bExistsDefDocIconField = false;
 						}
@@ -258,10 +258,10 @@ namespace MOSSConverter.MOSSAccessors
 					}
 					if (strViewFieldName == "DocIcon")
 					{
-						if (((SPListTemplateType)_MyList.BaseTemplate == 
-								(SPListTemplateType)SPListTemplateType.DocumentLibrary) ||
-							((SPListTemplateType)_MyList.BaseTemplate == 
-								(SPListTemplateType)SPListTemplateType.PictureLibrary))
+						if ((_MyList.BaseTemplate == 
+								SPListTemplateType.DocumentLibrary) ||
+							(_MyList.BaseTemplate == 
+								SPListTemplateType.PictureLibrary))
 						{
 							bExistsDefDocIconField = false;
 						}
@@ -282,8 +282,8 @@ namespace MOSSConverter.MOSSAccessors
 						strInternalName = DesignUtilities.GetInternalName(_MyList, "件名");
 						// The discussion-board Threading swap also applies to the default title
 						// field.
-						if (((SPListTemplateType)_MyList.BaseTemplate == 
-								(SPListTemplateType)SPListTemplateType.DiscussionBoard) &&
+						if ((_MyList.BaseTemplate == 
+								SPListTemplateType.DiscussionBoard) &&
 								(strInternalName == "Threading") && !(bThreading))
 						{
 							// スレッドフィールドかつスレッド非表示の場合
@@ -368,10 +368,10 @@ namespace MOSSConverter.MOSSAccessors
 				{
 					// Document and picture libraries skip "作成日" and start at "作成日時". Other lists
 					// try "作成日" first. The first name that resolves wins.
-					if (((SPListTemplateType)_MyList.BaseTemplate != 
-							(SPListTemplateType)SPListTemplateType.DocumentLibrary) &&
-						((SPListTemplateType)_MyList.BaseTemplate != 
-							(SPListTemplateType)SPListTemplateType.PictureLibrary))
+					if ((_MyList.BaseTemplate != 
+							SPListTemplateType.DocumentLibrary) &&
+						(_MyList.BaseTemplate != 
+							SPListTemplateType.PictureLibrary))
 					{
 						// ドキュメントライブラリ,画像ライブラリ以外の場合
 						strInternalName = DesignUtilities.GetInternalName(_MyList, "作成日");
@@ -402,10 +402,10 @@ namespace MOSSConverter.MOSSAccessors
 				if ((bExistsDefModifiedField) && (CheckCategoryField(htCategorize, 
 																	ViewCheckType.Modified)))
 				{
-					if (((SPListTemplateType)_MyList.BaseTemplate != 
-							(SPListTemplateType)SPListTemplateType.DocumentLibrary) &&
-						((SPListTemplateType)_MyList.BaseTemplate != 
-							(SPListTemplateType)SPListTemplateType.PictureLibrary))
+					if ((_MyList.BaseTemplate != 
+							SPListTemplateType.DocumentLibrary) &&
+						(_MyList.BaseTemplate != 
+							SPListTemplateType.PictureLibrary))
 					{
 						// ドキュメントライブラリ,画像ライブラリ以外の場合
 						strInternalName = DesignUtilities.GetInternalName(_MyList, "更新日");
@@ -414,10 +414,10 @@ namespace MOSSConverter.MOSSAccessors
 					{
 						strInternalName = "";
 					}
-					if (((SPListTemplateType)_MyList.BaseTemplate != 
-							(SPListTemplateType)SPListTemplateType.DocumentLibrary) &&
-						((SPListTemplateType)_MyList.BaseTemplate != 
-							(SPListTemplateType)SPListTemplateType.PictureLibrary))
+					if ((_MyList.BaseTemplate != 
+							SPListTemplateType.DocumentLibrary) &&
+						(_MyList.BaseTemplate != 
+							SPListTemplateType.PictureLibrary))
 					{
 						// ドキュメントライブラリ,画像ライブラリ以外の場合
 						if (strInternalName == "")
@@ -429,10 +429,10 @@ namespace MOSSConverter.MOSSAccessors
 					{
 						strInternalName = "";
 					}
-					if (((SPListTemplateType)_MyList.BaseTemplate == 
-							(SPListTemplateType)SPListTemplateType.DocumentLibrary) ||
-						((SPListTemplateType)_MyList.BaseTemplate == 
-							(SPListTemplateType)SPListTemplateType.PictureLibrary))
+					if ((_MyList.BaseTemplate == 
+							SPListTemplateType.DocumentLibrary) ||
+						(_MyList.BaseTemplate == 
+							SPListTemplateType.PictureLibrary))
 					{
 						// ドキュメントライブラリ,画像ライブラリの場合
 						if (strInternalName == "")
@@ -451,10 +451,10 @@ namespace MOSSConverter.MOSSAccessors
 				//⑤種類(ドキュメントアイコン項目)
 				if (bExistsDefDocIconField)
 				{
-					if (((SPListTemplateType)_MyList.BaseTemplate == 
-							(SPListTemplateType)SPListTemplateType.DocumentLibrary) ||
-						((SPListTemplateType)_MyList.BaseTemplate == 
-							(SPListTemplateType)SPListTemplateType.PictureLibrary))
+					if ((_MyList.BaseTemplate == 
+							SPListTemplateType.DocumentLibrary) ||
+						(_MyList.BaseTemplate == 
+							SPListTemplateType.PictureLibrary))
 					{
 						// DocIcon, Thumbnail and the name link are appended after the design's own
 						// columns, so they follow them in the view.
@@ -463,8 +463,8 @@ namespace MOSSConverter.MOSSAccessors
 				}
 
 				//⑥画像(サムネイル項目)
-				if ((bExistsDefThumbnailField) && ((SPListTemplateType)_MyList.BaseTemplate == 
-											(SPListTemplateType)SPListTemplateType.PictureLibrary))
+				if ((bExistsDefThumbnailField) && (_MyList.BaseTemplate == 
+											SPListTemplateType.PictureLibrary))
 				{
 					myViewFields.Add("Thumbnail");
 				}
@@ -472,13 +472,13 @@ namespace MOSSConverter.MOSSAccessors
 				//⑦名前（リンク項目）
 				if (bExistsDefLinkFilenameField)
 				{
-					if ((SPListTemplateType)_MyList.BaseTemplate == 
-						(SPListTemplateType)SPListTemplateType.DocumentLibrary)
+					if (_MyList.BaseTemplate == 
+						SPListTemplateType.DocumentLibrary)
 					{
 						myViewFields.Add("LinkFilename");
 					}
-					else if ((SPListTemplateType)_MyList.BaseTemplate == 
-								(SPListTemplateType)SPListTemplateType.PictureLibrary)
+					else if (_MyList.BaseTemplate == 
+								SPListTemplateType.PictureLibrary)
 					{
 						// Picture libraries get NameOrTitle plus RequiredField in place of the
 						// LinkFilename used by document libraries.
@@ -816,8 +816,8 @@ namespace MOSSConverter.MOSSAccessors
 									// "Created". In document and picture libraries, Created is
 									// then replaced by Created_x0020_Date.
 									strTitleName = LayoutInfo.Formula.Substring(1);
-									if (((SPListTemplateType)_MyList.BaseTemplate == (SPListTemplateType)SPListTemplateType.DocumentLibrary) ||
-										((SPListTemplateType)_MyList.BaseTemplate == (SPListTemplateType)SPListTemplateType.PictureLibrary))
+									if ((_MyList.BaseTemplate == SPListTemplateType.DocumentLibrary) ||
+										(_MyList.BaseTemplate == SPListTemplateType.PictureLibrary))
 									{
 										// ドキュメントライブラリまたは画像ライブラリの場合
 										// 作成日時フィールドを置換
@@ -922,10 +922,10 @@ namespace MOSSConverter.MOSSAccessors
 							case "@CREATED":
 							case "@MODIFIED":
 								strUseFormulaName = strUseFormulaName.Substring(1);
-								if (((SPListTemplateType)_MyList.BaseTemplate == 
-									(SPListTemplateType)SPListTemplateType.DocumentLibrary) ||
-									((SPListTemplateType)_MyList.BaseTemplate == 
-									(SPListTemplateType)SPListTemplateType.PictureLibrary))
+								if ((_MyList.BaseTemplate == 
+									SPListTemplateType.DocumentLibrary) ||
+									(_MyList.BaseTemplate == 
+									SPListTemplateType.PictureLibrary))
 								{
 									// ドキュメントライブラリまたは画像ライブラリの場合
 									// 作成日時フィールドを置換
@@ -947,10 +947,10 @@ namespace MOSSConverter.MOSSAccessors
 						// it is, since it was produced above and not by the mapping.
 						if (strMappedFieldName == "")
 						{
-							if (((SPListTemplateType)_MyList.BaseTemplate == 
-										(SPListTemplateType)SPListTemplateType.DocumentLibrary) ||
-								((SPListTemplateType)_MyList.BaseTemplate == 
-										(SPListTemplateType)SPListTemplateType.PictureLibrary))
+							if ((_MyList.BaseTemplate == 
+										SPListTemplateType.DocumentLibrary) ||
+								(_MyList.BaseTemplate == 
+										SPListTemplateType.PictureLibrary))
 							{
 								// ドキュメントライブラリまたは画像ライブラリの場合
 								// 作成日時フィールドを置換
@@ -965,8 +965,8 @@ namespace MOSSConverter.MOSSAccessors
 
 						// On a discussion board with threading off, Threading is shown as
 						// BodyAndMore instead. SetDefaultViewField applies the same swap.
-						if (((SPListTemplateType)_MyList.BaseTemplate == 
-									(SPListTemplateType)SPListTemplateType.DiscussionBoard) &&
+						if ((_MyList.BaseTemplate == 
+									SPListTemplateType.DiscussionBoard) &&
 								(strInternalName == "Threading") && !(bThreadView))
 						{
 							// スレッドフィールドかつスレッド非表示の場合
@@ -1033,8 +1033,8 @@ namespace MOSSConverter.MOSSAccessors
 				// ビューのデフォルトフィールド調立
 				SetDefaultViewField(strViewFields, htCategorizedFields, bThreadView);
 
-				if ((SPListTemplateType)_MyList.BaseTemplate == 
-					(SPListTemplateType)SPListTemplateType.DiscussionBoard)
+				if (_MyList.BaseTemplate == 
+					SPListTemplateType.DiscussionBoard)
 				{
 					// スレッド情報の処理
 					// スレッド表示ビューを取得
@@ -1094,8 +1094,8 @@ namespace MOSSConverter.MOSSAccessors
 									LogWriter.MessageLevel.Information,
 									"CreateView()",
 									"ビューを新規作成します。");
-				if ((SPListTemplateType)_MyList.BaseTemplate == 
-						(SPListTemplateType)SPListTemplateType.DiscussionBoard)
+				if (_MyList.BaseTemplate == 
+						SPListTemplateType.DiscussionBoard)
 				{
 					// This replaces the clone's whole query, including the sort that was read out
 					// of it above, with the combined GroupBy/OrderBy built here.

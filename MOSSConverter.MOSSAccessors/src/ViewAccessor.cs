@@ -146,7 +146,7 @@ namespace MOSSConverter.MOSSAccessors
 			bool bExistsDefThumbnailField = true;
 			bool bExistsDefDocIconField = true;
 			string strInternalName = "";
-			string strInternalName2 = "";
+			string strAttachmentsInternalName = "";
 
 			try
 			{
@@ -297,11 +297,11 @@ namespace MOSSConverter.MOSSAccessors
 						if (strInternalName != "")
 						{
 							//添付ファイルフィールドの取得
-							strInternalName2 = DesignUtilities.GetInternalName(_MyList, "添付ファイル");
-							if (strInternalName2 != "")
+							strAttachmentsInternalName = DesignUtilities.GetInternalName(_MyList, "添付ファイル");
+							if (strAttachmentsInternalName != "")
 							{
 								//添付ファイルフィールドの登録
-								myViewFields.Add(strInternalName2);
+								myViewFields.Add(strAttachmentsInternalName);
 							}
 							myViewFields.Add(strInternalName);
 						}
@@ -310,8 +310,8 @@ namespace MOSSConverter.MOSSAccessors
 				else
 				{
 					// 添付ファイルフィールド（暗黙に表示する）
-					strInternalName2 = DesignUtilities.GetInternalName(_MyList, "添付ファイル");
-					if (strInternalName2 != "")
+					strAttachmentsInternalName = DesignUtilities.GetInternalName(_MyList, "添付ファイル");
+					if (strAttachmentsInternalName != "")
 					{
 						intCnt = 0;
 						bInsert = false;
@@ -331,7 +331,7 @@ namespace MOSSConverter.MOSSAccessors
 							{
 								// 添付フィールドが既に取り込まれている場合は
 								// 取込み対象外にする
-								if (strViewName.ToUpper() == strInternalName2.ToUpper())
+								if (strViewName.ToUpper() == strAttachmentsInternalName.ToUpper())
 								{
 									bInsert = false;
 									break;
@@ -342,7 +342,7 @@ namespace MOSSConverter.MOSSAccessors
 						// 添付ファイルフィールドの強制表示
 						if (bInsert == true)
 						{
-							myViewFields.Insert(intCnt, strInternalName2);
+							myViewFields.Insert(intCnt, strAttachmentsInternalName);
 						}
 					}
 				}
@@ -636,7 +636,6 @@ namespace MOSSConverter.MOSSAccessors
 			StringBuilder sbOrder = null;						//ソートクエリー文字列ビルダー
 			StringBuilder sbGroups = null;						//カテゴリー・ソートクエリー文字列ビルダー
 			Hashtable htCategorizedFields = null;				//カテゴリー適用フィールド文字列ハッシュ
-			NotesViewColumnBean LayoutInfo = null;				//フィルタービューレイアウト情報ビーン
 			object objCategorizedField = null;
 			int intOrderIndex = 0;								//並べ替えインデックス
 			int intCategoryIndex = 0;							//カテゴリーインデックス
@@ -765,9 +764,8 @@ namespace MOSSConverter.MOSSAccessors
 				sbGroup.Append(@"<GroupBy Collapse=""TRUE"">");
 
 				intCategoryIndex = 1;
-				foreach (object objLayoutInfo in ntsViewBean.LayoutInfos)
+				foreach (NotesViewColumnBean LayoutInfo in ntsViewBean.LayoutInfos)
 				{
-					LayoutInfo = (NotesViewColumnBean)objLayoutInfo;
 					if (LayoutInfo.IsSortCategorize)
 					{
 						// No more than two grouping levels are written. intCategoryIndex starts at
@@ -884,9 +882,8 @@ namespace MOSSConverter.MOSSAccessors
 				//	</OrderBy>
 				sbOrder.Append(@"<OrderBy Override=""TRUE"">");
 				intOrderIndex = 1;
-				foreach (object objLayoutInfo in ntsViewBean.LayoutInfos)
+				foreach (NotesViewColumnBean LayoutInfo in ntsViewBean.LayoutInfos)
 				{
-					LayoutInfo = (NotesViewColumnBean)objLayoutInfo;
 					//対象フィールド文字列の取得
 					strListName = LayoutInfo.ItemName;			//LN対フィールド名
 					strFieldName = LayoutInfo.Title;			//SharePoint対フィールド名

@@ -1746,7 +1746,6 @@ namespace MOSSConverter.MOSSAccessors.Documents {
     protected virtual string GetKeywordValue(string strKey, string strFieldName) {
 
       NotesFormBean      fb         = null;
-      NotesFieldBean     fieldBean  = null;
       string             strRet     = "";
 
       // 分析情報チェック
@@ -1760,8 +1759,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
         fb = (NotesFormBean)_DesignIndex[_EntryFormListRow.FormID];
         if(fb != null) {
 
-          foreach(object fieldbj in fb.FieldList) {
-            fieldBean = (NotesFieldBean)fieldbj;
+          foreach(NotesFieldBean fieldBean in fb.FieldList) {
 
             if(fieldBean.FieldName == strFieldName) {
               try {

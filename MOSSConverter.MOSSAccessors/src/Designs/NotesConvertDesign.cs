@@ -612,14 +612,12 @@ namespace MOSSConverter.MOSSAccessors.Designs
 									// Order and ORD give "Order|ORD".
 									foreach(string s in ntsFormBean.FormNames)
 									{
-										strValue = s;
-
 										if (sbNtsFormAlias.Length > 0)
 										{
 											sbNtsFormAlias.Append("|");
 										}
 
-										sbNtsFormAlias.Append(strValue);
+										sbNtsFormAlias.Append(s);
 									}
 
 									fListRow.NtsFormAlias =sbNtsFormAlias.ToString();
@@ -677,7 +675,6 @@ namespace MOSSConverter.MOSSAccessors.Designs
 										case ItemFieldFlags.Keywords:
 											XmlNode xMultivalueSeparatorFormula = null;
 
-											xMultivalueSeparatorFormula = null;
 											xMultivalueSeparatorFormula = fReader.GetKeywordFormula(xNodeField);
 											
 											// $MULTIVALUESEPARATORキーワードの設定
@@ -1232,11 +1229,9 @@ namespace MOSSConverter.MOSSAccessors.Designs
 		private void GetNotesFieldToRows(NotesFormBean ntsFormBean, OSSConvertEntryDataSet.ConvertFormListRow fListRow)
 		{
 			OSSConvertEntryDataSet.ConvertDocumentFieldListRow fieldRow;
-			NotesFieldBean fBean;
 
-			foreach(object o in ntsFormBean.FieldList)
+			foreach(NotesFieldBean fBean in ntsFormBean.FieldList)
 			{
-				fBean = (NotesFieldBean)o;
 			
 				fieldRow = OSSConvertEntryDataStore.ConvertEntryDataSet.ConvertDocumentFieldList.NewConvertDocumentFieldListRow();
 
@@ -1320,7 +1315,6 @@ namespace MOSSConverter.MOSSAccessors.Designs
 			bool blStatus = false;
 
 			string strSpsViewName	= string.Empty;
-			string strNtsViewName	= string.Empty;
 
 			// Defaults are added only when the row has no view settings, so a profile that was
 			// already edited is left as it is.
@@ -1328,9 +1322,8 @@ namespace MOSSConverter.MOSSAccessors.Designs
 			{
 				this._Logger.WriteEntry(LogLevel.Normal, LogMessageType.Document, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.Information, "GetNotesViewToRows()", "ビューの設定が存在しないため、デフォルトの設定を作成します。");
 
-				foreach(String kView in this._ViewIndex.Keys)
+				foreach(String strNtsViewName in this._ViewIndex.Keys)
 				{
-					strNtsViewName = (String)kView;
 					notesViewBean	= (NotesViewBean)this._ViewIndex[strNtsViewName];
 					
 					if (notesViewBean != null && notesViewBean.ViewNames != null && notesViewBean.ViewNames.Count > 0)
@@ -1436,7 +1429,6 @@ namespace MOSSConverter.MOSSAccessors.Designs
 						// The existing list is dropped only when both create mode and
 						// ListAddErrorContinue are set. Its content is lost.
 						this._AccOSSList.DeleteList(fListRow.SpsListName);
-						spsList = null;
 						spsList = this.CreateSPSList(ntsFormBean, fListRow);
 					}
 					else if (fListRow.SpsListCreate)
@@ -1597,8 +1589,6 @@ namespace MOSSConverter.MOSSAccessors.Designs
 						// リストを削除するオプションがONの場合
 						this._Logger.WriteEntry(LogLevel.Detail, LogMessageType.Field, fListRow.NtsFormName, fListRow.SpsListName, MessageLevel.Information, "CreateSPSListAndViewDefault()", "既存リストを削除します。");
 						this._AccOSSList.DeleteList(fListRow.SpsListName);
-						spsList					= null;
-
 						spsList					= this.CreateSPSList(ntsFormBean, fListRow);
 					}
 					else if (fListRow.SpsListCreate

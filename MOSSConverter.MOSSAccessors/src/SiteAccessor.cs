@@ -169,11 +169,9 @@ namespace MOSSConverter.MOSSAccessors
             // one role for each UniqueRoleEnum value.
             SPRoleDefinitionCollection defines = null;
             SPRoleDefinition role = null;
-            SPBasePermissions permission = 0;
-            Type enumType;
-            int uniqueInt = 0;
+            SPBasePermissions permission = SPBasePermissions.EmptyMask;
             bool isUpdate = false;
-            string[] strs = null;
+            string[] roleStrings = null;
             try
             {
                 /* アクセス権継承を解除 */
@@ -191,34 +189,32 @@ namespace MOSSConverter.MOSSAccessors
                     _MyWeb.RoleDefinitions.BreakInheritance(true, true);
                 }
                 defines = _MyWeb.RoleDefinitions;
-                enumType = typeof(UniqueRoleEnum);
-                foreach (UniqueRoleEnum roleEnum in Enum.GetValues(enumType))
+                foreach (UniqueRoleEnum roleEnum in Enum.GetValues(typeof(UniqueRoleEnum)))
                 {
-                    uniqueInt = (int)roleEnum;
                     // The enum value is used as the index into UniqueRoleStrings, so that array's
                     // order must follow the enum; index 0 is the role name and 1 the description.
-                    strs = Designs.DesignUtilities.UniqueRoleStrings[uniqueInt];
+                    roleStrings = Designs.DesignUtilities.UniqueRoleStrings[(int)roleEnum];
                     try
                     {
                         // Reset before each lookup so a failed lookup is treated as a new role.
                         isUpdate = false;
                         // The indexer throws when no role has that name, and the catch below then
                         // builds a new one.
-                        role = defines[strs[0]];
+                        role = defines[roleStrings[0]];
                         isUpdate = true;
                     }
                     catch
                     {
                         role = new SPRoleDefinition();
-                        role.Name = strs[0];
+                        role.Name = roleStrings[0];
                         // An existing role keeps its description; only a new role takes it from
                         // the strings.
-                        role.Description = strs[1];
+                        role.Description = roleStrings[1];
                     }
                     permission = GetUniquePermission(roleEnum);
                     // Roles whose mask is empty, such as DEPOSITOR, are neither created nor
                     // updated.
-                    if (permission != 0)
+                    if (permission != SPBasePermissions.EmptyMask)
                     {
                         role.BasePermissions = permission;
                         if (isUpdate)

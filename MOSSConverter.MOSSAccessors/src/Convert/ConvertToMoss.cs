@@ -191,9 +191,9 @@ namespace MOSSConverter.MOSSAccessors.Convert
 			OptionDataSet.OptionRow optRow = null;
 			Stream strmOptDS = null;
 
-			string optionFile = string.Empty;
-			string executablePath = string.Empty;
-			string executable = string.Empty;
+			string convertSettingFile = string.Empty;
+			string optionFolder = string.Empty;
+			string optionXmlFile = string.Empty;
 
 			try {
 
@@ -201,8 +201,8 @@ namespace MOSSConverter.MOSSAccessors.Convert
 				// A failure to load the entry file or read its flags is rethrown as
 				// ApplicationException carrying only the message, so the original stack trace is
 				// lost.
-				optionFile = Path.Combine( this._ConvertRootFolder, "convertSetting.xml" );
-				OSSConvertEntryDataStore.Load( optionFile );
+				convertSettingFile = Path.Combine( this._ConvertRootFolder, "convertSetting.xml" );
+				OSSConvertEntryDataStore.Load( convertSettingFile );
 				this._TargetRootEntry = OSSConvertEntryDataStore.ConvertEntryDataSet.ConvertEntryList[ 0 ];
 				this._TargetFormTable = OSSConvertEntryDataStore.ConvertEntryDataSet.ConvertFormList;
 
@@ -230,17 +230,17 @@ namespace MOSSConverter.MOSSAccessors.Convert
 			try {
 
                 assm = Assembly.GetExecutingAssembly();
-				executablePath = Path.GetDirectoryName( assm.Location );
-				executablePath = Path.Combine( executablePath, "OptionSetting" );
-                executable = Path.Combine( executablePath, "Option.xml" );
+				optionFolder = Path.GetDirectoryName( assm.Location );
+				optionFolder = Path.Combine( optionFolder, "OptionSetting" );
+                optionXmlFile = Path.Combine( optionFolder, "Option.xml" );
 				
 
 				optDS = new OptionDataSet();
 				// When there is no Option.xml next to the assembly, the embedded template is used
 				// instead, so the option row always exists unless the template is empty.
-				if ( File.Exists( executable ) )
+				if ( File.Exists( optionXmlFile ) )
 				{
-					optDS.ReadXml( executable );
+					optDS.ReadXml( optionXmlFile );
 				}
 				else
 				{
@@ -1171,10 +1171,10 @@ namespace MOSSConverter.MOSSAccessors.Convert
 			serverURL = this._AccOSSSite.Web.Url;
 			if ( serverURL != null && serverURL.Length > 7 )
 			{
-				string str  = serverURL.Substring( 0, serverURL.IndexOf( "://" ) );
-				string str2 = serverURL.Substring( serverURL.IndexOf("://") + 3 );
-				string[] host = str2.Split('/');
-				serverURL = str + "://" + host[ 0 ];
+				string scheme = serverURL.Substring( 0, serverURL.IndexOf( "://" ) );
+				string afterScheme = serverURL.Substring( serverURL.IndexOf("://") + 3 );
+				string[] host = afterScheme.Split('/');
+				serverURL = scheme + "://" + host[ 0 ];
 			}
 			else
 			{

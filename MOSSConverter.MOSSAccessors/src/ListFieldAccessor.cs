@@ -432,8 +432,7 @@ namespace MOSSConverter.MOSSAccessors
 			try
 			{
 				// フィールド種別ごとのプロパティ
-				SPFieldType chkFieldType = chkField.Type;
-				switch (chkFieldType)
+				switch (chkField.Type)
 				{
 					// NOTES/DB数値型
 					case SPFieldType.Number:

@@ -164,8 +164,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
                 // タイトル列の場合
                 if (strInternalNameAlias == FIELD_TITLE)
                 {
-                    SPListTemplateType barType = chkList.BaseTemplate;
-                    switch (barType)
+                    switch (chkList.BaseTemplate)
                     {
                         case SPListTemplateType.Announcements:
                         case SPListTemplateType.GenericList:

@@ -179,10 +179,10 @@ namespace MOSSConverter.MOSSAccessors.Documents {
     protected SPO.SPUser _UserDocModifiedBy;
 
     /// <summary>作成日</summary>
-    protected DateTime _DtDocCreatedBy;
+    protected DateTime _DtDocCreated;
 
     /// <summary>更新日</summary>
-    protected DateTime _DtDocModifiedBy;
+    protected DateTime _DtDocModified;
 
     /// <summary>ドキュメントのタイトル</summary>
     protected string _DocTitle;
@@ -527,7 +527,6 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
       XmlNode nodeTitle      = null;
       string  strTitle       = null;
-      string  strRetTitle;
       string  strNtsField    = string.Empty;
       string  strField       = string.Empty;
       string  returnWord     = string.Empty;
@@ -629,8 +628,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
       }
 
       // 改行を削除したタイトルを返す
-      strRetTitle = strTitle;
-      return strRetTitle;
+      return strTitle;
     }
 
     /// <summary>
@@ -959,7 +957,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
         // 作成者・更新者の取得に失敗したときは、変換を中断する。
         if(returnCode == (int)DocumentConvertStatus.CONVERT_ERROR) {
-          // Returns before the dates and title are read, so _DtDocCreatedBy, _DtDocModifiedBy and
+          // Returns before the dates and title are read, so _DtDocCreated, _DtDocModified and
           // _DocTitle keep the previous document's values.
           return returnCode;
         }
@@ -993,10 +991,10 @@ namespace MOSSConverter.MOSSAccessors.Documents {
         // DateTime.Parse uses the current culture, so the reader's date strings must be in a
         // format that culture accepts. A failure on either date gives -2, but the title is still
         // read.
-        _DtDocCreatedBy = System.DateTime.Parse(_DocReader.GetCreatedDate());
+        _DtDocCreated = System.DateTime.Parse(_DocReader.GetCreatedDate());
 
         // 更新日の取得
-        _DtDocModifiedBy = System.DateTime.Parse(_DocReader.GetModifiedDate());
+        _DtDocModified = System.DateTime.Parse(_DocReader.GetModifiedDate());
       }
       catch(Exception exc) {
 

@@ -621,11 +621,11 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                     case SPFieldType.MultiChoice:  //	複数選択項目からの変換
                                         if (xmlItem != null)
                                         {
-                                            StringBuilder sbNumericItem = new StringBuilder();
+                                            StringBuilder sbMultiChoice = new StringBuilder();
                                             // Multi-choice values are stored delimited by
                                             // CONBINE_STRING on both ends, e.g. a, b becomes
                                             // CONBINE_STRING a CONBINE_STRING b CONBINE_STRING.
-                                            sbNumericItem.Append(CONBINE_STRING);
+                                            sbMultiChoice.Append(CONBINE_STRING);
                                             foreach (XmlNode node in xmlItem.ChildNodes)
                                             {
                                                 try
@@ -639,7 +639,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                                 }
                                                 if (strSetKeyword != "")
                                                 {
-                                                    sbNumericItem.Append(strSetKeyword).Append(CONBINE_STRING);
+                                                    sbMultiChoice.Append(strSetKeyword).Append(CONBINE_STRING);
                                                 }
                                             }
                                             myFieldMultiChoice = (SPFieldMultiChoice)myField;
@@ -686,7 +686,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                                 myField.Update();
                                                 myField = myFieldMultiChoice;
                                             }
-                                            myListItem[strSPSinterName] = sbNumericItem.ToString();
+                                            myListItem[strSPSinterName] = sbMultiChoice.ToString();
                                         }
                                         break;
                                 }
@@ -1087,8 +1087,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                                         aBinary,
                                                         this._UserDocCreatedBy,
                                                         this._UserDocModifiedBy,
-                                                        this._DtDocCreatedBy,
-                                                        this._DtDocModifiedBy);
+                                                        this._DtDocCreated,
+                                                        this._DtDocModified);
                                             }
                                             catch (UnauthorizedAccessException)
                                             {
@@ -1116,8 +1116,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                                         aBinary,
                                                         this._UserDocCreatedBy,
                                                         this._UserDocModifiedBy,
-                                                        this._DtDocCreatedBy,
-                                                        this._DtDocModifiedBy);
+                                                        this._DtDocCreated,
+                                                        this._DtDocModified);
                                             }
                                             catch (UnauthorizedAccessException)
                                             {
@@ -1262,17 +1262,17 @@ namespace MOSSConverter.MOSSAccessors.Documents
             DateTime dtSpsList;
             bool blnChangingName = false;
 
-            string strCollideFileExistsNtsModified = string.Empty;
+            string strNonCollidingName = string.Empty;
 
             try
             {
                 // SPSの文書ライブラリに登録されている同名ファイルを検索する
                 // 同名が在った時には変換するファイル名を変更する
-                strCollideFileExistsNtsModified = CommonFunctions.CheckSameNameFile(myFileCols, strFileName, strExtension);
+                strNonCollidingName = CommonFunctions.CheckSameNameFile(myFileCols, strFileName, strExtension);
                 // CheckSameNameFile returns a different name only when a file called strFileName
                 // already exists in the library; that difference is the only signal that this
                 // upload is a replacement of an existing file rather than a fresh add.
-                if (strCollideFileExistsNtsModified != strFileName)
+                if (strNonCollidingName != strFileName)
                 {
                     blnChangingName = true;
                 }
@@ -1306,7 +1306,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                             if (sameNameFile.CheckOutStatus == SPFile.SPCheckOutStatus.None)
                             {
                                 // SPS側の更新日がNotesの更新日以降であれば登録しない。
-                                if (dtSpsList >= _DtDocModifiedBy)
+                                if (dtSpsList >= _DtDocModified)
                                 {
                                     _Logger.WriteEntry(LogLevel.Simple, LogMessageType.DocID, strFileName, strFileName,
                                         MessageLevel.Warning, "CheckAndAddFiles()", "該当ファイルはNotesのファイルと同じか、または新しいため、登録しません。");
@@ -1319,7 +1319,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                     // CheckSameNameFile with overwrite set, and without the author
                                     // and date overload, so the explicit author and date arguments
                                     // apply only to fresh adds.
-                                    uploadFile = myFileCols.Add(strCollideFileExistsNtsModified, byteData, true);
+                                    uploadFile = myFileCols.Add(strNonCollidingName, byteData, true);
                                 }
                             }
                             else
@@ -1351,8 +1351,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
                                     byteData,
                                     this._UserDocCreatedBy,
                                     this._UserDocModifiedBy,
-                                    this._DtDocCreatedBy,
-                                    this._DtDocModifiedBy);
+                                    this._DtDocCreated,
+                                    this._DtDocModified);
                         }
                         catch (UnauthorizedAccessException)
                         {

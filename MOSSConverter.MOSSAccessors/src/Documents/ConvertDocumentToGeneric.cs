@@ -242,7 +242,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 			StringCollection myList = null;
 			DocumentPlaceHolder myHolder = null;
 			int iReturn = (int)DocumentConvertStatus.CONVERT_SUCCESS;
-			bool hasNotesField = false;
+			bool notesFieldUnreadable = false;
 			bool isReadOnly = false;
 			bool isCommonData = false;
 			bool isFind = false;
@@ -265,7 +265,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 					// Rows not marked for conversion are skipped entirely, including any logging.
 					if (myRow.ConvertField)
 					{
-						hasNotesField = false;
+						notesFieldUnreadable = false;
 						isCommonData = false;
 						myItem = null;
 						notesField = myRow.NtsDocField;
@@ -301,14 +301,14 @@ namespace MOSSConverter.MOSSAccessors.Documents
 							catch
 							{
 								_Logger.WriteEntry(LogWriter.LogLevel.Simple, LogWriter.LogMessageType.DocField, notesField, spsField, LogWriter.MessageLevel.Error, "AddForm()", "Notesフォームからデータを取得できませんでした。該当するフィールドが存在しない可能性があります。スキップします。");
-								// The flag's name is inverted: true means the Notes field could
-								// not be read, and the row only raises the warning count.
-								hasNotesField = true;
+								// The Notes field could not be read; the row only raises the
+								// warning count.
+								notesFieldUnreadable = true;
 							}
 
 							//フィールドチェック
 							mySPField = null;
-							if (!hasNotesField)
+							if (!notesFieldUnreadable)
 							{
 								//フィールドチェック
 								mySPField = myListItem.Fields[spsField];
@@ -525,16 +525,16 @@ namespace MOSSConverter.MOSSAccessors.Documents
 											isCheckSpace = false;
 
 											//追加対象の値とフィールド選択肢を比較し、存在しなかったら追加する
-											foreach (string Values in myList)
+											foreach (string choice in myList)
 											{
 												// The placeholder choice marks a column with no real
 												// choices yet; it is removed only when a new value
 												// is about to be added.
-												if (Values == "(選択肢なし:SharePointConverter)")
+												if (choice == "(選択肢なし:SharePointConverter)")
 												{
 													isCheckSpace = true;
 												}
-												if (Values == notesData)
+												if (choice == notesData)
 												{
 													isFind = true;
 													break;
@@ -596,13 +596,13 @@ namespace MOSSConverter.MOSSAccessors.Documents
 
 												isFind = false;
 												isCheckSpace = false;
-												foreach (string Values in myList)
+												foreach (string choice in myList)
 												{
-													if (Values == "(選択肢なし:SharePointConverter)")
+													if (choice == "(選択肢なし:SharePointConverter)")
 													{
 														isCheckSpace = true;
 													}
-													if (notesData == Values)
+													if (notesData == choice)
 													{
 														isFind = true;
 														break;
@@ -1005,7 +1005,7 @@ namespace MOSSConverter.MOSSAccessors.Documents
 			DateTime dateTarget;
 			int[] iResult = null;
 			bool isUpdate = false;
-			string visibleUnid = string.Empty;
+			string unidInternalName = string.Empty;
 			string accessUrl = string.Empty;
 			string dealUrl = string.Empty;
 
@@ -1024,8 +1024,8 @@ namespace MOSSConverter.MOSSAccessors.Documents
 					sbQuery.Append(QUERY_BEGIN_START);
 					// Items are matched on the Notes document ID column, looked up by its internal
 					// name so the CAML query uses the name it requires.
-					visibleUnid = CommonFunctions.GetInternalName(this._MyList, "Notesの文書ID(UNID)");
-					sbQuery.Append(visibleUnid);
+					unidInternalName = CommonFunctions.GetInternalName(this._MyList, "Notesの文書ID(UNID)");
+					sbQuery.Append(unidInternalName);
 					sbQuery.Append(QUERY_BEGIN_END);
 					sbQuery.Append(this._DocReader.GetID());
 					sbQuery.Append(QUERY_END);

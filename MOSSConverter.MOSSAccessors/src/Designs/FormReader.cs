@@ -330,7 +330,7 @@ namespace MOSSConverter.MOSSAccessors.Designs
         {
             XmlNode tmpNode = null;
             string tmpPath = null;
-            string rtnValue = null; ;
+            string rtnValue = null;
 
             if (_IMDocument == null)
             {

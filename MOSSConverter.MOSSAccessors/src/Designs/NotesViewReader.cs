@@ -110,34 +110,34 @@ namespace MOSSConverter.MOSSAccessors.Designs
         //
         public override bool IsPrivate()
         {
-            bool isDef = false;
-            try { isDef = bool.Parse(this.GetStringByXPath(ELEMENT_ISPRIVATE)); }
-            catch { isDef = false; }
-            return isDef;
+            bool bRet = false;
+            try { bRet = bool.Parse(this.GetStringByXPath(ELEMENT_ISPRIVATE)); }
+            catch { bRet = false; }
+            return bRet;
         }
         //
         public override bool IsView()
         {
-            bool isDef = false;
-            try { isDef = bool.Parse(this.GetStringByXPath(ELEMENT_ISVIEW)); }
-            catch { isDef = false; }
-            return isDef;
+            bool bRet = false;
+            try { bRet = bool.Parse(this.GetStringByXPath(ELEMENT_ISVIEW)); }
+            catch { bRet = false; }
+            return bRet;
         }
         //
         public override bool IsFolder()
         {
-            bool isDef = false;
-            try { isDef = bool.Parse(this.GetStringByXPath(ELEMENT_ISFOLDER)); }
-            catch { isDef = false; }
-            return isDef;
+            bool bRet = false;
+            try { bRet = bool.Parse(this.GetStringByXPath(ELEMENT_ISFOLDER)); }
+            catch { bRet = false; }
+            return bRet;
         }
         //
         public override bool IsCalendar()
         {
-            bool isDef = false;
-            try { isDef = bool.Parse(this.GetStringByXPath(ELEMENT_ISCALENDAR)); }
-            catch { isDef = false; }
-            return isDef;
+            bool bRet = false;
+            try { bRet = bool.Parse(this.GetStringByXPath(ELEMENT_ISCALENDAR)); }
+            catch { bRet = false; }
+            return bRet;
         }
         //
         // テキストフィールド

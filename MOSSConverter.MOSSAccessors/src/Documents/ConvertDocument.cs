@@ -179,10 +179,10 @@ namespace MOSSConverter.MOSSAccessors.Documents {
     protected SPO.SPUser _UserDocModifiedBy;
 
     /// <summary>作成日</summary>
-    protected DateTime _DtDocCreatedBy;
+    protected DateTime _DtDocCreated;
 
     /// <summary>更新日</summary>
-    protected DateTime _DtDocModifiedBy;
+    protected DateTime _DtDocModified;
 
     /// <summary>ドキュメントのタイトル</summary>
     protected string _DocTitle;
@@ -453,16 +453,16 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
       SPO.SPField fieldID      = null;
       bool        isFieldRo    = false; //現在読み取り専用だったかどうかを記録するフラグ
-      int         iReturnValue = -1;
+      int         iReturnValue = (int)DocumentConvertStatus.CONVERT_SUCCESS;
 
       try {
-        fieldID   = ((SPO.SPItem)myListItem).Fields["Notesの文書ID(UNID)"]; // UNIDの書き込み先フィールド
+        fieldID   = myListItem.Fields["Notesの文書ID(UNID)"]; // UNIDの書き込み先フィールド
         isFieldRo = fieldID.ReadOnlyField;                                   // 現在、読み取り専用フィールドかどうかを記録しておく
         // The field is made writable just for this assignment and then put back. If the write
         // throws, the restore is skipped and the field stays writable. The value only reaches the
         // list when the caller updates the item.
         fieldID.ReadOnlyField = false;                                       // 読み取り専用でないものとして書き込みオブジェクトにセットする
-        ((SPO.SPItem)myListItem)["Notesの文書ID(UNID)"] = _DocReader.GetID();  // ドキュメントを取得して、ID(UNID)をセットする 
+        myListItem["Notesの文書ID(UNID)"] = _DocReader.GetID();  // ドキュメントを取得して、ID(UNID)をセットする 
         fieldID.ReadOnlyField = isFieldRo;                                   // もとが読み取り専用なら、再び戻しておく
       }
       catch(Exception ex) {
@@ -492,13 +492,13 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
       SPO.SPField fieldID      = null;
       bool        isFieldRo    = false; //現在読み取り専用だったかどうかを記録するフラグ
-      int         iReturnValue = -1;
+      int         iReturnValue = (int)DocumentConvertStatus.CONVERT_SUCCESS;
 
       try {
-        fieldID   = ((SPO.SPItem)myListItem).Fields["Notesのオリジナルファイル名(OrgFileName)"]; // ファイル名の書き込み先フィールド
+        fieldID   = myListItem.Fields["Notesのオリジナルファイル名(OrgFileName)"]; // ファイル名の書き込み先フィールド
         isFieldRo = fieldID.ReadOnlyField;                                                        // 現在、読み取り専用フィールドかどうかを記録しておく
         fieldID.ReadOnlyField = false;                                                            // 読み取り専用でないものとして書き込みオブジェクトにセットする
-        ((SPO.SPItem)myListItem)["Notesのオリジナルファイル名(OrgFileName)"] = strFileName;          // オリジナルファイル名をセットする 
+        myListItem["Notesのオリジナルファイル名(OrgFileName)"] = strFileName;          // オリジナルファイル名をセットする 
         fieldID.ReadOnlyField = isFieldRo;                                                        // もとが読み取り専用なら、再び戻しておく
       }
       catch(Exception exc) {
@@ -527,7 +527,6 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
       XmlNode nodeTitle      = null;
       string  strTitle       = null;
-      string  strRetTitle;
       string  strNtsField    = string.Empty;
       string  strField       = string.Empty;
       string  returnWord     = string.Empty;
@@ -629,8 +628,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
       }
 
       // 改行を削除したタイトルを返す
-      strRetTitle = strTitle;
-      return strRetTitle;
+      return strTitle;
     }
 
     /// <summary>
@@ -654,7 +652,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
     /// <returns>on success -1; on failure -2</returns>
     protected int GetLibCommonInfo() {
 
-      int    returnCode      = -1;
+      int    returnCode      = (int)DocumentConvertStatus.CONVERT_SUCCESS;
       string notesAuthor     = string.Empty;
       string authorString    = string.Empty;
       string notesLastUpdate = string.Empty;
@@ -668,9 +666,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
           // ドキュメントの作成者のドメインユーザを取得
           try {
             notesAuthor = _DocReader.GetAuthor();
-            // ConvertNotesNameToWindows returns object; the cast throws InvalidCastException if it
-            // is not a string, and that is handled like a failed lookup.
-            authorString = (string)CommonFunctions.ConvertNotesNameToWindows(notesAuthor);
+            authorString = CommonFunctions.ConvertNotesNameToWindows(notesAuthor);
           }
           catch(Exception ex) {
 
@@ -819,7 +815,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
             notesLastUpdate = _DocReader.GetUpdatedBy();
             // authString is reused for the modifier, so it is reassigned here before the null test
             // below.
-            authorString = (string)CommonFunctions.ConvertNotesNameToWindows(notesLastUpdate);
+            authorString = CommonFunctions.ConvertNotesNameToWindows(notesLastUpdate);
           }
           catch(Exception ex) {
 
@@ -961,7 +957,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
         // 作成者・更新者の取得に失敗したときは、変換を中断する。
         if(returnCode == (int)DocumentConvertStatus.CONVERT_ERROR) {
-          // Returns before the dates and title are read, so _DtDocCreatedBy, _DtDocModifiedBy and
+          // Returns before the dates and title are read, so _DtDocCreated, _DtDocModified and
           // _DocTitle keep the previous document's values.
           return returnCode;
         }
@@ -995,10 +991,10 @@ namespace MOSSConverter.MOSSAccessors.Documents {
         // DateTime.Parse uses the current culture, so the reader's date strings must be in a
         // format that culture accepts. A failure on either date gives -2, but the title is still
         // read.
-        _DtDocCreatedBy = System.DateTime.Parse(_DocReader.GetCreatedDate());
+        _DtDocCreated = System.DateTime.Parse(_DocReader.GetCreatedDate());
 
         // 更新日の取得
-        _DtDocModifiedBy = System.DateTime.Parse(_DocReader.GetModifiedDate());
+        _DtDocModified = System.DateTime.Parse(_DocReader.GetModifiedDate());
       }
       catch(Exception exc) {
 
@@ -1075,7 +1071,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
             // 指定されたNotesユーザ名に対応するWindowsユーザ名を取得する
             try {
-              windowsName = (string)CommonFunctions.ConvertNotesNameToWindows(notesName);
+              windowsName = CommonFunctions.ConvertNotesNameToWindows(notesName);
             }
             catch(Exception ex) {
 
@@ -1321,7 +1317,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
 
               // 指定されたNotesユーザ名に対応するWindowsユーザ名を取得する
               try {
-                windowsName = (string)CommonFunctions.ConvertNotesNameToWindows(notesName);
+                windowsName = CommonFunctions.ConvertNotesNameToWindows(notesName);
               }
               catch(Exception ex) {
 
@@ -1656,7 +1652,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
       // " tag do not open the text; inner and trailing breaks stay. HtmlDecode runs after tag
       // removal, so an encoded "&lt;" in the body becomes "<" in the result and is never taken as
       // a tag.
-      return HttpUtility.HtmlDecode(text.TrimStart(System.Convert.ToChar(System.Convert.ToChar("\r")), System.Convert.ToChar("\n")));
+      return HttpUtility.HtmlDecode(text.TrimStart(System.Convert.ToChar("\r"), System.Convert.ToChar("\n")));
     }
 
     #endregion Define Public Method
@@ -1748,7 +1744,6 @@ namespace MOSSConverter.MOSSAccessors.Documents {
     protected virtual string GetKeywordValue(string strKey, string strFieldName) {
 
       NotesFormBean      fb         = null;
-      NotesFieldBean     fieldBean  = null;
       string             strRet     = "";
 
       // 分析情報チェック
@@ -1762,8 +1757,7 @@ namespace MOSSConverter.MOSSAccessors.Documents {
         fb = (NotesFormBean)_DesignIndex[_EntryFormListRow.FormID];
         if(fb != null) {
 
-          foreach(object fieldbj in fb.FieldList) {
-            fieldBean = (NotesFieldBean)fieldbj;
+          foreach(NotesFieldBean fieldBean in fb.FieldList) {
 
             if(fieldBean.FieldName == strFieldName) {
               try {

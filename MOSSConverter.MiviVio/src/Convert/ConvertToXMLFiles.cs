@@ -470,7 +470,7 @@ namespace MOSSConverter.MiviVio.Convert
                 {
                     // Design documents get -1 because they never use a number; their folder is
                     // built from the type and title instead.
-                    dr.DocumentNo = -1;
+                    dr.DocumentNo = DocumentRecord.DESIGN_DOCUMENT_NO;
                 }
 
                 // Documentテーブルに記録する。

@@ -14,7 +14,7 @@ namespace MOSSConverter.MiviVio.Documents {
     internal static DesignDocument NewInstance(Database db, IntPtr hNote, DocumentType wType) {
       // Masks wType so only the design class is left for the switch; the unmasked wType is still
       // passed to the constructors.
-      DocumentType wDesignType = (DocumentType)(wType & (DocumentType)28671);
+      DocumentType wDesignType = wType & (DocumentType)TYPEMASK;
       string sDesignFlags;
       ushort wRC = ObtaNixNative.GetDocumentDesignFlags(hNote, out sDesignFlags);
       // No document object will own the note handle if this fails, so it is closed here before

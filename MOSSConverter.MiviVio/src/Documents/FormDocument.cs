@@ -57,7 +57,7 @@ namespace MOSSConverter.MiviVio.Documents
 		/// </value>
 		public virtual bool IsSubForm
 		{
-			get { return HasDesignFlag(DesignFlags, 'U'); }
+			get { return HasDesignFlag(DesignFlags, DESIGN_FLAG_SUBFORM); }
 		}
 
 		#endregion

@@ -45,7 +45,7 @@ namespace MOSSConverter.MiviVio.Documents
             {
                 // Folder and calendar checks test one flag each and are independent, so both could
                 // be true on the same design.
-                return HasDesignFlag(DesignFlags, 'F');
+                return HasDesignFlag(DesignFlags, DESIGN_FLAG_FOLDER_VIEW);
             }
         }
 
@@ -56,7 +56,7 @@ namespace MOSSConverter.MiviVio.Documents
         {
             get
             {
-                return HasDesignFlag(DesignFlags, 'c');
+                return HasDesignFlag(DesignFlags, DESIGN_FLAG_CALENDAR_VIEW);
             }
         }
 

@@ -22,11 +22,11 @@ namespace MOSSConverter.MiviVio.Items
             get
             {
                 ConverterSchemas.ViewColumnFormatSortOrder result;
-                if (((int)(this.Format1.Flags1) & 0x0001) == 0)
+                if ((this.Format1.Flags1 & ConverterSchemas.ViewColumnFormatFlags1.Sort) == 0)
                 {
                     result = ConverterSchemas.ViewColumnFormatSortOrder.None;
                 }
-                else if (((int)(this.Format1.Flags1) & 0x0004) == 0)
+                else if ((this.Format1.Flags1 & ConverterSchemas.ViewColumnFormatFlags1.SortDescending) == 0)
                 {
                     result = ConverterSchemas.ViewColumnFormatSortOrder.Ascending;
                 }
@@ -39,7 +39,7 @@ namespace MOSSConverter.MiviVio.Items
         }
         internal virtual bool IsSortCategorize
         {
-            get { return (((int)(this.Format1.Flags1) & 0x0002) != 0); }
+            get { return ((this.Format1.Flags1 & ConverterSchemas.ViewColumnFormatFlags1.SortCategorize) != 0); }
         }
 
         internal ConverterSchemas.ViewColumnFormatDataType DataType

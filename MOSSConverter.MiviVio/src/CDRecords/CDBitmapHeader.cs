@@ -62,7 +62,7 @@ namespace MOSSConverter.MiviVio.CDRecords
             }
 
             PixelFormat pxf = GetPixelFormat();
-            using (Bitmap bmp = new Bitmap((int)tag.Width, (int)tag.Height, pxf))
+            using (Bitmap bmp = new Bitmap(tag.Width, tag.Height, pxf))
             {
                 if (tag.ColorCount > 0)
                 {

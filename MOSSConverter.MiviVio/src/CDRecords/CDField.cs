@@ -150,7 +150,7 @@ namespace MOSSConverter.MiviVio.CDRecords
                         string s;
                         wRet = ObtaNixNative.GetCDRecordString(lpvRecord, dwStringOffset, wLength, out s);
                         ObtaNixException.ThrowExceptionIfError(wRet);
-                        dwStringOffset += (uint)wLength;
+                        dwStringOffset += wLength;
 
                         sKeywords[i] = s;
                     }

@@ -85,7 +85,7 @@ namespace MOSSConverter.MiviVio.CDRecords
             dwRecordLen = (dwRecordLen > dwHeaderLen) ? dwRecordLen - dwHeaderLen : 0;
             // Data length is capped at the bytes actually left after the header, so a too-large
             // DataLength cannot read past the record.
-            UInt32 dwDataLen = Math.Min((UInt32)tag.DataLength, dwRecordLen);
+            UInt32 dwDataLen = Math.Min(tag.DataLength, dwRecordLen);
 
             // Empty data, active objects, OLE rich text and action hotspots all yield an empty
             // array rather than null.

@@ -22,7 +22,7 @@ namespace MOSSConverter.MiviVio.CDRecords {
 
 			uint dwHeaderLen = (uint)Marshal.SizeOf(typeof(Tag));
 			uint dwAvailable = dwRecordLen > dwHeaderLen ? dwRecordLen - dwHeaderLen : 0;
-			this.bData = new byte[Math.Min((uint)tag.DataSize, dwAvailable)];
+			this.bData = new byte[Math.Min(tag.DataSize, dwAvailable)];
 			lpvRecord = new IntPtr(lpvRecord.ToInt64() + Marshal.SizeOf(typeof(Tag)));
 			Marshal.Copy(lpvRecord, bData, 0, bData.Length);
 		}

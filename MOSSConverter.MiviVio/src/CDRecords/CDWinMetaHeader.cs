@@ -71,7 +71,7 @@ namespace MOSSConverter.MiviVio.CDRecords
             check = (UInt16)(check ^ x);
             check = (UInt16)(check ^ y);
             check = (UInt16)(check ^ 1440);
-            bw.Write((UInt16)check);
+            bw.Write(check);
 
             bw.Flush();
         }

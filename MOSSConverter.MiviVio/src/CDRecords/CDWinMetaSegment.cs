@@ -19,7 +19,7 @@ namespace MOSSConverter.MiviVio.CDRecords
             : base(item, lpvRecord, wRecordType, dwRecordLen)
         {
             tag = (Tag)Marshal.PtrToStructure(lpvRecord, typeof(Tag));
-            bData = new byte[(int)tag.DataSize];
+            bData = new byte[tag.DataSize];
             lpvRecord = new IntPtr(lpvRecord.ToInt64() + Marshal.SizeOf(typeof(Tag)));
             Marshal.Copy(lpvRecord, bData, 0, bData.Length);
         }

@@ -79,7 +79,7 @@ namespace MOSSConverter.MiviVio.Documents {
           foreach (string sName in ((string)iTitle.Value).Split(new char[] { '|' }))
             names.Add(sName.Trim());
         } else if (iTitle.Type == ItemType.TextList)
-          names.AddRange((string[])(object)iTitle.Values);
+          names.AddRange((string[])iTitle.Values);
       }
       // Falling back to the UNID keeps Names non-empty and gives untitled design documents a
       // distinct title.

@@ -162,7 +162,7 @@ namespace MOSSConverter.MiviVio.Documents
 		{
 			get
 			{
-                return ((ushort)wType & (ushort)DocumentType.Default) != 0;
+                return (wType & DocumentType.Default) != 0;
 			}
 		}
 
@@ -173,7 +173,7 @@ namespace MOSSConverter.MiviVio.Documents
 		{
 			get
 			{
-				return (((ushort)wType & (ushort)DocumentType.Private) != 0);
+				return ((wType & DocumentType.Private) != 0);
 			}
 		}
 
@@ -372,7 +372,7 @@ namespace MOSSConverter.MiviVio.Documents
             {
                 // Only TEXT and TEXTLIST items count, and every bit in flags must be set on the
                 // item.
-                if ((int)item.Type == (int)ItemType.Text || (int)item.Type == (int)ItemType.TextList)
+                if (item.Type == ItemType.Text || item.Type == ItemType.TextList)
                 {
                     if ((item.Flags & flags) == flags)
                     {
@@ -597,7 +597,7 @@ namespace MOSSConverter.MiviVio.Documents
                     }
                 }
             }
-            else if ((int)item.Type == (int)ItemType.TextList)
+            else if (item.Type == ItemType.TextList)
             {
                 string[] names = (string[])item.Values;
                 // In list form the entries come in triples whose third element is the face name,

@@ -100,7 +100,7 @@ namespace MOSSConverter.MiviVio.Items
                     CDPabReferenceToHtml(writer, (CDPabReference)cdr);
                     break;
                 case CDRecordType.CD_PARAGRAPH:
-                    CDParagraphToHtml(writer, (CDRecord)cdr);
+                    CDParagraphToHtml(writer, cdr);
                     break;
                 case CDRecordType.CD_GRAPHIC:
                     CDGraphicToHtml(writer, (CDGraphic)cdr);
@@ -827,7 +827,7 @@ namespace MOSSConverter.MiviVio.Items
             {
                 if (cdr is ISavable)
                 {
-                    if (cdr is CDBitmapHeader && fSkipBitmap != false)
+                    if (cdr is CDBitmapHeader && fSkipBitmap)
                     {
                         fSkipBitmap = false;
                     }

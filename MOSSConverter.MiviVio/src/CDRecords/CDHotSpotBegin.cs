@@ -1,5 +1,4 @@
 using System;
-using m4enet = MOSSConverter.MiviVio.Native;
 using System.Runtime.InteropServices;
 using MOSSConverter.MiviVio.Native;
 
@@ -68,7 +67,7 @@ namespace MOSSConverter.MiviVio.CDRecords
         [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Ansi)]
         internal struct Tag
         {
-            public m4enet.WSIG Header;
+            public WSIG Header;
             public TypeEnum Type;
             public FlagEnum Flags;
             public UInt16 DataLength;

@@ -132,11 +132,11 @@ namespace MOSSConverter.MiviVio
         /// <param name="sSeparator">値を分割する記号。nullの場合は、値は分割されない。</param>
         private static void AppendNotesEnvironment(string sKey, string sValue, string sSeparator)
         {
-            string sNewValue = ObtaNixNative.GetEnvironmentString(sKey);
-            if (sNewValue != String.Empty)
+            string sCurrentValue = ObtaNixNative.GetEnvironmentString(sKey);
+            if (sCurrentValue != String.Empty)
             {
                 // 値が存在する場合、存在確認を行う
-                if (sNewValue.IndexOf(sValue, StringComparison.OrdinalIgnoreCase) >= 0)
+                if (sCurrentValue.IndexOf(sValue, StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     // 存在している場合は何もしない
                     return;
@@ -144,7 +144,7 @@ namespace MOSSConverter.MiviVio
                 else if (sSeparator != null)
                 {
                     // 値を追加する
-                    sValue = sValue + sSeparator + sNewValue;
+                    sValue = sValue + sSeparator + sCurrentValue;
                 }
             }
 

@@ -28,10 +28,10 @@ namespace MOSSConverter.MiviVio.Acl
             //> とりあえず役割はないので空の配列を設定している
             string[] roles = new string[0];
 
-            AccessControl acl
+            AccessControl ac
                 = new AccessControl(sName, (ConverterSchemas.AccessControlLevel)wLevel,
                                     (ConverterSchemas.AccessControlFlags)wFlags, roles);
-            this.Add(acl);
+            this.Add(ac);
         }
     }
 }

@@ -281,21 +281,21 @@ namespace MOSSConverter.MiviVio.Convert
                 AppendChildDatabaseNode(xnAc, XmlNodeType.Element, "level").InnerText = ac.Level.ToString();
 
                 // 属性一覧ノードを作成して、ACノードに追加する。
-                XmlNode xn1 = AppendChildDatabaseNode(xnAc, XmlNodeType.Element, "flags");
+                XmlNode xnFlags = AppendChildDatabaseNode(xnAc, XmlNodeType.Element, "flags");
 
                 // 属性ごとに属性ノードを作成して、属性ノードを属性一覧ノードに追加する。
                 foreach (string sFlag in ac.Flags.ToString().Split(','))
                 {
-                    AppendChildDatabaseNode(xn1, XmlNodeType.Element, "flag").InnerText = sFlag.Trim();
+                    AppendChildDatabaseNode(xnFlags, XmlNodeType.Element, "flag").InnerText = sFlag.Trim();
                 }
 
                 // アクセス役割名リストを作成して作成して、ACノードに追加する。
-                XmlNode xn2 = AppendChildDatabaseNode(xnAc, XmlNodeType.Element, "roles");
+                XmlNode xnRoles = AppendChildDatabaseNode(xnAc, XmlNodeType.Element, "roles");
 
                 // 役割ごとに役割ノードを作成して、役割ノードを役割一覧ノードに追加する。
                 foreach (string sRole in ac.Roles)
                 {
-                    AppendChildDatabaseNode(xn2, XmlNodeType.Element, "role").InnerText = sRole;
+                    AppendChildDatabaseNode(xnRoles, XmlNodeType.Element, "role").InnerText = sRole;
                 }
             }
         }
@@ -584,7 +584,7 @@ namespace MOSSConverter.MiviVio.Convert
                 int j;
 
                 // 置換対象の文字列と置換後の文字列。
-                string s1, s2;
+                string sValidPart, sEscaped;
 
                 // 置換対象の文字。
                 ushort u;
@@ -593,19 +593,19 @@ namespace MOSSConverter.MiviVio.Convert
                 while ((j = sFileName.IndexOfAny(this.cInvalidFileNameChars, i)) >= 0)
                 {
                     // 置換対象文字までを保存して置き換えたい文字列を抜き出して進める。
-                    s1 = sFileName.Substring(i, j - i);
+                    sValidPart = sFileName.Substring(i, j - i);
                     // The search always starts after the last replaced character, so the loop ends
                     // once no invalid character is left.
                     i = j;
-                    sb.Append(s1);
+                    sb.Append(sValidPart);
 
                     // 置換対象の文字を%xxxxに置き換える。
                     u = sFileName[i++];
                     // Each bad character becomes % followed by four upper-case hex digits of its
                     // UTF-16 code unit; for example ':' (0x3A) becomes %003A. A surrogate pair is
                     // escaped as two separate units only if one of its units is in the list.
-                    s2 = string.Format("%{0:X4}", u);
-                    sb.Append(s2);
+                    sEscaped = string.Format("%{0:X4}", u);
+                    sb.Append(sEscaped);
                 }
 
                 // 置換対象文字があったときは最後の余りを保存して置き換えた文字列を返す。
@@ -1105,15 +1105,15 @@ namespace MOSSConverter.MiviVio.Convert
         protected virtual void AppendFilesDocumentNodes(XmlWriter xw, ICollection<ISavable> files, FileCategory category)
         {
             // 保存対象のファイルの数だけ繰り返す。
-            foreach (ISavable item in files)
+            foreach (ISavable file in files)
             {
                 // カテゴリが指定したものの場合、情報を出力する。
-                if (item.Category == category)
+                if (file.Category == category)
                 {
                     // file要素を開始し、属性を出力し、要素を終了する。
                     xw.WriteStartElement("file");
-                    xw.WriteAttributeString("name", item.OriginalFileName);
-                    xw.WriteAttributeString("ref", item.UniqueFileName);
+                    xw.WriteAttributeString("name", file.OriginalFileName);
+                    xw.WriteAttributeString("ref", file.UniqueFileName);
                     xw.WriteEndElement();
                 }
             }
@@ -1394,12 +1394,12 @@ namespace MOSSConverter.MiviVio.Convert
         protected virtual void SaveDocumentFiles(string sDirectory, ICollection<ISavable> files)
         {
             // 保存対象のファイルの数だけ繰り返す。
-            foreach (ISavable item in files)
+            foreach (ISavable file in files)
             {
                 // カテゴリがImageかAttachmentでない場合、次の項目に行く。
                 string topDir;
 
-                switch (item.Category)
+                switch (file.Category)
                 {
                     case FileCategory.Image:
                         topDir = "images";
@@ -1421,10 +1421,10 @@ namespace MOSSConverter.MiviVio.Convert
                 }
 
                 // ファイルをディレクトリの下に保存する。
-                string path = Path.Combine(sFileNameDirectory, item.UniqueFileName);
+                string path = Path.Combine(sFileNameDirectory, file.UniqueFileName);
                 // UniqueFileName is the name on disk and also the ref written into Document.xml,
                 // so the two have to match for the reference to find the file.
-                item.SaveTo(path);
+                file.SaveTo(path);
             }
         }
         #endregion

@@ -118,12 +118,12 @@ namespace MOSSConverter.MiviVio.Databases
                     // open collection handle is reused rather than reopened.
                     if (hColDesigns == 0)
                     {
-                        uint hView;
+                        uint nidView;
                         ushort nRetCode;
 
-                        nRetCode = ObtaNixNative.GetDesignView(hDBData, out hView);
+                        nRetCode = ObtaNixNative.GetDesignView(hDBData, out nidView);
                         ObtaNixException.ThrowExceptionIfError(nRetCode);
-                        nRetCode = ObtaNixNative.OpenDocumentCollection(hDBData, hDBData, hView, false, out hColDesigns);
+                        nRetCode = ObtaNixNative.OpenDocumentCollection(hDBData, hDBData, nidView, false, out hColDesigns);
                         ObtaNixException.ThrowExceptionIfError(nRetCode);
                     }
                     colDesigns = new DocumentCollection(this, hColDesigns);
@@ -157,14 +157,14 @@ namespace MOSSConverter.MiviVio.Databases
                     // it but failed later, the next read reuses it instead of opening another.
                     if (hColDocuments == 0)
                     {
-                        uint hView;
+                        uint nidView;
                         ushort nRetCode;
 
                         // The view is looked up in the helper database, but the collection below
                         // reads notes from hDBData. The view only supplies the selection.
-                        nRetCode = ObtaNixNative.FindView(hDBView, "($All)", out hView);
+                        nRetCode = ObtaNixNative.FindView(hDBView, "($All)", out nidView);
                         ObtaNixException.ThrowExceptionIfError(nRetCode);
-                        nRetCode = ObtaNixNative.OpenDocumentCollection(hDBData, hDBView, hView, true, out hColDocuments);
+                        nRetCode = ObtaNixNative.OpenDocumentCollection(hDBData, hDBView, nidView, true, out hColDocuments);
                         ObtaNixException.ThrowExceptionIfError(nRetCode);
                     }
                     colDocuments = new DocumentCollection(this, hColDocuments);
@@ -178,13 +178,13 @@ namespace MOSSConverter.MiviVio.Databases
         /// </summary>
         public Document GetHelpAboutDocument()
         {
-            uint hDocument;
+            uint nidDocument;
             Document docHelpAbout;
             ushort nRetCode;
 
-            nRetCode = ObtaNixNative.GetHelpAboutDocument(hDBData, out hDocument);
+            nRetCode = ObtaNixNative.GetHelpAboutDocument(hDBData, out nidDocument);
             ObtaNixException.ThrowExceptionIfError(nRetCode);
-            docHelpAbout = Document.NewInstance(this, hDocument);
+            docHelpAbout = Document.NewInstance(this, nidDocument);
             return docHelpAbout;
         }
 
@@ -193,13 +193,13 @@ namespace MOSSConverter.MiviVio.Databases
         /// </summary>
         public Document GetHelpUsingDocument()
         {
-            uint hDocument;
+            uint nidDocument;
             Document docHelpUsing;
             ushort nRetCode;
 
-            nRetCode = ObtaNixNative.GetHelpUsingDocument(hDBData, out hDocument);
+            nRetCode = ObtaNixNative.GetHelpUsingDocument(hDBData, out nidDocument);
             ObtaNixException.ThrowExceptionIfError(nRetCode);
-            docHelpUsing = Document.NewInstance(this, hDocument);
+            docHelpUsing = Document.NewInstance(this, nidDocument);
             return docHelpUsing;
         }
 
@@ -399,17 +399,17 @@ namespace MOSSConverter.MiviVio.Databases
         public virtual FormDocument FindFormDocument(string sName)
         {
             FormDocument docForm = null;
-            uint hDocument;
+            uint nidDocument;
             ushort nRetCode;
 
-            nRetCode = ObtaNixNative.FindFormDesignDocument(hDBData, sName, out hDocument);
+            nRetCode = ObtaNixNative.FindFormDesignDocument(hDBData, sName, out nidDocument);
             // A zero return code means a form was found. A code whose GetErrorCode is 1028 returns
             // null, and any other code throws.
             if (nRetCode == 0)
             {
                 // The cast throws InvalidCastException if NewInstance returns a type other than
                 // FormDocument for this note.
-                docForm = (FormDocument)Document.NewInstance(this, hDocument);
+                docForm = (FormDocument)Document.NewInstance(this, nidDocument);
             }
             else if (ObtaNixNative.GetErrorCode(nRetCode) != 1028)
             {

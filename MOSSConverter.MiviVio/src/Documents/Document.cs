@@ -135,11 +135,11 @@ namespace MOSSConverter.MiviVio.Documents
 		{
 			get
 			{
-				Item obj = GetItem("$REF");
-                if (obj == null)
+				Item item = GetItem("$REF");
+                if (item == null)
                     return null;
                 else
-                    return (string)obj.Value;
+                    return (string)item.Value;
 			}
 		}
 

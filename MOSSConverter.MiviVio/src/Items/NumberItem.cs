@@ -19,11 +19,11 @@ namespace MOSSConverter.MiviVio.Items
 		/// </summary>
 		protected override object GetValue()
 		{
-			double wValue;
-			ushort result = Native.ObtaNixNative.GetItemNumberValue(this.bidValue, out wValue);
+			double dValue;
+			ushort result = Native.ObtaNixNative.GetItemNumberValue(this.bidValue, out dValue);
 			ObtaNixException.ThrowExceptionIfError(result);
 
-			return wValue;
+			return dValue;
 		}
 
 		protected override object[] GetValues()

@@ -28,11 +28,11 @@ namespace MOSSConverter.MiviVio.Items
 			
 			for(ushort i=0; i<nCount; i++)
 			{
-				double wValue;
+				double dValue;
 				// Any failing entry throws, discarding the values already read.
-				result = Native.ObtaNixNative.GetItemNumberRangeValue(this.bidValue, i, out wValue);
+				result = Native.ObtaNixNative.GetItemNumberRangeValue(this.bidValue, i, out dValue);
 				ObtaNixException.ThrowExceptionIfError(result);
-				values[i] = wValue;
+				values[i] = dValue;
 			}
 
 			return values;

@@ -29,13 +29,13 @@ namespace MOSSConverter.MiviVio.Items
                  
 			for(ushort i=0; i<nCount; i++)
 			{
-				string wValue;
-				result = Native.ObtaNixNative.GetItemTextListValue(this.bidValue, i, out wValue);
+				string sValue;
+				result = Native.ObtaNixNative.GetItemTextListValue(this.bidValue, i, out sValue);
 				ObtaNixException.ThrowExceptionIfError(result);
 				// Line breaks inside an entry arrive as NUL characters; each becomes CRLF so the
 				// converted text keeps its lines.
-				wValue = wValue.Replace("\0", "\r\n");
-				values[i] = wValue;
+				sValue = sValue.Replace("\0", "\r\n");
+				values[i] = sValue;
 			}
 
 			return values;

@@ -75,8 +75,7 @@ namespace MOSSConverter.MiviVio.CDRecords {
 		}
 		public BorderEnum Border {
 			get {
-				BorderEnum bdrType = (BorderEnum)(((uint)tag.Flags & 0x70000000) >> 28);
-				return bdrType;
+				return (BorderEnum)(((uint)tag.Flags & 0x70000000) >> 28);
 			}
 		}
 

@@ -150,8 +150,7 @@ namespace MOSSConverter.MiviVio.Documents
 		{
 			get
 			{
-                DocumentType wT = (DocumentType)((ushort)wType & TYPEMASK);
-                return wT;
+                return (DocumentType)((ushort)wType & TYPEMASK);
 			}
 		}
 
@@ -656,8 +655,7 @@ namespace MOSSConverter.MiviVio.Documents
 				// Forms keep their links in $FormLinks, other documents in $Links; null when the
 				// item is absent.
 				string sName = (Type == DocumentType.Form) ? "$FormLinks" : "$Links";
-				LinkListItem link = (LinkListItem)GetItem(sName);
-                return link;
+				return (LinkListItem)GetItem(sName);
 			}
 		}
 

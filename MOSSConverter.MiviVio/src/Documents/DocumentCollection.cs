@@ -79,8 +79,7 @@ namespace MOSSConverter.MiviVio.Documents
         /// </summary>
         public IEnumerator<Document> GetEnumerator()
         {
-            DocumentEnumerator docEnum = new DocumentEnumerator(db, hCol);
-            return docEnum;
+            return new DocumentEnumerator(db, hCol);
         }
 
         #endregion

@@ -26,8 +26,7 @@ namespace MOSSConverter.MiviVio.Documents
         {
             get
             {
-                Document doc = Document.NewInstance(this.db, this.nidCurrent);
-                return doc;
+                return Document.NewInstance(this.db, this.nidCurrent);
             }
         }
 

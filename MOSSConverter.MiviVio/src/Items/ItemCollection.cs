@@ -111,8 +111,7 @@ namespace MOSSConverter.MiviVio.Items
         /// </summary>
         public IEnumerator<Item> GetEnumerator()
         {
-            ItemEnumerator enumItems = new ItemEnumerator(doc, hNote, sName);
-            return enumItems;
+            return new ItemEnumerator(doc, hNote, sName);
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()

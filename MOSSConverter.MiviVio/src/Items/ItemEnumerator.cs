@@ -35,8 +35,7 @@ namespace MOSSConverter.MiviVio.Items
         {
             get
             {
-                Item item = Item.NewInstance(this.doc, this.wDataType, this.bidItem);
-                return item;
+                return Item.NewInstance(this.doc, this.wDataType, this.bidItem);
             }
         }
 

@@ -93,8 +93,7 @@ namespace MOSSConverter.MiviVio.Items
             get
             {
                 // sFileName is null for non-file objects and is passed on unchanged.
-                string sOriginalFilename = Document.GetOriginalFileName(sFileName);
-                return sOriginalFilename;
+                return Document.GetOriginalFileName(sFileName);
             }
         }
 
@@ -102,8 +101,7 @@ namespace MOSSConverter.MiviVio.Items
         {
             get
             {
-                string sUniqueFileName = Document.GetUniqueFileName(sFileName);
-                return sUniqueFileName;
+                return Document.GetUniqueFileName(sFileName);
             }
         }
 

@@ -20,8 +20,7 @@ namespace MOSSConverter.MiviVio.Items
             ObtaNixException.ThrowExceptionIfError(iStatus);
             if (sValue.Length > 0)
             {
-                DateTime date = DateTime.Parse(sValue);
-                return date;
+                return DateTime.Parse(sValue);
             }
             return null;
         }

@@ -50,8 +50,7 @@ namespace MOSSConverter.MiviVio.Items
 				{
 					// DateTime.Parse uses the current culture and throws FormatException on text
 					// it cannot read.
-					DateTime tmValue = DateTime.Parse(strValue);
-					avValue[w] = tmValue;
+					avValue[w] = DateTime.Parse(strValue);
 				}
 				else
 				{

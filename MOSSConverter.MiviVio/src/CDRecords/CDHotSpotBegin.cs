@@ -1,5 +1,4 @@
 using System;
-using m4enet = MOSSConverter.MiviVio.Native;
 using System.Runtime.InteropServices;
 using MOSSConverter.MiviVio.Native;
 
@@ -68,7 +67,7 @@ namespace MOSSConverter.MiviVio.CDRecords
         [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Ansi)]
         internal struct Tag
         {
-            public m4enet.WSIG Header;
+            public WSIG Header;
             public TypeEnum Type;
             public FlagEnum Flags;
             public UInt16 DataLength;
@@ -85,7 +84,7 @@ namespace MOSSConverter.MiviVio.CDRecords
             dwRecordLen = (dwRecordLen > dwHeaderLen) ? dwRecordLen - dwHeaderLen : 0;
             // Data length is capped at the bytes actually left after the header, so a too-large
             // DataLength cannot read past the record.
-            UInt32 dwDataLen = Math.Min((UInt32)tag.DataLength, dwRecordLen);
+            UInt32 dwDataLen = Math.Min(tag.DataLength, dwRecordLen);
 
             // Empty data, active objects, OLE rich text and action hotspots all yield an empty
             // array rather than null.

@@ -135,11 +135,11 @@ namespace MOSSConverter.MiviVio.Documents
 		{
 			get
 			{
-				Item obj = GetItem("$REF");
-                if (obj == null)
+				Item item = GetItem("$REF");
+                if (item == null)
                     return null;
                 else
-                    return (string)obj.Value;
+                    return (string)item.Value;
 			}
 		}
 
@@ -150,8 +150,7 @@ namespace MOSSConverter.MiviVio.Documents
 		{
 			get
 			{
-                DocumentType wT = (DocumentType)((ushort)wType & TYPEMASK);
-                return wT;
+                return (DocumentType)((ushort)wType & TYPEMASK);
 			}
 		}
 
@@ -162,7 +161,7 @@ namespace MOSSConverter.MiviVio.Documents
 		{
 			get
 			{
-                return ((ushort)wType & (ushort)DocumentType.Default) != 0;
+                return (wType & DocumentType.Default) != 0;
 			}
 		}
 
@@ -173,7 +172,7 @@ namespace MOSSConverter.MiviVio.Documents
 		{
 			get
 			{
-				return (((ushort)wType & (ushort)DocumentType.Private) != 0);
+				return ((wType & DocumentType.Private) != 0);
 			}
 		}
 
@@ -372,7 +371,7 @@ namespace MOSSConverter.MiviVio.Documents
             {
                 // Only TEXT and TEXTLIST items count, and every bit in flags must be set on the
                 // item.
-                if ((int)item.Type == (int)ItemType.Text || (int)item.Type == (int)ItemType.TextList)
+                if (item.Type == ItemType.Text || item.Type == ItemType.TextList)
                 {
                     if ((item.Flags & flags) == flags)
                     {
@@ -597,7 +596,7 @@ namespace MOSSConverter.MiviVio.Documents
                     }
                 }
             }
-            else if ((int)item.Type == (int)ItemType.TextList)
+            else if (item.Type == ItemType.TextList)
             {
                 string[] names = (string[])item.Values;
                 // In list form the entries come in triples whose third element is the face name,
@@ -656,8 +655,7 @@ namespace MOSSConverter.MiviVio.Documents
 				// Forms keep their links in $FormLinks, other documents in $Links; null when the
 				// item is absent.
 				string sName = (Type == DocumentType.Form) ? "$FormLinks" : "$Links";
-				LinkListItem link = (LinkListItem)GetItem(sName);
-                return link;
+				return (LinkListItem)GetItem(sName);
 			}
 		}
 

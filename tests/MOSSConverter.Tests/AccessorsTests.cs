@@ -55,7 +55,7 @@ namespace MOSSConverter.Tests
             Assert.NotNull(list.Fields["Notesの文書ID(UNID)"]);
             Assert.Throws<ArgumentException>(() => list.Fields["Skipped"]);
 
-            // A rich text field of the form, as 005 writes its type, becomes a multi-line field.
+            // A rich text field of the form, as MiviVio writes its type, becomes a multi-line field.
             AddField(ds, form, bean, "Body", "Composite", true);
             accessor.UpdateList("メモ", form, bean, "");
             Assert.Equal(SPFieldType.Note, new SPSite("http://t").OpenWeb().Lists["メモ"].Fields["Body"].Type);
